@@ -1,0 +1,109 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+public class TransmutationMeltingClearButtonPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMesh {
+
+	//  ELEMENTS  
+
+	public MeshRenderer overMesh;
+
+	//  INIT  
+
+	public void Init (AbstractPuzzle newPuzzle) {
+		InitPuzzleElement(newPuzzle);
+		InitSound();
+	}
+
+	public override void OnEnter() {
+		if (IsDisplayed()) {
+			InputsController p = GameController.GetInstance().GetInputsController();
+			p.EnterUI(this);
+			PostEffectMaskRenderer.AddBloom(this);
+			if (p.IsOnClic())
+				overMesh.transform.localPosition = new Vector3(0f, 0f, -0.015f);
+		}
+	}
+
+	public override bool AutoExit(bool forceExit) {
+		GameController.GetInstance().GetInputsController().ExitUI(this);
+		PostEffectMaskRenderer.RemoveBloom(this);
+		overMesh.transform.localPosition = Vector3.zero;
+		return true;
+	}
+
+	public void DrawOnFX (CommandBuffer commandBuffer, bool isBloom) {
+		GameController c = GameController.GetInstance();
+		UIController uiController = c.GetUIController();
+		if (c.IsInGame())
+			commandBuffer.DrawRenderer(overMesh, uiController.outlineBloomMat, 0);
+	}
+
+	public override InteractiveCursorType GetCursorType () {
+		return InteractiveCursorType.BUTTON;
+	}
+
+	public override void CheckClick () {
+		if (IsDisplayed() && GameController.GetInstance().GetInputsController().OnUiClic()) {
+			puzzle.ClicOnElement(puzzleElementId);
+			PlaySound(0);
+		}
+	}
+
+	public override bool TryOpenJournal () {
+		return false;
+	}
+
+	public override bool IsDisplayed () {
+		return !puzzle.IsOnAction() && GameController.GetInstance().GetJournal().IsClosed();
+	}
+
+	public bool OnlyOneFrame() {
+		return false;
+	}
+
+	//  ELEMENT METHODS  
+
+	public override int GetState () {
+		return 0;
+	}
+
+	public override bool IsOnAction() {
+		return false;
+	}
+
+	public override int GetNbState () {
+		return 1;
+	}
+
+	protected override bool IsActiveRune () {
+		return false;
+	}
+
+	//  RECEIVER ELEMENT METHODS  
+
+	public override ItemReceiver GetItemReceiver () {
+		return null;
+	}
+
+	//  CURSOR METHODS  
+
+	public override bool CanBeUsedByPlayer() {
+		return IsDisplayed();
+	}
+
+	public override bool DisplayCursor () {
+		return false;
+	}
+
+	public override Vector3 GetCursorWorldPosition () {
+		return transform.position;
+	}
+
+	//  FORCE EVENT METHODS  
+
+	public void ForceState (int state) {}
+
+	public bool IsKeyRune () {
+		return false;
+	}
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PetSkin : MonoBehaviour {
+  public Animator animator;
+
+  public SkinnedMeshRenderer[] meshes;
+}

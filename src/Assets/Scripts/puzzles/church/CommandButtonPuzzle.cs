@@ -1,0 +1,106 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+
+public class CommandButtonPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMesh {
+
+    public MeshRenderer overMesh;
+    bool pushed;
+    
+    public void Init(AbstractPuzzle newPuzzle) {
+        InitPuzzleElement(newPuzzle);
+        InitSound();
+        this.pushed = false;
+        Refresh();
+    }
+
+    public override void OnEnter() {
+        if(IsDisplayed()) {
+            GameController gameController = GameController.GetInstance();
+            gameController.GetInputsController().EnterUI(this);
+            PostEffectMaskRenderer.AddBloom(this);
+        }
+    }
+
+    public override bool AutoExit(bool forceExit) {
+        GameController gameController = GameController.GetInstance();
+        gameController.GetInputsController().ExitUI(this);
+        PostEffectMaskRenderer.RemoveBloom(this);
+        return true;
+    }
+
+    public void DrawOnFX(CommandBuffer commandBuffer, bool isBloom) {
+        GameController gameController = GameController.GetInstance();
+        if(gameController.IsInGame() && overMesh != null) {
+            commandBuffer.DrawRenderer(overMesh, gameController.GetUIController().outlineBloomMat, 0);
+        }
+    }
+
+    public override InteractiveCursorType GetCursorType () {
+        return InteractiveCursorType.BUTTON;
+    }
+
+    public override void CheckClick() {
+        if(IsDisplayed() && GameController.GetInstance().GetInputsController().OnUiClic()) {
+            this.pushed = !this.pushed;
+            PlaySound(0);
+            Refresh();
+        }
+    }
+
+    public override bool TryOpenJournal() {
+        return false;
+    }
+
+    public override bool IsDisplayed() {
+        return !puzzle.IsOnAction();
+    }
+
+    public bool OnlyOneFrame() {
+        return false;
+    }
+
+    public override int GetState() {
+        return pushed ? 1 : 0;
+    }
+
+    public override bool IsOnAction() {
+        return false;
+    }
+
+    public override int GetNbState() {
+        return 2;
+    }
+
+    protected override bool IsActiveRune() {
+        return false;
+    }
+
+    public override ItemReceiver GetItemReceiver() {
+        return null;
+    }
+
+    public override bool CanBeUsedByPlayer() {
+        return IsDisplayed();
+    }
+
+    public override bool DisplayCursor() {
+        return false;
+    }
+
+    public override Vector3 GetCursorWorldPosition() {
+        return transform.position;
+    }
+
+    public void ForceState(int state) {
+        pushed = state > 0;
+        Refresh();
+    }
+
+    void Refresh() {
+        if(pushed) {
+            overMesh.transform.localPosition = new Vector3(0.0f, 0.0f, -0.035f);
+        } else {
+            overMesh.transform.localPosition = Vector3.zero;
+        }
+    }
+}

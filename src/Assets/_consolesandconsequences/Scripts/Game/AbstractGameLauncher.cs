@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class AbstractGameLauncher : MonoBehaviour
+{
+    public abstract void TryLaunchGame();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MovePlace : MonoBehaviour
+{
+    public Vector3 newPosition;
+}

@@ -1,0 +1,174 @@
+using UnityEngine;
+
+public class ConfirmQuitMenu : AbstractMainMenu
+{
+	public override void Init()
+	{
+		AbstractPlateform plateformController = GameController.GetInstance().GetPlateformController();
+		this.Hide();
+		foreach (I18nText i18nText in this.i18nTexts)
+		{
+			i18nText.Init(plateformController.GetOptions().i18n, plateformController.GetI18nPlateformType());
+		}
+		this.browser = null;
+	}
+
+	public override void Loop()
+	{
+		if (!base.gameObject.activeSelf)
+		{
+			return;
+		}
+		this.yesButton.Loop();
+		this.noButton.Loop();
+		this.backButton.Loop();
+		this.RefreshTimeMessage();
+	}
+
+	public override void Show(AbstractMainMenu previousMenu)
+	{
+		if (this.gameObject.activeSelf)
+		{
+			return;
+		}
+		base.gameObject.SetActive(true);
+		this.yesButton.InitRoll();
+		this.noButton.InitRoll();
+		this.backButton.InitRoll();
+		this.backButton.Loop();
+		this.RefreshTimeMessage();
+	}
+
+	public override void ForceExit()
+	{
+		this.yesButton.ForceExit();
+		this.noButton.ForceExit();
+		this.backButton.ForceExit();
+	}
+
+	public override void OnClic(int buttonId)
+	{
+		GameController instance = GameController.GetInstance();
+		if (buttonId == 0)
+		{
+			LoadUI loadUI = instance.GetUIController().loadUI;
+			if (!loadUI.gameObject.activeSelf)
+			{
+				instance.PlayGlobalSound("Play_generic_valid", false);
+				instance.GetInputsController().DisplayCursor(false);
+				loadUI.Launch(false);
+			}
+			return;
+		}
+		if (buttonId == 1)
+		{
+			UIController uicontroller = instance.GetUIController();
+			instance.PlayGlobalSound("Play_generic_annul", false);
+			uicontroller.mainMenu.Swap(uicontroller.mainMenu.pauseMenu, false);
+			return;
+		}
+		if (buttonId != 2)
+		{
+			return;
+		}
+		this.GoToPreviousMenu();
+	}
+
+	private void RefreshTimeMessage()
+	{
+		GameController instance = GameController.GetInstance();
+		int lastSaveTimeInMinutes = instance.GetPlaceController().GetGameSave().GetLastSaveTimeInMinutes();
+		if (lastSaveTimeInMinutes == 0)
+		{
+			this.lessOneMinuteText.gameObject.SetActive(true);
+			this.oneMinuteText.gameObject.SetActive(false);
+			this.severalMinutesText.gameObject.SetActive(false);
+			this.moreOneHourText.gameObject.SetActive(false);
+			return;
+		}
+		if (lastSaveTimeInMinutes == 1)
+		{
+			this.lessOneMinuteText.gameObject.SetActive(false);
+			this.oneMinuteText.gameObject.SetActive(true);
+			this.severalMinutesText.gameObject.SetActive(false);
+			this.moreOneHourText.gameObject.SetActive(false);
+			return;
+		}
+		if (lastSaveTimeInMinutes < 60)
+		{
+			this.lessOneMinuteText.gameObject.SetActive(false);
+			this.oneMinuteText.gameObject.SetActive(false);
+			this.severalMinutesText.SetParams(instance.GetPlateformController().GetOptions().i18n, lastSaveTimeInMinutes.ToString(), instance.GetPlateformController().GetI18nPlateformType());
+			this.severalMinutesText.gameObject.SetActive(true);
+			this.moreOneHourText.gameObject.SetActive(false);
+			return;
+		}
+		this.lessOneMinuteText.gameObject.SetActive(false);
+		this.oneMinuteText.gameObject.SetActive(false);
+		this.severalMinutesText.gameObject.SetActive(false);
+		this.moreOneHourText.gameObject.SetActive(true);
+	}
+
+	public override bool IsOpen()
+	{
+		return this.gameObject.activeSelf;
+	}
+
+	public override AbstractUIBrowser GetBrowser()
+	{
+		if (this.browser == null)
+		{
+			this.browser = new UIBrowser(base.GetBrowserId(), new OverableUI[][]
+			{
+				new OverableUI[]
+				{
+					this.yesButton
+				},
+				new OverableUI[]
+				{
+					this.noButton
+				}
+			}, 1, 0);
+		}
+		return this.browser;
+	}
+
+	public override void Translate(I18nType i18n, I18nPlateformType i18nPlateformType)
+	{
+		foreach (I18nText i18nText in this.i18nTexts)
+		{
+			i18nText.Translate(i18n, i18nPlateformType);
+		}
+	}
+
+	public override void GoToPreviousMenu()
+	{
+		GameController instance = GameController.GetInstance();
+		UIController uicontroller = instance.GetUIController();
+		instance.PlayGlobalSound("Play_menu_return", false);
+		uicontroller.mainMenu.Swap(uicontroller.mainMenu.pauseMenu, false);
+	}
+
+	public void ResetBrowser()
+	{
+		this.browser = null;
+	}
+
+	public MainMenuButton yesButton;
+
+	public MainMenuButton noButton;
+
+	public MainMenuButton backButton;
+
+	public I18nText[] i18nTexts;
+
+	public I18nText lessOneMinuteText;
+
+	public I18nText oneMinuteText;
+
+	public I18nText severalMinutesText;
+
+	public I18nText moreOneHourText;
+
+	private AbstractUIBrowser browser;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameLauncher : MonoBehaviour
+{
+    public AbstractGameLauncher gameLauncher;
+
+    public void TryLaunchGame()
+    {
+        gameLauncher.TryLaunchGame();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TestSave : ScriptableObject {
+    public string placesSaved;
+    public string journalSaved;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class JournalHalfPageUI : MonoBehaviour
+{
+	public Sprite illustration;
+
+	public JournalSlotUI[] pageSlots;
+
+	public JournalLookRune[] additionnalPageRunes;
+}

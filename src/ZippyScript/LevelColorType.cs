@@ -1,0 +1,17 @@
+public enum LevelColorType
+{
+    ABBAYE,
+    FRONTIERE,
+    FORT,
+    JARDIN,
+    LABYRINTHE,
+    FABRIQUE,
+    EXIL,
+    SOMMET_DARK,
+    SOMMET_LIGHT,
+    SIMULATION_1,
+    SIMULATION_2,
+    SIMULATION_3,
+
+    GALERIES
+}

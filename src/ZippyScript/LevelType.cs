@@ -1,0 +1,9 @@
+public enum LevelType
+{
+    ABBAYE,
+    FORT,
+    JARDIN,
+    FABRIQUE,
+    EXIL,
+    SIMULATION
+}

@@ -1,0 +1,5 @@
+public interface LookElement : OverableUI
+{
+    LookInteractive GetLookInteractive();
+    void OnEnter();
+}

@@ -1,0 +1,5 @@
+public interface OverableInteractive
+{
+    void OnOver();
+    int GetInstanceId();
+}

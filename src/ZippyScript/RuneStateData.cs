@@ -1,0 +1,8 @@
+public enum RuneStateData
+{
+    UNKNOWN,
+    NEW,
+    ACTIVE,
+    ASSIGNATED,
+    VALIDATED
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ScreenPositionUI : OverableUI
+{
+    Vector3 GetPosition();
+    void OnPadEnter();
+}

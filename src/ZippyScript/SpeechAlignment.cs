@@ -1,0 +1,13 @@
+public enum SpeechHorizontalAlignment
+{
+    UP,
+    DOWN,
+    CENTER
+};
+
+public enum SpeechVerticalAlignment
+{
+    LEFT,
+    RIGHT,
+    CENTER
+};

@@ -1,0 +1,6 @@
+public enum SpotInteractionState
+{
+    SUCCESS,
+    FAILED,
+    IN_PROGRESS
+}

@@ -1,0 +1,6 @@
+public enum SpotState
+{
+    IN_PROGRESS,
+    SUCCESS,
+    FAILLED
+}

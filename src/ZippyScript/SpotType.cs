@@ -1,0 +1,9 @@
+public enum SpotType
+{
+    WALK,
+    LOOK,
+    TALK,
+    TRANSITION,
+    AIM,
+    FOLLOW
+}

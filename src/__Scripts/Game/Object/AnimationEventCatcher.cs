@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AnimationEventCatcher : MonoBehaviour
+{
+    public void FootStep()
+    {
+    }
+
+    public void StopAction()
+    {
+    }
+}

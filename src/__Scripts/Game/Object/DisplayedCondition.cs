@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class DisplayedCondition : AbstractOperated
+{
+    ////PUBLIC
+
+    public GameObject displayObjTest;
+
+    ////////////
+    /// UNITY
+    ///////////
+
+    override public void Init()
+    {
+    }
+
+    override public void Resume()
+    {
+    }
+
+    override public void Loop()
+    {
+    }
+
+    override public void LateLoop()
+    {
+    }
+
+    override public void PhysicLoop()
+    {
+    }
+
+    override public bool IsOnAction()
+    {
+        return false;
+    }
+
+    override public bool IsCinematic()
+    {
+        return false;
+    }
+
+    public void ForceState(int newState)
+    {
+    }
+
+    override public int GetState()
+    {
+        if (displayObjTest.activeSelf == false)
+        {
+            return 0;
+        }
+
+        return 1;
+    }
+
+    override public int GetNbState()
+    {
+        return 2;
+    }
+
+    override public bool IsOnAnimation()
+    {
+        return IsOnAction();
+    }
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+
+public class OnAttackCondition : AbstractOperated
+{
+    ////////////
+    /// UNITY
+    ///////////
+
+    override public void Init()
+    {
+    }
+
+    override public void Resume()
+    {
+    }
+
+    override public void Loop()
+    {
+    }
+
+    override public void LateLoop()
+    {
+    }
+
+    override public void PhysicLoop()
+    {
+    }
+
+    override public bool IsOnAction()
+    {
+        return false;
+    }
+
+    override public bool IsCinematic()
+    {
+        return false;
+    }
+
+    public void ForceState(int newState)
+    {
+    }
+
+    override public int GetState()
+    {
+        if (GameController.GetInstance().GetUIController().detectionHaloUI.IsOnAttack() == true)
+        {
+            return 1;
+        }
+
+        return 0;
+    }
+
+    override public int GetNbState()
+    {
+        return 2;
+    }
+
+    override public bool IsOnAnimation()
+    {
+        return IsOnAction();
+    }
+}
