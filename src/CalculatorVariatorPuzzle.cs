@@ -32,7 +32,7 @@ public class CalculatorVariatorPuzzle : AbstractRotateElementPuzzle, AbstractPos
             InputsController ic = gc.GetInputsController();
             commandBuffer.DrawRenderer(rollMesh, gc.GetUIController().outlineBloomMat, 0);
 
-            if (ic.GetControllerType() != InputControllerType.MOUSE && !ic.IsDragging())
+            if (ic.GetControllerType() != InputsController.ControllerType.MOUSE && !ic.IsDragging())
                 number.DrawOnFX(commandBuffer, isBloom);
         }
     }
@@ -50,7 +50,7 @@ public class CalculatorVariatorPuzzle : AbstractRotateElementPuzzle, AbstractPos
             GameController gc = GameController.GetInstance();
             InputsController ic = gc.GetInputsController();
 
-            if (ic.GetControllerType() != InputControllerType.MOUSE)
+            if (ic.GetControllerType() != InputsController.ControllerType.MOUSE)
                 gc.GetUIController().toolTipUI.EnterRune(number);
             ic.EnterUI(this);
             PostEffectMaskRenderer.AddBloom(this);
@@ -62,7 +62,7 @@ public class CalculatorVariatorPuzzle : AbstractRotateElementPuzzle, AbstractPos
         GameController gc = GameController.GetInstance();
         InputsController ic = gc.GetInputsController();
 
-        if (ic.GetControllerType() != InputControllerType.MOUSE)
+        if (ic.GetControllerType() != InputsController.ControllerType.MOUSE)
             gc.GetUIController().toolTipUI.ExitRune(number);
         ic.ExitUI(this);
         PostEffectMaskRenderer.RemoveBloom(this);
@@ -129,7 +129,7 @@ public class CalculatorVariatorPuzzle : AbstractRotateElementPuzzle, AbstractPos
     public override bool TryOpenJournal()
     {
         GameController gc = GameController.GetInstance();
-        if (gc.GetInputsController().GetControllerType() != InputControllerType.MOUSE)
+        if (gc.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
         {
             gc.GetJournal().OpenJournal(new SpeechLine[] { number.GetSpeechLine()}, 0, 0, null, true, null, JournalPnjRappelType.PNJ);
             return true;

@@ -32,7 +32,7 @@ public class CardLockSlotPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskM
     {
         GameController gc = GameController.GetInstance();
 
-        if (gc.IsInGame() && gc.GetInputsController().GetControllerType() == InputControllerType.MOUSE)
+        if (gc.IsInGame() && gc.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
             commandBuffer.DrawRenderer(overMesh, gc.GetUIController().outlineBloomMat, 0);
     }
 
@@ -46,7 +46,7 @@ public class CardLockSlotPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskM
         if (IsDisplayed() && GameController.GetInstance().GetInputsController().OnGameClic())
         {
             InputsController ic = GameController.GetInstance().GetInputsController();
-            if (ic.GetControllerType() == InputControllerType.MOUSE)
+            if (ic.GetControllerType() == InputsController.ControllerType.MOUSE)
             {
                 ic.TryOpenInventory(this);
             }

@@ -36,6 +36,8 @@ public abstract class InputsController
         SWITCH = 4
     }
 
+    public enum ImageType { PS4 = 2, PS5 = 7 }
+
     private int clickLayer;
 
     private int inventoryClickLayer;
@@ -783,7 +785,7 @@ public abstract class InputsController
                                     }
                                     else if (curSpot.GetType().Equals(typeof(WalkSpot)))
                                     {
-                                        humanoid.Stop(updateAnim: false, leaveDown: humanoid.IsMoving() && humanoid.IsDown() && GetControllerType() != ControllerType.MOUSE);
+                                        humanoid.Stop(false, humanoid.IsMoving() && humanoid.IsDown() && GetControllerType() != ControllerType.MOUSE);
                                     }
                                 }
                                 OnShortcuts();

@@ -1,8 +1,5 @@
 using UnityEngine;
 using Rewired;
-using src.Physics;
-using src.UI;
-using src.Audio;
 
 public class BardeConfig : MonoBehaviour
 {

@@ -146,7 +146,7 @@ public abstract class RollButtonUI : PointableUI, OverableUI, OverableInteractiv
 
     protected void HideIfKeyboard(Image buttonImg, bool forceHide)
     {
-        if(GameController.GetInstance().GetInputsController().GetControllerType() == ControllerType.KEYBOARD && !forceHide)
+        if(GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE && !forceHide)
             buttonImg.enabled = true;
         else if(buttonImg.enabled)
         {
@@ -159,7 +159,7 @@ public abstract class RollButtonUI : PointableUI, OverableUI, OverableInteractiv
 
     protected void HideIfNotKeyboard(Image buttonImg)
     {
-        if(GameController.GetInstance().GetInputsController().GetControllerType() != ControllerType.KEYBOARD)
+        if(GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
             buttonImg.enabled = true;
         else if(buttonImg.enabled)
         {

@@ -1,5 +1,4 @@
 using Rewired;
-using Rewired.Integration.UnityUI;
 
 public interface OverableUI : OverableInteractive
 {

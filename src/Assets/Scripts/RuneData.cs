@@ -73,7 +73,7 @@ public class RuneData {
         return this.i18n.GetTranslation(type);
     }
 
-    public String GetAnnotation(bool isUpper) {
+    public String GetAnnotation(bool isUpper = false) {
         if (this.def.isLinkedRune && this.state == RuneStateData.VALIDATED) {
             return GameController.GetInstance().GetLanguageController().GetLanguageData(this.def.linkedLanguageType).GetRuneData(this.def.linkedRuneId).GetAnnotation(isUpper);
         }

@@ -21,7 +21,7 @@ public class JournalTurnPageUI : RollButtonUI
 			return;
 		}
 		InputsController.ControllerType controllerType = instance.GetInputsController().GetControllerType();
-		bool flag = controllerType != InputsController.ControllerType.MOUSE_KEYBOARD;
+		bool flag = controllerType != InputsController.ControllerType.MOUSE;
 		this.LoopRoll();
 		this.buttonImg.gameObject.SetActive(!flag);
 		this.indicImg.gameObject.SetActive(flag);

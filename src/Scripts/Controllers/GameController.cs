@@ -414,14 +414,14 @@ public class GameController : MonoBehaviour
 
     private const float TIME_BTW_OVER_MIN = 0.1f;
     public PauseController GetPauseController() { return pauseController; }
-    public void PlayGlobalSound(string globalEventName, bool isOver)
+    public void PlayGlobalSound(string globalEventName, bool isOver = false)
     {
         if (isOver)
         {
             if (lastOverTime <= 0)
             {
                 SoundUtils.PostEvent(globalEventName, soundObject);
-                if (inputsController.GetControllerType() == ControllerType.MOUSE_AND_KEYBOARD)
+                if (inputsController.GetControllerType() == InputsController.ControllerType.MOUSE)
                 {
                     lastOverTime = TIME_BTW_OVER_MIN;
                 }

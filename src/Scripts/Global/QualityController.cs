@@ -33,7 +33,7 @@ public class QualityController
     /// </summary>
     public enum QualityMode
     {
-        HIGH, MEDIUM, LOW
+        HIGH, MEDIUM, LOW, COUNT
     }
 
     /// <summary>

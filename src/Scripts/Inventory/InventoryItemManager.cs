@@ -40,7 +40,7 @@ public class InventoryItemManager
         if (indic != null)
         {
             GameController gameController = GameController.GetInstance();
-            if (gameController.GetInputsController().GetControllerType() == InputsControllerData.CONTROLLER_TYPE.KEYBOARD)
+            if (gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
             {
                 indic.gameObject.SetActive(false);
                 return;

@@ -233,6 +233,11 @@ public class GameSave
         placeSaves.Clear();
     }
 
+    public GameSession GetGameSession()
+    {
+        return gameSession;
+    }
+
     public PlaceId GetCurrentPlaceId()
     {
         return currentPlaceId;
@@ -425,7 +430,7 @@ public class GameSave
                             string[] runeData = runePart.Split(GameSave.SEPARATOR_E);
                             if (int.TryParse(runeData[0], out int level))
                             {
-                                if (level == (int)RuneStateData.VALIDATED_TRANSLATED)
+                                if (level == (int)RuneStateData.VALIDATED)
                                 {
                                     totalRunes++;
                                 }

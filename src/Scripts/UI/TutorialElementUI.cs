@@ -31,7 +31,7 @@ public class TutorialElementUI : MonoBehaviour {
 			GameController gameController = GameController.GetInstance();
 			AbstractPlateform plateformController = gameController.GetPlateformController();
 			InputsController.ControllerType control = gameController.GetInputsController().GetControllerType();
-			if (control == InputsController.ControllerType.KEYBOARD) {
+			if (control == InputsController.ControllerType.MOUSE) {
                 if (mousePopup != null) {
                     mousePopup.gameObject.SetActive(true);
                 }

@@ -6,6 +6,8 @@ using UnityEngine;
 
 public abstract class AbstractPuzzle : AbstractInteractiveState
 {
+    public enum PuzzleState { FREE, COMPLETED }
+
     /// <summary>
     /// Anchor root where the psuzzle can be puted in front on the camera when we zoom on it.
     /// </summary>

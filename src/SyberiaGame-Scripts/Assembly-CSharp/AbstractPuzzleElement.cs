@@ -6,6 +6,7 @@ using UnityEngine;
  */
 public abstract class AbstractPuzzleElement : AbstractInteractiveState, LookElement, OverableUI, OverableInteractive, AbstractPadInteractive
 {
+    public enum PuzzleElementState { BASE }
 
     /// <summary>
     /// The id of the element in the puzzle. 

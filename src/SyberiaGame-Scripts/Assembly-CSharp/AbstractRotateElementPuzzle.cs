@@ -75,7 +75,7 @@ public abstract class AbstractRotateElementPuzzle : AbstractPuzzleElement, Draga
     }
 
     public void StartDrag() {
-        if (snapedPosition == -1 && GameController.GetInstance().GetInputsController().GetControllerType() != ControllerType.Keyboard )
+        if (snapedPosition == -1 && GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE )
         {
             ForceTarget((int)((GetCurrentRotation() - rotationOffset) / angleStep));
         }
@@ -129,7 +129,7 @@ public abstract class AbstractRotateElementPuzzle : AbstractPuzzleElement, Draga
         }
 
         float snap;
-        if (forcePosition && GameController.GetInstance().GetInputsController().GetControllerType() == ControllerType.Keyboard){
+        if (forcePosition && GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE){
             snap = angleStep * 0.5f;
         } else {
             snap = snapAngle;

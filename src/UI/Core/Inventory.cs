@@ -112,7 +112,7 @@ public class Inventory : MonoBehaviour, AbstractPadUI
         }
     }
 
-    public void Open(ItemType itemType, ItemReceiver newItemReceiver)
+    public void Open(ItemType itemType, ItemReceiver newItemReceiver = null)
     {
         GameController controller = GameController.GetInstance();
         Place place = controller.GetPlaceController().GetCurrentPlace();

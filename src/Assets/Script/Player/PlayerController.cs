@@ -195,7 +195,7 @@ public class PlayerController : MonoBehaviour {
 							// Si pas de nouvel objet mouseSpot peut être soit nul, soit vide (juste deplacement),
 							//   => Soit contempler la vision 
 							//   => Soit quitter la contempaltion
-							if (!zoomActiveInItem &&  cursorType == InteractiveCursorType.NORMAL) {
+							if (!zoomActiveInItem &&  cursorType == InteractiveCursorType.MOVE) {
 								playerMove.GetCurrentSpot().Quit(playerMove);
 							}
 
@@ -440,7 +440,7 @@ public class PlayerController : MonoBehaviour {
 	/**
 	 * Lance une cinématique déclarée via le switch
 	 */
-	public void LaunchCinematic(AbstractInteractive cinematicInteractive, bool forceStaticSpot) {
+	public void LaunchCinematic(AbstractInteractive cinematicInteractive, bool forceStaticSpot = false) {
 		InteractionSpot interaction = cinematicInteractive.GetNewInteractionSpot (playerMove);
 		if(forceStaticSpot) {
 			interaction.SetStaticPosition(true);

@@ -4,7 +4,7 @@ using UnityEngine.AI;
 
 public class HumanoidMove : MonoBehaviour
 {
-	public void Init(AbstractSpot initSpot, bool newGhost, bool needAgent, float moveSpeedsRate, HumanoidAnimatorType newAnimatorType, int newFootStepId, ObstacleAvoidanceType obstacleAvoidanceType)
+	public void Init(AbstractSpot initSpot, bool newGhost, bool needAgent, float moveSpeedsRate, HumanoidAnimatorType newAnimatorType, int newFootStepId = 0, ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance)
 	{
 		this.animatorType = newAnimatorType;
 		this.walkSpeed *= moveSpeedsRate;
@@ -109,7 +109,7 @@ public class HumanoidMove : MonoBehaviour
 					{
 						GameController instance = GameController.GetInstance();
 						this.onPortalArea = instance.GetPlaceController().GetCurrentPlace().SearchPortalTarget(this.currentAreaMask);
-						if (this.onPortalArea != null && !this.onPortalArea.respanwPortal && this.onPortalArea.IsOpen() && this.GetCurrentSpot().GetSpotType(this) == SpotType.PAD && !this.GetCurrentSpot().GetType().Equals(typeof(PortalSpot)) && !this.GetCurrentSpot().GetType().Equals(typeof(CaughtSpot)) && !instance.GetPlayerController().IsOnCinematic())
+						if (this.onPortalArea != null && !this.onPortalArea.respanwPortal && this.onPortalArea.IsOpen() && this.GetCurrentSpot().GetSpotType(this) == SpotType.WALK && !this.GetCurrentSpot().GetType().Equals(typeof(PortalSpot)) && !this.GetCurrentSpot().GetType().Equals(typeof(CaughtSpot)) && !instance.GetPlayerController().IsOnCinematic())
 						{
 							this.onPortalArea.Launch(this);
 						}
@@ -424,7 +424,7 @@ public class HumanoidMove : MonoBehaviour
 		return a.magnitude < this.hugeAngleDistMax && Vector2.Angle(a, b) <= this.hugeAngleMax;
 	}
 
-	public bool ChangeSpot(AbstractSpot changeSpot, bool forceWalk)
+	public bool ChangeSpot(AbstractSpot changeSpot, bool forceWalk = false)
 	{
 		return this.ChangeSpot(changeSpot, forceWalk, true, true);
 	}
@@ -691,7 +691,7 @@ public class HumanoidMove : MonoBehaviour
 		this.humanoidAnimator.StopActionsAnimation();
 	}
 
-	public void Stop(bool newOnAngle, bool newDown, bool resetSpot)
+	public void Stop(bool newOnAngle = false, bool newDown = false, bool resetSpot = false)
 	{
 		this.Stop(newOnAngle, newDown, resetSpot, true);
 	}
@@ -757,7 +757,7 @@ public class HumanoidMove : MonoBehaviour
 		return 0f;
 	}
 
-	public void StartAction(HumanoidActionType actionType, HumanoidAnchor newActionAnchor, bool stayInPosition)
+	public void StartAction(HumanoidActionType actionType, HumanoidAnchor newActionAnchor, bool stayInPosition = false)
 	{
 		this.StartAnchor(newActionAnchor);
 		this.humanoidAnimator.StartAction(actionType, stayInPosition);

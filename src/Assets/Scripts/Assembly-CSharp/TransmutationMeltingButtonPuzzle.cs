@@ -18,7 +18,7 @@ public class TransmutationMeltingButtonPuzzle : AbstractPuzzleElement, AbstractP
 		if (IsDisplayed()) {
 			GameController c = GameController.GetInstance();
 			InputsController p = c.GetInputsController();
-			if (p.GetControllerType() != InputsController.KEYBOARD_MOUSE)
+			if (p.GetControllerType() != InputsController.ControllerType.MOUSE)
 				c.GetUIController().toolTipUI.EnterRune(lookRune);
 			p.EnterUI(this);
 			PostEffectMaskRenderer.AddBloom(this);
@@ -30,7 +30,7 @@ public class TransmutationMeltingButtonPuzzle : AbstractPuzzleElement, AbstractP
 	public override bool AutoExit(bool forceExit) {
 		GameController c = GameController.GetInstance();
 		InputsController p = c.GetInputsController();
-		if (p.GetControllerType() != InputsController.KEYBOARD_MOUSE)
+		if (p.GetControllerType() != InputsController.ControllerType.MOUSE)
 			c.GetUIController().toolTipUI.ExitRune(lookRune);
 		p.ExitUI(this);
 		PostEffectMaskRenderer.RemoveBloom(this);
@@ -43,7 +43,7 @@ public class TransmutationMeltingButtonPuzzle : AbstractPuzzleElement, AbstractP
 		UIController uiController = c.GetUIController();
 		if (c.IsInGame())
 			commandBuffer.DrawRenderer(overMesh, uiController.outlineBloomMat, 0);
-		if (c.GetInputsController().GetControllerType() != InputsController.KEYBOARD_MOUSE)
+		if (c.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
 			lookRune.DrawOnFX(commandBuffer, isBloom);
 	}
 
@@ -60,7 +60,7 @@ public class TransmutationMeltingButtonPuzzle : AbstractPuzzleElement, AbstractP
 
 	public override bool TryOpenJournal () {
 		GameController c = GameController.GetInstance();
-		if (c.GetInputsController().GetControllerType() != InputsController.KEYBOARD_MOUSE) {
+		if (c.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE) {
 			c.GetJournal().OpenJournal(new SpeechLine[]{lookRune.GetSpeechLine()}, 0, 0, null, true, null, JournalPnjRappelType.PNJ);
 			return true;
 		}

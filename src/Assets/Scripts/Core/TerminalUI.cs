@@ -54,7 +54,7 @@ public class TerminalUI : MonoBehaviour, AbstractPadUI
         terminalToSolve = null;
     }
     
-    public void Resume(bool newDisplayTerminal, TerminalInteractive terminal)
+    public void Resume(bool newDisplayTerminal, TerminalInteractive terminal = null)
     {
         GameController gameController = GameController.GetInstance();
 

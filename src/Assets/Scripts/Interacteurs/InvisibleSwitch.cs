@@ -103,7 +103,7 @@ public class InvisibleSwitch : AbstractStatefullInteractive
 
 		if (stopAttack && activated)
 		{
-			InterfaceController uiController = GameController.GetInstance().GetUIController();
+			UIController uiController = GameController.GetInstance().GetUIController();
 			DetectionHaloUI detectionHaloUI = uiController.detectionHaloUI;
 			if (detectionHaloUI.IsOnAttack())
 			{
@@ -225,7 +225,7 @@ public class InvisibleSwitch : AbstractStatefullInteractive
 		return 2;
 	}
 
-	public override void ForceState(int newState, bool allowTransition)
+	public override void ForceState(int newState, bool allowTransition = false)
 	{
 		if (!autoReset)
 		{

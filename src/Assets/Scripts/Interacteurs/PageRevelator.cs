@@ -74,7 +74,7 @@ public class PageRevelator : AbstractOperated
 	public void RevelePage()
 	{
 		GameController gameController = GameController.GetInstance();
-		if (gameController.GetLanguageController().GetLanguageData(language).RevelePage(pageId, allowSeveralWrite, autoValidate))
+		if (gameController.GetLanguageController().GetLanguageData(language).RevelePage(pageId, allowSeveralWrite, autoValidate, false))
 		{
 			PlaceController placeController = gameController.GetPlaceController();
 			placeController.GetGameSave().SavePlace(placeController.GetCurrentPlace(), true);

@@ -333,10 +333,10 @@ public class SelectSaveMainMenu : AbstractMainMenu
         //Font et resize si nécessaire
         switch ( i18n )
         {
-            case I18nType.JP_ON:
-            case I18nType.JP_OFF:
-            case I18nType.SC_ON:
-            case I18nType.SC_OFF:
+            case I18nType.JAPANESE:
+            case I18nType.CHINESE_SIMPLIFIED:
+            case I18nType.CHINESE_TRADITIONAL:
+            case I18nType.KOREAN:
                 save1Name.fontSize = asiaticNameSize;
                 save1Time.fontSize = asiaticTimeSize;
                 save1Runes.fontSize = asiaticRuneSize;

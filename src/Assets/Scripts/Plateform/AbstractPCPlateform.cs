@@ -1,7 +1,6 @@
 using Rewired;
 using Rewired.ControllerExtensions;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 
 public abstract class AbstractPCPlateform : AbstractPlateform {
@@ -28,7 +27,7 @@ private static int FPS_CAP = 540;
 		}
 		else {
 			Destroy(launcher);
-			return new MouseController(cursors, mainCamera);
+			return launcher.GetInputController(mainCamera);
 		}		
 	}
 	public override QualityController.QualityMode GetQualityMode() {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using UnityEngine.UI;
-using UnityEngine.Events;
 using UnityEngine.Video;
 
 using System.Runtime.CompilerServices;
@@ -133,7 +132,9 @@ public abstract class AbstractPlateform : MonoBehaviour {
 		if (plateforms == null) {
 			var gameObject = new GameObject("PlateformManager");
 			plateforms = gameObject.AddComponent<SteamPlateform>();
-			
+			DontDestroyOnLoad(gameObject);
+		}
+		if (plateforms.achievementCache == null) {
 			plateforms.achievementCache = new bool[25];
 			for (int i = 0; i < plateforms.achievementCache.Length; i++) {
 				plateforms.achievementCache[i] = false;
@@ -141,7 +142,6 @@ public abstract class AbstractPlateform : MonoBehaviour {
 			plateforms.defaultControllerType = InputsController.ControllerType.MOUSE;
 			plateforms.nbDemoRunes = -1;
 			plateforms.Init();
-			DontDestroyOnLoad(gameObject);
 		}
 		return plateforms;
 	}

@@ -1,7 +1,6 @@
 using Rewired;
 using Rewired.ControllerExtensions;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 
 public class AndroidPlateform : AbstractPlateform {

@@ -42,7 +42,7 @@ public class FairyDoorSlotPuzzle : AbstractPuzzleElement, AbstractPostEffectMask
 	{
 		GameController			ctrl = GameController.GetInstance();
 
-		if (ctrl.IsInGame() && ctrl.GetInputsController().GetControllerType() == InputsControllerType.KEYBOARD)
+		if (ctrl.IsInGame() && ctrl.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 		{
 			commandBuffer.DrawRenderer(overMesh, ctrl.GetUIController().outlineBloomMat, 0);
 		}
@@ -59,7 +59,7 @@ public class FairyDoorSlotPuzzle : AbstractPuzzleElement, AbstractPostEffectMask
 		{
 			InputsController		inputs = GameController.GetInstance().GetInputsController();
 
-			if (inputs.GetControllerType() == InputsControllerType.KEYBOARD)
+			if (inputs.GetControllerType() == InputsController.ControllerType.MOUSE)
 			{
 				inputs.TryOpenInventory(this);
 			}

@@ -195,7 +195,7 @@ public class RosetteElementPuzzle : AbstractPuzzleElement, AbstractPostEffectMas
 	}
 
 	public void LoopDrag (OverableUI targetUI, ItemReceiver targetItemReceiver) {
-		if (isOnRosette || GameController.GetInstance ().GetInputsController ().GetControllerType () != InputControllerType.KEYBOARD) {
+		if (isOnRosette || GameController.GetInstance ().GetInputsController ().GetControllerType () != InputsController.ControllerType.MOUSE) {
 			PostEffectMaskRenderer.AddBloom (this);
 		}
 	}

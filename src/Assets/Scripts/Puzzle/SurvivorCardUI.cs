@@ -64,7 +64,7 @@ public class SurvivorCardUI : MonoBehaviour {
 
 		reset.Loop ();
 
-		if (inputsController.GetControllerType () == InputControllerType.KEYBOARD && inputsController.IsDragging ()) {
+		if (inputsController.GetControllerType () == InputsController.ControllerType.MOUSE && inputsController.IsDragging ()) {
 			dragObject.transform.position = inputsController.GetCursorPosition ();
 			dragObject.SetActive (true);
 		} else {

@@ -148,7 +148,7 @@ public class BlinkUI : MonoBehaviour, AbstractCutoff
             }
             Time.timeScale = currentTimeRate;
         }
-        if(gameController.GetPlateformController().GetQualityMode() == QualityMode.HIGH)
+        if(gameController.GetPlateformController().GetQualityMode() == QualityController.QualityMode.HIGH)
         {
             gameController.GetCameraController().GetBlur().SetIntensity(blurIntensity);
         }

@@ -177,8 +177,8 @@ public class ToolTipUI : MonoBehaviour
                 int size;
                 switch (currentCharPage)
                 {
-                    case I18nType.ARABIC:
-                    case I18nType.CHINESE:
+                    case I18nType.CHINESE_SIMPLIFIED:
+                    case I18nType.CHINESE_TRADITIONAL:
                     case I18nType.JAPANESE:
                     case I18nType.KOREAN:
                         size = asiaticSize;

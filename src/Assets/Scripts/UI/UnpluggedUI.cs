@@ -33,7 +33,7 @@ public class UnpluggedUI : MonoBehaviour, AbstractPadUI
 	{
 		if(gameObject.activeSelf)
 		{
-			if(GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.KEYBOARD_MOUSE)
+			if(GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 			{
 				Hide();
 			}

@@ -36,7 +36,7 @@ public class SurvivorDoorLockPuzzle : AbstractPuzzleElement, AbstractPostEffectM
     public void DrawOnFX(CommandBuffer commandBuffer, bool isBloom)
     {
         GameController gameController = GameController.GetInstance();
-        if (gameController.IsInGame() && gameController.GetInputsController().GetControllerType()==ControllerType.MOUSE_AND_KEYBOARD)
+        if (gameController.IsInGame() && gameController.GetInputsController().GetControllerType()==InputsController.ControllerType.MOUSE)
         {
             commandBuffer.DrawRenderer(this.overMesh, gameController.GetUIController().outlineBloomMat, 0);
         }
@@ -52,7 +52,7 @@ public class SurvivorDoorLockPuzzle : AbstractPuzzleElement, AbstractPostEffectM
         if (this.IsDisplayed() && GameController.GetInstance().GetInputsController().OnGameClic())
         {
             InputsController inputsController = GameController.GetInstance().GetInputsController();
-            if (inputsController.GetControllerType() == ControllerType.MOUSE_AND_KEYBOARD)
+            if (inputsController.GetControllerType() == InputsController.ControllerType.MOUSE)
             {
                 inputsController.TryOpenInventory(this);
             }

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public abstract class AbstractOptions
 {
+    public enum HatchingOption { OFF, LOW, FULL, COUNT }
+
     public const string LANGUAGE_KEY = "COS_LANGUAGE";
     public const string VFX_KEY = "COS_VFX";
     public const string MUSIC_KEY = "COS_MUSIC";

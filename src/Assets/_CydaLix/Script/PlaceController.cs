@@ -4,6 +4,8 @@ using UnityEngine.SceneManagement;
 
 public class PlaceController : MonoBehaviour
 {
+    public enum RadarMode { PRESS, TOGGLE, OFF, COUNT }
+
     public LevelDefinition levelDefinition;
     public TitleScreen titleScreen = null;
     public Portal startPortal;
@@ -117,11 +119,11 @@ public class PlaceController : MonoBehaviour
         {
             if (plateformController.IsDemo() && plateformController.GetDemoNbRunes() >= 0)
             {
-                reloadSceneLoader = AssetBundleController.GetInstance().GetDemoSceneLoader(true);
+                reloadSceneLoader = AssetBundleController.GetInstance().GetDemoSceneLoader(true, LoadSceneMode.Single);
             }
             else
             {
-                reloadSceneLoader = AssetBundleController.GetInstance().GetReloadSceneLoader();
+                reloadSceneLoader = AssetBundleController.GetInstance().GetReloadSceneLoader(true, LoadSceneMode.Single);
             }
             reloadSceneLoader.Activate();
         }

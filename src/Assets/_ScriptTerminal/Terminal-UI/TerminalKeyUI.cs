@@ -48,7 +48,7 @@ public class TerminalKeyUI : RollButtonUI, AbstractRuneTip
     {
         GameController gameController = GameController.GetInstance();
         InputsController inputsController = gameController.GetInputsController();
-        if (runeData != null && runeData.GetState() != RuneStateData.NOT_KNOWN && runeData.GetState() != RuneStateData.NEW && inputsController.OnUiClic())
+        if (runeData != null && runeData.GetState() != RuneStateData.UNKNOWN && runeData.GetState() != RuneStateData.NEW && inputsController.OnUiClic())
         {
             if (gameController.GetCameraController().GetColorEffect().IsTerminal())
             {
@@ -74,7 +74,7 @@ public class TerminalKeyUI : RollButtonUI, AbstractRuneTip
         GameController gameController = GameController.GetInstance();
         if (runeData != null)
         {
-            if (runeData.GetState() != RuneStateData.NOT_KNOWN || gameController.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
+            if (runeData.GetState() != RuneStateData.UNKNOWN || gameController.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
             {
                 return !gameController.GetUIController().annotationUI.IsOpen();
             }
@@ -143,7 +143,7 @@ public class TerminalKeyUI : RollButtonUI, AbstractRuneTip
 
     public override AbstractRuneTip GetRuneTip()
     {
-        return runeData != null && runeData.GetState() != RuneStateData.NOT_KNOWN && runeData.GetState() != RuneStateData.NEW ? this : null;
+        return runeData != null && runeData.GetState() != RuneStateData.UNKNOWN && runeData.GetState() != RuneStateData.NEW ? this : null;
     }
 
     public override bool CanOver()

@@ -133,7 +133,7 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 			JournalLanguageUI journalLanguageUI = instance.GetJournal().GetJournalLanguageUI(language.GetLanguageType());
 			for (JournalSlotUI journalSlotUI = journalLanguageUI.SearchSlot(runeId, testAssignedId: true); (Object)journalSlotUI != (Object)null; journalSlotUI = journalLanguageUI.SearchSlot(runeId, testAssignedId: true))
 			{
-				journalSlotUI.Unselect(displayIncorrectExplanation: true);
+				journalSlotUI.Unselect(unselectKey: false);
 			}
 			UnassignKey();
 			instance.PlayGlobalSound("Play_journal_runes_unslot");
@@ -255,7 +255,7 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 				JournalSlotBoxUI journalSlotBoxUI = (JournalSlotBoxUI)(object)targetUI;
 				if (!journalSlotBoxUI.IsValidated())
 				{
-					journalSlotBoxUI.GetSlotUI().Select(runeData, propagateToOtherSlots: true);
+					journalSlotBoxUI.GetSlotUI().Select(runeData, tryToValidate: true);
 					instance.PlayGlobalSound("Play_runes_slot");
 				}
 			}

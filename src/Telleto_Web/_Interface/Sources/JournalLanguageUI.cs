@@ -421,7 +421,7 @@ public class JournalLanguageUI : MonoBehaviour
 		LanguageData.LanguageDataState state = GameController.GetInstance().GetLanguageController().GetLanguageData(language)
 			.GetState();
 		bool isNew = state == LanguageData.LanguageDataState.NEW;
-		if (!hasSeveralLanguages || state == LanguageData.LanguageDataState.UNKNOWN)
+		if (!hasSeveralLanguages || state == LanguageData.LanguageDataState.UNKNOW)
 		{
 			ongletLeft.Select(displayed: false, isNew: false);
 			ongletRight.Select(displayed: false, isNew: false);
@@ -449,7 +449,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public void UpdateRunes(LanguageType targetLanguage)
 	{
-		if (targetLanguage == language && GetState() != LanguageData.LanguageDataState.UNKNOWN)
+		if (targetLanguage == language && GetState() != LanguageData.LanguageDataState.UNKNOW)
 		{
 			((Component)this).gameObject.SetActive(true);
 			JournalKeyUI[] array = keys;
@@ -553,7 +553,7 @@ public class JournalLanguageUI : MonoBehaviour
 	public void UpdatePages()
 	{
 		Journal journal = GameController.GetInstance().GetJournal();
-		if (availablePages.Length == 0 || GetState() == LanguageData.LanguageDataState.UNKNOWN)
+		if (availablePages.Length == 0 || GetState() == LanguageData.LanguageDataState.UNKNOW)
 		{
 			currentPageId = 0;
 			journal.leftIllustration.sprite = null;
@@ -604,7 +604,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public void UpdateSlotBoxes()
 	{
-		if (availablePages.Length != 0 && GetState() != LanguageData.LanguageDataState.UNKNOWN)
+		if (availablePages.Length != 0 && GetState() != LanguageData.LanguageDataState.UNKNOW)
 		{
 			JournalPage journalPage = availablePages[currentPageId];
 			if (journalPage != null)
@@ -694,7 +694,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public void TryValidPage()
 	{
-		if (availablePages.Length != 0 && GetState() != LanguageData.LanguageDataState.UNKNOWN)
+		if (availablePages.Length != 0 && GetState() != LanguageData.LanguageDataState.UNKNOW)
 		{
 			availablePages[currentPageId].TryValidPage();
 		}
@@ -738,7 +738,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public bool IsOnLinkedPage()
 	{
-		if (currentPageId >= 0 && currentPageId < availablePages.Length && GetState() != LanguageData.LanguageDataState.UNKNOWN)
+		if (currentPageId >= 0 && currentPageId < availablePages.Length && GetState() != LanguageData.LanguageDataState.UNKNOW)
 		{
 			JournalPage journalPage = availablePages[currentPageId];
 			if (journalPage == null)
@@ -793,7 +793,7 @@ public class JournalLanguageUI : MonoBehaviour
 					num2++;
 				}
 			}
-			padBrowser = new UIHexaBrowser(GetInstanceID(), array, keepLineAndRawId: false, firstRawUp, canCycle: true, newId);
+			padBrowser = new UIHexaBrowser(GetInstanceID(), array, newOffsetRaw: false, firstRawUp, newHavePage: true, newId);
 			if (GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 			{
 				padBrowser.QuitBrowser();

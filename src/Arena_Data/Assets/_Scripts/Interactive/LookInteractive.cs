@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 public class LookInteractive : AbstractStatefullInteractive {
 
+    public enum InteractiveState { NEW, ZOOM }
+
 	public	InteractionSpot			        interactionSpot;
 	public	bool				            hasAction;
 	public	HumanoidActionType	            actionType;
@@ -243,7 +245,7 @@ public class LookInteractive : AbstractStatefullInteractive {
 		return this.transform.position;
 	}
 
-	public override void ForceState (int newState, bool allowTransition)
+	public override void ForceState (int newState, bool allowTransition = false)
 	{
         this.currentState = newState;
         if (this.puzzle != null)

@@ -317,7 +317,7 @@ public class LookRune : MonoBehaviour, AbstractRuneTip, AbstractPostEffectMaskMe
 
         foreach (int index in runes)
         {
-            if (language.GetRuneData(index).GetState() == LanguageRuneState.HASNOTBEENTEST)
+            if (language.GetRuneData(index).GetState() == RuneStateData.NEW)
                 return true;
         }
 

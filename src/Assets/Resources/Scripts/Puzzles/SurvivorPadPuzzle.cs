@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 public class SurvivorPadPuzzle : AbstractPuzzle
 {
@@ -119,7 +118,7 @@ public class SurvivorPadPuzzle : AbstractPuzzle
 
     public override AbstractPadInteractive[] GetRadarInteractives()
     {
-        return ZoomInteractiveBrowser.GetDefaultRadarInteractives();
+        return ZoomInteractiveBrowser.GetDefaultRadarInteractives(new AbstractPadInteractive[0]);
     }
 
     protected override AbstractRuneTip[] GetRuneTips()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
-using UnityEngine.Events;
 
 public class SurvivorPadPuzzleUI : MonoBehaviour, AbstractPadUI
 {

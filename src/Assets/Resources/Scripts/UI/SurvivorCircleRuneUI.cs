@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Events;
 
 public class SurvivorCircleRuneUI : RollButtonUI, AbstractRuneTip, DragableUI, ScreenPositionUI
 {
@@ -159,7 +158,7 @@ public class SurvivorCircleRuneUI : RollButtonUI, AbstractRuneTip, DragableUI, S
 
     public void QuitDrag(OverableUI targetUI, ItemReceiver targetItemReceiver)
     {
-        if(GameController.GetInstance().GetInputsController().GetControllerType() != InputControllerType.MOUSE)
+        if(GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
         {
             this.parentCircle.RefreshBrowser();
         }

@@ -308,7 +308,7 @@ public class Portal : MonoBehaviour, AbstractPadInteractive, OverableInteractive
 		}
 
 		// On refresh les inventaire
-		foreach (Place.PortalActionInteractiveState action in cameraZone.GetPlace().interactiveToForce)
+		foreach (PortalActionInteractiveState action in cameraZone.GetPlace().interactiveToForce)
 		{
 			action.ForceActionInteractiveState();
 		}

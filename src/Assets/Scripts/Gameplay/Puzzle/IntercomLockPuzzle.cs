@@ -44,7 +44,7 @@ public class IntercomLockPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskM
     {
         GameController gameController = GameController.GetInstance();
 
-        if (gameController.IsInGame() && gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.KEYBOARD)
+        if (gameController.IsInGame() && gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
             commandBuffer.DrawRenderer(overMesh, gameController.GetUIController().outlineBloomMat, 0);
     }
 
@@ -62,7 +62,7 @@ public class IntercomLockPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskM
             // Open inventory
             InputsController input = GameController.GetInstance().GetInputsController();
 
-            if (input.GetControllerType() == InputsController.ControllerType.KEYBOARD)
+            if (input.GetControllerType() == InputsController.ControllerType.MOUSE)
                 input.TryOpenInventory(this);
         }
     }

@@ -37,7 +37,7 @@ public class LanternSlotPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMe
     {
         GameController gameController = GameController.GetInstance();
 
-        if (gameController.IsInGame() && gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.KEYBOARD)
+        if (gameController.IsInGame() && gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
             commandBuffer.DrawRenderer(overMesh, gameController.GetUIController().outlineBloomMat, 0);
     }
 
@@ -55,7 +55,7 @@ public class LanternSlotPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMe
             // Open inventory
             InputsController input = GameController.GetInstance().GetInputsController();
 
-            if (input.GetControllerType() == InputsController.ControllerType.KEYBOARD)
+            if (input.GetControllerType() == InputsController.ControllerType.MOUSE)
                 input.TryOpenInventory(this);
         }
     }

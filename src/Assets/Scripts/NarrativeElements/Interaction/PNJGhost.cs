@@ -187,7 +187,7 @@ public class PNJGhost : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
                     else
                     {
                         SpotState spotState = ghostMove.GetCurrentSpot().GetSpotState();
-                        if (spotState != SpotState.MOVING)
+                        if (spotState != SpotState.IN_PROGRESS)
                         {
                             if (spotState == SpotState.SUCCESS)
                             {
@@ -496,7 +496,7 @@ public class PNJGhost : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
 
     public override InteractionSpot GetNewInteractionSpot(HumanoidMove humanoid)
     {
-        InteractionSpot interactionSpot = new InteractionSpot(this);
+        InteractionSpot interactionSpot = new InteractionSpot(this, 180f);
         interactionSpot.distanceTargetMin = 0f;
         interactionSpot.distanceTargetMax = float.PositiveInfinity;
         if(humanoid == null)

@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.Scripting;
 using UnityEngine.SceneManagement;
-using UnityEngineExtension;
 
 public class Guard : MonoBehaviour
 {
@@ -68,7 +66,7 @@ public class Guard : MonoBehaviour
 		if (this.state == GuardState.GO_TO_POSITION && !this.humanoid.IsMoving ())
 		{
 			this.humanoid.Stop ();
-			this.humanoid.StartIddle (this.iddleId);
+			this.humanoid.StartIddle (this.iddleId, true);
 		}
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngineExtension;
 
 [ExecuteInEditMode]
 public class DecorsGhost : MonoBehaviour, AbstractPostEffectMaskMesh

@@ -101,8 +101,9 @@ public class ReloadTestInstruction : AbstractTestInstruction {
 				gameSave.ClearAllData();
 				gameSave.SavePlaces();
 				if (testSave != null) {
-					PlayerPrefs.SetString("PLACES_SAVED", testSave.placesSaved);
-					PlayerPrefs.SetString("JOURNAL_SAVED", testSave.journalSaved);
+					bool isDemo = GameController.GetInstance().GetPlateformController().IsDemo();
+					gameSave.GetGameSession().SavePlaces(testSave.placesSaved, isDemo);
+					gameSave.GetGameSession().SaveJournal(testSave.journalSaved, isDemo);
 				}
 				gameSave.LoadPlacesData(placeController.levelDefinition);
 				gameSave.LoadJournalData();

@@ -21,7 +21,7 @@ public class JournalPadTips : MonoBehaviour
     {
         ControllerType type = GameController.GetInstance().GetInputsController().GetControllerType();
 
-        gameObject.SetActive(type != ControllerType.KEYBOARD);
+        gameObject.SetActive(type != ControllerType.MOUSE);
 
         assignButton.sprite = assignIndics[(int)type];
         assignPicto.gameObject.SetActive(displayAssign);

@@ -25,7 +25,7 @@ public class JournalSlotBoxUI : RollButtonUI, DragableUI, AbstractRuneTip, Journ
         {
             GameController controller = GameController.GetInstance();
 
-            bool rune = slotUI.lookRunes != null && controller.GetInputsController().GetControllerType() != ControllerType.KEYBOARD;
+            bool rune = slotUI.lookRunes != null && controller.GetInputsController().GetControllerType() != ControllerType.MOUSE;
 
             if (CanOver())
             {
@@ -52,7 +52,7 @@ public class JournalSlotBoxUI : RollButtonUI, DragableUI, AbstractRuneTip, Journ
                 }
             }
 
-            if (controller.GetInputsController().GetControllerType() != ControllerType.KEYBOARD && isOn && (slotUI == null || !slotUI.IsValid()))
+            if (controller.GetInputsController().GetControllerType() != ControllerType.MOUSE && isOn && (slotUI == null || !slotUI.IsValid()))
             {
                 slotUI.runeAssignImg.color = new Color(0, 0, 0, 0);
             }
@@ -112,7 +112,7 @@ public class JournalSlotBoxUI : RollButtonUI, DragableUI, AbstractRuneTip, Journ
         {
             return this;
         }
-        else if(slotUI.lookRunes != null && GameController.GetInstance().GetInputsController().GetControllerType() != ControllerType.KEYBOARD)
+        else if(slotUI.lookRunes != null && GameController.GetInstance().GetInputsController().GetControllerType() != ControllerType.MOUSE)
         {
             return slotUI.lookRunes;
         }

@@ -42,7 +42,7 @@ public class ChapelLensPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMes
 
     public void DrawOnFX(CommandBuffer commandBuffer, bool isBloom) {
         GameController gameController = GameController.GetInstance();
-        if(gameController.IsInGame() && (lens.gameObject.activeSelf || gameController.GetInputsController().GetControllerType() == ControllerType.KEYB_MOUSE)) {
+        if(gameController.IsInGame() && (lens.gameObject.activeSelf || gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)) {
             commandBuffer.DrawRenderer(overMesh, gameController.GetUIController().outlineBloomMat, 0);
         }
     }
@@ -61,7 +61,7 @@ public class ChapelLensPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMes
                 EnableCollider(true);
             } else {
                 InputsController inputController = GameController.GetInstance().GetInputsController();
-                if(inputController.GetControllerType() == ControllerType.KEYB_MOUSE) {
+                if(inputController.GetControllerType() == InputsController.ControllerType.MOUSE) {
                     inputController.TryOpenInventory(this);
                 }
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 
-public class ChapelPuzzle : AbstractPuzzle, AbstractRuneTip, AbstractPostEffectMaskMesh, LookElement {
+public class ChapelPuzzle : AbstractPuzzle, AbstractRuneTip, AbstractPostEffectMaskMesh, LookElement, AbstractPadInteractive {
 
     public ChapelWheelPuzzle[] wheels;
     public ChapelLensPuzzle lens;

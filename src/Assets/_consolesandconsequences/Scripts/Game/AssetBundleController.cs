@@ -119,7 +119,7 @@ public class AssetBundleController : MonoBehaviour
         return demoSceneLoader;
     }
 
-    public PlaceLoader AddPlaceLoader(string sceneName, bool allowSceneActivation, LoadSceneMode loadSceneMode)
+    public PlaceLoader AddPlaceLoader(string sceneName, bool allowSceneActivation, LoadSceneMode loadSceneMode = LoadSceneMode.Additive)
     {
         PlaceLoader loader;
         if (placeLoaders.TryGetValue(sceneName, out loader))

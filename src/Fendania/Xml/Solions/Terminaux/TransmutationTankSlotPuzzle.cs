@@ -56,7 +56,7 @@ public class TransmutationTankSlotPuzzle : AbstractPuzzleElement, AbstractPostEf
 			GameController gameController = GameController.GetInstance();
 			InputsController inputsController = gameController.GetInputsController();
 
-			if(inputsController.GetControllerType() != InputsController.InputsType.KEYBOARD)
+			if(inputsController.GetControllerType() != InputsController.ControllerType.MOUSE)
 			{ 
 				gameController.GetUIController().toolTipUI.EnterRune(lookRune);
 			}
@@ -71,7 +71,7 @@ public class TransmutationTankSlotPuzzle : AbstractPuzzleElement, AbstractPostEf
 		GameController gameController = GameController.GetInstance();
 		InputsController inputsController = gameController.GetInputsController();
 
-		if(inputsController.GetControllerType() != InputsController.InputsType.KEYBOARD)
+		if(inputsController.GetControllerType() != InputsController.ControllerType.MOUSE)
 		{ 
 			gameController.GetUIController().toolTipUI.ExitRune(lookRune);
 		} 
@@ -91,7 +91,7 @@ public class TransmutationTankSlotPuzzle : AbstractPuzzleElement, AbstractPostEf
 
 		if(gameController.IsInGame())
 		{ 
-			if(gameController.GetInputsController().GetControllerType() == InputsController.InputsType.KEYBOARD)
+			if(gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 			{ 
 				commandBuffer.DrawRenderer(overMesh, gameController.GetUIController().outlineBloomMat, 0);
 			}
@@ -116,7 +116,7 @@ public class TransmutationTankSlotPuzzle : AbstractPuzzleElement, AbstractPostEf
 		if(IsDisplayed() && GameController.GetInstance().GetInputsController().OnGameClic())
 		{ 
 			InputsController inputsController = GameController.GetInstance().GetInputsController();
-			if(inputsController.GetControllerType() == InputsController.InputsType.KEYBOARD)
+			if(inputsController.GetControllerType() == InputsController.ControllerType.MOUSE)
 			{ 
 				inputsController.TryOpenInventory(this);
 			} 
@@ -225,9 +225,9 @@ public class TransmutationTankSlotPuzzle : AbstractPuzzleElement, AbstractPostEf
 	public override bool TryOpenJournal()
 	{ 
 		GameController gameController = GameController.GetInstance();
-		if(gameController.GetInputsController().GetControllerType() != InputsController.InputsType.KEYBOARD)
+		if(gameController.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
 		{ 
-			gameController.GetJournal().OpenJournal(new SpeechLine[]{lookRune.GetSpeechLine()});
+			gameController.GetJournal().OpenJournal(new SpeechLine[]{lookRune.GetSpeechLine()}, 0, 0, null, true, null, JournalPnjRappelType.PNJ);
 			return true;
 		} 
 		else

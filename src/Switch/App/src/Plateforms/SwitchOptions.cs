@@ -56,9 +56,9 @@ public class SwitchOptions : AbstractOptions
         brightnessPortable = LoadOption(BRIGHTNESS_PORTABLE_KEY, 10, 20, saveValues);
         hatchingPortable = LoadOption(HATCHING_PORTABLE_KEY, 1, 1, saveValues);
 
-        eulaAccepted = LoadOption(AbstractOptions.GeEulaKey(""), 0, 1, saveValues) == 1;
+        eulaAccepted = LoadOption(GeEulaKey(""), 0, 1, saveValues) == 1;
 
-        if(!saveValues.TryGetValue(AbstractOptions.GetAchivementsKey("") , out achivementsInfos))
+        if(!saveValues.TryGetValue(GetAchivementsKey("") , out achivementsInfos))
         {
             achivementsInfos = "";
         }
@@ -105,7 +105,7 @@ public class SwitchOptions : AbstractOptions
         BuildOptionSave(BRIGHTNESS_PORTABLE_KEY, brightnessPortable, saveBuilder);
         BuildOptionSave(HATCHING_PORTABLE_KEY, hatchingPortable, saveBuilder);
 
-        BuildOptionSave(AbstractOptions.GeEulaKey(""), eulaAccepted ? 1 : 0, saveBuilder);
+        BuildOptionSave(GeEulaKey(""), eulaAccepted ? 1 : 0, saveBuilder);
 
         saveManager.SaveFile(OPTIONS_FILE_NAME, saveBuilder.ToString());
     }

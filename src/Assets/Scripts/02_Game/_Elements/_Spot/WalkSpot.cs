@@ -32,7 +32,7 @@ public class WalkSpot : AbstractSpot
 	private WalkSpotDefinition param;
 	private float interuptTimeleft;
 
-	public WalkSpot(Vector3 newTargetPosition, HumanoidMove humanoid, bool newForceRun, bool keepDown)
+	public WalkSpot(Vector3 newTargetPosition, HumanoidMove humanoid, bool newForceRun = false, bool keepDown = false)
 	{
 		if (humanoid == null)
 		{

@@ -42,7 +42,7 @@ public class FoundrySilverSlotPuzzle : AbstractPuzzleElement, AbstractPostEffect
 	{
 		GameController instance = GameController.GetInstance();
 
-		if (instance.IsInGame() && instance.GetInputsController().GetControllerType() == InputControllerType.KEYBOARD)
+		if (instance.IsInGame() && instance.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 		{
 			commandBuffer.DrawRenderer(overMesh, instance.GetUIController().outlineBloomMat);
 		}
@@ -63,7 +63,7 @@ public class FoundrySilverSlotPuzzle : AbstractPuzzleElement, AbstractPostEffect
 		{
 			InputsController inputsController = GameController.GetInstance().GetInputsController();
 
-			if (inputsController.GetControllerType() == InputControllerType.KEYBOARD)
+			if (inputsController.GetControllerType() == InputsController.ControllerType.MOUSE)
 			{
 				inputsController.TryOpenInventory(this);
 			}

@@ -87,7 +87,7 @@ public class FoundryValvePuzzle : AbstractRotateElementPuzzle, AbstractPostEffec
 		{
 			GameController instance = GameController.GetInstance();
 
-			if (instance.GetInputsController().GetControllerType() == InputControllerType.KEYBOARD)
+			if (instance.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 			{
 				if (currentRune != null)
 				{

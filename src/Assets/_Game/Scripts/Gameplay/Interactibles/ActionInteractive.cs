@@ -330,7 +330,7 @@ public class ActionInteractive : AbstractStatefullInteractive, HumanoidAnchor, A
         return states.Length;
     }
 
-    override public void ForceState(int newState, bool allowTransition)
+    override public void ForceState(int newState, bool allowTransition = false)
     {   
         currentState = newState;
         RefreshColliders();

@@ -13,7 +13,8 @@ public class PNJ : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
         IDDLE,
         BEFORE_TALK,
         TALK,
-        AFTER_TALK
+        AFTER_TALK,
+        ANGRY = 0, ACTION, INFORMATIVE, END_INFORMATIVE // étapes du reclus de IntercomPuzzle
     }
     
     public enum PNJMoveType
@@ -232,7 +233,7 @@ public class PNJ : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
                             {
                                 SpotState spotState = pnjMove.GetCurrentSpot().GetSpotState();
 
-                                if (spotState != SpotState.BEFORE_START)
+                                if (spotState != SpotState.IN_PROGRESS)
                                 {
                                     if (spotState == SpotState.SUCCESS)
                                     {
@@ -931,13 +932,13 @@ public class PNJ : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
         PNJStep task = GetStep();
 
         if (task.waitType == PNJWaitType.TALK_ALONE)
-            return !goToNextSpot && !isHide && task.speech != null && speechUI.IsDiplayed() && (GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.KEYBOARD || task.NeedItem(waitTime));
+            return !goToNextSpot && !isHide && task.speech != null && speechUI.IsDiplayed() && (GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE || task.NeedItem(waitTime));
         
         if (task.moveType == PNJMoveType.TALK)
-            return goToNextSpot && !isHide && task.speech != null && speechUI.IsDiplayed() && (GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.KEYBOARD || task.NeedItem(waitTime));
+            return goToNextSpot && !isHide && task.speech != null && speechUI.IsDiplayed() && (GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE || task.NeedItem(waitTime));
         
         return (task.speech != null || task.waitType == PNJWaitType.WAIT_TALK|| task.waitType == PNJWaitType.WAIT_TALK_LOOK || task.waitType == PNJWaitType.WAIT_TALK_NO_CINEMATIC)
-            && (task.waitType != PNJWaitType.CALL_PLAYER || GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.KEYBOARD || task.NeedItem(waitTime))
+            && (task.waitType != PNJWaitType.CALL_PLAYER || GameController.GetInstance().GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE || task.NeedItem(waitTime))
             && (!IsOnAction() && (!goToNextSpot || task.moveType == PNJMoveType.INTERRUPTIBLE) && !isHide);
     }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WwiseHelper;
 
 public class TransmutationBalanceArmPuzzle : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Rewired.Demos;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
@@ -38,7 +37,7 @@ public class TransmutationBalanceButtonPuzzle : AbstractPuzzleElement, AbstractP
         {
             GameController controller = GameController.GetInstance();
             InputsController input = controller.GetInputsController();
-            if (input.GetControllerType() != GameData.InputsType.Keyboard)
+            if (input.GetControllerType() != InputsController.ControllerType.MOUSE)
             {
                 controller.GetUIController().toolTipUI.EnterRune(lookRune);
             }
@@ -51,7 +50,7 @@ public class TransmutationBalanceButtonPuzzle : AbstractPuzzleElement, AbstractP
     public override bool AutoExit(bool forceExit)
     {
         GameController controller = GameController.GetInstance();
-        if (controller.GetInputsController().GetControllerType() != GameData.InputsType.Keyboard)
+        if (controller.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
         {
             controller.GetUIController().toolTipUI.ExitRune(lookRune);
         }
@@ -66,7 +65,7 @@ public class TransmutationBalanceButtonPuzzle : AbstractPuzzleElement, AbstractP
         if (controller.IsInGame() && overMesh != null)
         {
             commandBuffer.DrawRenderer(overMesh, controller.GetUIController().outlineBloomMat, 0);
-            if (controller.GetInputsController().GetControllerType() != GameData.InputsType.Keyboard)
+            if (controller.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
             {
                 lookRune.DrawOnFX(commandBuffer, isBloom);
             }
@@ -121,7 +120,7 @@ public class TransmutationBalanceButtonPuzzle : AbstractPuzzleElement, AbstractP
     public override bool TryOpenJournal()
     {
         GameController controller = GameController.GetInstance();
-        if (controller.GetInputsController().GetControllerType() != GameData.InputsType.Keyboard)
+        if (controller.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
         {
             controller.GetJournal().OpenJournal(new SpeechLine[] { lookRune.GetSpeechLine() }, 0, 0, null, true, null, JournalPnjRappelType.PNJ);
             return true;

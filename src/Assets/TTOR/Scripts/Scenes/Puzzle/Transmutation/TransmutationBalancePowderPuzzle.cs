@@ -1,7 +1,5 @@
-using Rewired.Utils;
 using System.Runtime.InteropServices.WindowsRuntime;
 using UnityEngine;
-using WwiseHelper;
 
 public class TransmutationBalancePowderPuzzle : MonoBehaviour
 {

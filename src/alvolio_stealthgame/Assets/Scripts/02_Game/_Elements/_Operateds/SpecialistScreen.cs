@@ -76,7 +76,7 @@ public class SpecialistScreen : AbstractOperated
             if (timeLeft <= 0.0f)
             {
                 status.links[terminalLinkId].Display();
-                status.prisme.LaunchLinkAnimation(status.links[terminalLinkId].terminalDef.linkTriggerName);
+                status.prisme.LaunchLinkAnimation(status.links[terminalLinkId].terminalDef.linkTriggerName, false);
                 needLaunchPrismeAnimation = false;
                 waitEndPrismeAnimation = true;
                 timeLeft = displayPNJWaitTime;

@@ -479,7 +479,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
             feedBack.Resume();
 
             // If the target language is unknown, take the first available language.
-            if (languageController.GetLanguageData(targetLanguage).GetState() == LanguageData.LockStateType.UNKNOWN)
+            if (languageController.GetLanguageData(targetLanguage).GetState() == LanguageData.LanguageDataState.UNKNOW)
             {
                 targetLanguage = languageController.GetFirstKnownLanguage();
             }
@@ -744,7 +744,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
             {
                 journalPadTips.Loop(false, false, false);
             }
-            else if (runeData.GetState() == RuneStateData.LOCKED || runeData.GetState() == RuneStateData.VALIDATED)
+            else if (runeData.GetState() == RuneStateData.UNKNOWN || runeData.GetState() == RuneStateData.VALIDATED)
             {
                 journalPadTips.Loop(false, false, false);
             }
@@ -818,7 +818,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
     {
         var gameController = GameController.GetInstance();
 
-        if (targetLanguage != newLanguage && gameController.GetLanguageController().GetLanguageData(newLanguage).GetState() != LanguageData.LockStateType.UNKNOWN)
+        if (targetLanguage != newLanguage && gameController.GetLanguageController().GetLanguageData(newLanguage).GetState() != LanguageData.LanguageDataState.UNKNOW)
         {
             JournalLanguageUI currentLanguageUI = GetJournalLanguageUI(targetLanguage);
             JournalLanguageUI newLanguageUI = GetJournalLanguageUI(newLanguage);
@@ -981,7 +981,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
 
         for (var i = (int)targetLanguage - 1; i >= 0; i--)
         {
-            if (languageController.GetLanguageData((LanguageType)i).GetState() != LanguageData.LockStateType.UNKNOWN)
+            if (languageController.GetLanguageData((LanguageType)i).GetState() != LanguageData.LanguageDataState.UNKNOW)
             {
                 return true;
             }
@@ -995,7 +995,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
 
         for (var i = (int)targetLanguage + 1; i < 5; i++)
         {
-            if (languageController.GetLanguageData((LanguageType)i).GetState() != LanguageData.LockStateType.UNKNOWN)
+            if (languageController.GetLanguageData((LanguageType)i).GetState() != LanguageData.LanguageDataState.UNKNOW)
             {
                 return true;
             }
@@ -1063,7 +1063,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
 
             if (needRefreshAchivements || gameController.GetPlateformController().CanRetryUnlockAchievements())
             {
-                gameController.GetLanguageController().RefreshAchievements();
+                gameController.GetLanguageController().RefreshAchievements(false);
             }
             needRefreshAchivements = false;
         }
@@ -1141,7 +1141,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
         }
 
         onPageBrowser = false;
-        return currentJournalLanguage.GetBrowser();
+        return currentJournalLanguage.GetBrowser(0);
     }
 
     private void TryInitPageBrowser()

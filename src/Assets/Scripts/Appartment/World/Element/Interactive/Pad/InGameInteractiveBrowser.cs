@@ -79,7 +79,7 @@ public class InGameInteractiveBrowser : AbstractPadInteractiveBrowser {
 		return padInteractives.ToArray();
 	}
 
-	public static AbstractPadInteractive[] GetDefaultRadarInteractives(AbstractPadInteractive current) {
+	public static AbstractPadInteractive[] GetDefaultRadarInteractives(AbstractPadInteractive current = null) {
 		List<AbstractPadInteractive> padInteractives = new List<AbstractPadInteractive>();
 		foreach (AbstractPadInteractive padInteractive in AbstractPadInteractiveBrowser.GetAvailableInteractives()) {
 			if (current == null || current.GetInstanceId() != padInteractive.GetInstanceId()) {

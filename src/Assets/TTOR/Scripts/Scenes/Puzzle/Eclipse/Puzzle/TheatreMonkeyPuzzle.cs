@@ -1,7 +1,5 @@
-using Rewired.Utils;
 using UnityEngine;
 using UnityEngine.Rendering;
-using WwiseHelper;
 
 public class TheatreMonkeyPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMesh, ItemReceiver
 {
@@ -85,7 +83,7 @@ public class TheatreMonkeyPuzzle : AbstractPuzzleElement, AbstractPostEffectMask
             else
             {
                 InputsController inputs = GameController.GetInstance().GetInputsController();
-                if (inputs.GetControllerType() == GameData.InputsType.Keyboard)
+                if (inputs.GetControllerType() == InputsController.ControllerType.MOUSE)
                 {
                     if (!inputs.TryOpenInventory(this))
                     {

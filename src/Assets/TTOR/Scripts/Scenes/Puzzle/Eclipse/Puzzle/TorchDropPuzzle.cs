@@ -41,7 +41,7 @@ public class TorchDropPuzzle : AbstractPuzzleElement, ItemReceiver
         if (IsDisplayed() && GameController.GetInstance().GetInputsController().OnGameClic())
         {
             InputsController inputs = GameController.GetInstance().GetInputsController();
-            if (inputs.GetControllerType() == GameData.InputsType.Keyboard)
+            if (inputs.GetControllerType() == InputsController.ControllerType.MOUSE)
             {
                 inputs.TryOpenInventory(this);
             }

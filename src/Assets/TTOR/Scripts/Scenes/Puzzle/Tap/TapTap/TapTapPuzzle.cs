@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WwiseHelper;
 
 public class TapTapPuzzle : AbstractPuzzle
 {
@@ -134,7 +133,7 @@ public class TapTapPuzzle : AbstractPuzzle
                         cursor.UpdateScore(Mathf.Clamp(score, scoreLoose, scoreWin));
                         idiotDisplayed = false;
                         timeLeft = Random.Range(1, 4) * 0.5f;
-                        if (controller.GetInputsController().GetControllerType() != GameData.InputsType.Keyboard)
+                        if (controller.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
                         {
                             timeLeft += 0.2f;
                         }
@@ -161,7 +160,7 @@ public class TapTapPuzzle : AbstractPuzzle
                             PlaySound(0);
                             idiotDisplayed = true;
                             timeLeft = Random.Range(1, 5) * 0.3f;
-                            if (controller.GetInputsController().GetControllerType() != GameData.InputsType.Keyboard)
+                            if (controller.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
                             {
                                 timeLeft += 0.2f;
                             }

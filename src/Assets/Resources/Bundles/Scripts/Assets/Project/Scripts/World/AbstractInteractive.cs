@@ -70,6 +70,8 @@ public abstract class AbstractInteractiveState : MonoBehaviour
 		INFERIOR_EQUAL
 	}
 
+	public static class CONSTELLATION_DOOR_STATE { public const int CLOSED = 0; }
+
 	[System.Serializable]
 	public class OperatedEvent
 	{

@@ -106,7 +106,7 @@ public class BulleTradUI : PointableUI, AbstractRuneTip, OverableUI, OverableInt
     public InteractiveCursorType GetCursorType() {
         GameController gameController = GameController.GetInstance();
         if (displayed && gameController.GetJournal().IsClosed()) {
-            if (gameController.GetInputsController().GetControllerType() == ControllerType.MAC || (pnj != null && !pnj.CanReceiveItem())) {
+            if (gameController.GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE || (pnj != null && !pnj.CanReceiveItem())) {
                 return InteractiveCursorType.RUNES;
             } else {
                 return InteractiveCursorType.ITEM;
@@ -147,7 +147,7 @@ public class BulleTradUI : PointableUI, AbstractRuneTip, OverableUI, OverableInt
                 gameController.GetInputsController().ExitUI(this);
             } else {
                 if (gameController.IsInGame() && inputsController.OnUiClic() && humanoid.GetCurrentSpot().CanBeEscaped()) {
-                    if (inputsController.GetControllerType() == ControllerType.MAC || !pnj.CanReceiveItem()) {
+                    if (inputsController.GetControllerType() == InputsController.ControllerType.MOUSE || !pnj.CanReceiveItem()) {
                         humanoid.GetCurrentSpot().Quit(humanoid);
                     } else {
                         humanoid.ChangeSpot(pnj.GetNewInteractionSpot(humanoid), false);

@@ -1,0 +1,8 @@
+public interface AbstractCutoff
+{
+    void Play();
+    void LaunchTransition();
+    void Loop();
+    void Stop();
+    bool IsActive();
+}

@@ -1,0 +1,31 @@
+/// <summary>
+/// Les succès, dans l'ordre de AbstractPlateform.ACHIVEMENTS
+/// </summary>
+public enum AchievementType
+{
+    PROGRESS_FIRST_PAGE,
+    PROGRESS_N1,
+    PROGRESS_N2,
+    PROGRESS_N3,
+    PROGRESS_N4,
+    PROGRESS_N5,
+    PROGRESS_HALF_RUNES,
+    PROGRESS_ALL_RUNES,
+    END_BAD,
+    END_GOOD,
+    META_FIRST_LINK,
+    META_HALF_LINK,
+    META_ALL_LINK,
+    META_ALL_TERMINAL,
+    META_RESULT_1_4,
+    META_RESULT_1_2,
+    META_RESULT_1_3,
+    META_RESULT_2_3,
+    META_RESULT_2_4,
+    META_RESULT_3_4,
+    OPTIONNAL_PREACHER,
+    OPTIONNAL_BELL,
+    OPTIONNAL_WEAPONS,
+    OPTIONNAL_GAMES,
+    OPTIONNAL_AIRLINES
+}

@@ -1,0 +1,21 @@
+public enum BlinkType
+{
+    DEFAULT,
+    INTRO,
+    WAKE_UP,
+    HAND_GRAB,
+    TELEPORT,
+    GUERRIER,
+    MONSTRE,
+    WAKE_UP_END,
+    FACADE,
+    ELECTROCUTE,
+    INTRO_SIMU,
+    SIMU,
+    SIMU_END,
+    ELECTROCUTE_SERVER,
+    WAKE_UP_GLICH,
+    WAKE_UP_FALSE_END,
+    STONE_FALL,
+    SIMU_END_MONSTER
+}

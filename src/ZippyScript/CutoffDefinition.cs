@@ -1,0 +1,7 @@
+public interface CutoffDefinition
+{
+    PlaceId GetTargetPlaceId();
+    float GetTransitionDelay();
+    bool SwitchCamera();
+    void OnCutoffEnd();
+}

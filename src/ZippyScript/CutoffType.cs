@@ -1,0 +1,6 @@
+public enum CutoffType
+{
+    BLINK,
+    ZOOM,
+    UNZOOM
+}

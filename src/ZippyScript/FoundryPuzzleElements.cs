@@ -1,0 +1,10 @@
+/// <summary>
+/// Les éléments de FoundryPuzzle (FoundryButtonPuzzle clique l'élément 1)
+/// </summary>
+public enum FoundryPuzzleElements
+{
+    MAIN,
+    BUTTON,
+    VALVE,
+    PUMP
+}

@@ -1,0 +1,5 @@
+public enum HumanoidPickType
+{
+    THROW,
+    PULL_PUSH
+}

@@ -1,0 +1,7 @@
+public enum I18nPlateformType
+{
+    PC,
+    SWITCH,
+    PS,
+    XBOX
+}

@@ -1,0 +1,6 @@
+public interface ItemReceiver
+{
+    bool CanReceiveItem();
+    void OnItem(ItemDefinition item);
+    bool PlayItemErrorSound();
+}

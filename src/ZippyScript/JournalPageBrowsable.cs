@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface JournalPageBrowsable : OverableUI
+{
+    Vector3 GetCenter();
+}

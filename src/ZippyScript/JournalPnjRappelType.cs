@@ -1,0 +1,5 @@
+public enum JournalPnjRappelType
+{
+    PNJ,
+    EXIL
+}

@@ -1,0 +1,7 @@
+public enum KeyboardType
+{
+    QWERTY,
+    AZERTY,
+    QWERTS,
+    QWERTY_US
+}

@@ -1,0 +1,5 @@
+public enum SwitchStateBase
+{
+    OFF,
+    ON
+}
