@@ -30,6 +30,10 @@ public static class Program
         for (int frame = 1; frame <= frames; frame++)
         {
             StandInEngine.Frame();
+            if (frame == 1)
+            {
+                Console.WriteLine("[platform] " + AbstractPlateform.GetCurrentPlateform().GetType().Name);
+            }
             if (loaderObject != null && loaderObject.activeInHierarchy && frame % FramesPerLoaderEvent == 0)
             {
                 gameLauncher.TryLaunchGame();
@@ -45,7 +49,7 @@ public static class Program
         videoObject.transform.SetParent(parent);
         UnityVideoPlayer player = videoObject.AddComponent<UnityVideoPlayer>();
         player.videoPlayer = videoObject.AddComponent<VideoPlayer>();
-        player.videoPlayer.clip = new VideoClip(name, 3.0);
+        player.videoPlayer.clip = new VideoClip { name = name, length = 3.0 };
         return player;
     }
 }

@@ -194,6 +194,14 @@ public class MainMenu : MonoBehaviour
 		return this.waitPressButton;
 	}
 
+	/// <summary>
+	/// Le menu affiché, que la manette parcourt (null pendant l'attente de l'appui sur un bouton)
+	/// </summary>
+	public AbstractMainMenu GetCurrentMenu()
+	{
+		return this.currentMenu;
+	}
+
 	public MainMenuSwapper swapper;
 
 	public GameObject pressButton;
