@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: AssetBundle. A bundle is a file under Application.streamingAssetsPath
 // whose lines are the paths of the scenes it holds; its assets are those handed to StandInEngine.AddBundleAsset.
-// A bundle file that isn't there is an empty bundle of that name.
+// A bundle file that isn't there is a placeholder: it holds one empty scene of the bundle's name.
 using System.IO;
 using System.Linq;
 
@@ -13,7 +13,7 @@ namespace UnityEngine
         private AssetBundle(string path)
         {
             name = Path.GetFileName(path);
-            scenePaths = File.Exists(path) ? File.ReadAllLines(path).Where(line => line.Trim().Length > 0).Select(line => line.Trim()).ToArray() : new string[0];
+            scenePaths = File.Exists(path) ? File.ReadAllLines(path).Where(line => line.Trim().Length > 0).Select(line => line.Trim()).ToArray() : new[] { name };
         }
 
         public static AssetBundle LoadFromFile(string path)

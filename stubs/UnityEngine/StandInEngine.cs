@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class StandInEngine
     {
-        private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
+        private static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<string, Dictionary<string, Object>> bundleAssets = new Dictionary<string, Dictionary<string, Object>>(StringComparer.OrdinalIgnoreCase);
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         private static readonly List<Object> destroyQueue = new List<Object>();
