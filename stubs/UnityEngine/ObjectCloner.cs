@@ -14,6 +14,10 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
         {
+            if (original == null)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
             if (!(original is GameObject) && !(original is Component))
             {
                 Object copy = (Object)NewInstance(original.GetType());

@@ -517,6 +517,19 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The name a builder was added under, whatever its case (a placeholder bundle names its scene in lower case), else the name asked for.</summary>
+        internal static string SceneName(string sceneName)
+        {
+            foreach (string builderName in sceneBuilders.Keys)
+            {
+                if (string.Equals(builderName, sceneName, StringComparison.OrdinalIgnoreCase))
+                {
+                    return builderName;
+                }
+            }
+            return sceneName;
+        }
+
         internal static void RequestScene(string sceneName)
         {
             SceneRequested?.Invoke(sceneName);
@@ -525,7 +538,7 @@ namespace UnityEngine
         /// <summary>Loads the scene now: its builder runs (or it stays empty), then its objects awake.</summary>
         internal static void LoadSceneNow(string sceneName, LoadSceneMode mode)
         {
-            SceneData scene = new SceneData(sceneName);
+            SceneData scene = new SceneData(SceneName(sceneName));
             SceneData[] previous = loadedScenes.ToArray();
             loadedScenes.Insert(loadedScenes.IndexOf(DontDestroyScene), scene);
             if (mode == LoadSceneMode.Single)

@@ -64,7 +64,7 @@ namespace UnityEngine.SceneManagement
 
         private static AsyncOperation Load(string sceneName, LoadSceneMode mode, bool waitsForActivation)
         {
-            string name = Path.GetFileNameWithoutExtension(sceneName);
+            string name = StandInEngine.SceneName(Path.GetFileNameWithoutExtension(sceneName));
             AsyncOperation operation = new AsyncOperation(() => StandInEngine.LoadSceneNow(name, mode));
             operation.waitsForActivation = waitsForActivation;
             StandInEngine.AddOperation(operation);
