@@ -98,7 +98,7 @@ public class AmbianceSound
 		3,
 		3,
 		4,
-		268435716
+		4
 	};
 
 	private string[] LEVEL_EVENT_PLAY = new string[]

@@ -49,6 +49,7 @@ public class MainMenu : MonoBehaviour
 			{
 				this.waitPressButton = false;
 				this.pressButton.SetActive(false);
+				inputsController.DisplayCursor(true);
 				instance.PlayGlobalSound("Play_generic_valid", false);
 				if (instance.GetPlateformController().IsEulaAccepted())
 				{

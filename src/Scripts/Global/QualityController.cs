@@ -33,7 +33,7 @@ public class QualityController
     /// </summary>
     public enum QualityMode
     {
-        HIGH, MEDIUM, LOW, COUNT
+        LOW, MEDIUM, HIGH, COUNT
     }
 
     /// <summary>
