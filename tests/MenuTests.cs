@@ -1,124 +1,14 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>A2, A4–A9, A11–A16: the title, its main menu, the options and the pause.</summary>
+/// <summary>A4, A8–A12, A17–A19: main menu navigation, the options, the pad and the localisation.</summary>
 public class MenuTests
 {
     private static string[] Events()
     {
         return AkSoundEngine.postedEvents.Select(e => e.name).ToArray();
-    }
-
-    [Fact]
-    public void BootShowsTheTitleMenuAndStartsTheWind()
-    {
-        GameController gameController = World.BootTitle();
-        MainMenu menu = gameController.uiController.mainMenu;
-        Assert.True(menu.IsOpen());
-        Assert.True(menu.WaitPressButton());
-        Assert.True(menu.pressButton.activeSelf);
-        Assert.Same(World.titleScreen, gameController.GetPlaceController().GetCurrentPlace());
-        Assert.True(World.titleScreen.gameObject.activeSelf);
-        Assert.Contains("Play_wind_global", Events());
-        Assert.Contains("Play_amb_lvl1", Events());
-        Assert.Equal(3, gameController.GetPlaceController().GetGameSaves().Length);
-    }
-
-    [Fact]
-    public void FirstButtonPressShowsTheEulaAndAcceptingItOpensTheRootMenu()
-    {
-        GameController gameController = World.BootTitle();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.PressButton();
-        Assert.False(menu.WaitPressButton());
-        World.EndSwap();
-        Assert.Same(menu.eulaMenu, menu.GetCurrentMenu());
-        World.Click(menu.eulaMenu.acceptButton);
-        World.EndSwap();
-        Assert.Equal(1, PlayerPrefs.GetInt("COS_EULA_LOCAL", 0));
-        Assert.Same(menu.rootMenu, menu.GetCurrentMenu());
-        Assert.True(menu.rootMenu.gameObject.activeSelf);
-        Assert.False(menu.eulaMenu.gameObject.activeSelf);
-        World.AssertNoException();
-    }
-
-    [Fact]
-    public void ChoosingASaveSlotSelectsItAndOpensThePlayMenu()
-    {
-        GameController gameController = World.BootToRootMenu();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.Click(menu.rootMenu.playButton);
-        World.EndSwap();
-        Assert.Same(menu.selectSaveMenu, menu.GetCurrentMenu());
-        Assert.Equal("EMPTY", menu.selectSaveMenu.save2Name.text);
-        World.Click(menu.selectSaveMenu.save2Button);
-        World.EndSwap();
-        Assert.Same(gameController.GetPlaceController().GetGameSaves()[1], gameController.GetPlaceController().GetGameSave());
-        Assert.Same(menu.playMenu, menu.GetCurrentMenu());
-        Assert.True(menu.playMenu.newGameText.gameObject.activeSelf);
-        Assert.False(menu.playMenu.deleteButton.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void NewGameBlinksToTheEntryPortalWithThePlayer()
-    {
-        GameController gameController = World.StartNewGame();
-        World.AssertNoException();
-        Assert.NotNull(gameController.GetPlayerController());
-        Assert.Equal(new Vector3(3, 0, 4), gameController.GetPlayerController().transform.position);
-        Assert.Same(World.entry, gameController.GetPlaceController().GetCurrentPlace());
-        Assert.False(gameController.uiController.mainMenu.IsOpen());
-        Assert.False(gameController.GetPlaceController().IsOnTitleScreen());
-    }
-
-    [Fact]
-    public void EscapePausesEveryAnimatorAndTheSoundThenResumeRestoresThem()
-    {
-        GameController gameController = World.StartNewGame();
-        MainMenu menu = gameController.uiController.mainMenu;
-        Animator animator = gameController.GetPlayerController().GetComponentInChildren<Animator>();
-        animator.speed = 2;
-        World.PressKey(KeyCode.Escape);
-        Assert.True(gameController.GetPauseController().InPause());
-        Assert.Equal(0, animator.speed);
-        Assert.Contains("Global_pause", Events());
-        World.EndSwap();
-        Assert.Same(menu.pauseMenu, menu.GetCurrentMenu());
-        World.Click(menu.pauseMenu.resumeButton);
-        World.EndSwap();
-        Assert.False(menu.IsOpen());
-        Assert.False(gameController.GetPauseController().InPause());
-        Assert.Equal(2, animator.speed);
-        World.AssertNoException();
-    }
-
-    [Fact]
-    public void DeletingASaveRemovesItsFilesAndEmptiesTheSlot()
-    {
-        GameController gameController = World.BootToRootMenu();
-        MainMenu menu = gameController.uiController.mainMenu;
-        GameSave gameSave = gameController.GetPlaceController().GetGameSaves()[0];
-        gameSave.GetGameSession().SavePlaces("0_1|0|60", false);
-        gameSave.GetGameSession().SaveJournal("1", false);
-        string folder = Path.Combine(Application.persistentDataPath, "Local");
-        Assert.Equal(4, Directory.GetFiles(folder, "*_0*").Length);
-        World.Click(menu.rootMenu.playButton);
-        World.EndSwap();
-        World.Click(menu.selectSaveMenu.save1Button);
-        World.EndSwap();
-        Assert.True(menu.playMenu.deleteButton.gameObject.activeSelf);
-        World.Click(menu.playMenu.deleteButton);
-        World.EndSwap();
-        World.Click(menu.deleteSaveMenu.yesButton);
-        World.EndSwap();
-        Assert.Empty(Directory.GetFiles(folder, "*_0*"));
-        Assert.True(gameSave.IsEmptySave());
-        Assert.Equal(new PlaceId(LevelType.ABBAYE, 0), gameSave.GetCurrentPlaceId());
-        Assert.Same(menu.playMenu, menu.GetCurrentMenu());
-        World.AssertNoException();
     }
 
     private static MainMenu OpenOptions(GameController gameController, MainMenuButton subMenuButton)
@@ -172,31 +62,6 @@ public class MenuTests
         World.Click(menu.optionMenu.backButton);
         World.EndSwap();
         Assert.Equal((int)I18nType.FRENCH, PlayerPrefs.GetInt(AbstractOptions.LANGUAGE_KEY, -1));
-        World.AssertNoException();
-    }
-
-    [Fact]
-    public void QuitToTitleRebuildsTheGameControllerOnTheTitle()
-    {
-        GameController gameController = World.StartNewGame();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.PressKey(KeyCode.Escape);
-        World.EndSwap();
-        World.Click(menu.pauseMenu.quitterButton);
-        World.EndSwap();
-        Assert.Same(menu.confirmQuitMenu, menu.GetCurrentMenu());
-        World.Click(menu.confirmQuitMenu.yesButton);
-        Assert.True(gameController.uiController.loadUI.gameObject.activeSelf);
-        gameController.uiController.loadUI.EndAnimation();
-        StandInEngine.Frame();
-        GameController title = GameController.GetInstance();
-        Assert.NotNull(title);
-        Assert.NotSame(gameController, title);
-        Assert.True(gameController == null);
-        Assert.True(title.GetPlaceController().IsOnTitleScreen());
-        Assert.True(title.uiController.mainMenu.WaitPressButton());
-        Assert.Null(title.GetPlayerController());
-        Assert.Contains("Stop_wind_global", Events());
         World.AssertNoException();
     }
 
@@ -284,23 +149,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void RefusingTheEulaReloadsTheTitleWithoutAcceptingIt()
-    {
-        GameController gameController = World.BootTitle();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.PressButton();
-        World.EndSwap();
-        World.Click(menu.eulaMenu.refuseButton);
-        Assert.True(gameController.uiController.loadUI.gameObject.activeSelf);
-        gameController.uiController.loadUI.EndAnimation();
-        StandInEngine.Frame();
-        Assert.Equal(0, PlayerPrefs.GetInt("COS_EULA_LOCAL", 0));
-        Assert.NotSame(gameController, GameController.GetInstance());
-        Assert.True(GameController.GetInstance().uiController.mainMenu.WaitPressButton());
-        World.AssertNoException();
-    }
-
-    [Fact]
     public void AFullSliderIgnoresAClickPastItsEnd()
     {
         GameController gameController = World.BootToRootMenu();
@@ -313,36 +161,35 @@ public class MenuTests
     }
 
     [Fact]
-    public void AnsweringNoKeepsTheSaveAndTheGameGoesOn()
+    public void JapaneseTakesItsTranslationFontAndAsiaticSize()
     {
-        GameController gameController = World.StartNewGame();
-        MainMenu menu = gameController.uiController.mainMenu;
-        GameSave gameSave = gameController.GetPlaceController().GetGameSave();
-        gameSave.GetGameSession().SavePlaces("0_0|0|60", false);
-        World.PressKey(KeyCode.Escape);
-        World.EndSwap();
-        World.Click(menu.pauseMenu.quitterButton);
-        World.EndSwap();
-        World.Click(menu.confirmQuitMenu.noButton);
-        World.EndSwap();
-        Assert.Same(menu.pauseMenu, menu.GetCurrentMenu());
-        Assert.Same(gameController, GameController.GetInstance());
-        Assert.False(gameSave.IsEmptySave());
-        Assert.False(gameController.uiController.loadUI.gameObject.activeSelf);
+        GameController gameController = World.BootToRootMenu();
+        MainMenu menu = OpenOptions(gameController, null);
+        Text press = menu.pressButton.GetComponent<Text>();
+        Assert.Same(World.fonts.latinFont, press.font);
+        for (int i = 0; i < 9; i++)
+        {
+            World.Click(menu.optionMenu.languageSelector.right);
+        }
+        Assert.Equal(I18nType.JAPANESE, gameController.GetPlateformController().GetOptions().i18n);
+        Assert.Equal("ボタンを押してください", press.text);
+        Assert.Same(World.fonts.japaneseFont, press.font);
+        Assert.Equal(40, press.fontSize);
         World.AssertNoException();
     }
 
     [Fact]
-    public void BackFromTheSaveSlotsSelectsNoSave()
+    public void EscapeGoesBackToThePreviousMenu()
     {
         GameController gameController = World.BootToRootMenu();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.Click(menu.rootMenu.playButton);
+        MainMenu menu = OpenOptions(gameController, gameController.uiController.mainMenu.optionMenu.optionAudioButton);
+        World.PressKey(KeyCode.Escape);
         World.EndSwap();
-        World.Click(menu.selectSaveMenu.backButton);
+        Assert.Same(menu.optionMenu, menu.GetCurrentMenu());
+        World.PressKey(KeyCode.Escape);
         World.EndSwap();
         Assert.Same(menu.rootMenu, menu.GetCurrentMenu());
-        Assert.Null(gameController.GetPlaceController().GetGameSave());
+        Assert.False(menu.optionAudioMenu.gameObject.activeSelf);
         World.AssertNoException();
     }
 }

@@ -11,13 +11,20 @@ public static class World
     public static PlaceController placeController;
     public static TitleScreen titleScreen;
     public static Place entry;
+    public static FontDefinition fonts;
 
     /// <summary>A new child object holding T.</summary>
     public static T Add<T>(GameObject parent, string name = null) where T : Component
     {
-        GameObject gameObject = new GameObject(name ?? typeof(T).Name);
+        return Child(parent, name ?? typeof(T).Name).AddComponent<T>();
+    }
+
+    /// <summary>A new child object.</summary>
+    public static GameObject Child(GameObject parent, string name)
+    {
+        GameObject gameObject = new GameObject(name);
         gameObject.transform.SetParent(parent.transform);
-        return gameObject.AddComponent<T>();
+        return gameObject;
     }
 
     /// <summary>Builds the world and runs frames until the title's main menu waits for a button; the log is kept in World.log.</summary>
@@ -224,8 +231,7 @@ public static class World
         player.tatoo.tatooParticles = new ParticleSystem[0];
         player.tatoo.gameObject.AddComponent<Animator>();
         player.playerMainMesh = Add<SkinnedMeshRenderer>(player.gameObject);
-        player.collisionTrigger = new GameObject("CollisionTrigger").transform;
-        player.collisionTrigger.SetParent(player.transform);
+        player.collisionTrigger = Child(player.gameObject, "CollisionTrigger").transform;
         HumanoidMove humanoid = Add<HumanoidMove>(player.gameObject);
         HumanoidAnimator animator = Add<HumanoidAnimator>(humanoid.gameObject);
         animator.gameObject.AddComponent<Animator>();
@@ -257,7 +263,7 @@ public static class World
         journal.feedBack.gameObject.AddComponent<Animator>();
         journal.pageSlotBoxTemplate = Add<JournalSlotBoxUI>(root);
         journal.keyValidHalo = Add<Animator>(root, "KeyValidHalo");
-        journal.ongletPadXbox = journal.ongletPadPS = journal.ongletPadSwitch = journal.ongletPadPrev = journal.ongletPadNext = journal.ongletPadPrevMask = journal.ongletPadNextMask = new GameObject("OngletPad");
+        journal.ongletPadXbox = journal.ongletPadPS = journal.ongletPadSwitch = journal.ongletPadPrev = journal.ongletPadNext = journal.ongletPadPrevMask = journal.ongletPadNextMask = Child(root, "OngletPad");
         journal.bulleTips = journal.inscriptionTips = Add<Image>(root, "Tips");
         return root;
     }
@@ -323,7 +329,7 @@ public static class World
         navigation.travelButton = Onglet(navigation.gameObject);
         navigation.statusButton = Onglet(navigation.gameObject);
         navigation.linkButton = Onglet(navigation.gameObject);
-        navigation.numeroRoot = navigation.ongletPadPrevMask = navigation.ongletPadNextMask = new GameObject("Numero");
+        navigation.numeroRoot = navigation.ongletPadPrevMask = navigation.ongletPadNextMask = Child(navigation.gameObject, "Numero");
         navigation.numeroImg = navigation.gameObject.AddComponent<Image>();
         navigation.numeroSprites = new Sprite[1];
         terminal.terminalStatusUI = Add<TerminalStatusUI>(root);
@@ -342,10 +348,10 @@ public static class World
         terminal.terminalLinkUI = Add<TerminalLinkUI>(root);
         terminal.terminalLinkUI.bullesLeft = terminal.terminalLinkUI.bullesRight = new TerminalBulleUI[0];
         terminal.terminalLinkUI.pnjsLinks = new TerminalLinkPnjsUI[0];
-        terminal.terminalLinkUI.parasites = new GameObject("Parasites");
+        terminal.terminalLinkUI.parasites = Child(terminal.terminalLinkUI.gameObject, "Parasites");
         terminal.terminalTransitionUI = Add<TerminalTransitionUI>(root);
         terminal.terminalTransitionUI.gameObject.AddComponent<Animator>();
-        terminal.fond = terminal.fx = new GameObject("Fond");
+        terminal.fond = terminal.fx = Child(root, "Fond");
         terminal.fade = Add<Animator>(root, "Fade");
         terminal.canvas = root.AddComponent<Canvas>();
         return root;
@@ -359,7 +365,7 @@ public static class World
         visiocode.visiocodeLockUI.bulle = Add<VisiocodeBulleUI>(visiocode.visiocodeLockUI.gameObject);
         visiocode.visiocodeLockUI.bulle.runeTemplate = Add<VisiocodeRuneUI>(visiocode.visiocodeLockUI.bulle.gameObject);
         visiocode.visiocodeLockUI.bulle.validateurAnimator = Add<Animator>(visiocode.visiocodeLockUI.bulle.gameObject);
-        visiocode.unlock = visiocode.fond = visiocode.fx = new GameObject("Fond");
+        visiocode.unlock = visiocode.fond = visiocode.fx = Child(root, "Fond");
         visiocode.fade = Add<Animator>(root, "Fade");
         visiocode.canvas = root.AddComponent<Canvas>();
         return root;
@@ -376,8 +382,7 @@ public static class World
     {
         GameObject gameObject = new GameObject("GameController");
         GameController gameController = gameObject.AddComponent<GameController>();
-        gameController.soundObject = new GameObject("Sound");
-        gameController.soundObject.transform.SetParent(gameObject.transform);
+        gameController.soundObject = Child(gameObject, "Sound");
         Cursors cursors = gameController.cursors = new Cursors();
         cursors.moveCursor = cursors.talkCursor = cursors.actionCursor = cursors.lookCursor = cursors.buttonCursor = cursors.dragCursor = cursors.dropCursor = cursors.waitCursor = cursors.aimCursor = cursors.throwCursor
             = cursors.grabAimCursor = cursors.grabMoveCursor = cursors.cinematicCursor = cursors.runesCursor = cursors.portalOpenCursor = cursors.portalClosedCursor = cursors.ghostCursor = cursors.itemCursor = cursors.clicCursor
@@ -406,7 +411,7 @@ public static class World
         ui.cutoffUI.blinkUI.blinkAnimator = ui.cutoffUI.blinkUI.gameObject.AddComponent<Animator>();
         ui.cutoffUI.zoomUI = Zoom(ui.cutoffUI.gameObject);
         ui.cutoffUI.unzoomUI = Zoom(ui.cutoffUI.gameObject);
-        ui.cutoffUI.blackBackground = new GameObject("Black");
+        ui.cutoffUI.blackBackground = Child(ui.cutoffUI.gameObject, "Black");
         ui.toolTipUI = Add<ToolTipUI>(root);
         ui.toolTipUI.gameObject.AddComponent<Animator>();
         ui.toolTipUI.textTemplate = Add<ToolTipTextUI>(ui.toolTipUI.gameObject);
@@ -461,8 +466,8 @@ public static class World
         ui.inventoryPulse.hasKey = ui.inventoryPulse.abbayeDoor = ui.inventoryPulse.fortDoor = ui.inventoryPulse.jardinDoor = ui.inventoryPulse.fabriqueDoor = new AbstractInteractiveLoader();
         ui.terminalKeyboardsUI = Add<TerminalKeyboardsUI>(root);
         ui.terminalKeyboardsUI.gameObject.AddComponent<Animator>();
-        ui.terminalBandes = new GameObject("TerminalBandes");
-        ui.visiocodeBandes = new GameObject("VisiocodeBandes");
+        ui.terminalBandes = Child(root, "TerminalBandes");
+        ui.visiocodeBandes = Child(root, "VisiocodeBandes");
         ui.creditsUI = Add<CreditsUI>(root);
         ui.creditsUI.creditsStopper = Add<CreditsStopper>(ui.creditsUI.gameObject);
         ui.credits = Add<Animator>(root, "Credits");
@@ -480,14 +485,20 @@ public static class World
 
     private static MainMenu BuildMainMenu(GameObject parent)
     {
+        fonts = ScriptableObject.CreateInstance<FontDefinition>();
+        fonts.latinFont = new Font();
+        fonts.japaneseFont = new Font();
+        fonts.russianFont = new Font();
         MainMenu menu = Add<MainMenu>(parent);
         GameObject root = menu.gameObject;
         menu.swapper = Add<MainMenuSwapper>(root);
         menu.swapper.animator = menu.swapper.gameObject.AddComponent<Animator>();
         I18nText press = Text(root, Entry("Press a button", "Appuyez sur un bouton"));
+        press.i18n.japaneseTranslation = "ボタンを押してください";
+        press.asiaticSize = 40;
         menu.pressButton = press.gameObject;
         menu.i18nTexts = new[] { press };
-        RootMainMenu rootMenu = menu.rootMenu = Menu<RootMainMenu>(root);
+        RootMainMenu rootMenu = menu.rootMenu = Add<RootMainMenu>(root);
         rootMenu.playButton = Button(rootMenu, 0);
         rootMenu.optionButton = Button(rootMenu, 1);
         rootMenu.fullVersionButton = Button(rootMenu, 2);
@@ -495,7 +506,7 @@ public static class World
         rootMenu.i18nTexts = new I18nText[0];
         rootMenu.accountName = Add<Text>(rootMenu.gameObject);
         rootMenu.accountImage = Add<RawImage>(rootMenu.gameObject);
-        SelectSaveMainMenu saves = menu.selectSaveMenu = Menu<SelectSaveMainMenu>(root);
+        SelectSaveMainMenu saves = menu.selectSaveMenu = Add<SelectSaveMainMenu>(root);
         saves.save1Button = Button(saves, 0);
         saves.save2Button = Button(saves, 1);
         saves.save3Button = Button(saves, 2);
@@ -512,7 +523,7 @@ public static class World
         saves.saveEmptyI18n = Entry("Empty", "Vide");
         saves.levelsI18n = new[] { Entry("Abbey"), Entry("Abbey"), Entry("Fort"), Entry("Fort"), Entry("Garden"), Entry("Factory"), Entry("Factory"), Entry("Exile"), Entry("Tower") };
         saves.nameFont = saves.timeFont = saves.runesFont = ScriptableObject.CreateInstance<FontDefinition>();
-        PlayMainMenu play = menu.playMenu = Menu<PlayMainMenu>(root);
+        PlayMainMenu play = menu.playMenu = Add<PlayMainMenu>(root);
         play.continueButton = Button(play, 0);
         play.deleteButton = Button(play, 1);
         play.backButton = Button(play, 2);
@@ -520,17 +531,17 @@ public static class World
         play.continueText = Text(play.gameObject, Entry("Continue", "Continuer"));
         play.newGameText = Text(play.gameObject, Entry("New game", "Nouvelle partie"));
         play.i18nTexts = new[] { play.continueText, play.newGameText };
-        DeleteSaveMainMenu delete = menu.deleteSaveMenu = Menu<DeleteSaveMainMenu>(root);
+        DeleteSaveMainMenu delete = menu.deleteSaveMenu = Add<DeleteSaveMainMenu>(root);
         delete.yesButton = Button(delete, 0);
         delete.noButton = Button(delete, 1);
         delete.backButton = Button(delete, 2);
         delete.i18nTexts = new I18nText[0];
-        PauseMainMenu pause = menu.pauseMenu = Menu<PauseMainMenu>(root);
+        PauseMainMenu pause = menu.pauseMenu = Add<PauseMainMenu>(root);
         pause.resumeButton = Button(pause, 0);
         pause.optionButton = Button(pause, 1);
         pause.quitterButton = Button(pause, 2);
         pause.i18nTexts = new I18nText[0];
-        ConfirmQuitMenu quit = menu.confirmQuitMenu = Menu<ConfirmQuitMenu>(root);
+        ConfirmQuitMenu quit = menu.confirmQuitMenu = Add<ConfirmQuitMenu>(root);
         quit.yesButton = Button(quit, 0);
         quit.noButton = Button(quit, 1);
         quit.backButton = Button(quit, 2);
@@ -539,7 +550,7 @@ public static class World
         quit.severalMinutesText = Text(quit.gameObject, Entry("Last save $1 minutes ago"));
         quit.moreOneHourText = Text(quit.gameObject, Entry("Last save more than an hour ago"));
         quit.i18nTexts = new[] { quit.lessOneMinuteText, quit.oneMinuteText, quit.severalMinutesText, quit.moreOneHourText };
-        OptionsMainMenu options = menu.optionMenu = Menu<OptionsMainMenu>(root);
+        OptionsMainMenu options = menu.optionMenu = Add<OptionsMainMenu>(root);
         options.languageSelector = Selector(options, 0);
         options.optionControlButton = Button(options, 1);
         options.optionAudioButton = Button(options, 2);
@@ -548,14 +559,14 @@ public static class World
         options.backButton = Button(options, 5);
         options.i18nTexts = new I18nText[0];
         options.languageI18n = Entry("English", "Français");
-        OptionsAudioMenu audio = menu.optionAudioMenu = Menu<OptionsAudioMenu>(root);
+        OptionsAudioMenu audio = menu.optionAudioMenu = Add<OptionsAudioMenu>(root);
         audio.volumeSelector = Slider(audio, 0);
         audio.vfxSelector = Slider(audio, 1);
         audio.musicSelector = Slider(audio, 2);
         audio.resetButton = Button(audio, 3);
         audio.backButton = Button(audio, 4);
         audio.i18nTexts = new I18nText[0];
-        OptionsControlsMenu controls = menu.optionControlsMenu = Menu<OptionsControlsMenu>(root);
+        OptionsControlsMenu controls = menu.optionControlsMenu = Add<OptionsControlsMenu>(root);
         controls.radarSelector = Selector(controls, 0);
         controls.controllerSelector = Selector(controls, 1);
         controls.backButton = Button(controls, 2);
@@ -566,7 +577,7 @@ public static class World
         controls.radarOffI18n = Entry("Off");
         controls.mouseI18n = Entry("Mouse");
         controls.padI18n = Entry("Pad");
-        OptionsImageMenu image = menu.optionImageMenu = Menu<OptionsImageMenu>(root);
+        OptionsImageMenu image = menu.optionImageMenu = Add<OptionsImageMenu>(root);
         image.brightnessSelector = Slider(image, 0);
         image.saturationSelector = Slider(image, 1);
         image.hatchingSelector = Selector(image, 2);
@@ -577,7 +588,7 @@ public static class World
         image.hatchingOffI18n = Entry("Off");
         image.hatchingLowI18n = Entry("Low");
         image.hatchingOnI18n = Entry("On");
-        OptionsVideoMenu video = menu.optionVideoMenu = Menu<OptionsVideoMenu>(root);
+        OptionsVideoMenu video = menu.optionVideoMenu = Add<OptionsVideoMenu>(root);
         video.resolutionSelector = Selector(video, 0);
         video.windowModeSelector = Selector(video, 1);
         video.qualitySelector = Selector(video, 2);
@@ -591,18 +602,13 @@ public static class World
         video.qualityHighI18n = Entry("High");
         video.offI18n = Entry("Off");
         video.onI18n = Entry("On");
-        EulaMenu eula = menu.eulaMenu = Menu<EulaMenu>(root);
+        EulaMenu eula = menu.eulaMenu = Add<EulaMenu>(root);
         eula.linkButton = Button(eula, 0);
         eula.acceptButton = Button(eula, 1);
         eula.refuseButton = Button(eula, 2);
         eula.i18nLinkText = Text(eula.gameObject, Entry("Licence", "Licence"));
         eula.i18nTexts = new[] { eula.i18nLinkText };
         return menu;
-    }
-
-    private static T Menu<T>(GameObject parent) where T : AbstractMainMenu
-    {
-        return Add<T>(parent);
     }
 
     public static I18nEntry Entry(string english, string french = null)
@@ -614,7 +620,7 @@ public static class World
     {
         I18nText text = Add<Text>(parent).gameObject.AddComponent<I18nText>();
         text.i18n = entry;
-        text.fontDefinition = ScriptableObject.CreateInstance<FontDefinition>();
+        text.fontDefinition = fonts;
         return text;
     }
 
