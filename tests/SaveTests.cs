@@ -132,4 +132,22 @@ public class SaveTests
         saveManager.DeleteFile("places_0.cos");
         Assert.False(File.Exists(Path.Combine(folder, "Local", "places_0.cos")));
     }
+
+    [Fact]
+    public void ReloadTestInstructionLoadsItsTestSave()
+    {
+        World.BootTitle();
+        string local = Path.Combine(Application.persistentDataPath, "Local");
+        World.placeController.levelDefinition.abbayePlaces = Levels().abbayePlaces;
+        World.placeController.SelectGameSave(0);
+        TestSave testSave = ScriptableObject.CreateInstance<TestSave>();
+        testSave.placesSaved = "0_5#0#60\n0_0#1=2$$";
+        testSave.journalSaved = "devots\nguerriers";
+        new ReloadTestInstruction(new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 1 }, true, testSave, 4).Next();
+        GameSave gameSave = World.placeController.GetGameSave();
+        Assert.Equal(2, gameSave.GetPlaceData(LevelType.ABBAYE, 0).GetState(1));
+        Assert.Equal(new[] { "devots", "guerriers", "", "", "" }, gameSave.LoadJournalData());
+        Assert.Equal(new PlaceId(LevelType.ABBAYE, 0), gameSave.GetCurrentPlaceId());
+        Assert.EndsWith("@" + testSave.placesSaved, File.ReadAllText(Path.Combine(local, "places_0.cos")));
+    }
 }
