@@ -12,6 +12,8 @@ public static class World
     public static TitleScreen titleScreen;
     public static Place entry;
     public static FontDefinition fonts;
+    /// <summary>Called with the main scene's root, then the entry place, before they start (a TestLauncher, a place's cinematic); kept until cleared.</summary>
+    public static Action<GameObject> onMainScene, onEntry;
 
     /// <summary>A new child object holding T.</summary>
     public static T Add<T>(GameObject parent, string name = null) where T : Component
@@ -79,6 +81,7 @@ public static class World
         cameraController.opaqueHatchingEffect = camera.AddComponent<OpaqueHatchingEffect>();
         cameraController.opaqueHatchingEffect.hatchingMaterial = new Material();
         Add<UnityEngine.EventSystems.EventSystem>(root);
+        onMainScene?.Invoke(root);
         root.SetActive(true);
         for (int i = 0; i < 30 && GameController.GetInstance() == null; i++)
         {
@@ -220,6 +223,7 @@ public static class World
         portal.linkedPortalLoader = new PortalLoader();
         portal.interactiveToForce = entry.interactiveToForce = new Portal.PortalActionInteractiveState[0];
         Place(entry);
+        onEntry?.Invoke(gameObject);
         gameObject.SetActive(true);
     }
 
@@ -326,27 +330,25 @@ public static class World
         TerminalUI terminal = new GameObject("Terminal").AddComponent<TerminalUI>();
         GameObject root = terminal.gameObject;
         TerminalNavigationUI navigation = terminal.terminalNavigationUI = Add<TerminalNavigationUI>(root);
-        navigation.travelButton = Onglet(navigation.gameObject);
-        navigation.statusButton = Onglet(navigation.gameObject);
-        navigation.linkButton = Onglet(navigation.gameObject);
+        navigation.travelButton = Onglet(navigation.gameObject, TerminalUI.TerminalOngletType.TRAVEL);
+        navigation.statusButton = Onglet(navigation.gameObject, TerminalUI.TerminalOngletType.STATUS);
+        navigation.linkButton = Onglet(navigation.gameObject, TerminalUI.TerminalOngletType.LINK);
         navigation.numeroRoot = navigation.ongletPadPrevMask = navigation.ongletPadNextMask = Child(navigation.gameObject, "Numero");
         navigation.numeroImg = navigation.gameObject.AddComponent<Image>();
-        navigation.numeroSprites = new Sprite[1];
+        navigation.numeroSprites = new Sprite[2];
+        navigation.prevMenu = Add<Image>(navigation.gameObject);
+        navigation.nextMenu = Add<Image>(navigation.gameObject);
+        navigation.prevMenuSprites = navigation.nextMenuSprites = new Sprite[5];
         terminal.terminalStatusUI = Add<TerminalStatusUI>(root);
         terminal.terminalStatusUI.links = new TerminalStatusLinkUI[0];
         terminal.terminalStatusUI.prisme = Add<TerminalStatusPrismeUI>(root);
         terminal.terminalStatusUI.prisme.prismeAnimator = terminal.terminalStatusUI.prisme.gameObject.AddComponent<Animator>();
         terminal.terminalTravelUI = Add<TerminalTravelUI>(root);
-        TerminalTravelButtonUI travel = Roll<TerminalTravelButtonUI>(terminal.terminalTravelUI.gameObject);
-        travel.buttonImg = travel.gameObject.AddComponent<Image>();
-        travel.here = Add<Image>(travel.gameObject);
-        travel.terminalTarget = ScriptableObject.CreateInstance<TerminalDefinition>();
-        travel.terminalTarget.terminalLoader = travel.terminalTarget.endStateLoader = new AbstractInteractiveLoader { placeId = 1 };
-        travel.terminalTarget.speechs = new TerminalDefinition.TerminalSpeech[0];
-        terminal.terminalTravelUI.travelButtons = new[] { travel };
+        terminal.terminalTravelUI.travelButtons = new[] { Travel(terminal.terminalTravelUI.gameObject), Travel(terminal.terminalTravelUI.gameObject) };
         terminal.terminalTravelUI.travelSpecialistDoors = new TerminalTravelSpecialistDoorUI[0];
         terminal.terminalLinkUI = Add<TerminalLinkUI>(root);
-        terminal.terminalLinkUI.bullesLeft = terminal.terminalLinkUI.bullesRight = new TerminalBulleUI[0];
+        terminal.terminalLinkUI.bullesLeft = new[] { TerminalBulle(terminal.terminalLinkUI.gameObject) };
+        terminal.terminalLinkUI.bullesRight = new[] { TerminalBulle(terminal.terminalLinkUI.gameObject) };
         terminal.terminalLinkUI.pnjsLinks = new TerminalLinkPnjsUI[0];
         terminal.terminalLinkUI.parasites = Child(terminal.terminalLinkUI.gameObject, "Parasites");
         terminal.terminalTransitionUI = Add<TerminalTransitionUI>(root);
@@ -357,23 +359,60 @@ public static class World
         return root;
     }
 
+    /// <summary>A travel button to a terminal in the unloaded abbaye 1 (its interactive 0, reached by its portal 0).</summary>
+    private static TerminalTravelButtonUI Travel(GameObject parent)
+    {
+        TerminalTravelButtonUI travel = Roll<TerminalTravelButtonUI>(parent);
+        travel.buttonImg = travel.gameObject.AddComponent<Image>();
+        travel.here = Add<Image>(travel.gameObject);
+        travel.terminalTarget = ScriptableObject.CreateInstance<TerminalDefinition>();
+        travel.terminalTarget.terminalLoader = travel.terminalTarget.endStateLoader = new AbstractInteractiveLoader { placeId = 1 };
+        travel.terminalTarget.portal = new PortalLoader { placeId = 1 };
+        travel.terminalTarget.speechs = new TerminalDefinition.TerminalSpeech[0];
+        return travel;
+    }
+
+    private static TerminalBulleUI TerminalBulle(GameObject parent)
+    {
+        TerminalBulleUI bulle = Add<TerminalBulleUI>(parent);
+        GameObject gameObject = bulle.gameObject;
+        bulle.whiteRuneTemplate = Add<TerminalWhiteRuneUI>(gameObject);
+        bulle.whiteRuneTemplate.runeImg = bulle.whiteRuneTemplate.gameObject.AddComponent<Image>();
+        TerminalBlackRuneUI black = bulle.blackRuneTemplate = Add<TerminalBlackRuneUI>(gameObject);
+        black.backImg = black.cornerImg = black.runeImg = black.emptyImg = black.validBackImg = black.validCornerImg = Add<Image>(black.gameObject);
+        black.cursor = Add<Animator>(black.gameObject, "Cursor");
+        bulle.pointe = bulle.trait = bulle.leftBarde = bulle.rightBarde = bulle.validateurImg = Add<Image>(gameObject);
+        bulle.trad = Add<BulleTradUI>(gameObject);
+        bulle.validateurAnimator = Add<Animator>(gameObject, "Validateur");
+        bulle.validateurAnimator.gameObject.AddComponent<TerminalValidator>();
+        return bulle;
+    }
+
     private static GameObject BuildVisiocode()
     {
         VisiocodeUI visiocode = new GameObject("Visiocode").AddComponent<VisiocodeUI>();
         GameObject root = visiocode.gameObject;
         visiocode.visiocodeLockUI = Add<VisiocodeLockUI>(root);
         visiocode.visiocodeLockUI.bulle = Add<VisiocodeBulleUI>(visiocode.visiocodeLockUI.gameObject);
-        visiocode.visiocodeLockUI.bulle.runeTemplate = Add<VisiocodeRuneUI>(visiocode.visiocodeLockUI.bulle.gameObject);
+        VisiocodeRuneUI rune = visiocode.visiocodeLockUI.bulle.runeTemplate = Add<VisiocodeRuneUI>(visiocode.visiocodeLockUI.bulle.gameObject);
+        rune.runeImg = rune.emptyImg = rune.validImg = Add<Image>(rune.gameObject);
+        rune.cursor = Add<Animator>(rune.gameObject, "Cursor");
         visiocode.visiocodeLockUI.bulle.validateurAnimator = Add<Animator>(visiocode.visiocodeLockUI.bulle.gameObject);
+        visiocode.visiocodeLockUI.bulle.validateurAnimator.gameObject.AddComponent<VisiocodeValidator>();
+        visiocode.visiocodeLockUI.bulle.leftValidateurImg = visiocode.visiocodeLockUI.bulle.rightValidateurImg = Add<Image>(visiocode.visiocodeLockUI.bulle.gameObject);
+        visiocode.visiocodeLockUI.image = Add<VisioCodeImageUI>(visiocode.visiocodeLockUI.gameObject);
+        visiocode.visiocodeLockUI.image.animator = Add<Animator>(visiocode.visiocodeLockUI.image.gameObject);
+        visiocode.visiocodeLockUI.image.cadre = visiocode.visiocodeLockUI.image.gameObject.AddComponent<Image>();
         visiocode.unlock = visiocode.fond = visiocode.fx = Child(root, "Fond");
         visiocode.fade = Add<Animator>(root, "Fade");
         visiocode.canvas = root.AddComponent<Canvas>();
         return root;
     }
 
-    private static TerminalOngletButtonUI Onglet(GameObject parent)
+    private static TerminalOngletButtonUI Onglet(GameObject parent, TerminalUI.TerminalOngletType type)
     {
         TerminalOngletButtonUI onglet = Roll<TerminalOngletButtonUI>(parent);
+        onglet.newType = type;
         onglet.buttonImg = onglet.gameObject.AddComponent<Image>();
         return onglet;
     }
@@ -434,6 +473,8 @@ public static class World
         ui.languageValidationUI = Add<LanguageValidationUI>(root);
         ui.languageValidationUI.closeButton = Roll<CloseLanguageValidationUI>(ui.languageValidationUI.gameObject);
         ui.languageValidationUI.i18nTexts = new I18nText[0];
+        ui.languageValidationUI.imgLanguage = Add<Image>(ui.languageValidationUI.gameObject);
+        ui.languageValidationUI.imgLink = Add<Image>(ui.languageValidationUI.gameObject);
         ui.tutorialUI = new TutorialUI();
         ui.tutorialUI.noJournalTuto = Tutorial(root);
         ui.tutorialUI.waitFirstValidTuto = Tutorial(root);
@@ -463,7 +504,7 @@ public static class World
         ui.radarUI.newPointLoopTime = 1;
         ui.radarUI.radarItemTemplate.gameObject.AddComponent<Animator>();
         ui.inventoryPulse = new InventoryPulse { pauseTimes = new[] { 1f }, pulseTime = 1, pulseCurve = new AnimationCurve() };
-        ui.inventoryPulse.hasKey = ui.inventoryPulse.abbayeDoor = ui.inventoryPulse.fortDoor = ui.inventoryPulse.jardinDoor = ui.inventoryPulse.fabriqueDoor = new AbstractInteractiveLoader();
+        ui.inventoryPulse.hasKey = ui.inventoryPulse.abbayeDoor = ui.inventoryPulse.fortDoor = ui.inventoryPulse.jardinDoor = ui.inventoryPulse.fabriqueDoor = new AbstractInteractiveLoader { placeId = 1 };
         ui.terminalKeyboardsUI = Add<TerminalKeyboardsUI>(root);
         ui.terminalKeyboardsUI.gameObject.AddComponent<Animator>();
         ui.terminalBandes = Child(root, "TerminalBandes");

@@ -1,0 +1,211 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>G1-G5: the cinematics a place holds, driven by the animation events that call them and the blink's own events.</summary>
+public class CinematicJobTests
+{
+    /// <summary>A new game whose entry place holds the cinematic T, set up by the scene before the place starts.</summary>
+    private static T NewGame<T>(Action<T> setup) where T : AbstractCinematic
+    {
+        World.onEntry = place => setup(place.AddComponent<T>());
+        try
+        {
+            SoundTests.NewGame();
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        return World.entry.GetComponent<T>();
+    }
+
+    /// <summary>The animation events, as the cinematic's animator calls them.</summary>
+    private static void Events(params int[] ids)
+    {
+        CinematicLauncher launcher = new GameObject("Animation").AddComponent<CinematicLauncher>();
+        foreach (int id in ids)
+        {
+            launcher.LaunchCinematic(id);
+            StandInEngine.Frame();
+        }
+    }
+
+    /// <summary>The blink's two animation events: the screen is black (the target place is switched to), then the end.</summary>
+    private static void Blink()
+    {
+        BlinkUI blink = GameController.GetInstance().uiController.cutoffUI.blinkUI;
+        blink.OnScreenBlack();
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        blink.OnAnimationEnd();
+        StandInEngine.Frame();
+    }
+
+    private static InvisibleSwitch Switch(GameObject parent, string name)
+    {
+        InvisibleSwitch flag = World.Add<InvisibleSwitch>(parent, name);
+        flag.resetConditions = flag.activateConditions = new AbstractInteractiveState.OperatedOperation[0];
+        flag.soundEvents = new string[0];
+        return flag;
+    }
+
+    private static bool Posted(string name)
+    {
+        return AkSoundEngine.postedEvents.Any(e => e.name == name);
+    }
+
+    [Fact]
+    public void LauncherRoutesToThePlaceCinematicAndPlaysItsSounds()
+    {
+        CrypteIntroCinematic intro = NewGame<CrypteIntroCinematic>(c => c.soundEvents = new[] { "Play_intro_text" });
+        Events(1);
+        Animator text = GameController.GetInstance().uiController.introTextAnimator;
+        Assert.True(text.gameObject.activeSelf);
+        Assert.Equal(0, text.GetInteger("Simu"));
+        Assert.True(Posted("Play_intro_text"));
+        AkSoundEngine.postedEvents.Clear();
+        intro.PlaySound(1);
+        Assert.Empty(AkSoundEngine.postedEvents);
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void IntroOpensTheSarcophagusAndGivesControlInTheAbbey()
+    {
+        CrypteIntroCinematic intro = NewGame<CrypteIntroCinematic>(c =>
+        {
+            c.soundEvents = new[] { "Play_a", "Play_b", "Play_c" };
+            c.sarcophage = World.Child(c.gameObject, "Sarcophage");
+            c.sarcophageBloom = World.Add<Animator>(c.gameObject, "Bloom");
+            c.startCamera = c.GetComponentInChildren<ZoneCamera>(true);
+        });
+        GameController gameController = GameController.GetInstance();
+        Events(0, 1, 2, 3, 4, 5);
+        Assert.Contains(AkSoundEngine.postedTriggers, t => t.name == "Intro_abbaye");
+        Assert.True(intro.sarcophage.activeSelf && intro.sarcophageBloom.enabled);
+        Assert.True(gameController.uiController.cutoffUI.blinkUI.blinkAnimator.GetBool("Intro"));
+        Assert.False(gameController.uiController.introTextAnimator.gameObject.activeSelf);
+        Blink();
+        Assert.True(gameController.GetCameraController().GetComponent<Animator>().GetBool("EndIntro"));
+        Assert.False(intro.sarcophage.activeSelf);
+        Assert.Same(World.entry, gameController.GetPlaceController().GetCurrentPlace());
+        Assert.False(gameController.uiController.cutoffUI.IsOnTransition());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void SimulationIntroGlitchesAndTargetsTheSimulation()
+    {
+        CrypteIntroCinematic intro = NewGame<CrypteIntroCinematic>(c =>
+        {
+            c.simu = true;
+            c.sarcophage = World.Child(c.gameObject, "Sarcophage");
+            c.sarcophageBloom = World.Add<Animator>(c.gameObject, "Bloom");
+        });
+        Events(0);
+        Assert.Contains(AkSoundEngine.postedTriggers, t => t.name == "Exil_introGlitch");
+        Assert.Equal(new PlaceId(LevelType.SIMULATION, 0), intro.GetTargetPlaceId());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void EndOfSimulationBringsThePlayerBackToTheTargetPortal()
+    {
+        NewGame<EndSimulationCinematic>(c => c.targetPortalLoader = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 });
+        GameController gameController = GameController.GetInstance();
+        HumanoidMove player = gameController.GetPlayerController().GetHumanoid();
+        player.ChangePosition(new Vector3(-5, 0, -5), Vector2.up, true);
+        Events(0, 1);
+        Assert.True(Posted("Play_simu_endGlitch"));
+        Assert.True(gameController.uiController.cutoffUI.blinkUI.blinkAnimator.GetBool("SimuEnd"));
+        Blink();
+        Portal portal = World.entry.portals.values[0];
+        Assert.Equal(portal.GetExit(true), player.transform.position);
+        Assert.Same(World.entry, gameController.GetPlaceController().GetCurrentPlace());
+        World.AssertNoException();
+    }
+
+    /// <summary>Place ids of another level that the scene maps onto the entry place (the cinematic's target).</summary>
+    private static void TargetIsEntry(int exilId)
+    {
+        LevelDefinition levels = World.placeController.levelDefinition;
+        levels.exilPlaces = Enumerable.Repeat(levels.abbayePlaces[0], exilId + 1).ToArray();
+    }
+
+    /// <summary>The credits with no lines, as the credits scene holds them.</summary>
+    private static void EmptyCredits()
+    {
+        CreditsUI credits = GameController.GetInstance().uiController.creditsUI;
+        GameObject templates = new GameObject("Templates");
+        credits.root = templates.AddComponent<RectTransform>();
+        credits.h1Template = credits.h2Template = credits.col1Template = credits.col1MajTemplate = credits.col2Template = credits.spaceTemplate = World.Add<CreditsLineUI>(templates);
+        credits.legalMentions = World.Add<RectTransform>(templates);
+        credits.creditsDefs = new CreditsUI.CreditsDef[0];
+    }
+
+    /// <summary>The bad ending's flags: onSimu reads the entry's interactive 0 (the switch "OnSimu").</summary>
+    private static BadEndingCinematic BadEnding(bool onSimu)
+    {
+        BadEndingCinematic ending = NewGame<BadEndingCinematic>(c =>
+        {
+            GameObject place = c.gameObject;
+            c.journalFlag = Switch(place, "Journal");
+            c.cutPrismeFlag = Switch(place, "CutPrisme");
+            c.travellingFlag = Switch(place, "Travelling");
+            c.simuLauncherFlag = Switch(place, "SimuLauncher");
+            World.entry.allInteractives = new UniqueSortList<AbstractStatefullInteractive> { values = new AbstractStatefullInteractive[] { Switch(place, "OnSimu") } };
+            c.onSimuFlag = World.Add<ExternalState>(place);
+            c.onSimuFlag.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 0, interactiveId = 0 };
+            c.travellingCamera = c.falseEndCamera = c.GetComponentInChildren<ZoneCamera>(true);
+            c.targetPortalLoader = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 };
+            c.lightCircles = new GameObject[0];
+            c.lightParticles = new ParticleSystem[0];
+        });
+        World.entry.allInteractives.values[0].ForceState(onSimu ? 1 : 0, false);
+        TargetIsEntry(2);
+        EmptyCredits();
+        return ending;
+    }
+
+    [Fact]
+    public void BadEndingAbandonsTheJournalRollsTheCreditsAndLoadsTheTitle()
+    {
+        BadEndingCinematic ending = BadEnding(false);
+        UIController ui = GameController.GetInstance().uiController;
+        Events(0, 1, 2, 3, 4);
+        Assert.Equal(1, ending.journalFlag.GetState());
+        Assert.Equal(1, ending.cutPrismeFlag.GetState());
+        Assert.True(ui.cutoffUI.blinkUI.blinkAnimator.GetBool("WakeUpEnd"));
+        Blink();
+        Assert.True(GameController.GetInstance().GetCameraController().GetComponent<Animator>().GetBool("BadEndingTravelling"));
+        Assert.True(ui.credits.gameObject.activeSelf);
+        Assert.Equal(1, ending.travellingFlag.GetState());
+        Events(5);
+        Assert.True(ui.loadUI.gameObject.activeSelf);
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void FalseEndingLoopsBackIntoTheSimulationAtTheTargetPortal()
+    {
+        BadEndingCinematic ending = BadEnding(true);
+        UIController ui = GameController.GetInstance().uiController;
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        player.ChangePosition(new Vector3(-5, 0, -5), Vector2.up, true);
+        Events(0, 1, 2);
+        Assert.True(ui.cutoffUI.blinkUI.blinkAnimator.GetBool("WakeUpFalseEnd"));
+        Blink();
+        Assert.Equal(1, ending.simuLauncherFlag.GetState());
+        Assert.False(ui.credits.gameObject.activeSelf);
+        Events(3);
+        Assert.True(ui.endText.gameObject.activeSelf);
+        Events(4);
+        Assert.True(ui.cutoffUI.blinkUI.blinkAnimator.GetBool("IntroSimu"));
+        Blink();
+        Assert.False(ui.endText.gameObject.activeSelf);
+        Assert.Equal(World.entry.portals.values[0].GetExit(true), player.transform.position);
+        World.AssertNoException();
+    }
+}

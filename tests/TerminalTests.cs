@@ -1,0 +1,287 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>E1–E5: an Exil terminal and a visiocode in the entry place of a new game.</summary>
+public class TerminalTests
+{
+    /// <summary>A new game whose devot and guerrier languages hold 4 glyphs, the guerrier journal tab 4 keys, and guerrier glyphs 1–3 known.</summary>
+    private static GameController NewGame()
+    {
+        GameController gameController = World.BootToRootMenu();
+        LanguageController languages = gameController.GetLanguageController();
+        languages.devotLanguage = Language();
+        languages.guerrierLanguage = Language();
+        JournalLanguageUI guerrier = gameController.GetJournal().guerrierLanguage;
+        guerrier.keys = new JournalKeyUI[4];
+        for (int i = 0; i < guerrier.keys.Length; i++)
+        {
+            guerrier.keys[i] = World.Add<JournalKeyUI>(guerrier.gameObject);
+            guerrier.keys[i].runeId = i;
+            guerrier.keys[i].over = World.Add<Animator>(guerrier.keys[i].gameObject, "Over");
+            guerrier.keys[i].runeImg = World.Add<Image>(guerrier.keys[i].gameObject);
+            guerrier.keys[i].gameObject.AddComponent<Animator>();
+        }
+        languages.Init();
+        gameController.uiController.terminalKeyboardsUI.Init(gameController.GetJournal());
+        MainMenu menu = gameController.uiController.mainMenu;
+        World.Click(menu.rootMenu.playButton);
+        World.EndSwap();
+        World.Click(menu.selectSaveMenu.save1Button);
+        World.EndSwap();
+        World.Click(menu.playMenu.continueButton);
+        StandInEngine.Frame();
+        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
+        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
+        {
+            StandInEngine.Frame();
+        }
+        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
+        StandInEngine.Frame();
+        LanguageData guerriers = languages.GetLanguageData(LanguageType.GUERRIERS);
+        guerriers.AddRunes(new[] { 1, 2, 3 });
+        foreach (int rune in new[] { 1, 2, 3 })
+        {
+            guerriers.GetRuneData(rune).SetState(RuneStateData.ACTIVE);
+        }
+        AkSoundEngine.postedEvents.Clear();
+        World.AssertNoException();
+        return gameController;
+    }
+
+    private static LanguageDefinition Language()
+    {
+        LanguageDefinition language = ScriptableObject.CreateInstance<LanguageDefinition>();
+        language.nbRunes = 4;
+        language.CheckLanguage();
+        return language;
+    }
+
+    /// <summary>Terminal 0 as interactive 0 of the entry place (terminal 1 stays in abbaye 1), initialised and resumed as the place does; its dialogue is one devot line to translate into guerrier glyphs 2, 3.</summary>
+    private static TerminalInteractive Terminal(GameController gameController)
+    {
+        TerminalDefinition definition = gameController.uiController.GetTerminalUI().GetTerminalDefinition(0);
+        definition.languageA = LanguageType.DEVOTS;
+        definition.languageB = LanguageType.GUERRIERS;
+        definition.speechs = new[] { new TerminalDefinition.TerminalSpeech { runesA = new[] { 0, 1 }, runesB = new[] { 2, 3 } } };
+        definition.linkTriggerName = "Link0";
+        definition.solveLinkTime = 0.05f;
+        definition.terminalLoader = definition.endStateLoader = new AbstractInteractiveLoader { placeId = 0 };
+        GameObject gameObject = World.Child(World.entry.gameObject, "Terminal");
+        gameObject.SetActive(false);
+        TerminalInteractive terminal = gameObject.AddComponent<TerminalInteractive>();
+        terminal.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        terminal.screenMesh = World.Add<MeshRenderer>(gameObject);
+        terminal.screenOut = World.Add<MeshRenderer>(gameObject);
+        terminal.filterScreen = World.Child(gameObject, "Filter");
+        terminal.launchParticles = World.Add<ParticleSystem>(gameObject);
+        terminal.glow = World.Add<PostEffectMaskMesh>(gameObject);
+        terminal.glow.postEffectMaskMaterial = new Material();
+        terminal.animator = gameObject.AddComponent<Animator>();
+        terminal.soundEvents = new[] { "Play_terminal_on" };
+        gameObject.SetActive(true);
+        World.entry.allInteractives.values = new AbstractStatefullInteractive[] { terminal };
+        terminal.Init();
+        terminal.Resume();
+        return terminal;
+    }
+
+    /// <summary>The player clicks the terminal: the spot starts the interaction, then the zoom's screen-black event cuts to it.</summary>
+    private static void Activate(GameController gameController, TerminalInteractive terminal)
+    {
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        terminal.StartInteraction(humanoid, null);
+        terminal.OnZoomCut(humanoid);
+        gameController.uiController.closeZoomUI.SetOnZoom(true);
+        StandInEngine.Frame();
+    }
+
+    /// <summary>A click on the keyboard key that holds the glyph.</summary>
+    private static void Type(GameController gameController, int rune)
+    {
+        World.Click(gameController.uiController.terminalKeyboardsUI.GetCurrentTerminalLanguage().keys.First(k => k.GetRunes()[0] == rune));
+    }
+
+    /// <summary>Opens the link tab by its key 3 (keyboard animation played to its end) and types the glyphs.</summary>
+    private static TerminalBulleUI TypeLink(GameController gameController, params int[] runes)
+    {
+        TerminalUI terminalUI = gameController.uiController.GetTerminalUI();
+        World.PressKey(KeyCode.Alpha3);
+        gameController.uiController.terminalKeyboardsUI.EndAnimation();
+        foreach (int rune in runes)
+        {
+            Type(gameController, rune);
+        }
+        return terminalUI.terminalLinkUI.bullesLeft[0];
+    }
+
+    /// <summary>A visiocode puzzle locked by guerrier glyphs 2, 3, hosted as puzzle 0 of the entry place by its look interactive, resumed as the place does.</summary>
+    private static LookInteractive Visiocode(bool needAnger)
+    {
+        GameObject gameObject = World.Child(World.entry.gameObject, "Visiocode");
+        VisiocodePuzzle visiocode = gameObject.AddComponent<VisiocodePuzzle>();
+        visiocode.puzzleZoomRoot = visiocode.pivot = gameObject.transform;
+        visiocode.soundEvents = new[] { "Play_visio_on", "Play_visio_off", "Play_visio_anger" };
+        visiocode.solution = ScriptableObject.CreateInstance<Inscription>();
+        visiocode.solution.inscription = new SpeechLine { runes = new[] { 2, 3 }, i18n = World.Entry("Open"), language = LanguageType.GUERRIERS };
+        visiocode.solution.inscription.i18n.key = "Door";
+        visiocode.fond = World.Child(gameObject, "Fond");
+        visiocode.back = World.Child(gameObject, "Back");
+        visiocode.signal = World.Child(gameObject, "Signal");
+        visiocode.needAnger = needAnger;
+        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { visiocode } };
+        LookInteractive look = visiocode.lookVisiocode = gameObject.AddComponent<LookInteractive>();
+        look.hasPuzzle = true;
+        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
+        look.runes = new LookRune[0];
+        look.soundEvents = visiocode.soundEvents;
+        look.Init();
+        look.Resume();
+        return look;
+    }
+
+    private static bool Unlocked(GameController gameController, AchievementType achievement)
+    {
+        return gameController.GetPlateformController().IsUnlockAchievement(achievement);
+    }
+
+    [Fact]
+    public void ActivatingTheLastTerminalMarksItFoundOpensItsStatusTabAndUnlocksAllTerminals()
+    {
+        GameController gameController = NewGame();
+        new AbstractInteractiveLoader { placeId = 1 }.ForceState(1);
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        World.AssertNoException();
+        TerminalUI terminalUI = gameController.uiController.GetTerminalUI();
+        Assert.True(terminalUI.GetTerminalDefinition(0).IsFound());
+        Assert.Equal(1, gameController.GetPlaceController().GetGameSave().GetPlaceData(LevelType.ABBAYE, 0).GetState(0));
+        Assert.True(terminalUI.IsOpened());
+        Assert.Equal(TerminalUI.TerminalOngletType.STATUS, terminalUI.GetSelectedOnglet());
+        Assert.True(terminalUI.terminalStatusUI.gameObject.activeSelf);
+        Assert.True(gameController.GetCameraController().GetColorEffect().IsTerminal());
+        Assert.True(Unlocked(gameController, AchievementType.META_ALL_TERMINAL));
+        Assert.Contains(("Play_terminal_on", terminal.gameObject), AkSoundEngine.postedEvents);
+    }
+
+    [Fact]
+    public void TranslatingTheLinkLineSavesTheSolvedCountAndUnlocksTheLinkAchievements()
+    {
+        GameController gameController = NewGame();
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        TerminalBulleUI bulle = TypeLink(gameController, 2, 3);
+        Assert.True(bulle.validateurAnimator.GetBool("Valid"));
+        bulle.validateurAnimator.GetComponent<TerminalValidator>().OnValidEnd();
+        World.AssertNoException();
+        Assert.Equal(2, terminal.GetState());
+        Assert.Equal(2, gameController.GetPlaceController().GetGameSave().GetPlaceData(LevelType.ABBAYE, 0).GetState(0));
+        Assert.True(Unlocked(gameController, AchievementType.META_FIRST_LINK));
+        Assert.True(Unlocked(gameController, AchievementType.META_HALF_LINK));
+        Assert.False(Unlocked(gameController, AchievementType.META_ALL_LINK));
+    }
+
+    [Fact]
+    public void ASolvedLinkSwitchesToTheStatusTabAndPlaysThePrismLinkThenItsPopup()
+    {
+        GameController gameController = NewGame();
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        TypeLink(gameController, 2, 3).validateurAnimator.GetComponent<TerminalValidator>().OnValidEnd();
+        gameController.uiController.terminalKeyboardsUI.HideEnd();
+        TerminalUI terminalUI = gameController.uiController.GetTerminalUI();
+        for (int i = 0; i < 10 && !terminalUI.terminalStatusUI.IsOnAnimation(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+        Assert.Equal(TerminalUI.TerminalOngletType.STATUS, terminalUI.GetSelectedOnglet());
+        Assert.True(terminalUI.terminalStatusUI.prisme.prismeAnimator.GetBool("Link0"));
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_screen_link");
+        terminalUI.terminalStatusUI.prisme.EndAnimation();
+        Assert.False(terminalUI.IsOnAnimation());
+        Assert.True(gameController.uiController.languageValidationUI.imgLink.gameObject.activeSelf);
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void TypingTheVisiocodeGlyphsOpensTheLockAndTheLookKeepsItsState()
+    {
+        GameController gameController = NewGame();
+        LookInteractive look = Visiocode(false);
+        VisiocodePuzzle visiocode = (VisiocodePuzzle)World.entry.puzzles.values[0];
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        look.StartInteraction(humanoid, null);
+        look.OnZoomCut(humanoid);
+        gameController.uiController.terminalKeyboardsUI.EndAnimation();
+        Type(gameController, 2);
+        Type(gameController, 3);
+        VisiocodeBulleUI bulle = gameController.uiController.GetVisiocodeUI().visiocodeLockUI.bulle;
+        Assert.True(bulle.validateurAnimator.GetBool("Valid"));
+        bulle.validateurAnimator.GetComponent<VisiocodeValidator>().OnValidEnd();
+        look.LoopInteraction(humanoid);
+        Assert.Equal(0, visiocode.GetState());
+        look.OnUnZoomCut(humanoid);
+        look.OnUnZoomEnd(humanoid);
+        World.AssertNoException();
+        Assert.Equal(1, visiocode.GetState());
+        Assert.Equal(1, look.GetState());
+        Assert.Contains(("Play_visio_on", visiocode.gameObject), AkSoundEngine.postedEvents);
+    }
+
+    [Fact]
+    public void AnAngryVisiocodeOpensAsSoonAsItIsValidAndPlaysItsAnger()
+    {
+        GameController gameController = NewGame();
+        LookInteractive look = Visiocode(true);
+        VisiocodePuzzle visiocode = (VisiocodePuzzle)World.entry.puzzles.values[0];
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        look.StartInteraction(humanoid, null);
+        look.OnZoomCut(humanoid);
+        gameController.uiController.terminalKeyboardsUI.EndAnimation();
+        Type(gameController, 2);
+        Type(gameController, 3);
+        VisiocodeLockUI lockUI = gameController.uiController.GetVisiocodeUI().visiocodeLockUI;
+        lockUI.bulle.validateurAnimator.GetComponent<VisiocodeValidator>().OnValidEnd();
+        Assert.True(lockUI.image.animator.GetBool("SimuAnger"));
+        look.LoopInteraction(humanoid);
+        World.AssertNoException();
+        Assert.Equal(1, visiocode.GetState());
+        Assert.Equal(1, look.GetState());
+        Assert.Contains(("Play_visio_anger", visiocode.gameObject), AkSoundEngine.postedEvents);
+    }
+
+    [Fact]
+    public void AWrongGlyphIsRefusedAndTheLineCanBeTypedAgain()
+    {
+        GameController gameController = NewGame();
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        TerminalBulleUI bulle = TypeLink(gameController, 2, 1);
+        Assert.True(bulle.validateurAnimator.GetBool("Unvalid"));
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_runes_incorrect");
+        Assert.True(gameController.uiController.GetTerminalUI().IsOnAnimation());
+        bulle.validateurAnimator.GetComponent<TerminalValidator>().OnUnvalidEnd();
+        Assert.Equal(1, terminal.GetState());
+        Type(gameController, 2);
+        Type(gameController, 3);
+        Assert.True(bulle.validateurAnimator.GetBool("Valid"));
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void ActivatingOneOfTwoTerminalsLeavesAllTerminalsLockedAndAFoundTerminalIsNotActivatedAgain()
+    {
+        GameController gameController = NewGame();
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        Assert.True(gameController.uiController.GetTerminalUI().GetTerminalDefinition(0).IsFound());
+        Assert.False(Unlocked(gameController, AchievementType.META_ALL_TERMINAL));
+        AkSoundEngine.postedEvents.Clear();
+        Activate(gameController, terminal);
+        Assert.Equal(1, terminal.GetState());
+        Assert.DoesNotContain(("Play_terminal_on", terminal.gameObject), AkSoundEngine.postedEvents);
+        World.AssertNoException();
+    }
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+/// <summary>I1: the in-game test system, a TestLauncher in the main scene driving the game through TestController.</summary>
+public class TestSystemTests
+{
+    /// <summary>A definition "Walk": one step forward, then a short wait.</summary>
+    private static TestDefinition Walk()
+    {
+        TestDefinition definition = ScriptableObject.CreateInstance<TestDefinition>();
+        definition.name = "Walk";
+        definition.timeScaleMax = 1;
+        definition.items = new[]
+        {
+            new TestDefinition.TestDefinitionItem { type = TestDefinition.TestDefinitionItemType.MOVE, offset = new Vector3(0, 0, 1) },
+            new TestDefinition.TestDefinitionItem { type = TestDefinition.TestDefinitionItemType.WAIT, value = 0.1f }
+        };
+        return definition;
+    }
+
+    /// <summary>Boots with a TestLauncher in the main scene, starts a new game by the menus' own button calls and runs frames, the agent reaching each destination.</summary>
+    private static HumanoidMove Run(TestDefinition definition, TestLauncher.RecordMode mode, out Vector3 start)
+    {
+        World.onMainScene = root =>
+        {
+            TestLauncher launcher = World.Add<TestLauncher>(root);
+            launcher.testDefinition = definition;
+            launcher.speedRate = 1;
+            launcher.recordMode = mode;
+        };
+        GameController gameController;
+        try
+        {
+            gameController = World.BootTitle();
+        }
+        finally
+        {
+            World.onMainScene = null;
+        }
+        Assert.IsType<TestController>(gameController.GetInputsController());
+        MainMenu menu = gameController.uiController.mainMenu;
+        menu.rootMenu.OnClic(menu.rootMenu.playButton.buttonId);
+        World.EndSwap();
+        menu.selectSaveMenu.OnClic(menu.selectSaveMenu.save1Button.buttonId);
+        World.EndSwap();
+        menu.playMenu.OnClic(menu.playMenu.continueButton.buttonId);
+        StandInEngine.Frame();
+        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
+        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
+        {
+            StandInEngine.Frame();
+        }
+        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
+        humanoid.runSpeed = 3;
+        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        start = agent.transform.position;
+        for (int i = 0; i < 60; i++)
+        {
+            StandInEngine.Frame();
+            agent.transform.position = agent.destination;
+        }
+        return humanoid;
+    }
+
+    [Fact]
+    public void ALaunchersDefinitionWalksThePlayerAndLogsItsSuccess()
+    {
+        HumanoidMove humanoid = Run(Walk(), TestLauncher.RecordMode.NONE, out Vector3 start);
+        Assert.Equal(1, Vector3.Distance(start, humanoid.transform.parent.position), 3);
+        Assert.Contains("Test Walk Success in", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void CheckModeLogsARecordThatNoLongerMatches()
+    {
+        TestDefinition definition = Walk();
+        definition.testRecord = new[] { Record("A00_Old"), Record("A00_Old") };
+        Run(definition, TestLauncher.RecordMode.CHECK, out _);
+        Assert.Contains("Error on step 1 of test Walk in place " + World.entry.gameObject.scene.name + ": Invalid Place - Value: A00_Old", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    private static TestDefinition.TestRecord Record(string placeName)
+    {
+        TestDefinition.TestRecord.StateRecord[] none = new TestDefinition.TestRecord.StateRecord[0];
+        return new TestDefinition.TestRecord { placeName = placeName, operatedsRecords = none, interactivesRecords = none, portalsRecords = none, puzzlesRecords = none };
+    }
+}
