@@ -125,6 +125,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
+            // As in the engine, the object's own component is found even while the object is inactive.
+            T own = GetComponent<T>();
+            if (own != null)
+            {
+                return own;
+            }
             T[] found = GetComponentsInChildren<T>(includeInactive);
             return found.Length > 0 ? found[0] : default(T);
         }

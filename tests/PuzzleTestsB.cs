@@ -1,0 +1,616 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>F15–F21, F23–F25, F27: puzzles hosted by a LookInteractive in the entry place, driven by mouse, items and animation events.</summary>
+public class PuzzleTestsB
+{
+    private static LookInteractive Host(AbstractPuzzle puzzle, AbstractInteractive result = null)
+    {
+        World.entry.puzzles.values = World.entry.puzzles.values.Append(puzzle).ToArray();
+        LookInteractive look = puzzle.gameObject.AddComponent<LookInteractive>();
+        look.hasPuzzle = true;
+        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = World.entry.puzzles.values.Length - 1 };
+        look.puzzleResult = result;
+        look.runes = new LookRune[0];
+        look.soundEvents = new string[0];
+        look.Init();
+        return look;
+    }
+
+    private static T Puzzle<T>() where T : AbstractPuzzle
+    {
+        GameObject gameObject = new GameObject(typeof(T).Name);
+        gameObject.transform.SetParent(World.entry.transform);
+        T puzzle = gameObject.AddComponent<T>();
+        puzzle.puzzleZoomRoot = gameObject.transform;
+        puzzle.soundEvents = new string[0];
+        return puzzle;
+    }
+
+    private static T Element<T>(AbstractPuzzle puzzle, int id = 0, params string[] sounds) where T : AbstractPuzzleElement
+    {
+        T element = World.Add<T>(puzzle.gameObject);
+        element.puzzleElementId = id;
+        element.soundEvents = sounds;
+        return element;
+    }
+
+    private static ItemDefinition Item(ItemType type)
+    {
+        ItemDefinition item = ScriptableObject.CreateInstance<ItemDefinition>();
+        item.conditions = new AbstractInteractiveState.InteractiveOperation[0];
+        item.itemType = type;
+        return item;
+    }
+
+    private static LookInteractive zoomed;
+
+    private static HumanoidMove Zoom(LookInteractive look)
+    {
+        zoomed = look;
+        HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        look.StartInteraction(humanoid, null);
+        look.OnZoomCut(humanoid);
+        GameController.GetInstance().GetUIController().closeZoomUI.SetOnZoom(true);
+        return humanoid;
+    }
+
+    private static bool Missing()
+    {
+        return AkSoundEngine.postedEvents.Any(e => e.name == "Play_player_missingObject");
+    }
+
+    private static ActionInteractive Action(GameObject parent, string name)
+    {
+        ActionInteractive action = World.Add<ActionInteractive>(parent, name);
+        action.states = new ActionInteractive.ActionInteractiveState[3];
+        action.soundEvents = new string[0];
+        return action;
+    }
+
+    /// <summary>A frame of the player loop with the zoomed look's interaction loop.</summary>
+    private static void Step(int frames = 1)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            StandInEngine.Frame();
+            zoomed.LoopInteraction(GameController.GetInstance().GetPlayerController().GetHumanoid());
+        }
+    }
+
+    /// <summary>A mouse click: pressed and released, with the element's own check on each frame.</summary>
+    private static void Click(AbstractPuzzleElement element)
+    {
+        Input.SetMouseButton(0, true);
+        StandInEngine.Frame();
+        element.CheckClick();
+        Input.SetMouseButton(0, false);
+        StandInEngine.Frame();
+        element.CheckClick();
+    }
+
+    /// <summary>A mouse drag of the element from where it stands to a point on screen.</summary>
+    private static void Drag(System.Action checkClick, Vector3 from, Vector3 to)
+    {
+        Input.mousePosition = from;
+        Input.SetMouseButton(0, true);
+        Step();
+        checkClick();
+        Input.mousePosition = to;
+        Step();
+        Input.SetMouseButton(0, false);
+        Step();
+    }
+
+    [Fact]
+    public void TorchIsPlacedOnlyWithTheTorch()
+    {
+        SoundTests.NewGame();
+        TorchPuzzle torch = Puzzle<TorchPuzzle>();
+        torch.torch = Element<TorchDropPuzzle>(torch);
+        torch.torch.lookTorchInteractive = World.Add<LookInteractive>(torch.gameObject, "TorchLook");
+        LookInteractive look = Host(torch);
+        HumanoidMove humanoid = Zoom(look);
+        torch.torch.OnItem(Item(ItemType.BRIQUET));
+        Assert.Equal(0, torch.GetState());
+        Assert.True(Missing());
+        Assert.False(look.ForceQuit(humanoid));
+        torch.torch.OnItem(Item(ItemType.TORCHE));
+        Assert.Equal(1, torch.GetState());
+        Assert.Equal(1, torch.torch.lookTorchInteractive.GetState());
+        Assert.True(look.ForceQuit(humanoid));
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void MonkeyEatsFruitAndTheShowPlaysButAttacksOtherwise()
+    {
+        SoundTests.NewGame();
+        TheatrePuzzle theatre = Puzzle<TheatrePuzzle>();
+        Animator show = theatre.gameObject.AddComponent<Animator>();
+        theatre.monkey = Element<TheatreMonkeyPuzzle>(theatre, 0, "Play_eat", "Play_attack", "Play_turn", "Play_hide");
+        theatre.monkey.theatre = theatre;
+        theatre.monkey.gameObject.AddComponent<BoxCollider>();
+        theatre.monkey.monkeyAnimator = theatre.monkey.gameObject.AddComponent<Animator>();
+        theatre.monkey.fruit = World.Child(theatre.gameObject, "Fruit");
+        LookInteractive look = Host(theatre);
+        theatre.look = look;
+        Zoom(look);
+        theatre.monkey.OnItem(Item(ItemType.LENS));
+        Assert.True(theatre.monkey.monkeyAnimator.GetBool("Attack"));
+        Assert.True(theatre.OnAction());
+        theatre.monkey.EndAttack();
+        theatre.monkey.OnItem(Item(ItemType.FRUITS_2));
+        Assert.True(theatre.monkey.monkeyAnimator.GetBool("Eat"));
+        Assert.Equal(0, theatre.GetState());
+        theatre.monkey.EndEat();
+        Assert.Equal(1, theatre.GetState());
+        Assert.Equal(1, look.GetState());
+        Assert.True(show.enabled);
+        Assert.True(show.GetBool("Play"));
+        Assert.True(theatre.IsPlaying());
+        Assert.Contains(("Play_turn", theatre.monkey.gameObject), AkSoundEngine.postedEvents);
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void WagonLeavesAfterTheWaitOnlyWhenSwitchedAndNoLauncherRuns()
+    {
+        SoundTests.NewGame();
+        WagonAutoLaunchPuzzle wagon = World.Add<WagonAutoLaunchPuzzle>(World.entry.gameObject);
+        wagon.soundEvents = new string[0];
+        wagon.waitTime = 0.5f;
+        wagon.switchAction = Action(wagon.gameObject, "Switch");
+        wagon.action1 = Action(wagon.gameObject, "Action1");
+        wagon.action2 = Action(wagon.gameObject, "Action2");
+        wagon.actionLauncher1 = World.Add<InvisibleSwitch>(wagon.gameObject);
+        wagon.actionLauncher2 = World.Add<InvisibleSwitch>(wagon.gameObject);
+        wagon.Resume();
+        World.entry.allOperateds.Add(wagon);
+        for (int i = 0; i < 60; i++) StandInEngine.Frame();
+        Assert.Equal(0, wagon.action1.GetState());
+        wagon.switchAction.ForceState(1);
+        wagon.actionLauncher1.ForceState(1);
+        for (int i = 0; i < 60; i++) StandInEngine.Frame();
+        Assert.Equal(0, wagon.action1.GetState());
+        wagon.actionLauncher1.ForceState(0);
+        for (int i = 0; i < 20; i++) StandInEngine.Frame();
+        Assert.Equal(0, wagon.action1.GetState());
+        for (int i = 0; i < 20; i++) StandInEngine.Frame();
+        Assert.Equal(1, wagon.action1.GetState());
+        Assert.Equal(0, wagon.switchAction.GetState());
+        wagon.switchAction.ForceState(1);
+        for (int i = 0; i < 40; i++) StandInEngine.Frame();
+        Assert.Equal(0, wagon.action1.GetState());
+        Assert.Equal(1, wagon.action2.GetState());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void TankTransmutesEachIngotOnlyInItsOwnSlot()
+    {
+        SoundTests.NewGame();
+        TransmutationTankPuzzle tank = Puzzle<TransmutationTankPuzzle>();
+        tank.lingotAnimator = tank.gameObject.AddComponent<Animator>();
+        tank.orState = Action(tank.gameObject, "Or");
+        tank.argentState = Action(tank.gameObject, "Argent");
+        tank.slots = new[] { 0, 1 }.Select(i => Element<TransmutationTankSlotPuzzle>(tank, i, "Play_full", "Play_error")).ToArray();
+        foreach (TransmutationTankSlotPuzzle slot in tank.slots)
+        {
+            slot.lightsAnimator = slot.gameObject.AddComponent<Animator>();
+            slot.balanceButton = World.Add<TransmutationBalanceButtonPuzzle>(slot.gameObject);
+            slot.balanceButton.overMesh = World.Add<MeshRenderer>(slot.gameObject);
+            slot.balanceButton.lightPuzzle = World.Add<TransmutationBalanceLightPuzzle>(slot.gameObject);
+            slot.balanceButton.lightPuzzle.animator = slot.balanceButton.lightPuzzle.gameObject.AddComponent<Animator>();
+        }
+        tank.lingot = Element<TransmutationTankLingotPuzzle>(tank);
+        tank.lingot.orState = tank.orState;
+        tank.lingot.argentState = tank.argentState;
+        LookInteractive look = Host(tank);
+        Zoom(look);
+        tank.slots[0].OnItem(Item(ItemType.LENS));
+        Assert.True(Missing());
+        tank.slots[0].OnItem(Item(ItemType.LINGOT_OR));
+        Assert.Equal(1, tank.orState.GetState());
+        Assert.True(tank.slots[0].lightsAnimator.GetBool("Error"));
+        Click(tank.lingot);
+        Assert.Equal(0, tank.orState.GetState());
+        Assert.True(tank.lingotAnimator.GetBool("Take"));
+        tank.slots[1].OnItem(Item(ItemType.LINGOT_OR));
+        Assert.Equal(2, tank.orState.GetState());
+        Assert.Equal(0, tank.GetState());
+        tank.slots[0].OnItem(Item(ItemType.LINGOT_ARGENT));
+        Assert.Equal(2, tank.argentState.GetState());
+        Assert.Equal(1, tank.GetState());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void ChurchDoorOpensOnTargets2031()
+    {
+        SoundTests.NewGame();
+        ChurchLockPuzzle churchLock = Puzzle<ChurchLockPuzzle>();
+        ActionInteractive door = Action(World.entry.gameObject, "Door");
+        Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
+        foreach (ZoneCamera zone in World.entry.GetComponentsInChildren<ZoneCamera>())
+        {
+            zone.cameraFov = camera.fieldOfView = 60f;
+        }
+        Transform[] targets = Enumerable.Range(0, 4).Select(i => World.Add<Transform>(churchLock.gameObject, "Target" + i)).ToArray();
+        for (int i = 0; i < 4; i++)
+        {
+            targets[i].position = camera.transform.position + camera.transform.forward * 3f + camera.transform.up * (0.3f * i);
+        }
+        churchLock.buttons = Enumerable.Range(0, 4).Select(i => Element<ChurchButtonPuzzle>(churchLock, i, "Play_grab", "Play_snap")).ToArray();
+        foreach (ChurchButtonPuzzle button in churchLock.buttons)
+        {
+            button.targets = targets;
+            button.targetSnap = 2f;
+            button.runeMesh = World.Add<MeshRenderer>(button.gameObject, "Rune");
+            button.rollMesh = World.Add<MeshRenderer>(button.gameObject, "Roll");
+            button.inscription = ScriptableObject.CreateInstance<Inscription>();
+            button.inscription.inscription = new SpeechLine { runes = new[] { button.puzzleElementId }, i18n = World.Entry("rune"), language = LanguageType.DEVOTS };
+        }
+        LookInteractive look = Host(churchLock, door);
+        HumanoidMove humanoid = Zoom(look);
+        int[] solution = { 2, 0, 3, 1 };
+        Drag(churchLock.buttons[0].CheckClick, camera.WorldToScreenPoint(targets[0].position), camera.WorldToScreenPoint(targets[3].position));
+        Assert.Equal(3, churchLock.buttons[0].GetCurrentDragTarget());
+        Assert.False(look.ForceQuit(humanoid));
+        for (int i = 0; i < 4; i++)
+        {
+            Drag(churchLock.buttons[i].CheckClick, camera.WorldToScreenPoint(churchLock.buttons[i].transform.position), camera.WorldToScreenPoint(targets[solution[i]].position));
+        }
+        Assert.True(look.ForceQuit(humanoid));
+        look.OnUnZoomEnd(humanoid);
+        Assert.Equal(1, door.GetState());
+        World.AssertNoException();
+    }
+
+    private static T Rotate<T>(AbstractPuzzle puzzle, int id, int angleStep) where T : AbstractRotateElementPuzzle
+    {
+        T element = Element<T>(puzzle, id);
+        element.nbPositions = 2;
+        element.angleStep = angleStep;
+        element.snapAngle = 5f;
+        element.rotationSpeedRate = 1f;
+        return element;
+    }
+
+    [Fact]
+    public void FoundryPoursTheIngotOnlyWhenPumped()
+    {
+        SoundTests.NewGame();
+        FoundryPuzzle foundry = Puzzle<FoundryPuzzle>();
+        foundry.soundEvents = new[] { "Play_error", "Play_pour", "Play_silver" };
+        foundry.errorAnimator = foundry.gameObject.AddComponent<Animator>();
+        foundry.lookRunes = new LookRune[0];
+        foundry.metal = World.Add<FoundryMetalPuzzle>(foundry.gameObject);
+        foundry.metal.animator = foundry.metal.gameObject.AddComponent<Animator>();
+        foundry.silver = Element<FoundrySilverSlotPuzzle>(foundry, 0);
+        foundry.silver.ampouleOn = World.Child(foundry.silver.gameObject, "On");
+        foundry.silver.ampouleOff = World.Child(foundry.silver.gameObject, "Off");
+        foundry.button = Element<FoundryButtonPuzzle>(foundry, 1);
+        foundry.button.overMesh = World.Add<MeshRenderer>(foundry.button.gameObject);
+        InvisibleSwitch fluid = World.Add<InvisibleSwitch>(foundry.gameObject);
+        foundry.valve = Rotate<FoundryValvePuzzle>(foundry, 2, 90);
+        foundry.valve.fluidSwitch = fluid;
+        foundry.pump = Rotate<FoundryPumpPuzzle>(foundry, 3, 30);
+        foundry.pump.fluidSwitch = fluid;
+        foundry.pump.needle = World.Add<Transform>(foundry.pump.gameObject);
+        foundry.pump.ampouleOn = World.Child(foundry.pump.gameObject, "On");
+        foundry.pump.ampouleOff = World.Child(foundry.pump.gameObject, "Off");
+        foundry.pump.downBeginTime = 10f;
+        foundry.pump.smoothRate = 60f;
+        LookInteractive look = Host(foundry);
+        foundry.look = look;
+        HumanoidMove humanoid = Zoom(look);
+        foundry.silver.OnItem(Item(ItemType.LENS));
+        Assert.True(Missing());
+        foundry.silver.OnItem(Item(ItemType.COUVERTS));
+        Assert.Equal(2, foundry.GetState());
+        Assert.Equal(2, look.GetState());
+        Click(foundry.button);
+        Assert.Equal(2, foundry.GetState());
+        Assert.True(foundry.errorAnimator.GetBool("Error"));
+        Drag(foundry.valve.CheckClick, new Vector3(500, 300), new Vector3(410, 300));
+        Step(3);
+        Assert.Equal(1, fluid.GetState());
+        for (int i = 0; i < 7; i++)
+        {
+            Drag(foundry.pump.CheckClick, new Vector3(500, 300), new Vector3(470, 300));
+            Step(60);
+        }
+        Assert.True(foundry.pump.IsPumped());
+        Click(foundry.button);
+        Assert.Equal(3, foundry.GetState());
+        Assert.True(foundry.metal.animator.GetBool("LaunchMetal"));
+        foundry.metal.StopAnimation();
+        Assert.True(look.ForceQuit(humanoid));
+        World.AssertNoException();
+    }
+
+    private static TransmutationBalanceLightPuzzle Light(GameObject parent)
+    {
+        TransmutationBalanceLightPuzzle light = World.Add<TransmutationBalanceLightPuzzle>(parent);
+        light.animator = light.gameObject.AddComponent<Animator>();
+        return light;
+    }
+
+    [Fact]
+    public void BalanceDosesPowdersIntoTheMeltingPotThatMakesTheAlloy()
+    {
+        SoundTests.NewGame();
+        TransmutationMeltingPuzzle melting = Puzzle<TransmutationMeltingPuzzle>();
+        melting.lightAnimator = melting.gameObject.AddComponent<Animator>();
+        melting.alliageAnimator = World.Add<Animator>(melting.gameObject, "Alliage");
+        melting.startButton = Element<TransmutationMeltingButtonPuzzle>(melting, 0);
+        melting.startButton.overMesh = World.Add<MeshRenderer>(melting.startButton.gameObject);
+        melting.startButton.lookRune = World.Add<LookRune>(melting.startButton.gameObject);
+        melting.startButton.lookRune.inscription = ScriptableObject.CreateInstance<Inscription>();
+        melting.startButton.lookRune.inscription.inscription = new SpeechLine { runes = new[] { 1 }, i18n = World.Entry("rune"), language = LanguageType.DEVOTS };
+        melting.clearButton = Element<TransmutationMeltingClearButtonPuzzle>(melting, 1);
+        melting.clearButton.overMesh = World.Add<MeshRenderer>(melting.clearButton.gameObject);
+        melting.alliageFlag = World.Add<InvisibleSwitch>(melting.gameObject);
+        melting.goodAlliageFlag = World.Add<InvisibleSwitch>(melting.gameObject);
+        melting.alliageDoorFlag = World.Add<ExternalState>(melting.gameObject);
+        melting.alliageDoorFlag.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1 };
+        TransmutationBalancePuzzle balance = Puzzle<TransmutationBalancePuzzle>();
+        balance.melting = melting;
+        melting.balancePuzzle = balance;
+        balance.pan = World.Add<Transform>(balance.gameObject, "Pan");
+        balance.arm = World.Add<Transform>(balance.gameObject, "Arm");
+        balance.pointer = World.Add<Transform>(balance.gameObject, "Pointer");
+        balance.lights = Enumerable.Range(0, 3).Select(i => new TransmutationBalancePuzzle.TransmutationBalanceLight { lightOn = World.Child(balance.gameObject, "On"), lightOff = World.Child(balance.gameObject, "Off") }).ToArray();
+        balance.weights = new[] { 100, 200, 500 }.Select(w => Element<TransmutationBalanceWeightPuzzle>(balance, w)).ToArray();
+        foreach (TransmutationBalanceWeightPuzzle weight in balance.weights)
+        {
+            weight.panPosition = balance.pan;
+        }
+        balance.startButton = Element<TransmutationBalanceStartPuzzle>(balance, -1);
+        balance.startButton.overMesh = World.Add<MeshRenderer>(balance.startButton.gameObject);
+        balance.startButton.lightPuzzle = Light(balance.gameObject);
+        balance.buttons = new[] { 0, 1, 2, 3 }.Select(i => Element<TransmutationBalanceButtonPuzzle>(balance, i)).ToArray();
+        foreach (TransmutationBalanceButtonPuzzle button in balance.buttons)
+        {
+            button.overMesh = World.Add<MeshRenderer>(button.gameObject);
+            button.lightPuzzle = Light(button.gameObject);
+            button.weightSolution = new[] { 100, 300, 800, 100 }[button.puzzleElementId];
+            button.weightIndicator = World.Add<InvisibleSwitch>(button.gameObject);
+            button.powder = World.Add<TransmutationBalancePowderPuzzle>(button.gameObject);
+            button.powder.animator = button.powder.gameObject.AddComponent<Animator>();
+            button.powder.arm = World.Add<TransmutationBalanceArmPuzzle>(button.gameObject);
+            button.powder.arm.animator = button.powder.arm.gameObject.AddComponent<Animator>();
+            button.powder.arm.lightPuzzle = button.lightPuzzle;
+            button.powder.arm.puzzle = balance;
+        }
+        balance.buttons[3].state = Action(balance.gameObject, "Tank");
+        melting.weightsIndicators = balance.buttons.Take(3).Select(b => b.weightIndicator).ToArray();
+        LookInteractive lookMelting = Host(melting);
+        balance.lookMelting = lookMelting;
+        LookInteractive look = Host(balance);
+        HumanoidMove humanoid = Zoom(look);
+        Click(balance.startButton);
+        Assert.True(balance.startButton.lightPuzzle.animator.GetBool("Error"));
+        balance.startButton.lightPuzzle.StopAnimation();
+        Click(balance.buttons[3]);
+        Click(balance.weights[0]);
+        Click(balance.startButton);
+        Assert.Equal(0, melting.GetState());
+        Assert.True(balance.buttons[3].lightPuzzle.animator.GetBool("Error"));
+        balance.buttons[3].lightPuzzle.StopAnimation();
+        balance.startButton.lightPuzzle.StopAnimation();
+        for (int dose = 1; dose <= 3; dose++)
+        {
+            Click(balance.buttons[dose - 1]);
+            Assert.Equal(0, balance.buttons[3].GetState());
+            if (dose > 1)
+            {
+                Click(balance.weights[dose - 1]);
+            }
+            Click(balance.startButton);
+            Assert.Equal(dose, melting.GetState());
+            Assert.Equal(dose, lookMelting.GetState());
+            Step(30);
+            balance.buttons[dose - 1].powder.StopAction();
+            balance.buttons[dose - 1].powder.arm.StopAnimation();
+        }
+        Assert.Equal(1, balance.buttons[2].weightIndicator.GetState());
+        Assert.True(balance.lights[2].lightOn.activeSelf);
+        Assert.True(look.ForceQuit(humanoid));
+        look.StopInteraction(humanoid);
+        lookMelting.StartInteraction(humanoid, null);
+        lookMelting.OnZoomCut(humanoid);
+        zoomed = lookMelting;
+        Click(melting.startButton);
+        Assert.Equal(1, melting.alliageFlag.GetState());
+        Assert.Equal(1, melting.goodAlliageFlag.GetState());
+        Assert.Equal(0, melting.GetState());
+        melting.StopAnimation();
+        Click(melting.startButton);
+        Assert.True(melting.lightAnimator.GetBool("Error"));
+        melting.StopAnimation();
+        Click(melting.clearButton);
+        Assert.True(melting.lightAnimator.GetBool("Empty"));
+        World.AssertNoException();
+    }
+
+    /// <summary>Frames of the tap game where every animation ends at once (the buttons' and hand's animation events), until the condition holds.</summary>
+    private static void Play(TapTapPuzzle tap, System.Func<bool> until)
+    {
+        for (int i = 0; i < 600 && !until(); i++)
+        {
+            Step();
+            foreach (TapTapButtonPuzzle button in tap.buttons)
+            {
+                button.StopAnimation();
+            }
+            tap.hand.StopAnimation();
+        }
+    }
+
+    [Fact]
+    public void TapTapIsWonByHittingTheIdiotAndLosesPointsOnTheBards()
+    {
+        SoundTests.NewGame();
+        TapTapPuzzle tap = Puzzle<TapTapPuzzle>();
+        tap.rouesAnimator = tap.gameObject.AddComponent<Animator>();
+        tap.hand = World.Add<Animator>(tap.gameObject, "Hand").gameObject.AddComponent<TapTapHandPuzzle>();
+        tap.cursor = World.Add<TapTapCursorPuzzle>(tap.gameObject, "Cursor");
+        tap.cursor.minOffset = tap.cursor.maxOffset = 1f;
+        tap.cursor.speed = 100f;
+        tap.scoreWin = 2;
+        tap.scoreLoose = -5;
+        tap.bardeLoosePoints = 1;
+        tap.otherPuzzle = World.Add<FlappiPuzzle>(tap.gameObject);
+        tap.combinaisons = new[] { new TapTapPuzzle.TapTapCombinaison { button1 = TapTapPuzzle.TapTapButtonType.IDIOT, button2 = TapTapPuzzle.TapTapButtonType.BARDE1 } };
+        tap.buttons = Enumerable.Range(0, 5).Select(i => Element<TapTapButtonPuzzle>(tap, i)).ToArray();
+        foreach (TapTapButtonPuzzle button in tap.buttons)
+        {
+            button.gameObject.AddComponent<Animator>();
+            button.root = World.Child(button.gameObject, "Root");
+            button.buttonTypes = Enumerable.Range(0, 4).Select(i => World.Child(button.root, "Type" + i)).ToArray();
+            button.hand = tap.hand;
+            button.elementId = button.puzzleElementId;
+        }
+        LookInteractive look = Host(tap);
+        HumanoidMove humanoid = Zoom(look);
+        Play(tap, () => tap.buttons[1].IsDisplayed());
+        Click(tap.buttons[1]);
+        Play(tap, () => tap.buttons[0].IsDisplayed());
+        for (int hit = 1; hit <= 4; hit++)
+        {
+            Assert.False(look.ForceQuit(humanoid));
+            Click(tap.buttons[0]);
+            Play(tap, () => tap.buttons[0].IsDisplayed() || look.ForceQuit(humanoid));
+        }
+        Assert.True(look.ForceQuit(humanoid));
+        Assert.Equal(1, tap.GetState());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void FlappiIsWonWhenTheTimerEndsUntouchedAndLostWhenHit()
+    {
+        SoundTests.NewGame();
+        FlappiPuzzle flappi = Puzzle<FlappiPuzzle>();
+        flappi.soundEvents = new[] { "Play_hit" };
+        flappi.rouesAnimator = flappi.gameObject.AddComponent<Animator>();
+        flappi.puzzleTimeMax = 1f;
+        flappi.pillarSpeed = 1f;
+        flappi.nbPillarMax = 10;
+        flappi.cursor = World.Child(flappi.gameObject, "Cursor");
+        flappi.otherPuzzle = World.Add<TapTapPuzzle>(flappi.gameObject);
+        flappi.pillarTemplate = World.Add<FlappiPillarPuzzle>(flappi.gameObject, "Pillar");
+        flappi.pillarTemplate.pillarTypes = Enumerable.Range(0, 4).Select(i => World.Child(flappi.pillarTemplate.gameObject, "Type" + i)).ToArray();
+        flappi.button = Element<FlappiButtonPuzzle>(flappi, 0);
+        flappi.button.bird = World.Add<FlappiBirdPuzzle>(flappi.gameObject, "Bird");
+        flappi.button.bird.birdAnimator = flappi.button.bird.gameObject.AddComponent<Animator>();
+        flappi.button.bird.upLocalPosition = new Vector3(0f, 1f, 0f);
+        flappi.button.bird.upSpeed = 5f;
+        flappi.button.bird.downSpeed = 1f;
+        LookInteractive look = Host(flappi);
+        HumanoidMove humanoid = Zoom(look);
+        Input.SetMouseButton(0, true);
+        Step();
+        flappi.button.OnEnter();
+        Input.SetMouseButton(0, false);
+        Assert.True(flappi.button.bird.transform.localPosition.y > 0f);
+        Step(30);
+        flappi.button.bird.OnTriggerEnter(flappi.pillarTemplate.gameObject.AddComponent<BoxCollider>());
+        Step(60);
+        Assert.False(look.ForceQuit(humanoid));
+        flappi.button.bird.EndAnimation();
+        Assert.True(look.ForceQuit(humanoid));
+        Assert.Equal(0, flappi.GetState());
+        Assert.Contains(("Play_hit", flappi.gameObject), AkSoundEngine.postedEvents);
+        look.StopInteraction(humanoid);
+        Zoom(look);
+        Step(30);
+        Assert.False(look.ForceQuit(humanoid));
+        Step(40);
+        Assert.True(look.ForceQuit(humanoid));
+        Assert.Equal(1, flappi.GetState());
+        World.AssertNoException();
+    }
+
+    private static SurvivorPadPuzzleUI SurvivorPadTemplate()
+    {
+        SurvivorPadPuzzleUI ui = new GameObject("SurvivorPad").AddComponent<SurvivorPadPuzzleUI>();
+        ui.survivorCircleUI = World.Add<SurvivorCirclesUI>(ui.gameObject, "Circles");
+        ui.survivorCircleUI.cicleLinks = new SurvivorCircleLinkUI[0];
+        SurvivorCircleUI circle = World.Add<SurvivorCircleUI>(ui.survivorCircleUI.gameObject, "Circle");
+        circle.circleOver = World.Add<Animator>(circle.gameObject, "Over");
+        circle.initialSnap = 1;
+        circle.snapAngle = 10f;
+        SurvivorCircleRuneUI rune = World.Add<SurvivorCircleRuneUI>(circle.gameObject, "Rune");
+        rune.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+        rune.mainAnimator = rune.gameObject.AddComponent<Animator>();
+        rune.over = World.Add<Animator>(rune.gameObject, "RuneOver");
+        rune.runeImg = World.Add<UnityEngine.UI.Image>(rune.gameObject, "Img");
+        rune.dragImg = World.Add<UnityEngine.UI.Image>(rune.gameObject, "Drag");
+        rune.languageType = LanguageType.DEVOTS;
+        rune.runeId = 1;
+        circle.runes = new[] { rune };
+        ui.survivorCircleUI.circles = new[] { circle };
+        ui.hideClic = World.Child(ui.gameObject, "HideClic");
+        ui.fade = World.Add<Animator>(ui.gameObject, "Fade");
+        ui.tuto = World.Add<SurvivorCircleTutoUI>(ui.gameObject, "Tuto");
+        ui.back = World.Child(ui.gameObject, "Back");
+        return ui;
+    }
+
+    /// <summary>Drags the circle's rune around the circle's centre on screen by `angle` degrees.</summary>
+    private static void Turn(SurvivorPadPuzzle pad, Camera camera, float angle)
+    {
+        SurvivorCircleUI circle = pad.GetComponentInChildren<SurvivorCircleUI>();
+        Vector3 centre = camera.WorldToScreenPoint(circle.transform.position);
+        Vector3 from = camera.WorldToScreenPoint(circle.runes[0].transform.position);
+        Vector3 v = from - centre;
+        float cos = (float)System.Math.Cos(angle * Mathf.Deg2Rad), sin = (float)System.Math.Sin(angle * Mathf.Deg2Rad);
+        Drag(circle.runes[0].CheckClick, from, centre + new Vector3(v.x * cos - v.y * sin, v.x * sin + v.y * cos, 0f));
+    }
+
+    [Fact]
+    public void SurvivorPadIsSolvedWhenTheCircleSnapsBackToItsPlace()
+    {
+        SoundTests.NewGame();
+        Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
+        foreach (ZoneCamera zone in World.entry.GetComponentsInChildren<ZoneCamera>())
+        {
+            zone.cameraFov = camera.fieldOfView = 60f;
+        }
+        GameController.GetInstance().GetJournal().survivorPuzzlePadUIs = new[] { StandInEngine.CreateAsset(SurvivorPadTemplate) };
+        SurvivorPadPuzzle pad = Puzzle<SurvivorPadPuzzle>();
+        pad.transform.position = camera.transform.position + camera.transform.forward * 3f;
+        pad.transform.rotation = camera.transform.rotation;
+        pad.sloganRunes = World.Add<LookRune>(pad.gameObject, "Slogan");
+        pad.sloganRunes.inscription = ScriptableObject.CreateInstance<Inscription>();
+        pad.sloganRunes.inscription.inscription = new SpeechLine { runes = new[] { 2 }, i18n = World.Entry("slogan"), language = LanguageType.DEVOTS };
+        pad.otherSurvivorPad1 = World.Add<ExternalState>(pad.gameObject);
+        pad.otherSurvivorPad1.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1, interactiveId = 1 };
+        pad.otherSurvivorPad2 = World.Add<ExternalState>(pad.gameObject);
+        pad.otherSurvivorPad2.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1, interactiveId = 2 };
+        LookInteractive look = Host(pad);
+        pad.lookInteractive = look;
+        pad.Resume();
+        HumanoidMove humanoid = Zoom(look);
+        SurvivorCircleTutoUI tuto = pad.GetComponentInChildren<SurvivorCircleTutoUI>(true);
+        Assert.True(tuto.IsOnAnimation());
+        tuto.Hide();
+        Step(2);
+        Assert.Equal(1, look.GetState());
+        Turn(pad, camera, -120f);
+        Step(2);
+        Assert.Equal(1, pad.GetState());
+        Assert.False(look.ForceQuit(humanoid));
+        Turn(pad, camera, 60f);
+        Step(2);
+        Assert.Equal(2, pad.GetState());
+        Assert.Equal(2, look.GetState());
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_runes_glow");
+        Assert.True(look.ForceQuit(humanoid));
+        World.AssertNoException();
+    }
+}
