@@ -208,4 +208,70 @@ public class CinematicJobTests
         Assert.Equal(World.entry.portals.values[0].GetExit(true), player.transform.position);
         World.AssertNoException();
     }
+    /// <summary>The Exil door's flags, the walk-back launcher (interactive 0), the drones' cinematic and the player lying on the floor; its target, Exil 5, is the entry place.</summary>
+    private static ExilDoorCinematic ExilDoor()
+    {
+        ExilDoorCinematic door = NewGame<ExilDoorCinematic>(c =>
+        {
+            GameObject place = c.gameObject;
+            c.lightningSwitch = Switch(place, "Lightning");
+            c.startCinematicSwitch = Switch(place, "StartCinematic");
+            c.onSimuSwitch = Switch(place, "OnSimu");
+            c.displayPlayerOnFloor = Switch(place, "PlayerOnFloor");
+            c.walkBackLauncher = World.Add<ActionInteractive>(place, "WalkBack");
+            c.walkBackLauncher.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera() };
+            c.walkBackLauncher.states = new[] { new ActionInteractive.ActionInteractiveState(), new ActionInteractive.ActionInteractiveState() };
+            c.walkBackLauncher.soundEvents = new string[0];
+            World.entry.allInteractives = new UniqueSortList<AbstractStatefullInteractive> { values = new AbstractStatefullInteractive[] { c.walkBackLauncher } };
+            c.cinematic = World.Add<Operated>(place, "Drones");
+            c.robotLeft = World.Child(place, "RobotLeft").transform;
+            c.robotLeft.position = new Vector3(6, 0, 4);
+            c.playerAuSol = World.Add<Animator>(place, "PlayerAuSol");
+        });
+        door.startCinematicSwitch.ForceState(1, false);
+        TargetIsEntry(5);
+        return door;
+    }
+
+    [Fact]
+    public void ExilDronesElectrocuteThePlayerIntoTheSimulationWhereHeWakesUp()
+    {
+        ExilDoorCinematic door = ExilDoor();
+        PlayerController player = GameController.GetInstance().GetPlayerController();
+        Animator blink = GameController.GetInstance().uiController.cutoffUI.blinkUI.blinkAnimator;
+        Events(0, 1, 2, 3, 4);
+        Assert.Contains(AkSoundEngine.postedTriggers, t => t.name == "Drone");
+        Assert.True(Posted("Play_drones_sequence"));
+        Assert.Equal(1, door.walkBackLauncher.GetState());
+        Assert.Equal(1, door.lightningSwitch.GetState());
+        Events(5);
+        Assert.True(blink.GetBool("Electrocute"));
+        Blink();
+        Assert.Equal(1, door.onSimuSwitch.GetState());
+        Assert.Equal(0, door.lightningSwitch.GetState());
+        Assert.Equal(1, door.displayPlayerOnFloor.GetState());
+        Assert.False(player.IsDisplayed());
+        Events(6, 7);
+        Assert.True(door.playerAuSol.GetBool("Reveil"));
+        Assert.True(blink.GetBool("WakeUpGlich"));
+        Blink();
+        Assert.Equal(0, door.startCinematicSwitch.GetState());
+        Assert.Equal(0, door.displayPlayerOnFloor.GetState());
+        Assert.True(player.IsDisplayed());
+        Assert.True(player.GetHumanoid().IsOnAction());
+        Assert.Equal(1, door.onSimuSwitch.GetState());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void AnUnknownExilDoorEventChangesNothing()
+    {
+        ExilDoorCinematic door = ExilDoor();
+        AkSoundEngine.postedEvents.Clear();
+        Events(8);
+        Assert.Empty(AkSoundEngine.postedEvents);
+        Assert.False(GameController.GetInstance().uiController.cutoffUI.IsOnTransition());
+        Assert.Equal(0, door.lightningSwitch.GetState());
+        World.AssertNoException();
+    }
 }

@@ -16,23 +16,37 @@ public class GameplayTests
         return floor;
     }
 
-    /// <summary>A two-state lever added to the entry place's interactives (the first is the key the HUD pulse reads), with its collider on the clickable layer.</summary>
-    private static ActionInteractive Lever(Vector3 position)
+    /// <summary>An inactive object of the place with its collider on the clickable layer.</summary>
+    private static GameObject Clickable(string name, Vector3 position, Place place)
     {
-        GameObject gameObject = new GameObject("Lever");
+        GameObject gameObject = new GameObject(name);
         gameObject.SetActive(false);
-        gameObject.transform.SetParent(World.entry.transform);
+        gameObject.transform.SetParent(place.transform);
         gameObject.transform.position = position;
         gameObject.layer = LayerMask.NameToLayer("OnlyCliquable");
         gameObject.AddComponent<BoxCollider>();
+        return gameObject;
+    }
+
+    /// <summary>A two-state lever added to the entry place's interactives (the first is the key the HUD pulse reads), with its collider on the clickable layer.</summary>
+    private static ActionInteractive Lever(Vector3 position)
+    {
+        ActionInteractive lever = Lever(position, World.entry);
+        lever.Init();
+        return lever;
+    }
+
+    /// <summary>The lever as a place's scene holds it, inited by the place.</summary>
+    private static ActionInteractive Lever(Vector3 position, Place place)
+    {
+        GameObject gameObject = Clickable("Lever", position, place);
         ActionInteractive lever = gameObject.AddComponent<ActionInteractive>();
         lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
         lever.states = new[] { State(), State() };
         lever.soundEvents = new string[0];
         lever.states[1].events = new[] { new AbstractInteractiveState.OperatedEvent { triggered = gameObject.AddComponent<Animator>(), triggerName = "Open", operations = new AbstractInteractiveState.OperatedOperation[0] } };
         gameObject.SetActive(true);
-        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(lever).ToArray();
-        lever.Init();
+        place.allInteractives.values = place.allInteractives.values.Append(lever).ToArray();
         return lever;
     }
 
@@ -48,6 +62,7 @@ public class GameplayTests
         humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
         humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
         humanoid.runSpeed = 3;
+        humanoid.walkOnPortal = true;
         humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
         return humanoid;
     }
@@ -210,5 +225,260 @@ public class GameplayTests
         World.AssertNoException();
         Assert.Equal(1, zone.GetState());
         Assert.True(door.CanBeUsed(humanoid));
+    }
+
+    /// <summary>The second place (abbaye 1) as its scene builds it: a camera zone, portal 0 linked to the entry's portal 0 and a lever; the entry's portal 0 leads to it.</summary>
+    private static void Hall()
+    {
+        StandInEngine.AddSceneBuilder("A02_Terminal", () =>
+        {
+            GameObject gameObject = new GameObject("Hall");
+            gameObject.SetActive(false);
+            Place hall = gameObject.AddComponent<Place>();
+            Portal portal = World.Add<Portal>(gameObject);
+            portal.transform.position = new Vector3(20, 0, 4);
+            portal.cameraZone = World.Add<ZoneCamera>(gameObject);
+            portal.linkedPortalLoader = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 };
+            portal.interactiveToForce = hall.interactiveToForce = new Portal.PortalActionInteractiveState[0];
+            World.Place(hall);
+            Lever(new Vector3(20, 0, 8), hall);
+            gameObject.SetActive(true);
+        });
+        World.entry.portals.values[0].linkedPortalLoader = new PortalLoader { level = LevelType.ABBAYE, placeId = 1, portalId = 0 };
+    }
+
+    /// <summary>Through the portal: Launch as the player's move calls it, then the blink's animation events.</summary>
+    private static void Travel(Portal portal, HumanoidMove humanoid)
+    {
+        CutoffUI cutoff = GameController.GetInstance().GetUIController().cutoffUI;
+        portal.Launch(humanoid);
+        StandInEngine.Frame();
+        cutoff.blinkUI.OnScreenBlack();
+        for (int i = 0; i < 10 && cutoff.blackBackground.activeSelf; i++)
+        {
+            StandInEngine.Frame();
+        }
+        cutoff.blinkUI.OnAnimationEnd();
+        StandInEngine.Frame();
+    }
+
+    [Fact]
+    public void ThroughThePortalThePlayerReachesTheLinkedPlaceWhichBecomesCurrentAndIsSaved()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Hall();
+        HumanoidMove humanoid = Player(gameController);
+        Assert.Empty(SavedPlaces());
+        Travel(World.entry.portals.values[0], humanoid);
+        World.AssertNoException();
+        Place hall = World.placeController.GetPlace(LevelType.ABBAYE, 1);
+        Assert.Equal("Hall", World.placeController.GetCurrentPlace().name);
+        Assert.Same(hall, World.placeController.GetCurrentPlace());
+        Assert.True(hall.gameObject.activeSelf);
+        Assert.False(World.entry.gameObject.activeSelf);
+        Assert.Equal(new PlaceId(LevelType.ABBAYE, 1), World.placeController.GetGameSave().GetCurrentPlaceId());
+        Assert.NotEmpty(SavedPlaces());
+        Assert.False(gameController.GetUIController().cutoffUI.IsOnTransition());
+    }
+
+    [Fact]
+    public void APortalBehindAClosedDoorOpensToThePlayerWalkingOnItOnlyOnceItsLeverIsPulled()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        BoxCollider floor = Floor(camera, 8);
+        Hall();
+        ActionInteractive lever = Lever(new Vector3(50, 0, 50));
+        Portal portal = World.entry.portals.values[0];
+        portal.door = World.Add<Door>(World.entry.gameObject);
+        portal.door.openConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = lever, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
+        portal.door.Init();
+        World.entry.allOperateds.values = new AbstractOperated[] { portal.door };
+        HumanoidMove humanoid = Player(gameController);
+        ClickAt(camera, floor.transform.position);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.IsType<WalkSpot>(humanoid.GetCurrentSpot());
+        Assert.False(gameController.GetUIController().cutoffUI.IsOnTransition());
+        lever.ForceState(1);
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.IsType<PortalSpot>(humanoid.GetCurrentSpot());
+        Assert.True(gameController.GetUIController().cutoffUI.IsOnTransition());
+    }
+
+    /// <summary>Loads abbaye 1 as the cutoff does and runs frames until its scene registered it.</summary>
+    private static Place LoadHall()
+    {
+        World.placeController.LoadPlace(LevelType.ABBAYE, 1, true, true);
+        for (int i = 0; i < 10 && World.placeController.GetPlace(LevelType.ABBAYE, 1) == null; i++)
+        {
+            StandInEngine.Frame();
+        }
+        return World.placeController.GetPlace(LevelType.ABBAYE, 1);
+    }
+
+    [Fact]
+    public void APlaceUnloadedAndStreamedBackRestoresTheSavedStateOfItsInteractives()
+    {
+        SoundTests.NewGame();
+        Hall();
+        Place hall = LoadHall();
+        Assert.NotNull(hall);
+        Assert.False(hall.gameObject.activeSelf);
+        hall.TryInit(true);
+        ActionInteractive lever = hall.GetComponentInChildren<ActionInteractive>(true);
+        lever.ForceState(1);
+        World.placeController.GetGameSave().SavePlace(hall);
+        World.placeController.CleanPlaces(null);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.Null(World.placeController.GetPlace(LevelType.ABBAYE, 1));
+        Assert.True(hall == null);
+        Assert.Same(World.entry, World.placeController.GetPlace(LevelType.ABBAYE, 0));
+        Place reloaded = LoadHall();
+        reloaded.TryInit(true);
+        World.AssertNoException();
+        Assert.Equal(1, reloaded.GetComponentInChildren<ActionInteractive>(true).GetState());
+    }
+
+    /// <summary>A look interactive with a cutoff camera onto a second camera zone of the entry place.</summary>
+    private static LookInteractive Look(Vector3 position, out ZoneCamera zoomZone)
+    {
+        zoomZone = World.Add<ZoneCamera>(World.entry.gameObject);
+        zoomZone.animationTrigger = "";
+        zoomZone.Init();
+        World.entry.zones.values = World.entry.zones.values.Append(zoomZone).ToArray();
+        GameObject gameObject = Clickable("Look", position, World.entry);
+        LookInteractive look = gameObject.AddComponent<LookInteractive>();
+        InteractiveCamera interactiveCamera = new InteractiveCamera { cameraType = InteractiveCamera.InteractiveCameraType.CUTOFF, targetZoneLoader = new ZoneCameraLoader { level = LevelType.ABBAYE, placeId = 0, zoneCameraId = 1 } };
+        look.interactionSpot = new InteractionSpot { interactiveCamera = interactiveCamera, distanceTargetMax = 1, distanceToActionMax = 1 };
+        look.runes = new LookRune[0];
+        look.soundEvents = new string[0];
+        gameObject.SetActive(true);
+        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(look).ToArray();
+        look.Init();
+        return look;
+    }
+
+    [Fact]
+    public void ALookWithACutoffCameraZoomsOntoItsZoneAndTheCloseButtonBringsThePlayerBack()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        LookInteractive look = Look(camera.transform.position + camera.transform.forward * 6, out ZoneCamera zoomZone);
+        HumanoidMove humanoid = Player(gameController);
+        UIController ui = gameController.GetUIController();
+        AbstractZoneCamera gameZone = gameController.GetCameraController().GetTargetZone();
+        ClickAt(camera, look.transform.position);
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        agent.transform.position = agent.destination;
+        for (int i = 0; i < 300 && !ui.cutoffUI.zoomUI.IsActive(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+        Assert.True(ui.cutoffUI.IsOnTransition());
+        ui.cutoffUI.zoomUI.OnScreenBlack();
+        StandInEngine.Frame();
+        ui.cutoffUI.zoomUI.OnAnimationEnd();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(ui.closeZoomUI.IsOnZoom());
+        Assert.Same(zoomZone, gameController.GetCameraController().GetTargetZone());
+        Assert.Equal(1, look.GetState());
+        Assert.False(humanoid.GetCurrentSpot().IsFinish());
+        World.Click(ui.closeZoomUI);
+        StandInEngine.Frame();
+        Assert.True(ui.cutoffUI.unzoomUI.IsActive());
+        ui.cutoffUI.unzoomUI.OnScreenBlack();
+        StandInEngine.Frame();
+        ui.cutoffUI.unzoomUI.OnAnimationEnd();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.False(ui.closeZoomUI.IsOnZoom());
+        Assert.True(humanoid.GetCurrentSpot().IsFinish());
+        Assert.Same(gameZone, gameController.GetCameraController().GetTargetZone());
+        Assert.False(ui.cutoffUI.IsOnTransition());
+    }
+
+    /// <summary>Frames with the inventory's animation events until it is open.</summary>
+    private static Inventory OpenedInventory(GameController gameController)
+    {
+        Inventory inventory = gameController.GetInventory();
+        for (int i = 0; i < 10 && !inventory.IsOpened(); i++)
+        {
+            StandInEngine.Frame();
+            inventory.EndAnimation();
+        }
+        return inventory;
+    }
+
+    [Fact]
+    public void PullingTheLeverTheKeyDependsOnPutsTheKeyInTheHudAndOpensTheInventoryOnIt()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        ActionInteractive lever = Lever(camera.transform.position + camera.transform.forward * 6);
+        InventoryUI inventoryUI = gameController.GetUIController().inventoryUI;
+        inventoryUI.GetItem(ItemType.CELLAR_KEY).conditions = new[] { new AbstractInteractiveState.InteractiveOperation { interactive = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 0, interactiveId = 0 }, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
+        inventoryUI.RefreshItems(false, false, World.entry);
+        InventoryItemUI hudKey = inventoryUI.itemManager.itemTemplate;
+        Assert.False(hudKey.gameObject.activeSelf);
+        HumanoidMove humanoid = Player(gameController);
+        ClickAt(camera, lever.transform.position);
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        agent.transform.position = agent.destination;
+        for (int i = 0; i < 300 && lever.GetState() == 0; i++)
+        {
+            StandInEngine.Frame();
+        }
+        humanoid.GetAnimator().RefreshItems();
+        hudKey.StopAction();
+        Inventory inventory = OpenedInventory(gameController);
+        World.AssertNoException();
+        Assert.True(hudKey.gameObject.activeSelf);
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_inventory_newObject");
+        Assert.True(inventory.IsOpened());
+        Assert.Equal(ItemType.CELLAR_KEY, inventory.GetSelectedItem().itemType);
+    }
+
+    [Fact]
+    public void AClickOnALockedDoorOpensTheInventoryAndCombiningTheKeyOpensTheDoorAndSaves()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        Lever(new Vector3(50, 0, 50));
+        GameObject gameObject = Clickable("Door", camera.transform.position + camera.transform.forward * 6, World.entry);
+        UseItemInteractive door = gameObject.AddComponent<UseItemInteractive>();
+        door.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        door.needItem = ItemType.CELLAR_KEY;
+        door.hasSavePortal = true;
+        door.useConditions = new AbstractInteractiveState.OperatedOperation[0];
+        door.soundEvents = new string[0];
+        gameObject.SetActive(true);
+        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(door).ToArray();
+        door.Init();
+        HumanoidMove humanoid = Player(gameController);
+        ClickAt(camera, door.transform.position);
+        Inventory inventory = OpenedInventory(gameController);
+        World.AssertNoException();
+        Assert.True(inventory.IsOpened());
+        Assert.True(inventory.HasItemReceiver());
+        inventory.combineButton.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(10000, 10000);
+        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        World.Click(inventory.combineButton);
+        Assert.IsType<InteractionSpot>(humanoid.GetCurrentSpot());
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        agent.transform.position = agent.destination;
+        for (int i = 0; i < 300 && door.GetState() == 0; i++)
+        {
+            StandInEngine.Frame();
+            inventory.EndAnimation();
+        }
+        World.AssertNoException();
+        Assert.Equal(1, door.GetState());
+        Assert.NotEmpty(SavedPlaces());
     }
 }

@@ -5,103 +5,57 @@ using Xunit;
 /// <summary>C1–C7 and D1–D3: glyphs, journal pages, annotation and inventory in a new game.</summary>
 public class JournalTests
 {
-    /// <summary>A new game whose devot tab holds 3 glyphs as keys and one page of two slots (glyphs 0 and 1).</summary>
+    /// <summary>A new game of the test world (its devot language holds 19 glyphs, as the tutorial reads glyphs 9, 10 and 18; its tab 3 keys and one page of two slots, glyphs 0 and 1).</summary>
     private static GameController NewGame()
     {
-        GameController gameController = World.BootToRootMenu();
-        LanguageController languages = gameController.GetLanguageController();
-        languages.devotLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
-        languages.devotLanguage.nbRunes = 3;
-        languages.devotLanguage.CheckLanguage();
-        JournalLanguageUI devot = gameController.GetJournal().devotLanguage;
-        devot.keys = new JournalKeyUI[3];
-        for (int i = 0; i < devot.keys.Length; i++)
-        {
-            devot.keys[i] = World.Add<JournalKeyUI>(devot.gameObject);
-            devot.keys[i].runeId = i;
-            devot.keys[i].over = World.Add<Animator>(devot.keys[i].gameObject, "Over");
-            devot.keys[i].runeImg = World.Add<Image>(devot.keys[i].gameObject);
-            devot.keys[i].gameObject.AddComponent<Animator>();
-        }
-        JournalHalfPageUI half = World.Add<JournalHalfPageUI>(devot.gameObject);
-        half.pageSlots = new[] { Slot(half.gameObject, 0), Slot(half.gameObject, 1) };
-        half.additionnalPageRunes = new JournalLookRune[0];
-        devot.pages = new[] { new JournalLanguageUI.JournalPage { leftPage = half } };
-        Journal journal = gameController.GetJournal();
-        journal.journalRoot = World.Add<Transform>(journal.gameObject, "Root");
-        journal.journalLight = World.Add<Light>(journal.gameObject);
-        journal.keyDrag = World.Add<JournalKeyDragUI>(journal.gameObject);
-        journal.pnjRoot = World.Add<Transform>(journal.gameObject, "Pnj");
-        journal.pnjExilImg = journal.pnjMedaillon = journal.pnjMedaillonMask = journal.inscriptionMedaillonMask = journal.leftIllustration = journal.rightIllustration = World.Add<Image>(journal.gameObject);
-        journal.inscriptionMedaillon = World.Add<RectTransform>(journal.gameObject).gameObject.AddComponent<RawImage>();
-        journal.prevRappel.pictoImg = journal.nextRappel.pictoImg = World.Add<Image>(journal.gameObject);
-        journal.journalZoneCamera = World.Add<ZoneCamera>(journal.gameObject);
-        journal.journalPadTips = World.Add<JournalPadTips>(journal.gameObject);
-        journal.journalPadTips.assignPicto = journal.journalPadTips.assignButton = journal.journalPadTips.annotationPicto = journal.journalPadTips.annotationButton = journal.journalPadTips.deletePicto = journal.journalPadTips.deleteButton = World.Add<Image>(journal.gameObject);
-        journal.journalPadTips.assignIndics = journal.journalPadTips.annotationIndics = journal.journalPadTips.deleteIndics = new Sprite[6];
-        journal.edgeJournal = new Material();
-        journal.quitButton.quitImg = journal.quitButton.gameObject.AddComponent<Image>();
-        foreach (JournalLanguageUI tab in new[] { devot, journal.guerrierLanguage, journal.bardeLanguage, journal.alchimisteLanguage, journal.reclusLanguage })
-        {
-            tab.ongletLeft = Onglet(tab.gameObject);
-            tab.ongletRight = Onglet(tab.gameObject);
-            tab.ongletActive = Onglet(tab.gameObject);
-        }
-        Inventory inventory = gameController.GetInventory();
-        ItemZoom key = World.Add<ItemZoom>(inventory.gameObject);
-        key.itemRotationPivot = key.transform;
-        key.lookRunes = new InventoryLookRune[0];
-        inventory.items = new[] { key };
-        inventory.gameObject.AddComponent<Animator>();
-        inventory.zoneCamera = World.Add<ZoneCamera>(inventory.gameObject);
-        inventory.edgeInventory = new Material();
-        inventory.combine = new GameObject("Combine");
-        inventory.combineIndic = World.Add<Image>(inventory.gameObject);
-        inventory.indics = new Sprite[6];
-        foreach (InventoryItemUI item in new[] { inventory.itemManager.itemTemplate, gameController.uiController.inventoryUI.itemManager.itemTemplate })
-        {
-            item.focusAnimator = World.Add<Animator>(item.gameObject, "Focus");
-        }
-        inventory.quitButton.quitImg = inventory.combineButton.colliderImg = World.Add<Image>(inventory.gameObject);
-        languages.Init();
-        journal.gameObject.SetActive(true);
-        journal.Init();
-        inventory.gameObject.SetActive(true);
-        inventory.Init();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.Click(menu.rootMenu.playButton);
-        World.EndSwap();
-        World.Click(menu.selectSaveMenu.save1Button);
-        World.EndSwap();
-        World.Click(menu.playMenu.continueButton);
-        StandInEngine.Frame();
-        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
-        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
-        {
-            StandInEngine.Frame();
-        }
-        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
-        StandInEngine.Frame();
+        GameController gameController = World.StartNewGame();
         World.AssertNoException();
         return gameController;
     }
 
-    private static JournalLanguageUI.JournalOnglet Onglet(GameObject parent)
+    /// <summary>Frames with the journal's animation events until it is open or closed again.</summary>
+    private static void EndAnimations(Journal journal, bool opened)
     {
-        return new JournalLanguageUI.JournalOnglet { onglet3D = World.Add<Transform>(parent), ongletUI = World.Add<Transform>(parent), ongletAnimator = World.Add<Animator>(parent), ongletImg = World.Add<Image>(parent), ongletMaskImg = World.Add<Image>(parent) };
+        for (int i = 0; i < 10 && (opened ? !journal.IsOpened() : !journal.IsClosed()); i++)
+        {
+            StandInEngine.Frame();
+            journal.EndAnimation();
+        }
+        StandInEngine.Frame();
+        World.AssertNoException();
     }
 
-    private static JournalSlotUI Slot(GameObject parent, int runeId)
+    /// <summary>C2 and issue 8: Space opens the journal paused on its tab with the journal's edge material and no terminal mode, the new key pops; once popped, hovering and clicking its close button closes it and puts them back.</summary>
+    [Fact]
+    public void TheJournalKeyOpensItPausedOverItsOwnEffectsAndItsCloseButtonPutsThemBack()
     {
-        JournalSlotUI slot = World.Add<JournalSlotUI>(parent);
-        slot.runeId = runeId;
-        slot.language = LanguageType.DEVOTS;
-        slot.gameObject.AddComponent<Animator>();
-        slot.overAnimator = World.Add<Animator>(slot.gameObject, "Over");
-        slot.slotImg = slot.gameObject.AddComponent<Image>();
-        slot.runeAssignImg = World.Add<Image>(slot.gameObject);
-        slot.runeValidImg = World.Add<Image>(slot.gameObject);
-        return slot;
+        GameController gameController = NewGame();
+        Journal journal = gameController.GetJournal();
+        CameraController camera = gameController.GetCameraController();
+        camera.GetColorEffect().SetTerminal(true);
+        gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS).AddRunes(new[] { 0 });
+        StandInEngine.Frame();
+        World.PressKey(KeyCode.Space);
+        EndAnimations(journal, true);
+        Assert.True(journal.IsOpened());
+        Assert.True(gameController.GetPauseController().InPause());
+        Assert.Equal(LanguageType.DEVOTS, journal.GetLanguage());
+        Assert.Same(journal.edgeJournal, camera.GetEdgeDetectEffect().edgeDetectMaterial);
+        Assert.False(camera.GetColorEffect().IsTerminal());
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_journal_open");
+        journal.devotLanguage.keys[0].EndAddRuneAnimation();
+        Assert.Equal(RuneStateData.ACTIVE, gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS).GetRuneData(0).GetState());
+        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        Assert.True(journal.closeButton.IsOver());
+        World.Click(journal.closeButton);
+        EndAnimations(journal, false);
+        Assert.True(journal.IsClosed());
+        Assert.False(gameController.GetPauseController().InPause());
+        Assert.Same(World.entry.edgeDetectMaterial, camera.GetEdgeDetectEffect().edgeDetectMaterial);
+        Assert.True(camera.GetColorEffect().IsTerminal());
     }
 
     [Fact]
@@ -115,7 +69,7 @@ public class JournalTests
         Assert.Equal(RuneStateData.UNKNOWN, devots.GetRuneData(1).GetState());
         Assert.Equal(LanguageData.LanguageDataState.NEW, devots.GetState());
         Assert.True(gameController.GetLanguageController().HasNewRunes());
-        Assert.Equal(new[] { 2, 0, 1 }, devots.GetRunesOrder(3));
+        Assert.Equal(new[] { 2, 0, 7 }, devots.GetRunesOrder(3));
         Assert.True(devots.NeedSave());
     }
 
@@ -151,7 +105,10 @@ public class JournalTests
         Assert.Equal(RuneStateData.ACTIVE, devots.GetRuneData(2).GetState());
         Assert.True(devots.IsValidPage(0));
         Assert.Equal(2, languages.GetNbValidedRunes());
-        Assert.Equal("4$;4$;2$#0;1;-1#0#0;1;2", gameController.GetPlaceController().GetGameSave().LoadJournalData()[0]);
+        string save = gameController.GetPlaceController().GetGameSave().LoadJournalData()[0];
+        Assert.StartsWith("4$;4$;2$;0$;", save);
+        Assert.Contains("0$#0;1;-1;", save);
+        Assert.EndsWith(";-1#0#0;1;2", save);
     }
 
     [Fact]
@@ -200,7 +157,7 @@ public class JournalTests
         World.AssertNoException();
         Assert.False(annotationUI.IsOpen());
         Assert.Equal("EAU; DE V", devots.GetRuneData(1).GetAnnotation(true));
-        Assert.StartsWith("0$;1$eau¼ de v;0$#", gameController.GetPlaceController().GetGameSave().LoadJournalData()[0]);
+        Assert.StartsWith("0$;1$eau¼ de v;0$;", gameController.GetPlaceController().GetGameSave().LoadJournalData()[0]);
     }
 
     [Fact]

@@ -68,7 +68,17 @@ public class TerminalTests
         definition.linkTriggerName = "Link0";
         definition.solveLinkTime = 0.05f;
         definition.terminalLoader = definition.endStateLoader = new AbstractInteractiveLoader { placeId = 0 };
-        GameObject gameObject = World.Child(World.entry.gameObject, "Terminal");
+        TerminalInteractive terminal = TerminalObject(World.entry.gameObject);
+        World.entry.allInteractives.values = new AbstractStatefullInteractive[] { terminal };
+        terminal.Init();
+        terminal.Resume();
+        return terminal;
+    }
+
+    /// <summary>A terminal as a scene holds it, under the place's object.</summary>
+    private static TerminalInteractive TerminalObject(GameObject parent)
+    {
+        GameObject gameObject = World.Child(parent, "Terminal");
         gameObject.SetActive(false);
         TerminalInteractive terminal = gameObject.AddComponent<TerminalInteractive>();
         terminal.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
@@ -81,10 +91,25 @@ public class TerminalTests
         terminal.animator = gameObject.AddComponent<Animator>();
         terminal.soundEvents = new[] { "Play_terminal_on" };
         gameObject.SetActive(true);
-        World.entry.allInteractives.values = new AbstractStatefullInteractive[] { terminal };
-        terminal.Init();
-        terminal.Resume();
         return terminal;
+    }
+
+    /// <summary>The scene of abbaye 1: terminal 1 as interactive 0 and the portal 0 it is reached by.</summary>
+    private static void TerminalPlace()
+    {
+        GameObject gameObject = new GameObject("TerminalPlace");
+        gameObject.SetActive(false);
+        Place place = gameObject.AddComponent<Place>();
+        Portal portal = World.Add<Portal>(gameObject);
+        portal.transform.position = new Vector3(-6, 0, 2);
+        portal.cameraZone = World.Add<ZoneCamera>(gameObject);
+        portal.linkedPortalLoader = new PortalLoader();
+        portal.interactiveToForce = place.interactiveToForce = new Portal.PortalActionInteractiveState[0];
+        TerminalInteractive terminal = TerminalObject(gameObject);
+        terminal.terminalNumero = 1;
+        World.Place(place);
+        place.allInteractives.values = new AbstractStatefullInteractive[] { terminal };
+        gameObject.SetActive(true);
     }
 
     /// <summary>The player clicks the terminal: the spot starts the interaction, then the zoom's screen-black event cuts to it.</summary>
@@ -282,6 +307,130 @@ public class TerminalTests
         Activate(gameController, terminal);
         Assert.Equal(1, terminal.GetState());
         Assert.DoesNotContain(("Play_terminal_on", terminal.gameObject), AkSoundEngine.postedEvents);
+        World.AssertNoException();
+    }
+    /// <summary>At the terminal, the end event of the player's terminal animation gives the cursor back; then the travel tab (key 1).</summary>
+    private static TerminalTravelUI OpenTravel(GameController gameController)
+    {
+        gameController.GetPlayerController().GetHumanoid().GetAnimator().StopAction();
+        World.PressKey(KeyCode.Alpha1);
+        StandInEngine.Frame();
+        return gameController.uiController.GetTerminalUI().terminalTravelUI;
+    }
+
+    [Fact]
+    public void ATravelButtonTeleportsThePlayerToTheOtherTerminalsPortalAndSavesIt()
+    {
+        GameController gameController = NewGame();
+        new AbstractInteractiveLoader { placeId = 1 }.ForceState(1);
+        StandInEngine.AddSceneBuilder("A02_Terminal", TerminalPlace);
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        World.Click(OpenTravel(gameController).travelButtons[1]);
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        BlinkUI blink = gameController.uiController.cutoffUI.blinkUI;
+        Assert.Contains(AkSoundEngine.postedTriggers, t => t.name == "TP");
+        Assert.True(blink.blinkAnimator.GetBool("Teleport"));
+        blink.OnScreenBlack();
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Place target = gameController.GetPlaceController().GetPlace(LevelType.ABBAYE, 1);
+        Assert.Same(target, gameController.GetPlaceController().GetCurrentPlace());
+        Assert.Equal(target.portals.values[0].GetExit(true), gameController.GetPlayerController().GetHumanoid().transform.position);
+        Assert.Same(target.allInteractives.values[0], gameController.uiController.GetTerminalUI().GetTerminalInteractive());
+        GameSave save = gameController.GetPlaceController().GetGameSave();
+        Assert.Equal(new PlaceId(LevelType.ABBAYE, 1), save.GetCurrentPlaceId());
+        string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "Local", "places_0.cos"));
+        Assert.StartsWith(new PlaceId(LevelType.ABBAYE, 1) + "#0#", saved.Split('@')[1]);
+        blink.OnAnimationEnd();
+        StandInEngine.Frame();
+        Assert.False(gameController.GetPlayerController().GetHumanoid().IsOnAction());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void TravelIsRefusedToATerminalNotFoundAndWhileTheTerminalAnimationRuns()
+    {
+        GameController gameController = NewGame();
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        TerminalInteractive terminal = Terminal(gameController);
+        Activate(gameController, terminal);
+        World.Click(OpenTravel(gameController).travelButtons[1]);
+        Assert.IsNotType<TeleportationSpot>(humanoid.GetCurrentSpot());
+        new AbstractInteractiveLoader { placeId = 1 }.ForceState(1);
+        terminal.Resume();
+        Activate(gameController, terminal);
+        World.PressKey(KeyCode.Alpha1);
+        World.Click(gameController.uiController.GetTerminalUI().terminalTravelUI.travelButtons[1]);
+        Assert.IsNotType<TeleportationSpot>(humanoid.GetCurrentSpot());
+        Assert.DoesNotContain(AkSoundEngine.postedTriggers, t => t.name == "TP");
+        World.AssertNoException();
+    }
+    /// <summary>A specialist screen of the entry place, shown once terminal 0's line is translated (state above 1): the screen from the UI, a copy of the status prism linking terminal 0, the specialist PNJ behind.</summary>
+    private static SpecialistScreen Specialist(GameController gameController)
+    {
+        UIController ui = gameController.uiController;
+        TerminalStatusUI status = ui.GetTerminalUI().terminalStatusUI;
+        status.links = new[] { World.Add<TerminalStatusLinkUI>(status.gameObject) };
+        status.links[0].terminalDef = ui.GetTerminalUI().GetTerminalDefinition(0);
+        ui.specialistScreen = StandInEngine.CreateAsset(() =>
+        {
+            SpecialistScreenUI screenUI = new GameObject("SpecialistScreenUI").AddComponent<SpecialistScreenUI>();
+            screenUI.transition = World.Add<TerminalTransitionUI>(screenUI.gameObject);
+            screenUI.transition.gameObject.AddComponent<Animator>();
+            screenUI.fade = World.Add<Animator>(screenUI.gameObject, "Fade");
+            screenUI.back = World.Child(screenUI.gameObject, "Back");
+            screenUI.trans = World.Child(screenUI.gameObject, "Trans");
+            return screenUI;
+        });
+        GameObject gameObject = World.Child(World.entry.gameObject, "SpecialistScreen");
+        SpecialistScreen screen = gameObject.AddComponent<SpecialistScreen>();
+        ExternalState terminalState = World.Add<ExternalState>(gameObject);
+        terminalState.interactiveLoader = new AbstractInteractiveLoader();
+        screen.displayConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = terminalState, op = AbstractInteractiveState.OperadedOperator.SUPERIOR, state = 1 } };
+        screen.freeSpecialist = World.Add<InvisibleSwitch>(gameObject);
+        screen.prismeRoot = World.Child(gameObject, "Prisme").transform;
+        screen.prismePivot = World.Child(screen.prismeRoot.gameObject, "Pivot").transform;
+        screen.pnjRoot = World.Child(gameObject, "Pnj").transform;
+        screen.pnj = World.Pnj(World.entry, new Vector3(6, 0, 6), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+        screen.linkAnimationWaitTime = screen.displayPNJWaitTime = 0.05f;
+        World.entry.allOperateds.values = new AbstractOperated[] { terminalState, screen };
+        terminalState.Init();
+        screen.Init();
+        screen.Resume();
+        return screen;
+    }
+
+    [Fact]
+    public void ASolvedLinkLightsTheSpecialistScreenPlaysItsPrismLinkThenRevealsTheSpecialist()
+    {
+        GameController gameController = NewGame();
+        TerminalInteractive terminal = Terminal(gameController);
+        SpecialistScreen screen = Specialist(gameController);
+        StandInEngine.Frame();
+        Assert.Equal(0, screen.GetState());
+        Assert.False(screen.pnjRoot.gameObject.activeSelf);
+        terminal.ForceState(2, false);
+        StandInEngine.Frame();
+        Assert.Equal(1, screen.GetState());
+        Assert.True(screen.prismeRoot.gameObject.activeSelf);
+        Assert.True(screen.GetComponentInChildren<SpecialistScreenUI>(true).fade.GetBool("Activation"));
+        TerminalStatusPrismeUI prisme = screen.prismePivot.GetComponentInChildren<TerminalStatusPrismeUI>(true);
+        for (int i = 0; i < 10 && !prisme.IsOnAnimation(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        Assert.True(prisme.prismeAnimator.GetBool("Link0"));
+        Assert.True(screen.prismePivot.GetComponentInChildren<TerminalStatusLinkUI>(true).gameObject.activeSelf);
+        prisme.EndAnimation();
+        for (int i = 0; i < 10 && !screen.pnjRoot.gameObject.activeSelf; i++)
+        {
+            StandInEngine.Frame();
+        }
+        Assert.True(screen.pnjRoot.gameObject.activeSelf);
+        Assert.False(screen.prismeRoot.gameObject.activeSelf);
         World.AssertNoException();
     }
 }

@@ -20,7 +20,7 @@ public class TestSystemTests
     }
 
     /// <summary>Boots with a TestLauncher in the main scene, starts a new game by the menus' own button calls and runs frames, the agent reaching each destination.</summary>
-    private static HumanoidMove Run(TestDefinition definition, TestLauncher.RecordMode mode, out Vector3 start)
+    private static HumanoidMove Run(TestDefinition definition, TestLauncher.RecordMode mode, out Vector3 start, int frames = 60)
     {
         World.onMainScene = root =>
         {
@@ -53,12 +53,13 @@ public class TestSystemTests
         }
         gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
         HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
         humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
         humanoid.runSpeed = 3;
         humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
         NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
         start = agent.transform.position;
-        for (int i = 0; i < 60; i++)
+        for (int i = 0; i < frames; i++)
         {
             StandInEngine.Frame();
             agent.transform.position = agent.destination;
@@ -82,6 +83,46 @@ public class TestSystemTests
         definition.testRecord = new[] { Record("A00_Old"), Record("A00_Old") };
         Run(definition, TestLauncher.RecordMode.CHECK, out _);
         Assert.Contains("Error on step 1 of test Walk in place " + World.entry.gameObject.scene.name + ": Invalid Place - Value: A00_Old", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    private static TestDefinition.TestDefinitionItem Item(TestDefinition.TestDefinitionItemType type)
+    {
+        return new TestDefinition.TestDefinitionItem { type = type, interactive = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 0, interactiveId = 0 } };
+    }
+
+    [Fact]
+    public void AnInteractiveStepWalksThePlayerToALeverAndPullsIt()
+    {
+        ActionInteractive lever = null;
+        World.onEntry = entry =>
+        {
+            lever = World.Add<ActionInteractive>(entry, "Lever");
+            lever.transform.position = new Vector3(3, 0, 6);
+            lever.gameObject.AddComponent<BoxCollider>();
+            lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+            lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
+            lever.soundEvents = new string[0];
+            entry.GetComponent<Place>().allInteractives.values = new AbstractStatefullInteractive[] { lever };
+        };
+        TestDefinition definition = ScriptableObject.CreateInstance<TestDefinition>();
+        definition.name = "Lever";
+        definition.timeScaleMax = 1;
+        TestDefinition.TestDefinitionItem wait = Item(TestDefinition.TestDefinitionItemType.WAIT);
+        wait.value = 2;
+        definition.items = new[] { wait, Item(TestDefinition.TestDefinitionItemType.INTERACTIVE) };
+        HumanoidMove humanoid;
+        try
+        {
+            humanoid = Run(definition, TestLauncher.RecordMode.NONE, out _, 400);
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        Assert.Equal(lever.transform.position, humanoid.transform.parent.position);
+        Assert.Equal(1, lever.GetState());
+        Assert.Contains("Test Lever Success in", World.log.ToString());
         World.AssertNoException();
     }
 

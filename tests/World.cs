@@ -51,7 +51,7 @@ public static class World
         StandInEngine.AddBundleAsset("inventaire", "Inventaire", StandInEngine.CreateAsset(BuildInventory));
         StandInEngine.AddBundleAsset("terminal", "Terminal", StandInEngine.CreateAsset(BuildTerminal));
         StandInEngine.AddBundleAsset("visiocode", "Visiocode", StandInEngine.CreateAsset(BuildVisiocode));
-        StandInEngine.AddBundleAsset("petskinloader", "PetSkinLoader", StandInEngine.CreateAsset(() => new GameObject("PetSkinLoader").AddComponent<PetSkinLoader>().gameObject));
+        StandInEngine.AddBundleAsset("petskinloader", "PetSkinLoader", StandInEngine.CreateAsset(BuildPetSkinLoader));
         StandInEngine.AddBundleAsset("player", "Player", StandInEngine.CreateAsset(BuildPlayer));
         StandInEngine.AddSceneBuilder(LevelDefinition.TITLE_SCENE_NAME, BuildTitleScreen);
         StandInEngine.AddSceneBuilder(ENTRY_SCENE, BuildEntry);
@@ -244,6 +244,78 @@ public static class World
         return player.gameObject;
     }
 
+    /// <summary>A PNJ of the place as a scene holds it (its steps, its detector if a guard, a devot skin from its bundle carrying the HumanoidMove and HumanoidAnimator, a clickable collider), then initialised, registered and resumed as the place does (by the place itself when built before it starts).</summary>
+    public static PNJ Pnj(Place place, Vector3 position, params PNJ.PNJStep[] tasks)
+    {
+        return Pnj(place, position, null, tasks);
+    }
+
+    /// <summary>A guard: a PNJ with its detector.</summary>
+    public static PNJ Pnj(Place place, Vector3 position, PNJDetector detectorTemplate, params PNJ.PNJStep[] tasks)
+    {
+        StandInEngine.AddBundleAsset("devotskin", "DevotSkin", StandInEngine.CreateAsset(BuildPnjSkin));
+        GameObject gameObject = Child(place.gameObject, "PNJ");
+        gameObject.SetActive(false);
+        gameObject.transform.position = position;
+        gameObject.layer = LayerMask.NameToLayer("OnlyCliquable");
+        gameObject.AddComponent<CapsuleCollider>();
+        PNJ pnj = gameObject.AddComponent<PNJ>();
+        pnj.tasks = tasks;
+        pnj.detectorTemplate = detectorTemplate;
+        pnj.needAgent = true;
+        pnj.moveSpeedsRate = 1;
+        pnj.defaultSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), limitedCamera = new ZoneCamera[0], distanceTargetMax = 1.5f, distanceToActionMax = 1.5f };
+        pnj.padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
+        gameObject.SetActive(true);
+        place.allInteractives.values = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(place.allInteractives.values, pnj));
+        if (place.GetPnjs() != null)
+        {
+            pnj.Init();
+            place.AddPNJ(pnj);
+            pnj.Resume();
+        }
+        return pnj;
+    }
+
+    /// <summary>A PNJ step standing at its spot, with its wait type, speech and transitions.</summary>
+    public static PNJ.PNJStep PnjStep(AbstractInteractive targetSpot, PNJ.PNJWaitType waitType, Speech speech, params PNJ.PNJTransition[] transitions)
+    {
+        return new PNJ.PNJStep { targetSpot = targetSpot, waitType = waitType, speech = speech, transitions = transitions, padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] } };
+    }
+
+    private static GameObject BuildPnjSkin()
+    {
+        PNJSkin skin = new GameObject("DevotSkin").AddComponent<PNJSkin>();
+        skin.meshDefs = new PNJSkin.GhostMatDef[0];
+        skin.journalHiddenElements = new GameObject[0];
+        Add<SkinnedMeshRenderer>(skin.gameObject);
+        HumanoidMove humanoid = skin.gameObject.AddComponent<HumanoidMove>();
+        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = humanoid.coverIddleRotationSpeed = 720;
+        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
+        humanoid.runSpeed = 3;
+        humanoid.acceleration = humanoid.angularSpeed = 8;
+        humanoid.lookAngleMax = 90;
+        humanoid.speechAnchorOffset = new Vector3(0, 2, 0);
+        HumanoidAnimator animator = Add<HumanoidAnimator>(skin.gameObject);
+        animator.gameObject.AddComponent<Animator>();
+        animator.lookPivot = animator.transform;
+        animator.walkRunCurve = animator.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        animator.footStepSound = new FootStepSound { footStepSoundEvents = new string[0] };
+        animator.soundEvents = new string[0];
+        return skin.gameObject;
+    }
+
+    /// <summary>The pet skins bundle: one animated skin with its mesh.</summary>
+    private static GameObject BuildPetSkinLoader()
+    {
+        PetSkinLoader loader = new GameObject("PetSkinLoader").AddComponent<PetSkinLoader>();
+        PetSkin pet = Add<PetSkin>(loader.gameObject, "Pet");
+        pet.animator = pet.gameObject.AddComponent<Animator>();
+        pet.meshes = new[] { pet.gameObject.AddComponent<SkinnedMeshRenderer>() };
+        loader.pets = new[] { pet };
+        return loader.gameObject;
+    }
+
     private static GameObject BuildJournal()
     {
         Journal journal = new GameObject("Journal").AddComponent<Journal>();
@@ -261,14 +333,44 @@ public static class World
         journal.bardeLanguage = JournalLanguage(root, LanguageType.BARDES);
         journal.alchimisteLanguage = JournalLanguage(root, LanguageType.ALCHIMISTES);
         journal.reclusLanguage = JournalLanguage(root, LanguageType.RECLUS);
-        journal.bulle = Bulle(root);
-        journal.inscription = Bulle(root);
+        journal.bulle = Bulle(Child(root, "Rappel"));
+        journal.inscription = Bulle(Child(root, "Inscription"));
         journal.feedBack = Add<JournalAnnotationFeedback>(root);
         journal.feedBack.gameObject.AddComponent<Animator>();
         journal.pageSlotBoxTemplate = Add<JournalSlotBoxUI>(root);
         journal.keyValidHalo = Add<Animator>(root, "KeyValidHalo");
         journal.ongletPadXbox = journal.ongletPadPS = journal.ongletPadSwitch = journal.ongletPadPrev = journal.ongletPadNext = journal.ongletPadPrevMask = journal.ongletPadNextMask = Child(root, "OngletPad");
         journal.bulleTips = journal.inscriptionTips = Add<Image>(root, "Tips");
+        root.AddComponent<Animator>();
+        journal.closeButton.gameObject.AddComponent<RectTransform>();
+        journal.quitButton.quitImg = journal.quitButton.gameObject.AddComponent<Image>();
+        journal.journalRoot = Child(root, "Root").transform;
+        journal.journalLight = Add<Light>(root);
+        journal.keyDrag = Add<JournalKeyDragUI>(root);
+        journal.pnjRoot = Child(root, "Pnj").transform;
+        journal.pnjExilImg = journal.pnjMedaillon = journal.pnjMedaillonMask = journal.inscriptionMedaillonMask = journal.leftIllustration = journal.rightIllustration = Add<Image>(root);
+        journal.inscriptionMedaillon = Add<RectTransform>(root).gameObject.AddComponent<RawImage>();
+        journal.prevRappel.pictoImg = journal.nextRappel.pictoImg = Add<Image>(root);
+        journal.journalZoneCamera = Add<ZoneCamera>(root);
+        journal.journalZoneCamera.cameraPosition = new Vector3(0, 0, -10);
+        journal.journalZoneCamera.cameraFov = 60;
+        JournalPadTips tips = journal.journalPadTips = Add<JournalPadTips>(root);
+        tips.assignPicto = tips.assignButton = tips.annotationPicto = tips.annotationButton = tips.deletePicto = tips.deleteButton = Add<Image>(root);
+        tips.assignIndics = tips.annotationIndics = tips.deleteIndics = new Sprite[6];
+        journal.edgeJournal = new Material();
+        JournalLanguageUI devot = journal.devotLanguage;
+        devot.keys = new JournalKeyUI[3];
+        for (int i = 0; i < devot.keys.Length; i++)
+        {
+            devot.keys[i] = Roll<JournalKeyUI>(devot.gameObject);
+            devot.keys[i].runeId = i;
+            devot.keys[i].runeImg = Add<Image>(devot.keys[i].gameObject);
+            devot.keys[i].gameObject.AddComponent<Animator>();
+        }
+        JournalHalfPageUI half = Add<JournalHalfPageUI>(devot.gameObject);
+        half.pageSlots = new[] { Slot(half.gameObject, 0), Slot(half.gameObject, 1) };
+        half.additionnalPageRunes = new JournalLookRune[0];
+        devot.pages = new[] { new JournalLanguageUI.JournalPage { leftPage = half } };
         return root;
     }
 
@@ -285,7 +387,17 @@ public static class World
         inventory.prevPage = ChangeItem(root);
         inventory.nextPage = ChangeItem(root);
         inventory.itemManager = new InventoryItemZoomManager { itemTemplate = Item(root) };
-        inventory.items = new ItemZoom[0];
+        ItemZoom key = Add<ItemZoom>(root);
+        key.itemRotationPivot = key.transform;
+        key.lookRunes = new InventoryLookRune[0];
+        inventory.items = new[] { key };
+        root.AddComponent<Animator>();
+        inventory.zoneCamera = Add<ZoneCamera>(root);
+        inventory.edgeInventory = new Material();
+        inventory.combine = Child(root, "Combine");
+        inventory.combineIndic = Add<Image>(root);
+        inventory.indics = new Sprite[6];
+        inventory.quitButton.quitImg = inventory.combineButton.colliderImg = Add<Image>(root);
         return root;
     }
 
@@ -295,6 +407,7 @@ public static class World
         item.itemImg = item.gameObject.AddComponent<Image>();
         item.itemAnimator = item.gameObject.AddComponent<Animator>();
         item.pulseImg = Add<Image>(item.gameObject);
+        item.focusAnimator = Add<Animator>(item.gameObject, "Focus");
         return item;
     }
 
@@ -322,7 +435,29 @@ public static class World
         languageUI.language = language;
         languageUI.keys = new JournalKeyUI[0];
         languageUI.pages = new JournalLanguageUI.JournalPage[0];
+        languageUI.ongletLeft = Onglet(languageUI.gameObject);
+        languageUI.ongletRight = Onglet(languageUI.gameObject);
+        languageUI.ongletActive = Onglet(languageUI.gameObject);
         return languageUI;
+    }
+
+    private static JournalLanguageUI.JournalOnglet Onglet(GameObject parent)
+    {
+        return new JournalLanguageUI.JournalOnglet { onglet3D = Child(parent, "Onglet3D").transform, ongletUI = Child(parent, "OngletUI").transform, ongletAnimator = Add<Animator>(parent), ongletImg = Add<Image>(parent), ongletMaskImg = Add<Image>(parent) };
+    }
+
+    /// <summary>A devot page slot waiting for the given glyph.</summary>
+    private static JournalSlotUI Slot(GameObject parent, int runeId)
+    {
+        JournalSlotUI slot = Add<JournalSlotUI>(parent);
+        slot.runeId = runeId;
+        slot.language = LanguageType.DEVOTS;
+        slot.gameObject.AddComponent<Animator>();
+        slot.overAnimator = Add<Animator>(slot.gameObject, "Over");
+        slot.slotImg = slot.gameObject.AddComponent<Image>();
+        slot.runeAssignImg = Add<Image>(slot.gameObject);
+        slot.runeValidImg = Add<Image>(slot.gameObject);
+        return slot;
     }
 
     private static GameObject BuildTerminal()
@@ -341,7 +476,7 @@ public static class World
         navigation.prevMenuSprites = navigation.nextMenuSprites = new Sprite[5];
         terminal.terminalStatusUI = Add<TerminalStatusUI>(root);
         terminal.terminalStatusUI.links = new TerminalStatusLinkUI[0];
-        terminal.terminalStatusUI.prisme = Add<TerminalStatusPrismeUI>(root);
+        terminal.terminalStatusUI.prisme = Add<TerminalStatusPrismeUI>(terminal.terminalStatusUI.gameObject);
         terminal.terminalStatusUI.prisme.prismeAnimator = terminal.terminalStatusUI.prisme.gameObject.AddComponent<Animator>();
         terminal.terminalTravelUI = Add<TerminalTravelUI>(root);
         terminal.terminalTravelUI.travelButtons = new[] { Travel(terminal.terminalTravelUI.gameObject), Travel(terminal.terminalTravelUI.gameObject) };
@@ -431,9 +566,17 @@ public static class World
         gameController.padPointer = Add<PadPointer>(gameObject);
         gameController.padPointer.cursorCirclePointer = gameController.padPointer.gameObject.AddComponent<Image>();
         gameController.padPointer.indic = Add<Image>(gameController.padPointer.gameObject);
+        gameController.padPointer.gameObject.AddComponent<Animator>();
+        gameController.padPointer.actionSprites = new Sprite[5];
         LanguageController languages = gameController.languageController = Add<LanguageController>(gameObject);
         languages.devotLanguage = languages.guerrierLanguage = languages.bardeLanguage = languages.alchimisteLanguage = languages.reclusLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
         languages.devotLanguage.runes = new RuneDefinition[0];
+        languages.devotLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
+        languages.devotLanguage.nbRunes = 19;
+        languages.devotLanguage.CheckLanguage();
+        gameController.pnjSkinLoader = new PNJSkinLoader { ghostMaterial = new Material(), emptyGhostMaterial = new Material(), ghostDisplayTime = 0.5f };
+        gameController.pnjSkinLoader.ghostParticles = StandInEngine.CreateAsset(() => new GameObject("GhostParticles").AddComponent<ParticleSystem>().gameObject);
+        gameController.pnjSkinLoader.ghostHide = StandInEngine.CreateAsset(() => new GameObject("GhostHide").AddComponent<MeshRenderer>().gameObject);
         gameController.obstacleTemplate = new GameObject("Obstacle").AddComponent<UnityEngine.AI.NavMeshObstacle>();
         gameController.rewired = new GameObject("Rewired").AddComponent<Rewired.InputManager>();
         gameController.globalTextures = new GameController.GlobalTexture[0];
@@ -449,7 +592,9 @@ public static class World
         ui.cutoffUI.blinkUI = Add<BlinkUI>(ui.cutoffUI.gameObject);
         ui.cutoffUI.blinkUI.blinkAnimator = ui.cutoffUI.blinkUI.gameObject.AddComponent<Animator>();
         ui.cutoffUI.zoomUI = Zoom(ui.cutoffUI.gameObject);
+        ui.cutoffUI.zoomUI.zoom = true;
         ui.cutoffUI.unzoomUI = Zoom(ui.cutoffUI.gameObject);
+        ui.cutoffUI.unzoomUI.zoomEffect = ui.cutoffUI.zoomUI.zoomEffect;
         ui.cutoffUI.blackBackground = Child(ui.cutoffUI.gameObject, "Black");
         ui.toolTipUI = Add<ToolTipUI>(root);
         ui.toolTipUI.gameObject.AddComponent<Animator>();
@@ -517,8 +662,13 @@ public static class World
         ui.speechUITemplate = Add<SpeechUI>(root);
         BullesUI bulles = Add<BullesUI>(ui.speechUITemplate.gameObject);
         bulles.bulles = new[] { Bulle(bulles.gameObject) };
+        bulles.gameObject.AddComponent<VerticalLayoutGroup>();
+        bulles.gameObject.AddComponent<ContentSizeFitter>();
+        bulles.gameObject.AddComponent<Animator>();
         ui.detectionUITemplate = Add<DetectionUI>(root);
         ui.detectionUITemplate.gameObject.AddComponent<Animator>();
+        ui.detectionUITemplate.detectionJauge = ui.detectionUITemplate.arrow = ui.detectionUITemplate.gameObject.AddComponent<Image>();
+        ui.detectionUITemplate.jaugeImgs = new Sprite[4];
         ui.inGameCanevas = Add<Canvas>(root, "InGame");
         ui.globalCanevas = Add<Canvas>(root, "Global");
         return ui;
@@ -717,6 +867,7 @@ public static class World
         ZoomUI zoom = Add<ZoomUI>(parent);
         zoom.gameObject.AddComponent<Animator>();
         zoom.zoomEffect = Add<ZoomEffect>(zoom.gameObject);
+        zoom.zoomEffect.gameObject.AddComponent<Image>().material = new Material();
         return zoom;
     }
 

@@ -1,0 +1,354 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+/// <summary>B13–B18, F5, F12: PNJs of the entry place in a new game.</summary>
+public class PnjTests
+{
+    /// <summary>A new game whose devot language holds 3 glyphs, the screen framing the entry place and the player's move settings as its prefab holds them.</summary>
+    private static Camera NewGame()
+    {
+        GameController gameController = SoundTests.NewGame();
+        World.AssertNoException();
+        LanguageController languages = gameController.GetLanguageController();
+        languages.devotLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
+        languages.devotLanguage.nbRunes = 3;
+        languages.devotLanguage.CheckLanguage();
+        languages.Init();
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
+        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
+        humanoid.runSpeed = 3;
+        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        Screen.SetResolution(1920, 1080, true);
+        World.entry.zones.values[0].cameraFov = 40;
+        StandInEngine.Frame();
+        return gameController.GetCameraController().GetCamera();
+    }
+
+    private static Speech Speech(params int[] runes)
+    {
+        Speech speech = ScriptableObject.CreateInstance<Speech>();
+        speech.speechLines = new[] { new SpeechLine { runes = runes, i18n = World.Entry("Hello"), language = LanguageType.DEVOTS } };
+        speech.soundEvents = new string[0];
+        return speech;
+    }
+
+    /// <summary>A left click for one frame at the screen point of a world position.</summary>
+    private static void ClickAt(Camera camera, Vector3 position)
+    {
+        Input.mousePosition = camera.WorldToScreenPoint(position);
+        Input.SetMouseButton(0, true);
+        StandInEngine.Frame();
+        Input.SetMouseButton(0, false);
+    }
+
+    /// <summary>The navigation brings the agent to its destination, then frames run until the condition holds.</summary>
+    private static void Arrive(HumanoidMove humanoid, System.Func<bool> until)
+    {
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        agent.transform.position = agent.destination;
+        for (int i = 0; i < 300 && !until(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void ClickingAPnjWalksThePlayerToItShowsItsGlyphsMakesThemKnownAndAdvancesItsStepAfterTheTalk()
+    {
+        Camera camera = NewGame();
+        PNJ.PNJTransition afterTalk = new PNJ.PNJTransition { conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = 1 };
+        PNJ pnj = World.Pnj(World.entry, camera.transform.position + camera.transform.forward * 6, World.PnjStep(null, PNJ.PNJWaitType.WAIT_TALK_NO_CINEMATIC, Speech(1, 2), afterTalk), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.Equal(InteractiveCursorType.TALK, pnj.GetCursorType());
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        ClickAt(camera, pnj.transform.position + Vector3.up);
+        World.AssertNoException();
+        Assert.IsType<InteractionSpot>(player.GetCurrentSpot());
+        HumanoidAnimator animator = pnj.GetHumanoid().GetAnimator();
+        Arrive(player, () => animator.IsOnTalk());
+        Assert.True(animator.IsOnTalk());
+        LanguageData devots = GameController.GetInstance().GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
+        Assert.Equal(RuneStateData.UNKNOWN, devots.GetRuneData(1).GetState());
+        animator.StartSpeech();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(pnj.GetSpeechUI().IsDiplayed());
+        Assert.Equal(2, pnj.GetSpeechUI().GetComponentsInChildren<RuneUI>().Count(rune => rune.gameObject.activeInHierarchy));
+        Assert.Equal(RuneStateData.NEW, devots.GetRuneData(1).GetState());
+        Assert.Equal(RuneStateData.NEW, devots.GetRuneData(2).GetState());
+        Assert.Equal(RuneStateData.UNKNOWN, devots.GetRuneData(0).GetState());
+        pnj.GetSpeechUI().GetComponentInChildren<BullesUI>().EndAction();
+        animator.StopAction();
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        Assert.Equal(0, pnj.GetState());
+        World.PressKey(KeyCode.Escape);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.Equal(1, pnj.GetState());
+    }
+
+    /// <summary>Frames run until the PNJ has settled on the spot of its step, as after a place's resume.</summary>
+    private static void Settle(PNJ pnj)
+    {
+        for (int i = 0; i < 60 && (i == 0 || pnj.IsOnAction()); i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+    }
+
+    /// <summary>A cinematic target of the entry place, a spot a PNJ step walks to.</summary>
+    private static CinematicTarget Target(Vector3 position)
+    {
+        CinematicTarget target = World.Add<CinematicTarget>(World.entry.gameObject);
+        target.transform.position = position;
+        target.Init();
+        return target;
+    }
+
+    private static PNJ.PNJTransition After(float waitTime, int targetState)
+    {
+        return new PNJ.PNJTransition { waitTime = waitTime, conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = targetState };
+    }
+
+    [Fact]
+    public void APnjWaitsThenWalksToItsNextSpotAndItsReachedStepIsSaved()
+    {
+        Camera camera = NewGame();
+        CinematicTarget target = Target(new Vector3(10, 0, 10));
+        PNJ.PNJStep walk = World.PnjStep(target, PNJ.PNJWaitType.NONE, null);
+        walk.hasSavePortal = true;
+        PNJ pnj = World.Pnj(World.entry, new Vector3(6, 0, 6), World.PnjStep(null, PNJ.PNJWaitType.NONE, null, After(1, 1)), walk);
+        Settle(pnj);
+        StandInEngine.Frame(0.5f);
+        NavMeshAgent agent = pnj.GetComponent<NavMeshAgent>();
+        Assert.Equal(0, pnj.GetState());
+        Assert.NotEqual(target.transform.position, agent.destination);
+        StandInEngine.Frame(0.6f);
+        World.AssertNoException();
+        Assert.True(pnj.OnGoToNextSpot());
+        Assert.Equal(target.transform.position, agent.destination);
+        Arrive(pnj.GetHumanoid(), () => pnj.GetState() == 1);
+        Assert.Equal(1, pnj.GetState());
+        Assert.False(pnj.OnGoToNextSpot());
+        int index = System.Array.IndexOf(World.entry.allInteractives.values, pnj);
+        Assert.Equal(1, GameController.GetInstance().GetPlaceController().GetGameSave().GetPlaceData(World.entry).GetState(index));
+    }
+
+    [Fact]
+    public void APnjWaitingForAnItemRefusesAnotherWithANopeAndMovesOnWithTheRightOne()
+    {
+        Camera camera = NewGame();
+        PNJ.PNJTransition give = new PNJ.PNJTransition { needItem = true, itemType = ItemType.CELLAR_KEY, conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = 1 };
+        PNJ pnj = World.Pnj(World.entry, new Vector3(6, 0, 6), World.PnjStep(null, PNJ.PNJWaitType.NONE, null, give), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+        Settle(pnj);
+        Assert.True(pnj.CanReceiveItem());
+        Assert.Equal(InteractiveCursorType.ITEM, pnj.GetCursorType());
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        pnj.OnItem(Item(ItemType.BRIQUET));
+        World.AssertNoException();
+        Assert.Equal(0, pnj.GetState());
+        Assert.True(player.GetAnimator().IsOnAction());
+        player.GetAnimator().StopAction();
+        pnj.OnItem(Item(ItemType.CELLAR_KEY));
+        World.AssertNoException();
+        Assert.Equal(1, pnj.GetState());
+        Assert.False(pnj.CanReceiveItem());
+    }
+
+    private static ItemDefinition Item(ItemType type)
+    {
+        ItemDefinition item = ScriptableObject.CreateInstance<ItemDefinition>();
+        item.conditions = new AbstractInteractiveState.InteractiveOperation[0];
+        item.itemType = type;
+        return item;
+    }
+
+    [Fact]
+    public void ClickingAFollowablePnjMakesThePlayerFollowItWhereItWalks()
+    {
+        Camera camera = NewGame();
+        Vector3 position = camera.transform.position + camera.transform.forward * 6;
+        CinematicTarget target = Target(position + new Vector3(0, 0, 10));
+        PNJ pnj = World.Pnj(World.entry, position, World.PnjStep(null, PNJ.PNJWaitType.NONE, null, After(1, 1)), World.PnjStep(target, PNJ.PNJWaitType.NONE, null));
+        pnj.followableByPlayer = true;
+        pnj.followerDistance = 1;
+        Settle(pnj);
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        ClickAt(camera, pnj.transform.position + Vector3.up);
+        World.AssertNoException();
+        FollowSpot follow = Assert.IsType<FollowSpot>(player.GetCurrentSpot());
+        Assert.Same(pnj, follow.GetLeader());
+        StandInEngine.Frame(1);
+        pnj.transform.position = pnj.GetComponent<NavMeshAgent>().destination;
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(Vector3.Distance(target.transform.position, player.transform.parent.GetComponent<NavMeshAgent>().destination) <= 1.1f);
+    }
+
+    /// <summary>A guard of a stealth place (the entry made coverable) facing the player 4 m away, and the player's body on the Player layer.</summary>
+    private static PNJ Guard(out HumanoidMove player)
+    {
+        NewGame();
+        World.entry.canCover = true;
+        player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        CapsuleCollider body = World.Add<CapsuleCollider>(player.gameObject, "Body");
+        body.gameObject.layer = LayerMask.NameToLayer("Player");
+        body.center = Vector3.up;
+        body.transform.localPosition = Vector3.zero;
+        PNJDetector detector = ScriptableObject.CreateInstance<PNJDetector>();
+        detector.lookAngleMax = 60;
+        detector.lookDistMax = 10;
+        detector.maxSize = 2;
+        detector.alertTime = 1;
+        detector.startCalmTime = 1;
+        detector.calmFactor = 1;
+        detector.detectionType = PNJDetector.DetectionType.ATTACK;
+        PNJ guard = World.Pnj(World.entry, player.transform.position - new Vector3(0, 0, 4), detector, World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+        Settle(guard);
+        return guard;
+    }
+
+    [Fact]
+    public void AGuardSeeingThePlayerAlertsThenAttacksAndCatchesHimWhoRespawnsAtTheCheckpoint()
+    {
+        PNJ guard = Guard(out HumanoidMove player);
+        UIController ui = GameController.GetInstance().GetUIController();
+        StandInEngine.Frame(0.3f);
+        World.AssertNoException();
+        Assert.True(ui.detectionUITemplate.gameObject.activeSelf);
+        Assert.False(ui.detectionHaloUI.IsOnAttack());
+        for (int i = 0; i < 10 && !ui.detectionHaloUI.IsOnAttack(); i++)
+        {
+            StandInEngine.Frame(0.2f);
+        }
+        World.AssertNoException();
+        Assert.True(ui.detectionHaloUI.IsOnAttack());
+        Assert.Equal(player.transform.position.z, guard.GetComponent<NavMeshAgent>().destination.z, 1);
+        PlayerCollisionTrigger trigger = GameController.GetInstance().GetPlayerController().collisionTrigger.gameObject.AddComponent<PlayerCollisionTrigger>();
+        player.transform.position += new Vector3(1, 0, 0);
+        trigger.OnTriggerStay(guard.GetComponent<CapsuleCollider>());
+        World.AssertNoException();
+        Assert.IsType<CaughtSpot>(player.GetCurrentSpot());
+        Assert.Contains(AkSoundEngine.postedTriggers, posted => posted.name == "Courette_gameOver");
+        ui.cutoffUI.blinkUI.OnScreenBlack();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.IsType<PortalSpot>(player.GetCurrentSpot());
+        Assert.Equal(World.entry.portals.values[0].GetExit(true).x, player.transform.position.x, 1);
+    }
+
+    [Fact]
+    public void AGuardThatLosesSightOfThePlayerBeforeTheAlertIsFullCalmsDown()
+    {
+        PNJ guard = Guard(out HumanoidMove player);
+        DetectionUI detection = GameController.GetInstance().GetUIController().detectionUITemplate;
+        StandInEngine.Frame(0.3f);
+        Assert.True(detection.gameObject.activeSelf);
+        detection.GetComponent<Animator>().Play("Alert");
+        player.transform.position = guard.transform.position - new Vector3(0, 0, 4);
+        for (int i = 0; i < 20; i++)
+        {
+            StandInEngine.Frame(0.2f);
+        }
+        World.AssertNoException();
+        Assert.False(GameController.GetInstance().GetUIController().detectionHaloUI.IsOnAttack());
+        Assert.NotEqual(player.transform.position, guard.GetComponent<NavMeshAgent>().destination);
+    }
+
+    /// <summary>A reminiscence in the entry scene replaying steps 1 then 2 (0.5 s each) of a PNJ standing far away at its step 0; the spots of steps 1 and 2 are in view.</summary>
+    private static PNJGhost Ghost(out CinematicTarget end)
+    {
+        PNJGhost ghost = null;
+        CinematicTarget target = null;
+        World.onEntry = root =>
+        {
+            target = Target(new Vector3(2, 0, 6));
+            PNJ pnj = World.Pnj(World.entry, new Vector3(40, 0, 40), World.PnjStep(null, PNJ.PNJWaitType.NONE, null), World.PnjStep(Target(new Vector3(0, 0, 6)), PNJ.PNJWaitType.NONE, null), World.PnjStep(target, PNJ.PNJWaitType.NONE, null));
+            GameObject gameObject = World.Child(root, "Ghost");
+            gameObject.layer = LayerMask.NameToLayer("OnlyCliquable");
+            gameObject.AddComponent<CapsuleCollider>();
+            ghost = gameObject.AddComponent<PNJGhost>();
+            ghost.pnj = pnj;
+            ghost.soundEvents = new string[0];
+            ghost.limitedZoneCameras = new ZoneCamera[0];
+            ghost.steps = new[] { new PNJGhost.PNJGhostStep { pnjStep = 1, waitTime = 0.5f }, new PNJGhost.PNJGhostStep { pnjStep = 2, waitTime = 0.5f } };
+            World.entry.allInteractives.values = World.entry.allInteractives.values.Append(ghost).ToArray();
+        };
+        try
+        {
+            NewGame();
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        end = target;
+        return ghost;
+    }
+
+    [Fact]
+    public void ClickingAReminiscenceReplaysThePnjStepsUnderItsMusicThenHidesIt()
+    {
+        PNJGhost ghost = Ghost(out CinematicTarget target);
+        Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
+        Assert.Equal(InteractiveCursorType.GHOST, ghost.GetCursorType());
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        ClickAt(camera, ghost.transform.position + Vector3.up);
+        World.AssertNoException();
+        Arrive(player, () => ghost.IsCinematic());
+        Assert.True(ghost.IsCinematic());
+        Assert.Equal(MusicLoopType.REMINESCENCE, World.entry.GetMusicLoop());
+        HumanoidMove ghostMove = ghost.GetComponentInChildren<HumanoidMove>();
+        Assert.Equal(70, AkSoundEngine.rtpcValues[("rem_shape", ghostMove.GetAnimator().gameObject)]);
+        NavMeshAgent agent = ghostMove.GetComponentInParent<NavMeshAgent>();
+        for (int i = 0; i < 60 && agent.destination != target.transform.position; i++)
+        {
+            StandInEngine.Frame();
+        }
+        Assert.Equal(target.transform.position, agent.destination);
+        Arrive(ghostMove, () => !ghost.IsCinematic());
+        Assert.False(ghost.IsCinematic());
+    }
+
+    [Fact]
+    public void APetOfThePlaceGetsItsSkinWithItsIdleAndMoveAnimationsAndMovesOnItsOwnAnimationEventOnly()
+    {
+        Pet pet = null;
+        PetsAnimation animation = null;
+        World.onEntry = root =>
+        {
+            pet = World.Add<Pet>(root);
+            pet.soundEvents = new string[0];
+            pet.iddleAnimationId = 2;
+            pet.moveAnimationId = 1;
+            pet.disableShadows = true;
+            World.entry.allOperateds.values = new AbstractOperated[] { pet };
+            animation = World.Add<PetsAnimation>(root);
+            animation.pets = new[] { pet };
+        };
+        try
+        {
+            NewGame();
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        PetSkin skin = pet.GetComponentInChildren<PetSkin>();
+        Assert.Equal(2, skin.animator.GetFloat("IddleType"));
+        Assert.Equal(1, skin.animator.GetFloat("MoveType"));
+        Assert.Equal(UnityEngine.Rendering.ShadowCastingMode.Off, skin.meshes[0].shadowCastingMode);
+        animation.MovePet(1);
+        Assert.False(skin.animator.GetBool("Move"));
+        animation.MovePet(0);
+        Assert.True(skin.animator.GetBool("Move"));
+    }
+}
