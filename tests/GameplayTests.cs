@@ -481,4 +481,238 @@ public class GameplayTests
         Assert.Equal(1, door.GetState());
         Assert.NotEmpty(SavedPlaces());
     }
+    /// <summary>A camera zone of the entry scene: a box of 10 m around a point, with its framing.</summary>
+    private static ZoneCamera Zone(GameObject place, Vector3 center, float fov, float shadowDistance)
+    {
+        ZoneCamera zone = World.Add<ZoneCamera>(place);
+        zone.transform.position = center;
+        zone.gameObject.AddComponent<BoxCollider>().size = new Vector3(10, 4, 10);
+        zone.cameraPosition = center + new Vector3(0, 5, -5);
+        zone.cameraFov = fov;
+        zone.shadowDistance = shadowDistance;
+        zone.animationTrigger = "";
+        Place entry = place.GetComponent<Place>();
+        entry.zones.values = entry.zones.values.Append(zone).ToArray();
+        entry.cameraSpeed = new Place.CameraSpeed();
+        return zone;
+    }
+
+    /// <summary>Frames until the player's camera framing settles.</summary>
+    private static void Settle()
+    {
+        for (int i = 0; i < 120; i++)
+        {
+            StandInEngine.Frame(0.05f);
+        }
+    }
+
+    /// <summary>A new game whose entry holds a near zone around the portal, a far one beside it and a lever limited to the near zone; the player has walked off the portal.</summary>
+    private static GameController ZonedEntry(out ZoneCamera far, out ActionInteractive lever)
+    {
+        ZoneCamera farZone = null;
+        ActionInteractive nearLever = null;
+        World.onEntry = place =>
+        {
+            ZoneCamera near = Zone(place, new Vector3(3, 0, 4), 50, 30);
+            farZone = Zone(place, new Vector3(15, 0, 4), 70, 80);
+            nearLever = Lever(new Vector3(4, 0, 6), place.GetComponent<Place>());
+            nearLever.interactionSpot.limitedCamera = new[] { near };
+        };
+        try
+        {
+            GameController gameController = SoundTests.NewGame();
+            Player(gameController);
+            Camera camera = InView(gameController);
+            ClickAt(camera, Floor(camera, 8).transform.position);
+            Settle();
+            far = farZone;
+            lever = nearLever;
+            return gameController;
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+    }
+
+    [Fact]
+    public void ThePlayerWalkingIntoAnotherCameraZoneReframesTheCameraAndDisablesTheLeverLimitedToTheFirstZone()
+    {
+        GameController gameController = ZonedEntry(out ZoneCamera far, out ActionInteractive lever);
+        CameraController cameraController = gameController.GetCameraController();
+        World.AssertNoException();
+        Assert.True(cameraController.GetTargetZone().IsPlayerCamera());
+        Assert.Equal(50, cameraController.GetCamera().fieldOfView, 1);
+        Assert.Equal(30, QualitySettings.shadowDistance, 1);
+        Assert.True(lever.GetComponent<BoxCollider>().enabled);
+        gameController.GetPlayerController().transform.position = new Vector3(15, 0, 4);
+        Settle();
+        World.AssertNoException();
+        Assert.Equal(70, cameraController.GetCamera().fieldOfView, 1);
+        Assert.Equal(80, QualitySettings.shadowDistance, 1);
+        Assert.Equal(far.cameraPosition.x, cameraController.transform.position.x, 1);
+        Assert.False(lever.GetComponent<BoxCollider>().enabled);
+    }
+
+    [Fact]
+    public void ACameraZoneWhoseColliderIsSwitchedOffIsIgnored()
+    {
+        GameController gameController = ZonedEntry(out ZoneCamera far, out ActionInteractive lever);
+        far.gameObject.SetActive(false);
+        gameController.GetPlayerController().transform.position = new Vector3(15, 0, 4);
+        Settle();
+        World.AssertNoException();
+        Assert.Equal(50, gameController.GetCameraController().GetCamera().fieldOfView, 1);
+        Assert.True(lever.GetComponent<BoxCollider>().enabled);
+    }
+    /// <summary>A new game whose entry allows cover (unless a lever gates it) with a low wall in view holding a crouch flag 0.8 m before its face; the player can cover.</summary>
+    private static HumanoidMove CoverWall(bool gated, out GameObject wall)
+    {
+        GameObject flagged = null;
+        World.onEntry = place =>
+        {
+            Place entry = place.GetComponent<Place>();
+            entry.canCover = true;
+            if (gated)
+            {
+                entry.coverConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = Lever(new Vector3(50, 0, 50), entry), op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
+            }
+            flagged = World.Child(place, "Wall");
+            flagged.layer = LayerMask.NameToLayer("Decors");
+            flagged.transform.position = new Vector3(0, 0, 6);
+            flagged.AddComponent<BoxCollider>();
+            HideStaticFlag flag = flagged.AddComponent<HideStaticFlag>();
+            flag.down = true;
+            flag.offset = new Vector3(0, 0, -0.8f);
+            flag.hideNormal = HideStaticFlag.HideStaticFlagWay.BACKWARD;
+        };
+        try
+        {
+            GameController gameController = SoundTests.NewGame();
+            HumanoidMove humanoid = Player(gameController);
+            humanoid.canCover = true;
+            ClickAt(InView(gameController), flagged.transform.position);
+            World.AssertNoException();
+            wall = flagged;
+            return humanoid;
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+    }
+
+    [Fact]
+    public void AClickOnAFlaggedWallCrouchesThePlayerAgainstItOutOfSightOfAGuardBeyond()
+    {
+        HumanoidMove humanoid = CoverWall(false, out GameObject wall);
+        WalkSpot spot = Assert.IsType<WalkSpot>(humanoid.GetCurrentSpot());
+        Assert.True(spot.IsCover());
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        Assert.Equal(5.2f, agent.destination.z, 2);
+        agent.transform.position = agent.destination;
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.Equal(SpotState.SUCCESS, spot.GetSpotState());
+        Assert.True(humanoid.IsDown());
+        Assert.True(GameController.GetInstance().GetInputsController().IsHide(humanoid, new Vector3(0, 0, 10), Vector3.back));
+    }
+
+    [Fact]
+    public void WhereThePlaceForbidsCoverAClickOnTheFlaggedWallIsAPlainWalkInSight()
+    {
+        HumanoidMove humanoid = CoverWall(true, out GameObject wall);
+        WalkSpot spot = Assert.IsType<WalkSpot>(humanoid.GetCurrentSpot());
+        Assert.False(spot.IsCover());
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        agent.transform.position = agent.destination;
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.False(humanoid.IsDown());
+        Assert.False(GameController.GetInstance().GetInputsController().IsHide(humanoid, new Vector3(0, 0, 10), Vector3.back));
+    }
+    /// <summary>A stone to pick up in view (after the key lever) whose throw aims at a bell beside it, the bell ringing its first sound event when hit.</summary>
+    private static PickInteractive Stone(Camera camera, out TargetInteractive bell)
+    {
+        Lever(new Vector3(50, 0, 50));
+        GameObject bellObject = Clickable("Bell", camera.transform.position + camera.transform.forward * 9 + camera.transform.right * 2, World.entry);
+        bell = bellObject.AddComponent<TargetInteractive>();
+        bell.soundEvents = new[] { "Play_bell" };
+        bell.oultineMesh = bellObject.AddComponent<MeshRenderer>();
+        bell.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera() };
+        bell.actions = new AbstractTargetInteractive.TargetAction[0];
+        bell.padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
+        bellObject.SetActive(true);
+        GameObject stoneObject = Clickable("Stone", camera.transform.position + camera.transform.forward * 6, World.entry);
+        PickInteractive stone = stoneObject.AddComponent<PickInteractive>();
+        stone.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        stone.pickType = HumanoidPickType.THROW;
+        stone.targets = new AbstractTargetInteractive[] { bell };
+        stone.soundEvents = new string[0];
+        stoneObject.SetActive(true);
+        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(stone).Append(bell).ToArray();
+        stone.Init();
+        bell.Init();
+        bell.Resume();
+        return stone;
+    }
+
+    /// <summary>Clicks the stone, walks the player onto it and ends the pick-up clip.</summary>
+    private static HumanoidMove PickUp(GameController gameController, Camera camera, PickInteractive stone)
+    {
+        HumanoidMove humanoid = Player(gameController);
+        ClickAt(camera, stone.transform.position);
+        NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+        agent.transform.position = agent.destination;
+        for (int i = 0; i < 300 && !humanoid.IsPicking(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        humanoid.GetAnimator().StopAction();
+        StandInEngine.Frame();
+        return humanoid;
+    }
+
+    [Fact]
+    public void APickedStoneThrownAtABellRingsItAndShowsTheNoiseRing()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        PickInteractive stone = Stone(camera, out TargetInteractive bell);
+        Assert.False(bell.GetComponent<BoxCollider>().enabled);
+        HumanoidMove humanoid = PickUp(gameController, camera, stone);
+        World.AssertNoException();
+        Assert.True(bell.GetComponent<BoxCollider>().enabled);
+        ClickAt(camera, bell.transform.position);
+        for (int i = 0; i < 300 && !humanoid.IsOnAction(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        humanoid.GetAnimator().StopAction();
+        for (int i = 0; i < 300 && !AkSoundEngine.postedEvents.Contains(("Play_bell", bell.gameObject)); i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+        Assert.Contains(("Play_bell", bell.gameObject), AkSoundEngine.postedEvents);
+        Assert.True(gameController.GetUIController().soundUI.gameObject.activeSelf);
+        Assert.True(gameController.GetUIController().soundUI.GetComponent<Animator>().GetBool("Sound"));
+    }
+
+    [Fact]
+    public void AClickBesideTheTargetsWhileAimingDropsTheStone()
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        PickInteractive stone = Stone(camera, out TargetInteractive bell);
+        BoxCollider floor = Floor(camera, 12);
+        HumanoidMove humanoid = PickUp(gameController, camera, stone);
+        Assert.True(humanoid.IsPicking());
+        ClickAt(camera, floor.transform.position);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.False(humanoid.IsPicking());
+        Assert.False(bell.GetComponent<BoxCollider>().enabled);
+        Assert.True(stone.CanBeUsed(humanoid));
+    }
 }

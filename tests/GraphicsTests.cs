@@ -202,4 +202,41 @@ public class GraphicsTests
         Assert.Equal(defaultStep, Time.fixedDeltaTime);
         World.AssertNoException();
     }
+
+    [Fact]
+    public void TheEntryPlaceStartingBakesItsShadowCastersOptimisesItsDecorsAndSkipsADeletedCaster()
+    {
+        MeshRenderer caster = null, raw = null;
+        MeshFilter combined = null;
+        World.onEntry = root =>
+        {
+            Place place = root.GetComponent<Place>();
+            caster = World.Add<MeshRenderer>(root, "Caster");
+            MeshRenderer deleted = World.Add<MeshRenderer>(root, "Deleted");
+            place.shadowCastersBaking = new[] { new Place.ShadowCasterBaking(caster) { shadowCastFinal = false, displayMeshesFinal = false }, new Place.ShadowCasterBaking(deleted) };
+            Object.DestroyImmediate(deleted.gameObject);
+            DecorsOptimizer optimizer = place.decorsOptimizer = World.Add<DecorsOptimizer>(root);
+            raw = World.Add<MeshRenderer>(root, "Raw");
+            combined = World.Add<MeshFilter>(optimizer.gameObject, "Combined");
+            combined.mesh = new Mesh();
+            combined.gameObject.SetActive(false);
+            optimizer.combineMeshFilter = World.Add<MeshFilter>(optimizer.gameObject, "Combine");
+            optimizer.rawMeshs = new[] { new DecorsOptimizer.MeshElement(null, raw) };
+            optimizer.combinedMeshs = new[] { new DecorsOptimizer.MeshElement(combined, combined.gameObject.AddComponent<MeshRenderer>()) };
+        };
+        try
+        {
+            World.StartNewGame();
+            World.AssertNoException();
+            Assert.Equal(ShadowCastingMode.Off, caster.shadowCastingMode);
+            Assert.False(caster.enabled);
+            Assert.False(raw.enabled);
+            Assert.True(combined.gameObject.activeSelf);
+            Assert.False(combined.mesh.isReadable);
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+    }
 }

@@ -1,3 +1,4 @@
+using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -23,6 +24,87 @@ public class JournalTests
         }
         StandInEngine.Frame();
         World.AssertNoException();
+    }
+
+    /// <summary>The pad's stick held for one frame, then released for one.</summary>
+    private static void Stick(Player player, float x, float y)
+    {
+        player.SetAxis("AxisX", x);
+        player.SetAxis("AxisY", y);
+        StandInEngine.Frame();
+        player.SetAxis("AxisX", 0);
+        player.SetAxis("AxisY", 0);
+        StandInEngine.Frame();
+    }
+
+    /// <summary>Issue 10 and C4 on a pad: once the devot page of three slots (an L: 0 top left, 1 top right, 2 bottom left) is validated, the last slot is selected, the stick moves the selection to the slot it points to, and right of the rightmost slot it goes back to the keys.</summary>
+    [Fact]
+    public void APadMovesBetweenTheJournalsPageSlots()
+    {
+        Player player = ReInput.players.GetPlayer(0);
+        try
+        {
+            World.onJournal = template =>
+            {
+                JournalHalfPageUI half = template.devotLanguage.pages[0].leftPage;
+                half.pageSlots = new[] { half.pageSlots[0], half.pageSlots[1], World.Slot(half.gameObject, 2) };
+                half.pageSlots[0].transform.position = new Vector3(-2, 1, 0);
+                half.pageSlots[1].transform.position = new Vector3(2, 1, 0);
+                half.pageSlots[2].transform.position = new Vector3(-2, -1, 0);
+            };
+            GameController gameController = NewGame();
+            Journal journal = gameController.GetJournal();
+            JournalSlotUI[] slots = journal.devotLanguage.pages[0].GetPageSlots();
+            LanguageData devots = gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
+            HumanoidAnimator animator = gameController.GetPlayerController().GetHumanoid().GetAnimator();
+            animator.walkRunCurve = animator.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+            player.controllers.Joysticks.Add(new Joystick("Xbox Controller"));
+            StandInEngine.Frame();
+            player.SetButton("Action", true);
+            StandInEngine.Frame();
+            player.SetButton("Action", false);
+            Assert.IsType<PadController>(gameController.GetInputsController());
+            devots.AddRunes(new[] { 0, 1, 2 });
+            devots.RevelePage(0, false, false, true);
+            EndAnimations(journal, true);
+            Assert.True(journal.IsOpened());
+            for (int i = 0; i < 3; i++)
+            {
+                journal.devotLanguage.keys[i].EndAddRuneAnimation();
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                slots[i].Select(devots.GetRuneData(i), true);
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                journal.devotLanguage.keys[i].OnEndValidAnimation();
+            }
+            StandInEngine.Frame();
+            World.AssertNoException();
+            Assert.True(devots.IsValidPage(0));
+            InputsController inputs = gameController.GetInputsController();
+            StandInEngine.Frame();
+            StandInEngine.Frame();
+            Assert.Equal(2, Assert.IsType<JournalSlotBoxUI>(inputs.GetOverUI()).GetSlotUI().runeId);
+            Stick(player, 0, 1);
+            Assert.Equal(0, Assert.IsType<JournalSlotBoxUI>(inputs.GetOverUI()).GetSlotUI().runeId);
+            Stick(player, 1, 0);
+            Assert.Equal(1, Assert.IsType<JournalSlotBoxUI>(inputs.GetOverUI()).GetSlotUI().runeId);
+            Stick(player, -1, -1);
+            Assert.Equal(2, Assert.IsType<JournalSlotBoxUI>(inputs.GetOverUI()).GetSlotUI().runeId);
+            Stick(player, 1, 0);
+            Stick(player, 1, 0);
+            Assert.IsType<UIHexaBrowser>(journal.GetBrowser());
+            World.AssertNoException();
+        }
+        finally
+        {
+            World.onJournal = null;
+            player.SetAxis("AxisX", 0);
+            player.SetAxis("AxisY", 0);
+            player.controllers.Joysticks.Clear();
+        }
     }
 
     /// <summary>C2 and issue 8: Space opens the journal paused on its tab with the journal's edge material and no terminal mode, the new key pops; once popped, hovering and clicking its close button closes it and puts them back.</summary>

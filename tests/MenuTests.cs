@@ -66,7 +66,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void ImageOptionsChangeBrightnessAndTheHatchingShaderRates()
+    public void ImageOptionsChangeTheColourEffectsBrightnessAndSaturationAndTheHatchingShaderRates()
     {
         GameController gameController = World.BootToRootMenu();
         MainMenu menu = OpenOptions(gameController, gameController.uiController.mainMenu.optionMenu.optionImageButton);
@@ -80,6 +80,10 @@ public class MenuTests
         Assert.Equal(1, options.GetHatching());
         Assert.Equal(0.6f, Shader.GetGlobalFloat("_UiHatchingRate"));
         Assert.Equal(0.3f, Shader.GetGlobalFloat("_MainUiHatchingRate"));
+        Graphics.blits.Clear();
+        gameController.GetCameraController().GetColorEffect().OnRenderImage(null, null);
+        Assert.Equal(1.1f, Graphics.blits[0].material.GetFloat("_Brightness"));
+        Assert.Equal(0.95f, Graphics.blits[0].material.GetFloat("_Saturation"));
         World.Click(menu.optionImageMenu.resetButton);
         StandInEngine.Frame();
         Assert.Equal(10, options.GetBrightness());
@@ -146,6 +150,56 @@ public class MenuTests
         World.EndSwap();
         Assert.Equal(1, PlayerPrefs.GetInt(AbstractOptions.WINDOW_MODE_KEY, 0));
         World.AssertNoException();
+    }
+
+    [Fact]
+    public void ASliderPartJumpsTheSliderToItsValueOnlyWhileTheButtonIsDown()
+    {
+        GameController gameController = World.BootToRootMenu();
+        MainMenu menu = OpenOptions(gameController, gameController.uiController.mainMenu.optionMenu.optionAudioButton);
+        MainMenuSlider music = menu.optionAudioMenu.musicSelector;
+        AkSoundEngine.postedEvents.Clear();
+        music.slideParts[5].CheckClick();
+        Assert.Equal(20, music.GetCurrentValue());
+        Input.SetMouseButton(0, true);
+        StandInEngine.Frame();
+        music.slideParts[5].CheckClick();
+        Input.SetMouseButton(0, false);
+        Assert.Equal(5, gameController.GetPlateformController().GetOptions().GetMusic());
+        Assert.Equal(25, AkSoundEngine.rtpcValues[("MUSIC_Volume", null)]);
+        Assert.Contains("Play_menu_clic", Events());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void ASonyPadLightsItsBarInThePlacesColour()
+    {
+        Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
+        try
+        {
+            GameController gameController = World.BootToRootMenu();
+            LevelColors colors = World.placeController.levelDefinition.abbayeColors;
+            colors.psColor = new Color(1, 0, 0, 1);
+            colors.ps5Color = new Color(0, 0, 1, 1);
+            Rewired.ControllerExtensions.DualSenseExtension dualSense = new Rewired.ControllerExtensions.DualSenseExtension();
+            player.controllers.Joysticks.Add(new Rewired.Joystick("Sony DualSense", dualSense));
+            player.SetButton("DPadUp", true);
+            StandInEngine.Frame();
+            player.SetButton("DPadUp", false);
+            StandInEngine.Frame();
+            Assert.Equal(InputsController.ControllerType.PS, gameController.GetInputsController().GetControllerType());
+            Assert.Equal(colors.ps5Color, dualSense.lightColor);
+            Rewired.ControllerExtensions.DualShock4Extension dualShock = new Rewired.ControllerExtensions.DualShock4Extension();
+            player.controllers.Joysticks[0] = new Rewired.Joystick("Sony DualShock 4", dualShock);
+            StandInEngine.Frame();
+            Assert.Equal(colors.psColor, dualShock.lightColor);
+            World.AssertNoException();
+        }
+        finally
+        {
+            player.SetButton("DPadUp", false);
+            player.controllers.Joysticks.Clear();
+        }
     }
 
     [Fact]

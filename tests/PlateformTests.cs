@@ -296,4 +296,60 @@ public class PlateformTests
         Assert.Equal(-1, pc.GetDemoNbRunes());
         Assert.True(pc.CanRetryUnlockAchievements());
     }
+
+    [Fact]
+    public void AValidatedJournalPageUnlocksTheFirstPageAchievementThroughThePlateform()
+    {
+        GameController gameController = World.StartNewGame();
+        LanguageData devots = gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
+        Journal journal = gameController.GetJournal();
+        devots.AddRunes(new[] { 0, 1 });
+        devots.RevelePage(0, false, false, true);
+        for (int i = 0; i < 10 && !journal.IsOpened(); i++)
+        {
+            StandInEngine.Frame();
+            journal.EndAnimation();
+        }
+        JournalSlotUI[] slots = journal.devotLanguage.pages[0].GetPageSlots();
+        slots[0].Select(devots.GetRuneData(0), true);
+        slots[1].Select(devots.GetRuneData(1), true);
+        Assert.False(gameController.GetPlateformController().IsUnlockAchievement(AchievementType.PROGRESS_FIRST_PAGE));
+        journal.devotLanguage.keys[0].OnEndValidAnimation();
+        journal.devotLanguage.keys[1].OnEndValidAnimation();
+        World.AssertNoException();
+        Assert.True(gameController.GetPlateformController().IsUnlockAchievement(AchievementType.PROGRESS_FIRST_PAGE));
+        Assert.False(gameController.GetPlateformController().IsUnlockAchievement(AchievementType.PROGRESS_HALF_RUNES));
+        Assert.StartsWith("u", PlayerPrefs.GetString("COS_ACHIEVEMENTS_LOCAL"));
+    }
+
+    [Fact]
+    public void ARevelatorInThePlaceUnlocksItsAchievementUnlessItsConditionFailsAndAnUnsetConditionIsSkipped()
+    {
+        AchievementRevelator bell = null, games = null;
+        World.onEntry = root =>
+        {
+            bell = World.Add<AchievementRevelator>(root);
+            bell.achievement = AchievementType.OPTIONNAL_BELL;
+            bell.conditions = new[] { new AbstractInteractiveState.OperatedOperation() };
+            games = World.Add<AchievementRevelator>(root);
+            games.achievement = AchievementType.OPTIONNAL_GAMES;
+            games.conditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = bell, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 0 } };
+            bell.soundEvents = games.soundEvents = new string[0];
+            root.GetComponent<Place>().allInteractives.values = new AbstractStatefullInteractive[] { bell, games };
+        };
+        try
+        {
+            GameController gameController = World.StartNewGame();
+            StandInEngine.Frame();
+            World.AssertNoException();
+            Assert.True(gameController.GetPlateformController().IsUnlockAchievement(AchievementType.OPTIONNAL_BELL));
+            Assert.Equal(1, bell.GetState());
+            Assert.False(gameController.GetPlateformController().IsUnlockAchievement(AchievementType.OPTIONNAL_GAMES));
+            Assert.Equal("u", PlayerPrefs.GetString("COS_ACHIEVEMENTS_LOCAL").Substring((int)AchievementType.OPTIONNAL_BELL, 1));
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+    }
 }

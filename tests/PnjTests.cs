@@ -120,7 +120,7 @@ public class PnjTests
     [Fact]
     public void APnjWaitsThenWalksToItsNextSpotAndItsReachedStepIsSaved()
     {
-        Camera camera = NewGame();
+        NewGame();
         CinematicTarget target = Target(new Vector3(10, 0, 10));
         PNJ.PNJStep walk = World.PnjStep(target, PNJ.PNJWaitType.NONE, null);
         walk.hasSavePortal = true;
@@ -144,7 +144,7 @@ public class PnjTests
     [Fact]
     public void APnjWaitingForAnItemRefusesAnotherWithANopeAndMovesOnWithTheRightOne()
     {
-        Camera camera = NewGame();
+        NewGame();
         PNJ.PNJTransition give = new PNJ.PNJTransition { needItem = true, itemType = ItemType.CELLAR_KEY, conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = 1 };
         PNJ pnj = World.Pnj(World.entry, new Vector3(6, 0, 6), World.PnjStep(null, PNJ.PNJWaitType.NONE, null, give), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
         Settle(pnj);
@@ -252,15 +252,16 @@ public class PnjTests
         DetectionUI detection = GameController.GetInstance().GetUIController().detectionUITemplate;
         StandInEngine.Frame(0.3f);
         Assert.True(detection.gameObject.activeSelf);
-        detection.GetComponent<Animator>().Play("Alert");
-        player.transform.position = guard.transform.position - new Vector3(0, 0, 4);
+        detection.EndDisplayAnimation();
+        player.transform.parent.position = guard.transform.position - new Vector3(0, 0, 4);
         for (int i = 0; i < 20; i++)
         {
             StandInEngine.Frame(0.2f);
         }
         World.AssertNoException();
         Assert.False(GameController.GetInstance().GetUIController().detectionHaloUI.IsOnAttack());
-        Assert.NotEqual(player.transform.position, guard.GetComponent<NavMeshAgent>().destination);
+        Assert.Equal(0, detection.GetDetectionLevel());
+        Assert.True(detection.GetComponent<Animator>().GetBool("Stop"));
     }
 
     /// <summary>A reminiscence in the entry scene replaying steps 1 then 2 (0.5 s each) of a PNJ standing far away at its step 0; the spots of steps 1 and 2 are in view.</summary>
@@ -295,7 +296,7 @@ public class PnjTests
     }
 
     [Fact]
-    public void ClickingAReminiscenceReplaysThePnjStepsUnderItsMusicThenHidesIt()
+    public void ClickingAReminiscenceReplaysThePnjStepsUnderItsMusicUntilItsLastStep()
     {
         PNJGhost ghost = Ghost(out CinematicTarget target);
         Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
@@ -350,5 +351,173 @@ public class PnjTests
         Assert.False(skin.animator.GetBool("Move"));
         animation.MovePet(0);
         Assert.True(skin.animator.GetBool("Move"));
+    }
+
+    /// <summary>A state kept in the save of the unloaded abbaye 1 (its interactive id), as a condition of another place.</summary>
+    private static ExternalState External(int interactiveId, int state)
+    {
+        ExternalState external = World.Add<ExternalState>(World.entry.gameObject);
+        external.interactiveLoader = new AbstractInteractiveLoader { placeId = 1, interactiveId = interactiveId };
+        external.ForceState(state);
+        return external;
+    }
+
+    [Fact]
+    public void TheIntercomShowsTheRecluseAndOnlyTheLabKeyUnlocksItAndEndsHisTalk()
+    {
+        NewGame();
+        GameController.GetInstance().GetUIController().intercomScreen = new GameObject("IntercomScreen");
+        PNJ.PNJStep[] steps = Enumerable.Range(0, 4).Select(i => World.PnjStep(null, PNJ.PNJWaitType.NONE, Speech(i % 3))).ToArray();
+        PNJ reclus = World.Pnj(World.entry, new Vector3(40, 0, 40), steps);
+        GameObject gameObject = World.Child(World.entry.gameObject, "Intercom");
+        IntercomPuzzle intercom = gameObject.AddComponent<IntercomPuzzle>();
+        intercom.puzzleZoomRoot = gameObject.transform;
+        intercom.soundEvents = new[] { "Play_intercom_key" };
+        intercom.reclus = reclus;
+        intercom.screenOff = World.Child(gameObject, "ScreenOff");
+        intercom.leftDoor = World.Child(gameObject, "LeftDoor");
+        intercom.signal = World.Child(gameObject, "Signal");
+        intercom.playerPosition = World.Child(gameObject, "PlayerPosition").transform;
+        intercom.playerPosition.position = new Vector3(8, 0, 2);
+        intercom.survivorCondition = External(0, 1);
+        intercom.endMetaCondition = intercom.endSimuCondition = External(1, 0);
+        intercom.slot = World.Add<IntercomLockPuzzle>(gameObject);
+        intercom.slot.soundEvents = new string[0];
+        intercom.slot.key = World.Child(gameObject, "Key");
+        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { intercom } };
+        LookInteractive look = intercom.look = gameObject.AddComponent<LookInteractive>();
+        look.hasPuzzle = true;
+        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
+        look.runes = new LookRune[0];
+        look.soundEvents = intercom.soundEvents;
+        look.Init();
+        look.Resume();
+        HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        look.StartInteraction(humanoid, null);
+        look.OnZoomCut(humanoid);
+        GameController.GetInstance().GetUIController().closeZoomUI.SetOnZoom(true);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.False(intercom.screenOff.activeSelf);
+        Assert.Equal((int)PNJ.PNJState.ACTION, reclus.GetState());
+        intercom.slot.OnItem(Item(ItemType.BRIQUET));
+        Assert.False(intercom.slot.key.activeSelf);
+        intercom.slot.OnItem(Item(ItemType.LABO_KEY_EXIL));
+        World.AssertNoException();
+        Assert.True(intercom.slot.key.activeSelf);
+        Assert.Equal((int)PNJ.PNJState.END_INFORMATIVE, reclus.GetState());
+        Assert.Equal((int)LookInteractive.InteractiveState.ZOOM, look.GetState());
+        Assert.Contains(("Play_intercom_key", gameObject), AkSoundEngine.postedEvents);
+        look.OnUnZoomCut(humanoid);
+        World.AssertNoException();
+        Assert.Equal((int)AbstractPuzzle.PuzzleState.COMPLETED, intercom.GetState());
+        Assert.Equal(8, humanoid.transform.position.x, 1);
+    }
+
+    private static HandPuzzle Hand(GameObject parent, string name)
+    {
+        HandPuzzle hand = World.Add<HandPuzzle>(parent, name);
+        hand.gameObject.AddComponent<Animator>();
+        World.Add<MeshRenderer>(hand.gameObject);
+        hand.soundObject = hand.gameObject;
+        hand.translationSpeed = 100;
+        hand.translationCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        hand.handMovements = Enumerable.Range(0, 3).Select(i => new HandPuzzle.HandMovement { pickBone = hand.transform, pickTrigger = "Pick" + i, pickSoundEvent = "", dropTrigger = "Drop" + i, dropSoundEvent = "", objTrigger = "Turn" }).ToArray();
+        return hand;
+    }
+
+    private static CardPuzzle Card(GameObject parent, int id)
+    {
+        CardPuzzle card = World.Add<CardPuzzle>(parent, "Card" + id);
+        card.gameObject.AddComponent<Animator>();
+        card.puzzleElementId = id;
+        card.soundEvents = new string[0];
+        card.faces = Enumerable.Range(0, 4).Select(i => World.Child(card.gameObject, "Face" + i)).ToArray();
+        return card;
+    }
+
+    /// <summary>The hand's animation as the animator plays it: after the pick trigger its Drag event (with Pick first when it carries the object, the marbles' movement), after the drop trigger its End event (with Drop first when it carries).</summary>
+    private static void Animate(HandPuzzle hand, int carryingMovement)
+    {
+        Animator animator = hand.GetComponent<Animator>();
+        for (int i = 0; i < hand.handMovements.Length; i++)
+        {
+            if (animator.GetBool(hand.handMovements[i].pickTrigger))
+            {
+                animator.ResetTrigger(hand.handMovements[i].pickTrigger);
+                if (i == carryingMovement)
+                {
+                    hand.Pick();
+                }
+                hand.Drag();
+            }
+            if (animator.GetBool(hand.handMovements[i].dropTrigger))
+            {
+                animator.ResetTrigger(hand.handMovements[i].dropTrigger);
+                if (i == carryingMovement)
+                {
+                    hand.Drop();
+                }
+                hand.End();
+            }
+        }
+    }
+
+    [Fact]
+    public void ACardsGameAgainstAPnjEndsSolvedWhenOneReachesThreeMarblesAndThePnjSaysHey()
+    {
+        NewGame();
+        PNJ pnj = World.Pnj(World.entry, new Vector3(6, 0, 6), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+        GameObject gameObject = World.Child(World.entry.gameObject, "Cards");
+        CardsPuzzle cards = gameObject.AddComponent<CardsPuzzle>();
+        cards.puzzleZoomRoot = gameObject.transform;
+        cards.soundEvents = new string[0];
+        cards.pnjHand = Hand(gameObject, "PnjHand");
+        cards.playerHand = Hand(gameObject, "PlayerHand");
+        cards.cards = Enumerable.Range(0, 4).Select(i => Card(gameObject, i)).ToArray();
+        cards.sortCards = World.Add<SortCardPuzzle>(gameObject);
+        cards.sortCards.cards = cards.cards;
+        cards.sortCards.handCardPick = Card(gameObject, 4);
+        cards.sortCards.handCardDrop = Card(gameObject, 5);
+        cards.billes = Enumerable.Range(0, 5).Select(i => World.Child(gameObject, "Bille" + i).transform).ToArray();
+        cards.billesSpots = Enumerable.Range(0, 5).Select(i => World.Child(gameObject, "Spot" + i).transform).ToArray();
+        cards.billePNJSpots = Enumerable.Range(0, 3).Select(i => World.Child(gameObject, "PnjSpot" + i).transform).ToArray();
+        cards.billePlayerSpots = Enumerable.Range(0, 3).Select(i => World.Child(gameObject, "PlayerSpot" + i).transform).ToArray();
+        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { cards } };
+        LookInteractive look = gameObject.AddComponent<LookInteractive>();
+        look.hasPuzzle = true;
+        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
+        look.puzzleResult = pnj;
+        look.runes = new LookRune[0];
+        look.soundEvents = cards.soundEvents;
+        look.Init();
+        HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        look.StartInteraction(humanoid, null);
+        look.OnZoomCut(humanoid);
+        GameController.GetInstance().GetUIController().closeZoomUI.SetOnZoom(true);
+        int clicks = 0;
+        for (int i = 0; i < 500 && !cards.IsEnd(); i++)
+        {
+            if (!cards.OnAction())
+            {
+                Input.SetMouseButton(0, true);
+                StandInEngine.Frame();
+                Input.SetMouseButton(0, false);
+                StandInEngine.Frame();
+                cards.cards[0].CheckClick();
+                clicks++;
+            }
+            look.LoopInteraction(humanoid);
+            StandInEngine.Frame();
+            Animate(cards.pnjHand, 0);
+            Animate(cards.playerHand, -1);
+        }
+        World.AssertNoException();
+        Assert.True(cards.IsEnd());
+        Assert.Equal(1, cards.GetState());
+        Assert.InRange(clicks, 3, 5);
+        Assert.Equal(clicks, cards.billes.Count(bille => cards.billePNJSpots.Contains(bille.parent) || cards.billePlayerSpots.Contains(bille.parent)));
+        look.OnUnZoomEnd(humanoid);
+        Assert.True(pnj.GetHumanoid().GetAnimator().IsOnTalk());
     }
 }

@@ -63,6 +63,10 @@ public class TestSystemTests
         {
             StandInEngine.Frame();
             agent.transform.position = agent.destination;
+            if (humanoid.GetAnimator().IsOnAction())
+            {
+                humanoid.GetAnimator().StopAction();
+            }
         }
         return humanoid;
     }
@@ -86,42 +90,123 @@ public class TestSystemTests
         World.AssertNoException();
     }
 
-    private static TestDefinition.TestDefinitionItem Item(TestDefinition.TestDefinitionItemType type)
+
+    /// <summary>A lever with two states, interactive 0 of the entry place.</summary>
+    private static ActionInteractive Lever(GameObject entry)
     {
-        return new TestDefinition.TestDefinitionItem { type = type, interactive = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 0, interactiveId = 0 } };
+        ActionInteractive lever = World.Add<ActionInteractive>(entry, "Lever");
+        lever.transform.position = new Vector3(3, 0, 6);
+        lever.gameObject.AddComponent<BoxCollider>();
+        lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
+        lever.soundEvents = new string[0];
+        entry.GetComponent<Place>().allInteractives.values = new AbstractStatefullInteractive[] { lever };
+        return lever;
     }
 
-    [Fact]
-    public void AnInteractiveStepWalksThePlayerToALeverAndPullsIt()
+    private static TestDefinition Definition(params TestDefinition.TestDefinitionItem[] items)
     {
-        ActionInteractive lever = null;
-        World.onEntry = entry =>
-        {
-            lever = World.Add<ActionInteractive>(entry, "Lever");
-            lever.transform.position = new Vector3(3, 0, 6);
-            lever.gameObject.AddComponent<BoxCollider>();
-            lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
-            lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
-            lever.soundEvents = new string[0];
-            entry.GetComponent<Place>().allInteractives.values = new AbstractStatefullInteractive[] { lever };
-        };
         TestDefinition definition = ScriptableObject.CreateInstance<TestDefinition>();
         definition.name = "Lever";
         definition.timeScaleMax = 1;
         TestDefinition.TestDefinitionItem wait = Item(TestDefinition.TestDefinitionItemType.WAIT);
         wait.value = 2;
-        definition.items = new[] { wait, Item(TestDefinition.TestDefinitionItemType.INTERACTIVE) };
+        definition.items = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Prepend(items, wait));
+        return definition;
+    }
+
+    private static TestDefinition.TestDefinitionItem Item(TestDefinition.TestDefinitionItemType type, int valueInt = 0, Vector3 offset = default)
+    {
+        return new TestDefinition.TestDefinitionItem { type = type, valueInt = valueInt, offset = offset, interactive = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 0, interactiveId = 0 } };
+    }
+
+    [Fact]
+    public void APulledLeverPassesTheConditionThenRandomForcesItsDrawsAndHideCrouchesThePlayer()
+    {
+        ActionInteractive lever = null;
+        RandomCondition random = null;
+        World.onEntry = entry =>
+        {
+            lever = Lever(entry);
+            random = World.Add<RandomCondition>(entry, "Random");
+            random.nbStates = 3;
+        };
         HumanoidMove humanoid;
         try
         {
-            humanoid = Run(definition, TestLauncher.RecordMode.NONE, out _, 400);
+            humanoid = Run(Definition(Item(TestDefinition.TestDefinitionItemType.INTERACTIVE), Item(TestDefinition.TestDefinitionItemType.CONDITION, 1), Item(TestDefinition.TestDefinitionItemType.RANDOM, 2), Item(TestDefinition.TestDefinitionItemType.HIDE, 0, new Vector3(0, 0, 2))), TestLauncher.RecordMode.NONE, out _, 400);
         }
         finally
         {
             World.onEntry = null;
         }
-        Assert.Equal(lever.transform.position, humanoid.transform.parent.position);
         Assert.Equal(1, lever.GetState());
+        Assert.Equal(2, random.GetState());
+        Assert.Equal(World.entry.transform.position + new Vector3(0, 0, 2), humanoid.transform.parent.position);
+        Assert.True(humanoid.IsDown());
+        Assert.Contains("Test Lever Success in", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void AnUnmetConditionHoldsTheTestAndAStepInAnotherPlaceFailsIt()
+    {
+        World.onEntry = entry => Lever(entry);
+        TestDefinition.TestDefinitionItem item = Item(TestDefinition.TestDefinitionItemType.ITEM);
+        item.interactive.placeId = 1;
+        try
+        {
+            Run(Definition(Item(TestDefinition.TestDefinitionItemType.CONDITION, 1), item), TestLauncher.RecordMode.NONE, out _, 300);
+            Assert.DoesNotContain("Test Lever", World.log.ToString());
+            World.entry.allInteractives.Get(0).ForceState(1, false);
+            for (int i = 0; i < 10; i++)
+            {
+                StandInEngine.Frame();
+            }
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        Assert.Contains("Unvalid Place | Current:ABBAYE_0 | Expected:ABBAYE_1", World.log.ToString());
+        Assert.Contains("Test Lever Failed in ", World.log.ToString());
+        Assert.Contains("s at step 3", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void AFollowStepSetsThePlayerBehindAFollowablePnj()
+    {
+        PNJ pnj = null;
+        World.onEntry = entry =>
+        {
+            pnj = World.Pnj(entry.GetComponent<Place>(), new Vector3(6, 0, 6), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+            pnj.followableByPlayer = true;
+        };
+        TestDefinition.TestDefinitionItem follow = Item(TestDefinition.TestDefinitionItemType.FOLLOW);
+        follow.value = 1;
+        HumanoidMove humanoid;
+        try
+        {
+            humanoid = Run(Definition(follow), TestLauncher.RecordMode.NONE, out _, 300);
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        Assert.IsType<FollowSpot>(humanoid.GetCurrentSpot());
+        Assert.Contains("Test Lever Success in", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void APortalStepWalksThePlayerBackToThePortalsExit()
+    {
+        TestDefinition.TestDefinitionItem portal = Item(TestDefinition.TestDefinitionItemType.PORTAL);
+        portal.portal = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 };
+        HumanoidMove humanoid = Run(Definition(Item(TestDefinition.TestDefinitionItemType.MOVE, 0, new Vector3(0, 0, 2)), portal), TestLauncher.RecordMode.NONE, out Vector3 start, 300);
+        Assert.Equal(World.entry.portals.values[0].GetExit(false), humanoid.transform.parent.position);
+        Assert.Equal(start, humanoid.transform.parent.position);
         Assert.Contains("Test Lever Success in", World.log.ToString());
         World.AssertNoException();
     }

@@ -77,15 +77,21 @@ public class TitleTests
     }
 
     [Fact]
-    public void EscapePausesEveryAnimatorAndTheSoundThenResumeRestoresThem()
+    public void EscapePausesEveryAnimatorParticleAgentAndTheSoundThenResumeRestoresThem()
     {
         GameController gameController = World.StartNewGame();
         MainMenu menu = gameController.uiController.mainMenu;
         Animator animator = gameController.GetPlayerController().GetComponentInChildren<Animator>();
         animator.speed = 2;
+        ParticleSystem particles = World.Add<ParticleSystem>(World.entry.gameObject);
+        particles.Play();
+        UnityEngine.AI.NavMeshAgent agent = World.Add<UnityEngine.AI.NavMeshAgent>(World.entry.gameObject);
+        agent.velocity = new Vector3(1, 0, 2);
         World.PressKey(KeyCode.Escape);
         Assert.True(gameController.GetPauseController().InPause());
         Assert.Equal(0, animator.speed);
+        Assert.False(particles.isPlaying);
+        Assert.Equal(Vector3.zero, agent.velocity);
         Assert.Contains("Global_pause", Events());
         World.EndSwap();
         Assert.Same(menu.pauseMenu, menu.GetCurrentMenu());
@@ -94,6 +100,8 @@ public class TitleTests
         Assert.False(menu.IsOpen());
         Assert.False(gameController.GetPauseController().InPause());
         Assert.Equal(2, animator.speed);
+        Assert.True(particles.isPlaying);
+        Assert.Equal(new Vector3(1, 0, 2), agent.velocity);
         World.AssertNoException();
     }
 

@@ -14,6 +14,8 @@ public static class World
     public static FontDefinition fonts;
     /// <summary>Called with the main scene's root, then the entry place, before they start (a TestLauncher, a place's cinematic); kept until cleared.</summary>
     public static Action<GameObject> onMainScene, onEntry;
+    /// <summary>Called with the journal bundle's template once built (more slots, pages or keys); kept until cleared.</summary>
+    public static Action<Journal> onJournal;
 
     /// <summary>A new child object holding T.</summary>
     public static T Add<T>(GameObject parent, string name = null) where T : Component
@@ -33,6 +35,7 @@ public static class World
     public static GameController BootTitle()
     {
         StandInEngine.Reset();
+        PostEffectMaskRenderer.RemoveAll();
         AkSoundEngine.postedEvents.Clear();
         AkSoundEngine.postedTriggers.Clear();
         AkSoundEngine.rtpcValues.Clear();
@@ -341,6 +344,7 @@ public static class World
         journal.keyValidHalo = Add<Animator>(root, "KeyValidHalo");
         journal.ongletPadXbox = journal.ongletPadPS = journal.ongletPadSwitch = journal.ongletPadPrev = journal.ongletPadNext = journal.ongletPadPrevMask = journal.ongletPadNextMask = Child(root, "OngletPad");
         journal.bulleTips = journal.inscriptionTips = Add<Image>(root, "Tips");
+        journal.bulleTipsSprites = new Sprite[6];
         root.AddComponent<Animator>();
         journal.closeButton.gameObject.AddComponent<RectTransform>();
         journal.quitButton.quitImg = journal.quitButton.gameObject.AddComponent<Image>();
@@ -360,6 +364,8 @@ public static class World
         journal.edgeJournal = new Material();
         JournalLanguageUI devot = journal.devotLanguage;
         devot.keys = new JournalKeyUI[3];
+        devot.nbLine = 3;
+        devot.nbRaw = 1;
         for (int i = 0; i < devot.keys.Length; i++)
         {
             devot.keys[i] = Roll<JournalKeyUI>(devot.gameObject);
@@ -371,6 +377,7 @@ public static class World
         half.pageSlots = new[] { Slot(half.gameObject, 0), Slot(half.gameObject, 1) };
         half.additionnalPageRunes = new JournalLookRune[0];
         devot.pages = new[] { new JournalLanguageUI.JournalPage { leftPage = half } };
+        onJournal?.Invoke(journal);
         return root;
     }
 
@@ -447,7 +454,7 @@ public static class World
     }
 
     /// <summary>A devot page slot waiting for the given glyph.</summary>
-    private static JournalSlotUI Slot(GameObject parent, int runeId)
+    public static JournalSlotUI Slot(GameObject parent, int runeId)
     {
         JournalSlotUI slot = Add<JournalSlotUI>(parent);
         slot.runeId = runeId;
@@ -574,6 +581,10 @@ public static class World
         languages.devotLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
         languages.devotLanguage.nbRunes = 19;
         languages.devotLanguage.CheckLanguage();
+        foreach (RuneDefinition rune in languages.devotLanguage.runes)
+        {
+            rune.runeI18n = Entry("glyph", "glyphe");
+        }
         gameController.pnjSkinLoader = new PNJSkinLoader { ghostMaterial = new Material(), emptyGhostMaterial = new Material(), ghostDisplayTime = 0.5f };
         gameController.pnjSkinLoader.ghostParticles = StandInEngine.CreateAsset(() => new GameObject("GhostParticles").AddComponent<ParticleSystem>().gameObject);
         gameController.pnjSkinLoader.ghostHide = StandInEngine.CreateAsset(() => new GameObject("GhostHide").AddComponent<MeshRenderer>().gameObject);
@@ -600,6 +611,8 @@ public static class World
         ui.toolTipUI.gameObject.AddComponent<Animator>();
         ui.toolTipUI.textTemplate = Add<ToolTipTextUI>(ui.toolTipUI.gameObject);
         ui.toolTipUI.textTemplate.text = ui.toolTipUI.textTemplate.gameObject.AddComponent<Text>();
+        ui.toolTipUI.textTemplate.textRect = ui.toolTipUI.anchor = ui.toolTipUI.bulle = ui.toolTipUI.center = ui.toolTipUI.borderRightRoot = ui.toolTipUI.borderRightAnchor = Add<RectTransform>(ui.toolTipUI.gameObject);
+        ui.toolTipUI.borderLeft = ui.toolTipUI.borderRight = ui.toolTipUI.borderPivot = Add<Image>(ui.toolTipUI.gameObject);
         ui.cinematicUI = Add<CinematicUI>(root);
         ui.cinematicUI.gameObject.AddComponent<Animator>();
         ui.journalOpenUI = Roll<JournalOpenUI>(root);
@@ -638,6 +651,7 @@ public static class World
         ui.unpluggedUI.defaultImg = Add<Image>(ui.unpluggedUI.gameObject);
         ui.unpluggedUI.padImgs = new[] { Add<Image>(ui.unpluggedUI.gameObject), Add<Image>(ui.unpluggedUI.gameObject), Add<Image>(ui.unpluggedUI.gameObject), Add<Image>(ui.unpluggedUI.gameObject) };
         ui.mainMenu = BuildMainMenu(root);
+        ui.toolTipUI.textTemplate.defaultFont = ui.toolTipUI.textTemplate.italicFont = fonts;
         ui.inventoryUI = Add<InventoryUI>(root);
         ui.inventoryUI.itemDefs = new[] { ScriptableObject.CreateInstance<ItemDefinition>() };
         ui.inventoryUI.itemDefs[0].conditions = ui.inventoryUI.itemDefs[0].conditionsMinus = new AbstractInteractiveState.InteractiveOperation[0];
@@ -831,7 +845,12 @@ public static class World
         slider.sliderPosition = Add<RectTransform>(slider.gameObject);
         slider.sliderPositionMin = Add<RectTransform>(slider.gameObject);
         slider.sliderPositionMax = Add<RectTransform>(slider.gameObject);
-        slider.slideParts = new MainMenuSliderPart[0];
+        slider.slideParts = new MainMenuSliderPart[MainMenuSlider.MAX_VALUE + 1];
+        for (int value = 0; value <= MainMenuSlider.MAX_VALUE; value++)
+        {
+            slider.slideParts[value] = Add<MainMenuSliderPart>(slider.gameObject);
+            slider.slideParts[value].value = value;
+        }
         return slider;
     }
 
@@ -875,6 +894,7 @@ public static class World
     {
         TutorialElementUI tutorial = Add<TutorialElementUI>(parent);
         tutorial.i18nTexts = new I18nText[0];
+        tutorial.buttonsAction = tutorial.buttonsCancel = tutorial.buttonsJournal = tutorial.buttonsInventory = tutorial.buttonsClues = new Image[0];
         return tutorial;
     }
 

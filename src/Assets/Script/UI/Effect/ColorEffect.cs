@@ -40,6 +40,13 @@ public class ColorEffect : BaseEffect {
 		}
 	}
 
+	/**
+	 * Rendu : l'image de la caméra passe par le material de couleur
+	 */
+	public void OnRenderImage (RenderTexture source, RenderTexture destination) {
+		Graphics.Blit(source, destination, effectMat);
+	}
+
 	public void SetTerminal (bool newIsTerminal) {
 		isTerminal = newIsTerminal;
 		effectMat.SetFloat("_Terminal", isTerminal ? 1 : 0);
