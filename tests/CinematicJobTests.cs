@@ -274,4 +274,99 @@ public class CinematicJobTests
         Assert.Equal(0, door.lightningSwitch.GetState());
         World.AssertNoException();
     }
+
+    /// <summary>A PNJ of the entry place standing still through the given number of steps.</summary>
+    private static PNJ Still(Vector3 position, int steps)
+    {
+        return World.Pnj(World.entry, position, Enumerable.Range(0, steps).Select(i => World.PnjStep(null, PNJ.PNJWaitType.NONE, null)).ToArray());
+    }
+
+    private static bool Triggered(PNJ pnj, string trigger)
+    {
+        return pnj.GetHumanoid().GetAnimator().GetComponent<Animator>().GetBool(trigger);
+    }
+
+    [Fact]
+    public void MonsterFallMakesTheChildJumpTheMonsterTurnAndBringsThePlayerBackAtTheTargetPortal()
+    {
+        MonsterFallCinematic fall = NewGame<MonsterFallCinematic>(c =>
+        {
+            c.monster = Still(new Vector3(8, 0, 8), 1);
+            c.enfant = Still(new Vector3(6, 0, 6), 1);
+            c.targetPortalLoader = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 };
+        });
+        GameController gameController = GameController.GetInstance();
+        HumanoidMove player = gameController.GetPlayerController().GetHumanoid();
+        player.ChangePosition(new Vector3(-5, 0, -5), Vector2.up, true);
+        Events(0, 1, 2);
+        Assert.True(Triggered(fall.enfant, "ActionJump"));
+        Assert.True(Triggered(fall.monster, "ActionTurn"));
+        Assert.True(fall.monster.GetHumanoid().IsOnAction());
+        Events(3);
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_simu_transition_glitch");
+        Assert.True(gameController.uiController.cutoffUI.blinkUI.blinkAnimator.GetBool("SimuEndMonster"));
+        Blink();
+        Assert.Equal(World.entry.portals.values[0].GetExit(true), player.transform.position);
+        Assert.Same(World.entry, gameController.GetPlaceController().GetCurrentPlace());
+        World.AssertNoException();
+    }
+
+    /// <summary>The good ending's nine PNJs (each with the steps the ending walks it through), its flags, travelling cameras and end spot; its target, Exil 3, is the entry place.</summary>
+    private static GoodEndingCinematic GoodEnding()
+    {
+        GoodEndingCinematic ending = NewGame<GoodEndingCinematic>(c =>
+        {
+            GameObject place = c.gameObject;
+            c.devot = Still(new Vector3(6, 0, 6), 4);
+            c.enfant = Still(new Vector3(7, 0, 6), 7);
+            c.guerrier1 = Still(new Vector3(8, 0, 6), 4);
+            c.guerrier2 = Still(new Vector3(9, 0, 6), 4);
+            c.bardeFemme = Still(new Vector3(6, 0, 8), 4);
+            c.bardeHomme = Still(new Vector3(7, 0, 8), 4);
+            c.alchimiste1 = Still(new Vector3(8, 0, 8), 4);
+            c.alchimiste2 = Still(new Vector3(9, 0, 8), 4);
+            c.reclus = Still(new Vector3(6, 0, 10), 5);
+            c.playerEndSpot = World.Add<CinematicTarget>(place, "PlayerEnd");
+            c.playerEndSpot.transform.position = new Vector3(2, 0, 2);
+            c.travellingFlag = Switch(place, "Travelling");
+            c.sunFlag = Switch(place, "Sun");
+            c.travellingCameras = new[] { World.Add<ZoneCamera>(place, "T0"), World.Add<ZoneCamera>(place, "T1"), World.Add<ZoneCamera>(place, "T2") };
+            c.skyboxOffset = new Vector2(0.5f, 0);
+            c.skyboxScale = Vector2.one;
+        });
+        ending.playerEndSpot.Init();
+        TargetIsEntry(3);
+        EmptyCredits();
+        return ending;
+    }
+
+    [Fact]
+    public void GoodEndingStepsEveryNationThenTravelsRollsTheCreditsUnderTheSunAndLoadsTheTitle()
+    {
+        GoodEndingCinematic ending = GoodEnding();
+        GameController gameController = GameController.GetInstance();
+        UIController ui = gameController.uiController;
+        HumanoidMove player = gameController.GetPlayerController().GetHumanoid();
+        Events(Enumerable.Range(0, 29).ToArray());
+        Assert.Equal(new[] { 3, 6, 3, 3, 3, 3, 3, 3, 4 }, new[] { ending.devot, ending.enfant, ending.guerrier1, ending.guerrier2, ending.bardeFemme, ending.bardeHomme, ending.alchimiste1, ending.alchimiste2, ending.reclus }.Select(pnj => pnj.GetState()));
+        Assert.IsType<InteractionSpot>(player.GetCurrentSpot());
+        Assert.Equal(ending.playerEndSpot.transform.position.x, player.transform.parent.GetComponent<UnityEngine.AI.NavMeshAgent>().destination.x, 1);
+        Events(29);
+        Blink();
+        Assert.Equal(1, ending.travellingFlag.GetState());
+        Assert.True(gameController.GetCameraController().GetComponent<Animator>().GetBool("GoodEndingTravelling"));
+        Assert.Equal(ending.skyboxOffset, gameController.GetCameraController().GetColorEffect().skyboxOffset);
+        Assert.False(ui.credits.gameObject.activeSelf);
+        Events(30);
+        Blink();
+        Assert.Equal(0, ending.sunFlag.GetState());
+        Events(31);
+        Assert.True(ui.cutoffUI.blinkUI.blinkAnimator.GetBool("WakeUpEnd"));
+        Blink();
+        Assert.True(ui.credits.gameObject.activeSelf);
+        Assert.Equal(1, ending.sunFlag.GetState());
+        Events(32);
+        Assert.True(ui.loadUI.gameObject.activeSelf);
+        World.AssertNoException();
+    }
 }

@@ -715,4 +715,54 @@ public class GameplayTests
         Assert.False(bell.GetComponent<BoxCollider>().enabled);
         Assert.True(stone.CanBeUsed(humanoid));
     }
+
+    /// <summary>A new game whose entry holds a particle decor bursting every 2 s, with or without its loop sound.</summary>
+    private static ParticulesDecors Particles(bool withSound)
+    {
+        ParticulesDecors decor = null;
+        World.onEntry = place =>
+        {
+            decor = World.Add<ParticulesDecors>(place);
+            decor.gameObject.AddComponent<ParticleSystem>();
+            decor.restartTime = 2;
+            if (withSound)
+            {
+                decor.gameObject.AddComponent<EventLoopSound>().playSoundEvent = "Play_fire";
+            }
+            place.GetComponent<Place>().decorsAnimations.values = new AbstractDecorsAnimation[] { decor };
+        };
+        try
+        {
+            World.StartNewGame();
+            return decor;
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+    }
+
+    [Fact]
+    public void AParticleDecorShowsWithItsSoundAndBurstsAgainEveryRestartTime()
+    {
+        ParticulesDecors decor = Particles(true);
+        ParticleSystem particles = decor.GetComponent<ParticleSystem>();
+        Assert.True(decor.gameObject.activeSelf);
+        Assert.Contains(("Play_fire", decor.gameObject), AkSoundEngine.postedEvents);
+        StandInEngine.Frame(1);
+        Assert.False(particles.isPlaying);
+        StandInEngine.Frame(1.1f);
+        World.AssertNoException();
+        Assert.True(particles.isPlaying);
+    }
+
+    [Fact]
+    public void AParticleDecorWithoutSoundStillBursts()
+    {
+        ParticulesDecors decor = Particles(false);
+        StandInEngine.Frame(2.1f);
+        World.AssertNoException();
+        Assert.True(decor.GetComponent<ParticleSystem>().isPlaying);
+        Assert.DoesNotContain(AkSoundEngine.postedEvents, e => e.gameObject == decor.gameObject);
+    }
 }
