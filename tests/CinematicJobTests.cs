@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>G1-G5: the cinematics a place holds, driven by the animation events that call them and the blink's own events.</summary>
+/// <summary>G1-G6: the cinematics a place holds, driven by the animation events that call them and the blink's own events.</summary>
 public class CinematicJobTests
 {
     /// <summary>A new game whose entry place holds the cinematic T, set up by the scene before the place starts.</summary>
@@ -330,11 +330,17 @@ public class CinematicJobTests
             c.playerEndSpot.transform.position = new Vector3(2, 0, 2);
             c.travellingFlag = Switch(place, "Travelling");
             c.sunFlag = Switch(place, "Sun");
-            c.travellingCameras = new[] { World.Add<ZoneCamera>(place, "T0"), World.Add<ZoneCamera>(place, "T1"), World.Add<ZoneCamera>(place, "T2") };
+            c.travellingCameras = Enumerable.Range(0, 3).Select(i => World.Add<ZoneCamera>(place, "Travelling" + i)).ToArray();
+            foreach (ZoneCamera camera in c.travellingCameras)
+            {
+                camera.animationTrigger = "";
+            }
             c.skyboxOffset = new Vector2(0.5f, 0);
-            c.skyboxScale = Vector2.one;
+            c.skyboxScale = new Vector2(1, 1);
         });
         ending.playerEndSpot.Init();
+        HumanoidAnimator player = GameController.GetInstance().GetPlayerController().GetHumanoid().GetAnimator();
+        player.walkRunCurve = player.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
         TargetIsEntry(3);
         EmptyCredits();
         return ending;
@@ -367,6 +373,36 @@ public class CinematicJobTests
         Assert.Equal(1, ending.sunFlag.GetState());
         Events(32);
         Assert.True(ui.loadUI.gameObject.activeSelf);
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void TheMonsterTurnsEvenWhenBusyInAnotherActionAndAnUnknownEndingEventChangesNothing()
+    {
+        MonsterFallCinematic fall = NewGame<MonsterFallCinematic>(c =>
+        {
+            c.monster = Still(new Vector3(8, 0, 8), 1);
+            c.enfant = Still(new Vector3(6, 0, 6), 1);
+            c.targetPortalLoader = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 };
+        });
+        fall.monster.GetHumanoid().StartAction(HumanoidActionType.NOPE, null);
+        Events(1);
+        Assert.True(Triggered(fall.monster, "ActionTurn"));
+        AkSoundEngine.postedEvents.Clear();
+        Events(4);
+        Assert.Empty(AkSoundEngine.postedEvents);
+        Assert.False(GameController.GetInstance().uiController.cutoffUI.IsOnTransition());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void AGoodEndingPnjBusyInAnActionIsStillSteppedOn()
+    {
+        GoodEndingCinematic ending = GoodEnding();
+        ending.reclus.GetHumanoid().StartAction(HumanoidActionType.NOPE, null);
+        Events(1);
+        Assert.Equal(2, ending.reclus.GetState());
+        Assert.False(ending.reclus.GetHumanoid().IsOnAction());
         World.AssertNoException();
     }
 }

@@ -566,7 +566,7 @@ public class GameplayTests
         Assert.True(lever.GetComponent<BoxCollider>().enabled);
     }
     /// <summary>A new game whose entry allows cover (unless a lever gates it) with a low wall in view holding a crouch flag 0.8 m before its face; the player can cover.</summary>
-    private static HumanoidMove CoverWall(bool gated, out GameObject wall)
+    private static HumanoidMove CoverWall(bool gated)
     {
         GameObject flagged = null;
         World.onEntry = place =>
@@ -593,7 +593,6 @@ public class GameplayTests
             humanoid.canCover = true;
             ClickAt(InView(gameController), flagged.transform.position);
             World.AssertNoException();
-            wall = flagged;
             return humanoid;
         }
         finally
@@ -605,7 +604,7 @@ public class GameplayTests
     [Fact]
     public void AClickOnAFlaggedWallCrouchesThePlayerAgainstItOutOfSightOfAGuardBeyond()
     {
-        HumanoidMove humanoid = CoverWall(false, out GameObject wall);
+        HumanoidMove humanoid = CoverWall(false);
         WalkSpot spot = Assert.IsType<WalkSpot>(humanoid.GetCurrentSpot());
         Assert.True(spot.IsCover());
         NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
@@ -621,7 +620,7 @@ public class GameplayTests
     [Fact]
     public void WhereThePlaceForbidsCoverAClickOnTheFlaggedWallIsAPlainWalkInSight()
     {
-        HumanoidMove humanoid = CoverWall(true, out GameObject wall);
+        HumanoidMove humanoid = CoverWall(true);
         WalkSpot spot = Assert.IsType<WalkSpot>(humanoid.GetCurrentSpot());
         Assert.False(spot.IsCover());
         NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
@@ -764,5 +763,331 @@ public class GameplayTests
         World.AssertNoException();
         Assert.True(decor.GetComponent<ParticleSystem>().isPlaying);
         Assert.DoesNotContain(AkSoundEngine.postedEvents, e => e.gameObject == decor.gameObject);
+    }
+
+    [Fact]
+    public void ALeverShinesOnlyWhileItCanBeUsed()
+    {
+        ActionInteractive key = null, door = null;
+        World.onEntry = place =>
+        {
+            GameController.GetInstance().GetUIController().itemShineTemplate = StandInEngine.CreateAsset(() => new GameObject("Shine"));
+            key = Lever(new Vector3(50, 0, 50), World.entry);
+            door = Lever(new Vector3(4, 0, 6), World.entry);
+            door.useConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = key, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
+            door.itemShine = World.Add<ItemShineUI>(door.gameObject);
+            door.itemShine.gameObject.AddComponent<Canvas>();
+            door.itemShine.root = door.itemShine.transform;
+        };
+        try
+        {
+            Player(SoundTests.NewGame());
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.False(door.itemShine.gameObject.activeSelf);
+        key.ForceState(1);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(door.itemShine.gameObject.activeSelf);
+        Assert.Equal("Shine(Clone)", door.itemShine.root.GetChild(0).name);
+    }
+
+    /// <summary>A new game whose entry holds an in-game hint (1 s delay) shown while its lever is not pulled, with a mouse and a pad popup.</summary>
+    private static TutorialElementUI Hint(out ActionInteractive lever)
+    {
+        TutorialElementUI hint = null;
+        ActionInteractive hintLever = null;
+        World.onEntry = place =>
+        {
+            hint = World.Add<TutorialElementUI>(place);
+            hint.gameObject.SetActive(false);
+            hint.i18nTexts = new I18nText[0];
+            hint.mousePopup = World.Child(hint.gameObject, "Mouse");
+            hint.padPopup = World.Child(hint.gameObject, "Pad");
+            GameController.GetInstance().GetUIController().ingameTutorials = new[] { hint };
+            hintLever = Lever(new Vector3(50, 0, 50), World.entry);
+            TutorialOperated tutorial = World.Add<TutorialOperated>(place);
+            tutorial.timeToDisplay = 1;
+            tutorial.soundEvents = new string[0];
+            tutorial.openTutorialConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = hintLever, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 0 } };
+            World.entry.allOperateds.values = new AbstractOperated[] { tutorial };
+        };
+        try
+        {
+            SoundTests.NewGame();
+            lever = hintLever;
+            return hint;
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+    }
+
+    [Fact]
+    public void AnInGameHintShowsItsMousePopupAfterItsDelayAndHidesOnceItsLeverIsPulled()
+    {
+        TutorialElementUI hint = Hint(out ActionInteractive lever);
+        StandInEngine.Frame(0.5f);
+        Assert.False(hint.gameObject.activeSelf);
+        StandInEngine.Frame(0.6f);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(hint.gameObject.activeSelf);
+        Assert.True(hint.mousePopup.activeSelf);
+        Assert.False(hint.padPopup.activeSelf);
+        lever.ForceState(1);
+        StandInEngine.Frame();
+        Assert.False(hint.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnInGameHintWaitsWhileTheCameraPlaysAnAnimation()
+    {
+        TutorialElementUI hint = Hint(out ActionInteractive lever);
+        GameController.GetInstance().GetCameraController().SetCameraTrigger("Travelling");
+        StandInEngine.Frame(2);
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.False(hint.gameObject.activeSelf);
+    }
+
+    /// <summary>A crate in view (after the key lever) on an 8 m rail of 3 notches, its box at notch 1, grabbed through a pull/push handle beside it; its sounds and move RTPC.</summary>
+    private static PickInteractive Crate(Camera camera, out DragInteractive crate)
+    {
+        Lever(new Vector3(50, 0, 50));
+        GameObject rail = Clickable("Crate", camera.transform.position + camera.transform.forward * 9, World.entry);
+        rail.GetComponent<BoxCollider>().size = new Vector3(8, 1, 1);
+        crate = rail.AddComponent<DragInteractive>();
+        crate.dragableCollider = World.Child(rail, "Box").AddComponent<BoxCollider>();
+        crate.dragableCollider.transform.position = rail.transform.position;
+        crate.scale = 1;
+        crate.width = 1;
+        crate.nbState = 3;
+        crate.initialState = 1;
+        crate.moveCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        crate.moveSpeed = crate.speedAnimationScale = crate.moveRTPCSpeedScale = 1;
+        crate.moveRTPC = "Crate_speed";
+        crate.soundEvents = new[] { "", "Play_crate_idle", "Play_crate_grab" };
+        crate.oultineMesh = World.Child(rail, "Outline").AddComponent<MeshRenderer>();
+        crate.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera() };
+        crate.actions = new AbstractTargetInteractive.TargetAction[0];
+        rail.SetActive(true);
+        GameObject handleObject = Clickable("Handle", camera.transform.position + camera.transform.forward * 6, World.entry);
+        PickInteractive handle = handleObject.AddComponent<PickInteractive>();
+        handle.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        handle.pickType = HumanoidPickType.PULL_PUSH;
+        handle.targets = new AbstractTargetInteractive[] { crate };
+        handle.soundEvents = new string[0];
+        handleObject.SetActive(true);
+        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(handle).Append(crate).ToArray();
+        handle.Init();
+        crate.Init();
+        crate.Resume();
+        return handle;
+    }
+
+    /// <summary>Grabs the crate, clicks the rail at an x offset from its box and runs frames while the player moves it.</summary>
+    private static HumanoidMove Drag(float offset, out DragInteractive crate, out float midRtpc)
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        PickInteractive handle = Crate(camera, out crate);
+        HumanoidMove humanoid = PickUp(gameController, camera, handle);
+        ClickAt(camera, crate.dragableCollider.transform.position + new Vector3(offset, 0.5f, 0));
+        midRtpc = 0;
+        for (int i = 0; i < 300 && !humanoid.HasAnchor(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        Assert.Same(crate.dragableCollider.transform, humanoid.transform.parent);
+        for (int i = 0; i < 300 && humanoid.HasAnchor(); i++)
+        {
+            StandInEngine.Frame();
+            midRtpc = Mathf.Max(midRtpc, AkSoundEngine.rtpcValues[("Crate_speed", crate.gameObject)]);
+        }
+        World.AssertNoException();
+        return humanoid;
+    }
+
+    [Fact]
+    public void AGrabbedCrateMovesOneNotchTowardTheClickCarryingThePlayerWithItsSoundsThenReleasesHim()
+    {
+        HumanoidMove humanoid = Drag(1.6f, out DragInteractive crate, out float midRtpc);
+        Assert.Equal(0, crate.GetState());
+        Assert.Equal(crate.GetComponent<BoxCollider>().transform.position.x + 1, crate.dragableCollider.transform.position.x, 2);
+        Assert.True(midRtpc > 0);
+        Assert.Equal(0, AkSoundEngine.rtpcValues[("Crate_speed", crate.gameObject)]);
+        Assert.Contains(("Play_crate_grab", crate.gameObject), AkSoundEngine.postedEvents);
+        Assert.Equal("Play_crate_idle", AkSoundEngine.postedEvents.Last(e => e.gameObject == crate.gameObject).name);
+        Assert.False(humanoid.HasAnchor());
+        Assert.NotSame(crate.dragableCollider.transform, humanoid.transform.parent);
+    }
+
+    [Fact]
+    public void ACrateDraggedPastTheEndOfItsRailStopsAtTheLastNotch()
+    {
+        Drag(-3.6f, out DragInteractive crate, out float midRtpc);
+        Assert.Equal(2, crate.GetState());
+        Assert.Equal(crate.GetComponent<BoxCollider>().transform.position.x - 1, crate.dragableCollider.transform.position.x, 2);
+    }
+
+    /// <summary>The mouse resting a frame over a lever in view (gated on a key lever when asked), with the action cursor its own texture.</summary>
+    private static Texture2D HoverLever(bool gated)
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        ActionInteractive key = Lever(new Vector3(50, 0, 50));
+        ActionInteractive lever = Lever(camera.transform.position + camera.transform.forward * 6);
+        if (gated)
+        {
+            lever.useConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = key, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
+        }
+        Player(gameController);
+        gameController.cursors.actionCursor = new Cursors.CursorTexture { cursorTexture = new Texture2D(32, 32, TextureFormat.ARGB32, false) };
+        Input.mousePosition = camera.WorldToScreenPoint(lever.transform.position);
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        return gameController.cursors.actionCursor.cursorTexture;
+    }
+
+    [Fact]
+    public void TheMouseOverALeverShowsTheActionCursor()
+    {
+        Assert.Same(HoverLever(false), Cursor.texture);
+    }
+
+    [Fact]
+    public void TheMouseOverALeverThatCannotBeUsedKeepsTheMoveCursor()
+    {
+        HoverLever(true);
+        Assert.Same(GameController.GetInstance().cursors.moveCursor.cursorTexture, Cursor.texture);
+    }
+
+    /// <summary>A new game whose entry holds a gate played as a cinematic once its lever is pulled; the lever is pulled.</summary>
+    private static Operated Gate()
+    {
+        Operated gate = null;
+        World.onEntry = place =>
+        {
+            ActionInteractive lever = Lever(new Vector3(50, 0, 50), World.entry);
+            gate = World.Add<Operated>(place, "Gate");
+            gate.gameObject.AddComponent<Animator>();
+            gate.soundEvents = new string[0];
+            gate.launchCinematic = true;
+            gate.initAnimation = Operated.OperatedInitAnimation.ANIMATION_WITHOUT_ACTION;
+            gate.conditions = new[] { new AbstractInteractiveState.OperatedCondition { targetState = 1, operations = new[] { new AbstractInteractiveState.OperatedOperation { associated = lever, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } } } };
+            gate.transitions = new[] { new AbstractInteractiveState.OperatedTransition { initalState = 0, finalState = 1, clipName = "Open", loopClipName = "" } };
+            World.entry.allOperateds.values = new AbstractOperated[] { gate };
+        };
+        try
+        {
+            Player(SoundTests.NewGame());
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        ((ActionInteractive)World.entry.allInteractives.values[0]).ForceState(1);
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        return gate;
+    }
+
+    [Fact]
+    public void ACinematicOperatedShowsTheLetterboxUntilItsClipEnds()
+    {
+        Operated gate = Gate();
+        CinematicUI letterbox = GameController.GetInstance().GetUIController().cinematicUI;
+        Assert.True(gate.IsCinematic());
+        Assert.True(letterbox.gameObject.activeSelf);
+        letterbox.OnAnimationEnd();
+        gate.StopAction();
+        StandInEngine.Frame();
+        Assert.True(letterbox.GetComponent<Animator>().GetBool("Stop"));
+        letterbox.OnAnimationEnd();
+        World.AssertNoException();
+        Assert.False(letterbox.IsCinematic());
+        Assert.False(letterbox.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ACinematicEndingBeforeTheLetterboxHasSlidInLeavesItUntilThen()
+    {
+        Operated gate = Gate();
+        CinematicUI letterbox = GameController.GetInstance().GetUIController().cinematicUI;
+        gate.StopAction();
+        StandInEngine.Frame();
+        Assert.False(letterbox.GetComponent<Animator>().GetBool("Stop"));
+        Assert.True(letterbox.IsCinematic());
+        letterbox.OnAnimationEnd();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(letterbox.GetComponent<Animator>().GetBool("Stop"));
+    }
+
+    /// <summary>A look in view holding an inscription of Devots runes 3 (annotated "eau") and 4 on a rune just before it; the mouse rests on the rune after clicking the look if asked.</summary>
+    private static ToolTipUI HoverRune(bool looked)
+    {
+        GameController gameController = SoundTests.NewGame();
+        Camera camera = InView(gameController);
+        Lever(new Vector3(50, 0, 50));
+        GameObject gameObject = Clickable("Look", camera.transform.position + camera.transform.forward * 6, World.entry);
+        LookInteractive look = gameObject.AddComponent<LookInteractive>();
+        look.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        look.soundEvents = new string[0];
+        GameObject runeObject = World.Child(gameObject, "Rune");
+        runeObject.transform.position = gameObject.transform.position - camera.transform.forward;
+        runeObject.layer = gameObject.layer;
+        runeObject.AddComponent<BoxCollider>();
+        LookRune rune = runeObject.AddComponent<LookRune>();
+        rune.inscription = ScriptableObject.CreateInstance<Inscription>();
+        rune.inscription.inscription = new SpeechLine { runes = new[] { 3, 4 }, i18n = World.Entry("water"), language = LanguageType.DEVOTS };
+        look.runes = new[] { rune };
+        gameObject.SetActive(true);
+        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(look).ToArray();
+        look.Init();
+        gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS).GetRuneData(3).SetAnnotation("eau");
+        ToolTipUI toolTip = gameController.GetUIController().toolTipUI;
+        toolTip.notFoundRuneText = "?";
+        gameController.cursors.runesCursor = new Cursors.CursorTexture { cursorTexture = new Texture2D(32, 32, TextureFormat.ARGB32, false) };
+        HumanoidMove humanoid = Player(gameController);
+        if (looked)
+        {
+            ClickAt(camera, look.transform.position + camera.transform.right * 0.4f);
+            NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+            agent.transform.position = agent.destination;
+            for (int i = 0; i < 300 && look.GetState() == 0; i++)
+            {
+                StandInEngine.Frame();
+            }
+        }
+        Input.mousePosition = camera.WorldToScreenPoint(runeObject.transform.position);
+        StandInEngine.Frame();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        return toolTip;
+    }
+
+    [Fact]
+    public void TheMouseOnALookedRuneShowsItsTooltipWithThePlayersAnnotationAndTheRuneCursor()
+    {
+        ToolTipUI toolTip = HoverRune(true);
+        Assert.True(toolTip.gameObject.activeSelf);
+        Assert.Equal(new[] { "EAU ", "?" }, toolTip.GetComponentsInChildren<ToolTipTextUI>().Select(t => t.text.text));
+        Assert.Same(GameController.GetInstance().cursors.runesCursor.cursorTexture, Cursor.texture);
+    }
+
+    [Fact]
+    public void TheMouseOnARuneOfALookNotYetUsedShowsNoTooltip()
+    {
+        Assert.False(HoverRune(false).gameObject.activeSelf);
     }
 }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>F15–F21, F23–F25, F27: puzzles hosted by a LookInteractive in the entry place, driven by mouse, items and animation events.</summary>
+/// <summary>F14–F25, F27, F28: puzzles hosted by a LookInteractive in the entry place, driven by mouse, items and animation events.</summary>
 public class PuzzleTestsB
 {
     private static LookInteractive Host(AbstractPuzzle puzzle, AbstractInteractive result = null)
@@ -464,6 +464,7 @@ public class PuzzleTestsB
         tap.scoreLoose = -5;
         tap.bardeLoosePoints = 1;
         tap.otherPuzzle = World.Add<FlappiPuzzle>(tap.gameObject);
+        tap.pnj = Pnj(3);
         tap.combinaisons = new[] { new TapTapPuzzle.TapTapCombinaison { button1 = TapTapPuzzle.TapTapButtonType.IDIOT, button2 = TapTapPuzzle.TapTapButtonType.BARDE1 } };
         tap.buttons = Enumerable.Range(0, 5).Select(i => Element<TapTapButtonPuzzle>(tap, i)).ToArray();
         foreach (TapTapButtonPuzzle button in tap.buttons)
@@ -487,6 +488,8 @@ public class PuzzleTestsB
         }
         Assert.True(look.ForceQuit(humanoid));
         Assert.Equal(1, tap.GetState());
+        look.OnUnZoomEnd(humanoid);
+        Assert.Equal(2, tap.pnj.GetState());
         World.AssertNoException();
     }
 
@@ -502,6 +505,7 @@ public class PuzzleTestsB
         flappi.nbPillarMax = 10;
         flappi.cursor = World.Child(flappi.gameObject, "Cursor");
         flappi.otherPuzzle = World.Add<TapTapPuzzle>(flappi.gameObject);
+        flappi.pnj = Pnj(3);
         flappi.pillarTemplate = World.Add<FlappiPillarPuzzle>(flappi.gameObject, "Pillar");
         flappi.pillarTemplate.pillarTypes = Enumerable.Range(0, 4).Select(i => World.Child(flappi.pillarTemplate.gameObject, "Type" + i)).ToArray();
         flappi.button = Element<FlappiButtonPuzzle>(flappi, 0);
@@ -525,6 +529,9 @@ public class PuzzleTestsB
         Assert.True(look.ForceQuit(humanoid));
         Assert.Equal(0, flappi.GetState());
         Assert.Contains(("Play_hit", flappi.gameObject), AkSoundEngine.postedEvents);
+        look.OnUnZoomEnd(humanoid);
+        Assert.Equal(0, flappi.pnj.GetState());
+        Assert.True(humanoid.GetAnimator().GetComponent<Animator>().GetBool("ActionNope"));
         look.StopInteraction(humanoid);
         Zoom(look);
         Step(30);
@@ -532,6 +539,8 @@ public class PuzzleTestsB
         Step(40);
         Assert.True(look.ForceQuit(humanoid));
         Assert.Equal(1, flappi.GetState());
+        look.OnUnZoomEnd(humanoid);
+        Assert.Equal(2, flappi.pnj.GetState());
         World.AssertNoException();
     }
 
@@ -611,6 +620,294 @@ public class PuzzleTestsB
         Assert.Equal(2, look.GetState());
         Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_runes_glow");
         Assert.True(look.ForceQuit(humanoid));
+        World.AssertNoException();
+    }
+
+    /// <summary>A PNJ of the entry place standing still through the given number of steps.</summary>
+    private static PNJ Pnj(int steps)
+    {
+        return World.Pnj(World.entry, new Vector3(40, 0, 40), Enumerable.Range(0, steps).Select(i => World.PnjStep(null, PNJ.PNJWaitType.NONE, null)).ToArray());
+    }
+
+    private static Inscription Inscription(params int[] runes)
+    {
+        Inscription inscription = ScriptableObject.CreateInstance<Inscription>();
+        inscription.inscription = new SpeechLine { runes = runes, i18n = World.Entry("inscription"), language = LanguageType.DEVOTS };
+        return inscription;
+    }
+
+    /// <summary>The chapel: three wheels of two positions (solved at 1), the lens slot (the lens held: its state in abbaye 1 is 1) and the procession PNJ (steps 0-2) it freezes at 1 and sends to 2.</summary>
+    private static ChapelPuzzle Chapel(out LookInteractive look)
+    {
+        SoundTests.NewGame();
+        PNJ procession = Pnj(3);
+        ChapelPuzzle chapel = Puzzle<ChapelPuzzle>();
+        chapel.gameObject.AddComponent<BoxCollider>();
+        chapel.objectsToDestroy = new GameObject[0];
+        chapel.processionWaitState = 1;
+        chapel.processionState = 2;
+        chapel.solvedInscription = Inscription(0, 1);
+        chapel.lensOperated = World.Add<Operated>(chapel.gameObject, "LensOperated");
+        chapel.lensOperated.conditions = new AbstractInteractiveState.OperatedCondition[0];
+        chapel.lensOperated.transitions = new AbstractInteractiveState.OperatedTransition[0];
+        chapel.wheels = Enumerable.Range(0, 3).Select(i => Rotate<ChapelWheelPuzzle>(chapel, i, 90)).ToArray();
+        foreach (ChapelWheelPuzzle wheel in chapel.wheels)
+        {
+            wheel.gameObject.AddComponent<BoxCollider>();
+            wheel.solvePosition = 1;
+            wheel.inscriptions = new[] { Inscription(0), Inscription(1) };
+            wheel.rollMesh = World.Add<MeshRenderer>(wheel.gameObject);
+            wheel.runeMeshs = new[] { World.Add<MeshRenderer>(wheel.gameObject), World.Add<MeshRenderer>(wheel.gameObject) };
+        }
+        chapel.lens = Element<ChapelLensPuzzle>(chapel, -1, "Play_lens_off", "Play_lens_on");
+        chapel.lens.gameObject.AddComponent<BoxCollider>();
+        chapel.lens.lens = World.Child(chapel.lens.gameObject, "Lens");
+        chapel.lens.overMesh = World.Add<MeshRenderer>(chapel.lens.gameObject);
+        chapel.lens.lensState = World.Add<ExternalState>(chapel.gameObject);
+        chapel.lens.lensState.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1, interactiveId = 0 };
+        chapel.lens.lensState.ForceState(1);
+        look = chapel.lookInteractive = Host(chapel, procession);
+        chapel.Resume();
+        Zoom(look);
+        return chapel;
+    }
+
+    /// <summary>A wheel dragged one position to the left (90° on a 90 px drag).</summary>
+    private static void Turn(ChapelWheelPuzzle wheel)
+    {
+        Drag(wheel.CheckClick, new Vector3(500, 300), new Vector3(410, 300));
+        Step(3);
+    }
+
+    [Fact]
+    public void ChapelIsSolvedWithTheLensSetAndTheThreeWheelsTurnedWhileTheProcessionWaits()
+    {
+        ChapelPuzzle chapel = Chapel(out LookInteractive look);
+        PNJ procession = look.puzzleResult as PNJ;
+        Assert.Equal(1, procession.GetState());
+        chapel.lens.OnItem(Item(ItemType.LENS));
+        Assert.Equal(1, chapel.lens.GetState());
+        Assert.True(chapel.lens.lens.activeSelf);
+        Assert.Equal(0, chapel.lens.lensState.GetState());
+        Assert.Contains(AkSoundEngine.postedEvents, e => e.name == "Play_lens_on");
+        foreach (ChapelWheelPuzzle wheel in chapel.wheels)
+        {
+            Assert.Equal(0, chapel.GetState());
+            Turn(wheel);
+        }
+        Assert.Equal(1, chapel.GetState());
+        Assert.Equal(1, look.GetState());
+        Assert.Equal(new[] { 0, 1 }, chapel.GetRunes());
+        look.StopInteraction(GameController.GetInstance().GetPlayerController().GetHumanoid());
+        Assert.Equal(2, procession.GetState());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void ChapelRefusesAnotherItemThanTheLensAndStaysUnsolvedWithoutIt()
+    {
+        ChapelPuzzle chapel = Chapel(out LookInteractive look);
+        chapel.lens.OnItem(Item(ItemType.BRIQUET));
+        Assert.True(Missing());
+        Assert.Equal(0, chapel.lens.GetState());
+        foreach (ChapelWheelPuzzle wheel in chapel.wheels)
+        {
+            Turn(wheel);
+        }
+        Assert.True(chapel.wheels.All(wheel => wheel.IsSolved()));
+        Assert.Equal(0, chapel.GetState());
+        Assert.Equal(0, look.GetState());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void StagePlayEndsWhenTheIdiotReachesItsLastStateThenTheActorsAndCurtainReset()
+    {
+        SoundTests.NewGame();
+        ScenePuzzle scene = Puzzle<ScenePuzzle>();
+        PNJ.PNJTransition after = new PNJ.PNJTransition { waitTime = 0.5f, conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = 2 };
+        scene.idiot = World.Pnj(World.entry, new Vector3(40, 0, 40), World.PnjStep(null, PNJ.PNJWaitType.NONE, null), World.PnjStep(null, PNJ.PNJWaitType.NONE, null, after), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+        scene.choeur1 = Pnj(2);
+        scene.choeur2 = Pnj(2);
+        scene.pnjs = new[] { scene.idiot, scene.choeur1, scene.choeur2 };
+        scene.endSpectactorPnjs = new[] { Pnj(1) };
+        scene.lastState = 2;
+        scene.curtain = World.Add<Operated>(scene.gameObject, "Curtain");
+        scene.curtain.conditions = new AbstractInteractiveState.OperatedCondition[0];
+        scene.curtain.transitions = new AbstractInteractiveState.OperatedTransition[0];
+        scene.curtain.gameObject.AddComponent<Animator>();
+        scene.curtain.soundEvents = new string[0];
+        scene.curtain.Init();
+        LookInteractive look = Host(scene);
+        scene.Resume();
+        HumanoidMove humanoid = Zoom(look);
+        Assert.True(scene.pnjs.All(pnj => pnj.GetState() == 1));
+        Assert.False(look.ForceQuit(humanoid));
+        for (int i = 0; i < 120 && !look.ForceQuit(humanoid); i++)
+        {
+            Step();
+        }
+        Assert.Equal(2, scene.idiot.GetState());
+        Assert.Equal(1, scene.GetState());
+        look.OnUnZoomCut(humanoid);
+        Assert.True(scene.pnjs.All(pnj => pnj.GetState() == 0));
+        Assert.True(scene.curtain.GetAnimator().GetBool("ForceOff"));
+        World.AssertNoException();
+    }
+
+    private static T Roll<T>(GameObject parent, string name) where T : RollButtonUI
+    {
+        T button = World.Add<T>(parent, name);
+        button.over = World.Add<Animator>(button.gameObject, "Over");
+        return button;
+    }
+
+    /// <summary>A card-sorting screen: glyph `id` of the recluse to drop on its one slot (a 100 px square at the screen point (1600, 900)), a reset button and the drag cursor.</summary>
+    private static SurvivorCardUI SurvivorCard(GameObject parent, int id)
+    {
+        SurvivorCardUI card = World.Add<SurvivorCardUI>(parent, "Card" + id);
+        SurvivorCardRuneUI rune = Roll<SurvivorCardRuneUI>(card.gameObject, "Rune");
+        rune.runeId = id;
+        rune.runeImg = World.Add<UnityEngine.UI.Image>(rune.gameObject, "Img");
+        rune.dragImg = World.Add<UnityEngine.UI.Image>(rune.gameObject, "Drag");
+        rune.backImg = World.Add<UnityEngine.UI.Image>(rune.gameObject, "Back");
+        rune.emptyImg = World.Add<UnityEngine.UI.Image>(rune.gameObject, "Empty");
+        rune.drop = World.Add<SurvivorCardDropUI>(card.gameObject, "Drop");
+        SurvivorCardSlotUI slot = Roll<SurvivorCardSlotUI>(card.gameObject, "Slot");
+        slot.runeIds = new[] { id };
+        slot.useGabarit = true;
+        slot.gabarit = World.Add<Animator>(slot.gameObject, "Gabarit");
+        slot.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
+        slot.gameObject.AddComponent<UnityEngine.UI.Image>();
+        slot.transform.position = new Vector3(1600, 900, 0);
+        card.runes = new[] { rune };
+        card.slots = new[] { slot };
+        card.reset = Roll<SurvivorCardResetUI>(card.gameObject, "Reset");
+        card.dragObject = World.Child(card.gameObject, "DragObject");
+        card.dragImg = World.Add<UnityEngine.UI.Image>(card.dragObject);
+        return card;
+    }
+
+    private static SurvivorPuzzleUI SurvivorTemplate()
+    {
+        SurvivorPuzzleUI ui = new GameObject("SurvivorPuzzle").AddComponent<SurvivorPuzzleUI>();
+        ui.survivorPuzzleUI1 = SurvivorCard(ui.gameObject, 0);
+        ui.survivorPuzzleUI2 = SurvivorCard(ui.gameObject, 1);
+        ui.survivorPuzzleUI3 = SurvivorCard(ui.gameObject, 2);
+        ui.hideClic = World.Child(ui.gameObject, "HideClic");
+        ui.steps = Enumerable.Range(0, 3).Select(i => World.Child(ui.gameObject, "Step" + i)).ToArray();
+        ui.stepBack = World.Child(ui.gameObject, "StepBack");
+        ui.swapper = World.Add<SurvivorPuzzleSwapper>(ui.gameObject);
+        ui.fade = World.Add<Animator>(ui.gameObject, "Fade");
+        ui.back = World.Child(ui.gameObject, "Back");
+        return ui;
+    }
+
+    /// <summary>The survivor's screens under the entry place's canvas (the journal bundle holds their template and the recluse's pages 0-6, three glyphs in the recluse language), zoomed in.</summary>
+    private static SurvivorPuzzle Survivor(out LookInteractive look)
+    {
+        World.onJournal = journal =>
+        {
+            journal.survivorPuzzleTemplate = StandInEngine.CreateAsset(SurvivorTemplate);
+            journal.reclusLanguage.pages = Enumerable.Range(0, 7).Select(i => new JournalLanguageUI.JournalPage { leftPage = World.Add<JournalHalfPageUI>(journal.reclusLanguage.gameObject) }).ToArray();
+            foreach (JournalLanguageUI.JournalPage page in journal.reclusLanguage.pages)
+            {
+                page.leftPage.pageSlots = new JournalSlotUI[0];
+                page.leftPage.additionnalPageRunes = new JournalLookRune[0];
+            }
+        };
+        try
+        {
+            SoundTests.NewGame();
+        }
+        finally
+        {
+            World.onJournal = null;
+        }
+        LanguageController languages = GameController.GetInstance().GetLanguageController();
+        languages.reclusLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
+        languages.reclusLanguage.nbRunes = 3;
+        languages.reclusLanguage.CheckLanguage();
+        languages.Init();
+        SurvivorPuzzle survivor = Puzzle<SurvivorPuzzle>();
+        survivor.screenCanvas = survivor.gameObject.AddComponent<Canvas>();
+        survivor.screenCanvas.sortingOrder = 1;
+        survivor.survivor = Pnj(1);
+        look = survivor.lookInteractive = Host(survivor);
+        survivor.Resume();
+        Zoom(look);
+        Step();
+        return survivor;
+    }
+
+    /// <summary>The mouse drags the screen's glyph from its card onto a screen point.</summary>
+    private static void DropRune(SurvivorCardUI card, Vector3 to)
+    {
+        Input.mousePosition = new Vector3(100, 100);
+        Input.SetMouseButton(0, true);
+        Step();
+        card.runes[0].CheckClick();
+        Input.mousePosition = to;
+        Step();
+        Input.SetMouseButton(0, false);
+        Step();
+    }
+
+    /// <summary>Frames of the zoomed look with the journal's animation events until the condition holds.</summary>
+    private static void JournalAnimations(System.Func<Journal, bool> until)
+    {
+        Journal journal = GameController.GetInstance().GetJournal();
+        for (int i = 0; i < 10 && !until(journal); i++)
+        {
+            Step();
+            journal.EndAnimation();
+        }
+    }
+
+    [Fact]
+    public void SurvivorCardsAreSortedOverThreeScreensRevealingTheReclusePagesThenTheSurvivorTalks()
+    {
+        SurvivorPuzzle survivor = Survivor(out LookInteractive look);
+        HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        SurvivorPuzzleUI ui = survivor.GetComponentInChildren<SurvivorPuzzleUI>(true);
+        LanguageData reclus = GameController.GetInstance().GetLanguageController().GetLanguageData(LanguageType.RECLUS);
+        Assert.True(ui.fade.GetBool("Activation"));
+        foreach (SurvivorCardUI card in new[] { ui.survivorPuzzleUI1, ui.survivorPuzzleUI2, ui.survivorPuzzleUI3 })
+        {
+            Assert.True(card.gameObject.activeSelf);
+            Assert.NotEqual(RuneStateData.UNKNOWN, reclus.GetRuneData(card.runes[0].runeId).GetState());
+            DropRune(card, card.slots[0].transform.position);
+            Assert.True(card.slots[0].gabarit.GetBool("Valid"));
+            Assert.True(ui.swapper.IsOnAnimation());
+            ui.swapper.Swap();
+            ui.swapper.OpenJournal();
+            ui.swapper.End();
+            JournalAnimations(journal => journal.IsOpened());
+            Assert.Equal(LanguageType.RECLUS, GameController.GetInstance().GetJournal().GetLanguage());
+            Step(2);
+            World.PressKey(KeyCode.Escape);
+            JournalAnimations(journal => journal.IsClosed());
+            Assert.True(GameController.GetInstance().GetJournal().IsClosed());
+            Step(2);
+        }
+        Assert.Equal(4, look.GetState());
+        Assert.Equal(new[] { 4, 5, 6 }, reclus.GetAvailablePages().OrderBy(page => page));
+        Assert.True(look.ForceQuit(humanoid));
+        look.OnUnZoomEnd(humanoid);
+        Assert.Same(survivor.survivor, (humanoid.GetCurrentSpot() as InteractionSpot)?.GetInteractive());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void ASurvivorGlyphDroppedBesideTheSlotStaysOnItsCard()
+    {
+        SurvivorPuzzle survivor = Survivor(out LookInteractive look);
+        SurvivorCardUI card = survivor.GetComponentInChildren<SurvivorPuzzleUI>(true).survivorPuzzleUI1;
+        DropRune(card, new Vector3(800, 300));
+        Assert.False(card.runes[0].drop.IsUsed());
+        Assert.False(card.IsSolved());
+        Assert.Equal(1, look.GetState());
+        Assert.False(look.ForceQuit(GameController.GetInstance().GetPlayerController().GetHumanoid()));
         World.AssertNoException();
     }
 }

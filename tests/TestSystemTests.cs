@@ -211,6 +211,87 @@ public class TestSystemTests
         World.AssertNoException();
     }
 
+    [Fact]
+    public void AnItemStepUsesTheKeyOnTheDoorThenAUiStepClosesTheLanguagePopup()
+    {
+        UseItemInteractive door = null;
+        World.onEntry = entry =>
+        {
+            door = World.Add<UseItemInteractive>(entry, "Door");
+            door.transform.position = new Vector3(3, 0, 6);
+            door.gameObject.AddComponent<BoxCollider>();
+            door.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+            door.needItem = ItemType.CELLAR_KEY;
+            door.useConditions = new AbstractInteractiveState.OperatedOperation[0];
+            door.soundEvents = new string[0];
+            entry.GetComponent<Place>().allInteractives.values = new AbstractStatefullInteractive[] { door };
+        };
+        TestDefinition.TestDefinitionItem popup = Item(TestDefinition.TestDefinitionItemType.UI);
+        popup.uiItemType = TestDefinition.TestUiITemType.CLOSE_LANGUAGE_POPUP;
+        try
+        {
+            Run(Definition(Item(TestDefinition.TestDefinitionItemType.ITEM), popup), TestLauncher.RecordMode.NONE, out _, 300);
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        Assert.Equal(1, door.GetState());
+        Assert.DoesNotContain("Test Lever", World.log.ToString());
+        LanguageValidationUI languageValidationUI = GameController.GetInstance().GetUIController().languageValidationUI;
+        languageValidationUI.ShowLink();
+        for (int i = 0; i < 10; i++)
+        {
+            StandInEngine.Frame();
+        }
+        Assert.False(languageValidationUI.IsOpen());
+        Assert.Contains("Test Lever Success in", World.log.ToString());
+        World.AssertNoException();
+    }
+
+    [Fact]
+    public void APuzzleStepForcesAnElementOfTheLookedPuzzleAndTheLookKeepsItsState()
+    {
+        LookInteractive look = null;
+        WeaponsPuzzle weapons = null;
+        World.onEntry = entry =>
+        {
+            weapons = World.Add<WeaponsPuzzle>(entry, "Weapons");
+            weapons.transform.position = new Vector3(3, 0, 6);
+            weapons.puzzleZoomRoot = weapons.transform;
+            weapons.soundEvents = new string[0];
+            weapons.weapons = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 9), i =>
+            {
+                WeaponPuzzle weapon = World.Add<WeaponPuzzle>(weapons.gameObject);
+                weapon.puzzleElementId = i;
+                weapon.soundEvents = new string[0];
+                return weapon;
+            }));
+            weapons.gameObject.AddComponent<BoxCollider>();
+            look = weapons.gameObject.AddComponent<LookInteractive>();
+            look.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+            look.hasPuzzle = true;
+            look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
+            look.runes = new LookRune[0];
+            look.soundEvents = new string[0];
+            Place place = entry.GetComponent<Place>();
+            place.puzzles.values = new AbstractPuzzle[] { weapons };
+            place.allInteractives.values = new AbstractStatefullInteractive[] { look };
+        };
+        try
+        {
+            Run(Definition(Item(TestDefinition.TestDefinitionItemType.INTERACTIVE), Item(TestDefinition.TestDefinitionItemType.PUZZLE, 0)), TestLauncher.RecordMode.NONE, out _, 400);
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        Assert.Equal(1, weapons.GetState());
+        Assert.Equal(1, look.GetState());
+        Assert.Contains("Test Lever Success in", World.log.ToString());
+        World.AssertNoException();
+    }
+
     private static TestDefinition.TestRecord Record(string placeName)
     {
         TestDefinition.TestRecord.StateRecord[] none = new TestDefinition.TestRecord.StateRecord[0];

@@ -139,6 +139,43 @@ public class ToolsTests
         }
     }
 
+    [Fact]
+    public void DebugOverlayInGameShowsQualityAndPadThenSwitchesQualityOnTheDPadAndHidesOnPrev()
+    {
+        Player player = ReInput.players.GetPlayer(0);
+        try
+        {
+            GameController gameController = World.StartNewGame();
+            HumanoidAnimator animator = gameController.GetPlayerController().GetHumanoid().GetAnimator();
+            animator.walkRunCurve = animator.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+            player.controllers.Joysticks.Add(new Joystick("Xbox Controller"));
+            DebugCanevas canevas = BuildDebugCanevas();
+            StandInEngine.Frame();
+            Assert.Equal("AA : SMAA-High \\ Shadow : VeryHigh\nXbox Controller", canevas.optimMode.text);
+            Assert.Equal(Screen.width + "x" + Screen.height + " - " + gameController.GetPlateformController().GetQualityMode(), canevas.resolution.text);
+            Assert.EndsWith(" FPS\n" + (1f / Time.fixedDeltaTime) + " PHYSIC FPS", canevas.frameRate.text);
+            player.SetButton("DPadLeft", true);
+            StandInEngine.Frame();
+            player.SetButton("DPadLeft", false);
+            player.SetButton("DPadRight", true);
+            StandInEngine.Frame();
+            player.SetButton("DPadRight", false);
+            StandInEngine.Frame();
+            Assert.Equal("AA : FXAA \\ Shadow : Low\nXbox Controller", canevas.optimMode.text);
+            Assert.Equal(ShadowResolution.Low, QualitySettings.shadowResolution);
+            World.PressKey(KeyCode.LeftArrow);
+            Assert.False(canevas.optimMode.gameObject.activeSelf);
+            Assert.False(canevas.frameRate.gameObject.activeSelf);
+            World.AssertNoException();
+        }
+        finally
+        {
+            player.controllers.Joysticks.Clear();
+            player.SetButton("DPadLeft", false);
+            player.SetButton("DPadRight", false);
+        }
+    }
+
     /// <summary>A 3×2 grid over a 200×100 screen; the camera at the origin looks along z.</summary>
     private static ClicColliderTester BuildClicTester()
     {

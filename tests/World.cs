@@ -16,6 +16,10 @@ public static class World
     public static Action<GameObject> onMainScene, onEntry;
     /// <summary>Called with the journal bundle's template once built (more slots, pages or keys); kept until cleared.</summary>
     public static Action<Journal> onJournal;
+    /// <summary>Called with the game controller's template once built (larger languages); kept until cleared.</summary>
+    public static Action<GameController> onGameController;
+    /// <summary>Called with the inventory bundle's template once built (more items); kept until cleared.</summary>
+    public static Action<Inventory> onInventory;
 
     /// <summary>A new child object holding T.</summary>
     public static T Add<T>(GameObject parent, string name = null) where T : Component
@@ -405,6 +409,7 @@ public static class World
         inventory.combineIndic = Add<Image>(root);
         inventory.indics = new Sprite[6];
         inventory.quitButton.quitImg = inventory.combineButton.colliderImg = Add<Image>(root);
+        onInventory?.Invoke(inventory);
         return root;
     }
 
@@ -442,6 +447,7 @@ public static class World
         languageUI.language = language;
         languageUI.keys = new JournalKeyUI[0];
         languageUI.pages = new JournalLanguageUI.JournalPage[0];
+        languageUI.availablePages = new JournalLanguageUI.JournalPage[0];
         languageUI.ongletLeft = Onglet(languageUI.gameObject);
         languageUI.ongletRight = Onglet(languageUI.gameObject);
         languageUI.ongletActive = Onglet(languageUI.gameObject);
@@ -592,6 +598,7 @@ public static class World
         gameController.rewired = new GameObject("Rewired").AddComponent<Rewired.InputManager>();
         gameController.globalTextures = new GameController.GlobalTexture[0];
         gameController.uiController = BuildUI(gameObject);
+        onGameController?.Invoke(gameController);
         return gameObject;
     }
 
