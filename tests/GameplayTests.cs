@@ -1090,4 +1090,63 @@ public class GameplayTests
     {
         Assert.False(HoverRune(false).gameObject.activeSelf);
     }
+
+    /// <summary>A new game whose journal opens (on a revealed devot page of glyphs 0 and 1 if asked, with the journal key otherwise, glyph 9 annotated if asked) and runs a frame.</summary>
+    private static TutorialUI OpenedJournal(bool page, bool annotated = false)
+    {
+        GameController gameController = World.StartNewGame();
+        LanguageData devots = gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
+        devots.AddRunes(new[] { 0, 1, 2 });
+        if (annotated)
+        {
+            devots.GetRuneData(9).SetAnnotation("eau");
+        }
+        if (page)
+        {
+            devots.RevelePage(0, false, false, true);
+        }
+        else
+        {
+            StandInEngine.Frame();
+            World.PressKey(KeyCode.Space);
+        }
+        Journal journal = gameController.GetJournal();
+        for (int i = 0; i < 10 && !journal.IsOpened(); i++)
+        {
+            StandInEngine.Frame();
+            journal.EndAnimation();
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            journal.devotLanguage.keys[i].EndAddRuneAnimation();
+        }
+        StandInEngine.Frame();
+        World.AssertNoException();
+        return gameController.GetUIController().tutorialUI;
+    }
+
+    [Fact]
+    public void TheJournalTutorialAsksForTheFirstPageThenCongratulatesOnceItIsValid()
+    {
+        TutorialUI tutorial = OpenedJournal(true);
+        Journal journal = GameController.GetInstance().GetJournal();
+        Assert.True(tutorial.waitFirstValidTuto.gameObject.activeSelf);
+        JournalSlotUI[] slots = journal.devotLanguage.pages[0].GetPageSlots();
+        LanguageData devots = GameController.GetInstance().GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
+        slots[0].Select(devots.GetRuneData(0), true);
+        slots[1].Select(devots.GetRuneData(1), true);
+        Assert.False(tutorial.waitFirstValidTuto.gameObject.activeSelf);
+        journal.devotLanguage.keys[0].OnEndValidAnimation();
+        journal.devotLanguage.keys[1].OnEndValidAnimation();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(tutorial.afterFirstValidTuto.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheJournalOpenedWithoutAPageShowsTheFirstHintUnlessAGlyphOfTheTutorialIsAnnotated()
+    {
+        Assert.True(OpenedJournal(false).noJournalTuto.gameObject.activeSelf);
+        Assert.False(OpenedJournal(false, true).noJournalTuto.gameObject.activeSelf);
+    }
 }
