@@ -42,24 +42,74 @@ public class PadTests
         StandInEngine.Frame();
     }
 
+    /// <summary>A new game in the entry place with the pad plugged, the player's walk set as a scene would.</summary>
+    private static GameController PadGame(Player player, Joystick pad)
+    {
+        GameController gameController = SoundTests.NewGame();
+        Screen.SetResolution(1920, 1080, true);
+        World.entry.zones.values[0].cameraFov = 40;
+        World.entry.portals.values[0].padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0], coverDists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
+        player.controllers.Joysticks.Add(pad);
+        StandInEngine.Frame();
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
+        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
+        humanoid.runSpeed = 3;
+        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        return gameController;
+    }
+
+    /// <summary>A digicode (code 5039) with its ten buttons in a row in front of the player, hosted by a look interactive as a scene would.</summary>
+    private static DigicodePuzzle Digicode(Vector3 position, out LookInteractive look)
+    {
+        GameObject gameObject = new GameObject("Digicode");
+        gameObject.transform.SetParent(World.entry.transform);
+        DigicodePuzzle digicode = gameObject.AddComponent<DigicodePuzzle>();
+        digicode.puzzleZoomRoot = gameObject.transform;
+        digicode.soundEvents = new[] { "Play_digicode_ok" };
+        digicode.buttons = Enumerable.Range(0, 10).Select(i => World.Add<DigicodeButtonPuzzle>(gameObject, "Button" + i)).ToArray();
+        foreach (DigicodeButtonPuzzle button in digicode.buttons)
+        {
+            button.puzzleElementId = System.Array.IndexOf(digicode.buttons, button);
+            button.transform.position = position + new Vector3(button.puzzleElementId * 0.3f, 0, 0);
+            button.soundEvents = new string[0];
+            button.overMesh = World.Add<MeshRenderer>(button.gameObject, "Over");
+            button.inscription = ScriptableObject.CreateInstance<Inscription>();
+            button.inscription.inscription = new SpeechLine { runes = new[] { button.puzzleElementId }, i18n = World.Entry(button.puzzleElementId.ToString()), language = LanguageType.DEVOTS };
+        }
+        digicode.lightOn = new DigicodePuzzle.CommandLight { on = World.Child(gameObject, "OnOn"), off = World.Child(gameObject, "OnOff") };
+        digicode.lightOff = new DigicodePuzzle.CommandLight { on = World.Child(gameObject, "OffOn"), off = World.Child(gameObject, "OffOff") };
+        digicode.pageSwitch = World.Add<InvisibleSwitch>(gameObject);
+        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { digicode } };
+        look = gameObject.AddComponent<LookInteractive>();
+        look.hasPuzzle = true;
+        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
+        look.runes = new LookRune[0];
+        look.soundEvents = new string[0];
+        look.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        look.Init();
+        return digicode;
+    }
+
+    /// <summary>Moves the selection by steps along the row with the stick, pushed and released each step.</summary>
+    private static void StepStick(Player player, int steps)
+    {
+        for (int i = 0; i < System.Math.Abs(steps); i++)
+        {
+            Stick(player, System.Math.Sign(steps), 0);
+            Stick(player, 0, 0);
+        }
+    }
+
     [Fact]
     public void TheStickSelectsTheLeverItPointsToAndActionPullsIt()
     {
         Player player = ReInput.players.GetPlayer(0);
         try
         {
-            GameController gameController = SoundTests.NewGame();
-            Screen.SetResolution(1920, 1080, true);
-            World.entry.zones.values[0].cameraFov = 40;
-            World.entry.portals.values[0].padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0], coverDists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
-            player.controllers.Joysticks.Add(new Joystick("Xbox Controller"));
-            StandInEngine.Frame();
+            GameController gameController = PadGame(player, new Joystick("Xbox Controller"));
             Camera camera = gameController.GetCameraController().GetCamera();
             HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
-            humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
-            humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
-            humanoid.runSpeed = 3;
-            humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
             ActionInteractive ahead = Lever(humanoid.transform.position + new Vector3(0, 0, 3));
             ActionInteractive left = Lever(humanoid.transform.position + new Vector3(-3, 0, 0));
             Press(player, "Action");
@@ -115,6 +165,116 @@ public class PadTests
         finally
         {
             player.SetAxis("AxisY", 0);
+            player.controllers.Joysticks.Clear();
+        }
+    }
+
+    [Fact]
+    public void InTheDigicodeZoomTheStickSelectsADigitAndActionPressesIt()
+    {
+        Player player = ReInput.players.GetPlayer(0);
+        try
+        {
+            GameController gameController = PadGame(player, new Joystick("Xbox Controller"));
+            HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+            DigicodePuzzle digicode = Digicode(humanoid.transform.position + new Vector3(-1.35f, 1, 3), out LookInteractive look);
+            Press(player, "Action");
+            humanoid.ChangeSpot(look.GetNewSpot(humanoid), false);
+            NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+            agent.transform.position = agent.destination;
+            for (int i = 0; i < 300 && !humanoid.GetCurrentSpot().IsPlayerOnAction(); i++)
+            {
+                StandInEngine.Frame();
+            }
+            Assert.Null(gameController.GetInputsController().GetOverUI());
+            gameController.GetUIController().closeZoomUI.SetOnZoom(true);
+            StandInEngine.Frame();
+            Assert.Same(digicode.buttons[0], gameController.GetInputsController().GetOverUI());
+            int selected = 0;
+            foreach (int digit in new[] { 5, 0, 3, 9 })
+            {
+                StepStick(player, digit - selected);
+                selected = digit;
+                Assert.Same(digicode.buttons[digit], gameController.GetInputsController().GetOverUI());
+                Press(player, "Action");
+            }
+            World.AssertNoException();
+            Assert.Equal(1, digicode.GetState());
+            Assert.Contains(("Play_digicode_ok", digicode.gameObject), AkSoundEngine.postedEvents);
+        }
+        finally
+        {
+            player.SetAxis("AxisX", 0);
+            player.SetAxis("AxisY", 0);
+            player.controllers.Joysticks.Clear();
+        }
+    }
+
+    [Fact]
+    public void WhileAPnjTalksThePadSelectsItsBulleAndActionEndsTheTalk()
+    {
+        Player player = ReInput.players.GetPlayer(0);
+        try
+        {
+            GameController gameController = PadGame(player, new Joystick("Xbox Controller"));
+            LanguageController languages = gameController.GetLanguageController();
+            languages.devotLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
+            languages.devotLanguage.nbRunes = 3;
+            languages.devotLanguage.CheckLanguage();
+            languages.Init();
+            Camera camera = gameController.GetCameraController().GetCamera();
+            HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+            Speech speech = ScriptableObject.CreateInstance<Speech>();
+            speech.speechLines = new[] { new SpeechLine { runes = new[] { 1, 2 }, i18n = World.Entry("Hello"), language = LanguageType.DEVOTS } };
+            speech.soundEvents = new string[0];
+            PNJ.PNJTransition afterTalk = new PNJ.PNJTransition { conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = 1 };
+            PNJ pnj = World.Pnj(World.entry, camera.transform.position + camera.transform.forward * 6, World.PnjStep(null, PNJ.PNJWaitType.WAIT_TALK_NO_CINEMATIC, speech, afterTalk), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
+            Press(player, "Action");
+            humanoid.ChangeSpot(pnj.GetNewSpot(humanoid), false);
+            NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
+            agent.transform.position = agent.destination;
+            HumanoidAnimator animator = pnj.GetHumanoid().GetAnimator();
+            for (int i = 0; i < 300 && !animator.IsOnTalk(); i++)
+            {
+                StandInEngine.Frame();
+            }
+            animator.StartSpeech();
+            StandInEngine.Frame();
+            pnj.GetSpeechUI().GetComponentInChildren<BullesUI>().EndAction();
+            animator.StopAction();
+            StandInEngine.Frame();
+            World.AssertNoException();
+            Assert.Same(pnj.GetSpeechUI().GetFirstBulle().trad, gameController.GetInputsController().GetOverUI());
+            Assert.Equal(0, pnj.GetState());
+            Press(player, "Action");
+            StandInEngine.Frame();
+            World.AssertNoException();
+            Assert.Equal(1, pnj.GetState());
+        }
+        finally
+        {
+            player.controllers.Joysticks.Clear();
+        }
+    }
+
+    [Fact]
+    public void InGameADualSenseLightsItsBarInTheColourOfThePlace()
+    {
+        Player player = ReInput.players.GetPlayer(0);
+        try
+        {
+            Rewired.ControllerExtensions.DualSenseExtension dualSense = new Rewired.ControllerExtensions.DualSenseExtension();
+            GameController gameController = PadGame(player, new Joystick("Sony DualSense", dualSense));
+            LevelColors colors = World.placeController.levelDefinition.GetPlaceColors(World.entry);
+            colors.ps5Color = new Color(0, 1, 0, 1);
+            Press(player, "Action");
+            World.AssertNoException();
+            Assert.IsType<PadController>(gameController.GetInputsController());
+            Assert.Equal(InputsController.ControllerType.PS, gameController.GetInputsController().GetControllerType());
+            Assert.Equal(colors.ps5Color, dualSense.lightColor);
+        }
+        finally
+        {
             player.controllers.Joysticks.Clear();
         }
     }

@@ -520,4 +520,225 @@ public class PnjTests
         look.OnUnZoomEnd(humanoid);
         Assert.True(pnj.GetHumanoid().GetAnimator().IsOnTalk());
     }
+
+    /// <summary>A guard (guerrier blink) hidden behind the entry portal and its door, built with the entry place, and the player's collision trigger.</summary>
+    private static Guard PortalGuard(out PlayerCollisionTrigger trigger)
+    {
+        Guard guard = null;
+        World.onEntry = root =>
+        {
+            StandInEngine.AddBundleAsset("devotskin", "DevotSkin", StandInEngine.CreateAsset(World.BuildPnjSkin));
+            Portal portal = root.GetComponentInChildren<Portal>(true);
+            portal.door = World.Add<Door>(root);
+            portal.door.openConditions = new AbstractInteractiveState.OperatedOperation[0];
+            portal.door.soundEvents = new string[0];
+            World.entry.allOperateds.values = new AbstractOperated[] { portal.door };
+            guard = portal.guard = World.Add<Guard>(root, "Guard");
+            guard.transform.position = new Vector3(10, 0, 4);
+            guard.gameObject.AddComponent<CapsuleCollider>();
+            guard.blinkType = BlinkType.GUERRIER;
+        };
+        try
+        {
+            NewGame();
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        trigger = GameController.GetInstance().GetPlayerController().collisionTrigger.gameObject.AddComponent<PlayerCollisionTrigger>();
+        return guard;
+    }
+
+    [Fact]
+    public void AnAttackClosesThePortalDoorAndSendsItsGuardOutWhoCatchesThePlayerWithItsBlink()
+    {
+        Guard guard = PortalGuard(out PlayerCollisionTrigger trigger);
+        Portal portal = World.entry.portals.values[0];
+        Renderer skin = guard.GetComponentInChildren<Renderer>();
+        Assert.False(skin.enabled);
+        GameController.GetInstance().LaunchPNJAttack();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.Equal(0, portal.door.GetState());
+        Assert.True(skin.enabled);
+        Assert.Equal(portal.transform.position.x, guard.GetComponent<NavMeshAgent>().destination.x, 1);
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        trigger.OnTriggerStay(guard.GetComponent<CapsuleCollider>());
+        for (int i = 0; i < 10; i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+        Assert.IsType<CaughtSpot>(player.GetCurrentSpot());
+        Assert.True(GameController.GetInstance().GetUIController().cutoffUI.blinkUI.blinkAnimator.GetBool("Guerrier"));
+    }
+
+    [Fact]
+    public void APortalGuardStillWaitingCatchesNobody()
+    {
+        Guard guard = PortalGuard(out PlayerCollisionTrigger trigger);
+        trigger.OnTriggerStay(guard.GetComponent<CapsuleCollider>());
+        World.AssertNoException();
+        Assert.IsNotType<CaughtSpot>(GameController.GetInstance().GetPlayerController().GetHumanoid().GetCurrentSpot());
+    }
+
+    /// <summary>A trap of the entry place (an invisible switch that kills, monster blink) and the player's collision trigger.</summary>
+    private static InvisibleSwitch Trap(bool onlyIfPlayerFollow, out PlayerCollisionTrigger trigger)
+    {
+        InvisibleSwitch trap = null;
+        World.onEntry = root =>
+        {
+            trap = World.Add<InvisibleSwitch>(root, "Trap");
+            trap.gameObject.AddComponent<BoxCollider>();
+            trap.soundEvents = new string[0];
+            trap.resetConditions = trap.activateConditions = new AbstractInteractiveState.OperatedOperation[0];
+            trap.killIfHit = true;
+            trap.killBlinkType = BlinkType.MONSTRE;
+            trap.onlyIfPlayerFollow = onlyIfPlayerFollow;
+            World.entry.allInteractives.values = new AbstractStatefullInteractive[] { trap };
+        };
+        try
+        {
+            NewGame();
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        trigger = GameController.GetInstance().GetPlayerController().collisionTrigger.gameObject.AddComponent<PlayerCollisionTrigger>();
+        return trap;
+    }
+
+    [Fact]
+    public void AKillingTrapCatchesThePlayerWhoWalksIntoItWithItsMonsterBlink()
+    {
+        InvisibleSwitch trap = Trap(false, out PlayerCollisionTrigger trigger);
+        trigger.OnTriggerStay(trap.GetComponent<BoxCollider>());
+        for (int i = 0; i < 10; i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+        Assert.Equal(1, trap.GetState());
+        Assert.IsType<CaughtSpot>(GameController.GetInstance().GetPlayerController().GetHumanoid().GetCurrentSpot());
+        Assert.True(GameController.GetInstance().GetUIController().cutoffUI.blinkUI.blinkAnimator.GetBool("Monstre"));
+        Assert.Contains(AkSoundEngine.postedEvents, posted => posted.name == "Play_monster_attaque");
+    }
+
+    [Fact]
+    public void ATrapForAFollowingPlayerSparesOneWhoFollowsNobody()
+    {
+        InvisibleSwitch trap = Trap(true, out PlayerCollisionTrigger trigger);
+        trigger.OnTriggerStay(trap.GetComponent<BoxCollider>());
+        World.AssertNoException();
+        Assert.Equal(0, trap.GetState());
+        Assert.IsNotType<CaughtSpot>(GameController.GetInstance().GetPlayerController().GetHumanoid().GetCurrentSpot());
+    }
+
+    /// <summary>A drone of the entry place (built with it, its lightning also telling it to show) set 4 m in front of or behind the player, whose body is on the Player layer.</summary>
+    private static DroneOperated Drone(float side)
+    {
+        DroneOperated drone = null;
+        World.onEntry = root =>
+        {
+            drone = World.Add<DroneOperated>(root, "Drone");
+            drone.soundEvents = new string[0];
+            drone.droneAnimator = drone.gameObject.AddComponent<Animator>();
+            drone.lightning = World.Add<LightningOperated>(drone.gameObject, "Lightning");
+            drone.lightning.soundEvents = new string[0];
+            drone.lightning.bones = new Transform[0];
+            drone.lightning.initialBone = drone.transform;
+            drone.lightning.endBone = World.Child(drone.gameObject, "End").transform;
+            drone.lightning.endBone.localPosition = Vector3.right;
+            drone.displayCondition = drone.lightning;
+            drone.lookSize = 1;
+            drone.lookAngleMax = 60;
+            drone.droneColliderSize = 0.5f;
+            drone.timeToFire = 0.5f;
+            World.entry.allOperateds.values = new AbstractOperated[] { drone.lightning, drone };
+        };
+        try
+        {
+            NewGame();
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        HumanoidMove player = GameController.GetInstance().GetPlayerController().GetHumanoid();
+        CapsuleCollider body = World.Add<CapsuleCollider>(player.gameObject, "Body");
+        body.gameObject.layer = LayerMask.NameToLayer("Player");
+        body.center = Vector3.up;
+        body.transform.localPosition = Vector3.zero;
+        drone.transform.position = player.transform.position - new Vector3(0, 0, 4 * side);
+        for (int i = 0; i < 20; i++)
+        {
+            StandInEngine.Frame(0.1f);
+        }
+        World.AssertNoException();
+        return drone;
+    }
+
+    [Fact]
+    public void ADroneSeeingThePlayerLongEnoughZapsHimWithItsElectrocutionBlink()
+    {
+        DroneOperated drone = Drone(1);
+        Assert.Equal(1, drone.GetState());
+        Assert.True(drone.lightning.gameObject.activeSelf);
+        Assert.IsType<CaughtSpot>(GameController.GetInstance().GetPlayerController().GetHumanoid().GetCurrentSpot());
+        Assert.Contains(AkSoundEngine.postedEvents, posted => posted.name == "Play_drones_electricZap");
+        Assert.True(GameController.GetInstance().GetUIController().cutoffUI.blinkUI.blinkAnimator.GetBool("ElectrocuteServeur"));
+    }
+
+    [Fact]
+    public void ADroneFacingAwaySparesThePlayerBehindIt()
+    {
+        DroneOperated drone = Drone(-1);
+        Assert.Equal(0, drone.GetState());
+        Assert.IsNotType<CaughtSpot>(GameController.GetInstance().GetPlayerController().GetHumanoid().GetCurrentSpot());
+    }
+
+    /// <summary>A PNJ talking alone with its ambient line, standing in view of the camera or behind it.</summary>
+    private static PNJ TalkingAlone(float distance)
+    {
+        Camera camera = NewGame();
+        PNJ pnj = World.Pnj(World.entry, camera.transform.position + camera.transform.forward * distance, World.PnjStep(null, PNJ.PNJWaitType.TALK_ALONE, Speech(1, 2)));
+        Settle(pnj);
+        for (int i = 0; i < 10; i++)
+        {
+            StandInEngine.Frame();
+        }
+        World.AssertNoException();
+        return pnj;
+    }
+
+    [Fact]
+    public void APnjTalkingAloneInViewSaysItsAmbientLineThatThePlayerCannotClickWithTheMouse()
+    {
+        PNJ pnj = TalkingAlone(6);
+        Assert.True(pnj.GetHumanoid().GetAnimator().IsOnTalk());
+        pnj.GetHumanoid().GetAnimator().StartSpeech();
+        StandInEngine.Frame();
+        World.AssertNoException();
+        Assert.True(pnj.GetSpeechUI().IsDiplayed());
+        Assert.False(pnj.CanBeUsed(GameController.GetInstance().GetPlayerController().GetHumanoid()));
+    }
+
+    [Fact]
+    public void APnjTalkingAloneOutOfViewKeepsItsLineForLater()
+    {
+        PNJ pnj = TalkingAlone(-6);
+        Assert.False(pnj.GetSpeechUI().IsDiplayed());
+        Assert.False(pnj.GetHumanoid().GetAnimator().IsOnTalk());
+    }
+
+    [Fact]
+    public void ClickingTheBubbleOfALineNotShownLeavesTheJournalClosed()
+    {
+        PNJ pnj = TalkingAlone(-6);
+        World.Click(pnj.GetSpeechUI().GetComponentsInChildren<BulleTradUI>(true)[0]);
+        World.AssertNoException();
+        Assert.True(GameController.GetInstance().GetJournal().IsClosed());
+    }
 }

@@ -292,6 +292,67 @@ public class TestSystemTests
         World.AssertNoException();
     }
 
+    /// <summary>Issue 19: a RELOAD step opens and closes the journal, quits to the title by the pause menu, continues the save and lands at its portal with its test save loaded; the journal's, menus' and blink's animation events played as the animations would.</summary>
+    [Fact]
+    public void AReloadStepQuitsFromTheJournalToTheTitleAndContinuesIntoItsTestSave()
+    {
+        World.onEntry = entry => Lever(entry);
+        TestSave testSave = ScriptableObject.CreateInstance<TestSave>();
+        testSave.placesSaved = "0_0#0#60\n0_0#0=1$$";
+        testSave.journalSaved = "devots";
+        TestDefinition.TestDefinitionItem reload = Item(TestDefinition.TestDefinitionItemType.RELOAD);
+        reload.portal = new PortalLoader { level = LevelType.ABBAYE, placeId = 0, portalId = 0 };
+        reload.flag = true;
+        reload.testSave = testSave;
+        bool black = false;
+        GameController inGame;
+        try
+        {
+            Run(Definition(reload), TestLauncher.RecordMode.NONE, out _, 1);
+            inGame = GameController.GetInstance();
+            for (int i = 0; i < 600 && !World.log.ToString().Contains("Test Lever Success in"); i++)
+            {
+                StandInEngine.Frame();
+                GameController gameController = GameController.GetInstance();
+                UIController ui = gameController.GetUIController();
+                if (!gameController.GetJournal().IsOpened() && !gameController.GetJournal().IsClosed())
+                {
+                    gameController.GetJournal().EndAnimation();
+                }
+                if (ui.mainMenu.IsOnAnimation())
+                {
+                    ui.mainMenu.swapper.Swap();
+                    ui.mainMenu.swapper.StopAnimation();
+                }
+                if (ui.loadUI.gameObject.activeSelf)
+                {
+                    ui.loadUI.EndAnimation();
+                }
+                else if (ui.cutoffUI.blinkUI.IsActive() && !black)
+                {
+                    ui.cutoffUI.blinkUI.OnScreenBlack();
+                    black = true;
+                }
+                else if (black && ui.cutoffUI.blinkUI.blinkAnimator.GetBool("End"))
+                {
+                    ui.cutoffUI.blinkUI.OnAnimationEnd();
+                    black = false;
+                }
+            }
+        }
+        finally
+        {
+            World.onEntry = null;
+        }
+        Assert.Contains("Test Lever Success in", World.log.ToString());
+        Assert.NotSame(inGame, GameController.GetInstance());
+        PlayerController player = GameController.GetInstance().GetPlayerController();
+        Assert.Equal(World.entry.portals.values[0].GetExit(false), player.transform.position);
+        Assert.Equal(1, World.entry.allInteractives.Get(0).GetState());
+        Assert.Equal("devots", GameController.GetInstance().GetPlaceController().GetGameSave().LoadJournalData()[0]);
+        World.AssertNoException();
+    }
+
     private static TestDefinition.TestRecord Record(string placeName)
     {
         TestDefinition.TestRecord.StateRecord[] none = new TestDefinition.TestRecord.StateRecord[0];

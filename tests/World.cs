@@ -290,7 +290,7 @@ public static class World
         return new PNJ.PNJStep { targetSpot = targetSpot, waitType = waitType, speech = speech, transitions = transitions, padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] } };
     }
 
-    private static GameObject BuildPnjSkin()
+    public static GameObject BuildPnjSkin()
     {
         PNJSkin skin = new GameObject("DevotSkin").AddComponent<PNJSkin>();
         skin.meshDefs = new PNJSkin.GhostMatDef[0];

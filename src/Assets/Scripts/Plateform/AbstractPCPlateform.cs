@@ -26,7 +26,6 @@ private static int FPS_CAP = 540;
 			}
 		}
 		else {
-			Destroy(launcher);
 			return launcher.GetInputController(mainCamera);
 		}		
 	}
