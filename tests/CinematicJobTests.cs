@@ -12,7 +12,7 @@ public class CinematicJobTests
         World.onEntry = place => setup(place.AddComponent<T>());
         try
         {
-            SoundTests.NewGame();
+            World.NewGame();
         }
         finally
         {
@@ -339,8 +339,7 @@ public class CinematicJobTests
             c.skyboxScale = new Vector2(1, 1);
         });
         ending.playerEndSpot.Init();
-        HumanoidAnimator player = GameController.GetInstance().GetPlayerController().GetHumanoid().GetAnimator();
-        player.walkRunCurve = player.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        World.PlayerMoves(GameController.GetInstance());
         TargetIsEntry(3);
         EmptyCredits();
         return ending;

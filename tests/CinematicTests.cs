@@ -18,7 +18,7 @@ public class CinematicTests
     [Fact]
     public void CreditsBuildTheirLinesAndTheStopperLoadsTheTitle()
     {
-        GameController gameController = SoundTests.NewGame();
+        GameController gameController = World.NewGame();
         UIController ui = gameController.GetUIController();
         CreditsUI credits = ui.creditsUI;
         GameObject templates = new GameObject("Templates");

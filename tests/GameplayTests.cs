@@ -36,49 +36,25 @@ public class GameplayTests
         return lever;
     }
 
-    /// <summary>The lever as a place's scene holds it, inited by the place.</summary>
+    /// <summary>The lever as a place's scene holds it, inited by the place; state 1 opens its animator.</summary>
     private static ActionInteractive Lever(Vector3 position, Place place)
     {
-        GameObject gameObject = Clickable("Lever", position, place);
-        ActionInteractive lever = gameObject.AddComponent<ActionInteractive>();
-        lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
-        lever.states = new[] { State(), State() };
-        lever.soundEvents = new string[0];
-        lever.states[1].events = new[] { new AbstractInteractiveState.OperatedEvent { triggered = gameObject.AddComponent<Animator>(), triggerName = "Open", operations = new AbstractInteractiveState.OperatedOperation[0] } };
-        gameObject.SetActive(true);
-        place.allInteractives.values = place.allInteractives.values.Append(lever).ToArray();
+        ActionInteractive lever = World.Lever(place, position);
+        lever.states[1].events = new[] { new AbstractInteractiveState.OperatedEvent { triggered = lever.gameObject.AddComponent<Animator>(), triggerName = "Open", operations = new AbstractInteractiveState.OperatedOperation[0] } };
         return lever;
     }
 
-    private static ActionInteractive.ActionInteractiveState State()
-    {
-        return new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] };
-    }
-
-    /// <summary>The player's move settings as its prefab holds them.</summary>
+    /// <summary>The player's move settings as its prefab holds them, walking onto portals.</summary>
     private static HumanoidMove Player(GameController gameController)
     {
-        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
-        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
-        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
-        humanoid.runSpeed = 3;
+        HumanoidMove humanoid = World.PlayerMoves(gameController);
         humanoid.walkOnPortal = true;
-        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
         return humanoid;
     }
 
     private static System.Collections.Generic.IEnumerable<string> SavedPlaces()
     {
         return System.IO.Directory.EnumerateFiles(Application.persistentDataPath, "places_*.cos", System.IO.SearchOption.AllDirectories);
-    }
-
-    /// <summary>The screen and the entry's camera zone framing as the game sets them.</summary>
-    private static Camera InView(GameController gameController)
-    {
-        Screen.SetResolution(1920, 1080, true);
-        World.entry.zones.values[0].cameraFov = 40;
-        StandInEngine.Frame();
-        return gameController.GetCameraController().GetCamera();
     }
 
     /// <summary>A left click for one frame at the screen point of a world position.</summary>
@@ -93,8 +69,8 @@ public class GameplayTests
     [Fact]
     public void AClickOnTheFloorWalksThePlayerThereUntilTheSpotSucceeds()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         BoxCollider floor = Floor(camera, 8);
         Lever(new Vector3(50, 0, 50));
         HumanoidMove humanoid = Player(gameController);
@@ -113,8 +89,8 @@ public class GameplayTests
     [Fact]
     public void AClickOnALeverWalksThePlayerToItAdvancesItsStateFiresItsTriggerAndSaves()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         ActionInteractive lever = Lever(camera.transform.position + camera.transform.forward * 6);
         lever.states[1].hasSavePortal = true;
         HumanoidMove humanoid = Player(gameController);
@@ -141,7 +117,7 @@ public class GameplayTests
     [Fact]
     public void AFrameInGameAdvancesTheGameTimeAndShaderClockButNotInPause()
     {
-        GameController gameController = SoundTests.NewGame();
+        GameController gameController = World.NewGame();
         Lever(new Vector3(50, 0, 50));
         Player(gameController);
         float gameTime = gameController.GetGameTime();
@@ -161,8 +137,8 @@ public class GameplayTests
     [Fact]
     public void HoldingShiftShowsTheRadarOverALeverInViewAndLettingGoHidesIt()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         ActionInteractive lever = Lever(camera.transform.position + camera.transform.forward * 6);
         World.entry.portals.values[0].padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
         lever.padInfos = new AbstractInteractive.InteractionPadInfo { dists = new[] { new AbstractInteractive.InteractionPadInfo.InteractionPadDistance { dist = 10, angle = 180, angleWithInteractive = 180 } } };
@@ -187,8 +163,8 @@ public class GameplayTests
     [Fact]
     public void ADoorGatedOnALeverCannotBeUsedUntilTheLeverIsPulled()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         ActionInteractive lever = Lever(new Vector3(50, 0, 50));
         ActionInteractive door = Lever(camera.transform.position + camera.transform.forward * 6);
         door.useConditions = new[] { new AbstractInteractiveState.OperatedOperation { associated = lever, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
@@ -207,7 +183,7 @@ public class GameplayTests
     [Fact]
     public void ThePlayerEnteringAnInvisibleSwitchActivatesItAndUnlocksTheLeverItGates()
     {
-        GameController gameController = SoundTests.NewGame();
+        GameController gameController = World.NewGame();
         Lever(new Vector3(50, 0, 50));
         InvisibleSwitch zone = World.Add<InvisibleSwitch>(World.entry.gameObject);
         zone.soundEvents = new string[0];
@@ -265,7 +241,7 @@ public class GameplayTests
     [Fact]
     public void ThroughThePortalThePlayerReachesTheLinkedPlaceWhichBecomesCurrentAndIsSaved()
     {
-        GameController gameController = SoundTests.NewGame();
+        GameController gameController = World.NewGame();
         Hall();
         HumanoidMove humanoid = Player(gameController);
         Assert.Empty(SavedPlaces());
@@ -284,8 +260,8 @@ public class GameplayTests
     [Fact]
     public void APortalBehindAClosedDoorOpensToThePlayerWalkingOnItOnlyOnceItsLeverIsPulled()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         BoxCollider floor = Floor(camera, 8);
         Hall();
         ActionInteractive lever = Lever(new Vector3(50, 0, 50));
@@ -322,7 +298,7 @@ public class GameplayTests
     [Fact]
     public void APlaceUnloadedAndStreamedBackRestoresTheSavedStateOfItsInteractives()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         Hall();
         Place hall = LoadHall();
         Assert.NotNull(hall);
@@ -365,8 +341,8 @@ public class GameplayTests
     [Fact]
     public void ALookWithACutoffCameraZoomsOntoItsZoneAndTheCloseButtonBringsThePlayerBack()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         LookInteractive look = Look(camera.transform.position + camera.transform.forward * 6, out ZoneCamera zoomZone);
         HumanoidMove humanoid = Player(gameController);
         UIController ui = gameController.GetUIController();
@@ -418,8 +394,8 @@ public class GameplayTests
     [Fact]
     public void PullingTheLeverTheKeyDependsOnPutsTheKeyInTheHudAndOpensTheInventoryOnIt()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         ActionInteractive lever = Lever(camera.transform.position + camera.transform.forward * 6);
         InventoryUI inventoryUI = gameController.GetUIController().inventoryUI;
         inventoryUI.GetItem(ItemType.CELLAR_KEY).conditions = new[] { new AbstractInteractiveState.InteractiveOperation { interactive = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 0, interactiveId = 0 }, op = AbstractInteractiveState.OperadedOperator.EQUAL, state = 1 } };
@@ -447,8 +423,8 @@ public class GameplayTests
     [Fact]
     public void AClickOnALockedDoorOpensTheInventoryAndCombiningTheKeyOpensTheDoorAndSaves()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         Lever(new Vector3(50, 0, 50));
         GameObject gameObject = Clickable("Door", camera.transform.position + camera.transform.forward * 6, World.entry);
         UseItemInteractive door = gameObject.AddComponent<UseItemInteractive>();
@@ -520,9 +496,9 @@ public class GameplayTests
         };
         try
         {
-            GameController gameController = SoundTests.NewGame();
+            GameController gameController = World.NewGame();
             Player(gameController);
-            Camera camera = InView(gameController);
+            Camera camera = World.InView(gameController);
             ClickAt(camera, Floor(camera, 8).transform.position);
             Settle();
             far = farZone;
@@ -588,10 +564,10 @@ public class GameplayTests
         };
         try
         {
-            GameController gameController = SoundTests.NewGame();
+            GameController gameController = World.NewGame();
             HumanoidMove humanoid = Player(gameController);
             humanoid.canCover = true;
-            ClickAt(InView(gameController), flagged.transform.position);
+            ClickAt(World.InView(gameController), flagged.transform.position);
             World.AssertNoException();
             return humanoid;
         }
@@ -675,8 +651,8 @@ public class GameplayTests
     [Fact]
     public void APickedStoneThrownAtABellRingsItAndShowsTheNoiseRing()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         PickInteractive stone = Stone(camera, out TargetInteractive bell);
         Assert.False(bell.GetComponent<BoxCollider>().enabled);
         HumanoidMove humanoid = PickUp(gameController, camera, stone);
@@ -701,8 +677,8 @@ public class GameplayTests
     [Fact]
     public void AClickBesideTheTargetsWhileAimingDropsTheStone()
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         PickInteractive stone = Stone(camera, out TargetInteractive bell);
         BoxCollider floor = Floor(camera, 12);
         HumanoidMove humanoid = PickUp(gameController, camera, stone);
@@ -781,7 +757,7 @@ public class GameplayTests
         };
         try
         {
-            Player(SoundTests.NewGame());
+            Player(World.NewGame());
         }
         finally
         {
@@ -819,7 +795,7 @@ public class GameplayTests
         };
         try
         {
-            SoundTests.NewGame();
+            World.NewGame();
             lever = hintLever;
             return hint;
         }
@@ -895,8 +871,8 @@ public class GameplayTests
     /// <summary>Grabs the crate, clicks the rail at an x offset from its box and runs frames while the player moves it.</summary>
     private static HumanoidMove Drag(float offset, out DragInteractive crate, out float midRtpc)
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         PickInteractive handle = Crate(camera, out crate);
         HumanoidMove humanoid = PickUp(gameController, camera, handle);
         ClickAt(camera, crate.dragableCollider.transform.position + new Vector3(offset, 0.5f, 0));
@@ -940,8 +916,8 @@ public class GameplayTests
     /// <summary>The mouse resting a frame over a lever in view (gated on a key lever when asked), with the action cursor its own texture.</summary>
     private static Texture2D HoverLever(bool gated)
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         ActionInteractive key = Lever(new Vector3(50, 0, 50));
         ActionInteractive lever = Lever(camera.transform.position + camera.transform.forward * 6);
         if (gated)
@@ -988,7 +964,7 @@ public class GameplayTests
         };
         try
         {
-            Player(SoundTests.NewGame());
+            Player(World.NewGame());
         }
         finally
         {
@@ -1036,8 +1012,8 @@ public class GameplayTests
     /// <summary>A look in view holding an inscription of Devots runes 3 (annotated "eau") and 4 on a rune just before it; the mouse rests on the rune after clicking the look if asked.</summary>
     private static ToolTipUI HoverRune(bool looked)
     {
-        GameController gameController = SoundTests.NewGame();
-        Camera camera = InView(gameController);
+        GameController gameController = World.NewGame();
+        Camera camera = World.InView(gameController);
         Lever(new Vector3(50, 0, 50));
         GameObject gameObject = Clickable("Look", camera.transform.position + camera.transform.forward * 6, World.entry);
         LookInteractive look = gameObject.AddComponent<LookInteractive>();

@@ -10,8 +10,7 @@ public class GraphicsTests
 {
     private static BloomEffect Camera()
     {
-        StandInEngine.Reset();
-        PostEffectMaskRenderer.RemoveAll();
+        World.Reset();
         GameObject gameObject = new GameObject("Camera");
         gameObject.SetActive(false);
         gameObject.AddComponent<Camera>();

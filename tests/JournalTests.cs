@@ -56,8 +56,7 @@ public class JournalTests
             Journal journal = gameController.GetJournal();
             JournalSlotUI[] slots = journal.devotLanguage.pages[0].GetPageSlots();
             LanguageData devots = gameController.GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
-            HumanoidAnimator animator = gameController.GetPlayerController().GetHumanoid().GetAnimator();
-            animator.walkRunCurve = animator.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+            World.PlayerMoves(gameController);
             player.controllers.Joysticks.Add(new Joystick("Xbox Controller"));
             StandInEngine.Frame();
             player.SetButton("Action", true);
@@ -101,9 +100,7 @@ public class JournalTests
         finally
         {
             World.onJournal = null;
-            player.SetAxis("AxisX", 0);
-            player.SetAxis("AxisY", 0);
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player);
         }
     }
 
@@ -161,11 +158,7 @@ public class JournalTests
             guerrier.nbRaw = 1;
             for (int i = 0; i < guerrier.keys.Length; i++)
             {
-                guerrier.keys[i] = World.Add<JournalKeyUI>(guerrier.gameObject);
-                guerrier.keys[i].runeId = i;
-                guerrier.keys[i].over = World.Add<Animator>(guerrier.keys[i].gameObject, "Over");
-                guerrier.keys[i].runeImg = World.Add<Image>(guerrier.keys[i].gameObject);
-                guerrier.keys[i].gameObject.AddComponent<Animator>();
+                guerrier.keys[i] = World.Key(guerrier, i);
             }
             JournalHalfPageUI half = World.Add<JournalHalfPageUI>(guerrier.gameObject);
             half.pageSlots = new[] { World.Slot(half.gameObject, 0), World.Slot(half.gameObject, 1) };
@@ -599,11 +592,7 @@ public class JournalTests
                 }
                 for (int i = 0; i < devot.keys.Length; i++)
                 {
-                    devot.keys[i] = World.Add<JournalKeyUI>(devot.gameObject);
-                    devot.keys[i].runeId = i;
-                    devot.keys[i].over = World.Add<Animator>(devot.keys[i].gameObject, "Over");
-                    devot.keys[i].runeImg = World.Add<Image>(devot.keys[i].gameObject);
-                    devot.keys[i].gameObject.AddComponent<Animator>();
+                    devot.keys[i] = World.Key(devot, i);
                     halves[i / 93].pageSlots[i % 93] = World.Slot(halves[i / 93].gameObject, i);
                 }
                 devot.pages = new[] { new JournalLanguageUI.JournalPage { leftPage = halves[0] }, new JournalLanguageUI.JournalPage { leftPage = halves[1] } };

@@ -127,8 +127,7 @@ public class MenuTests
         }
         finally
         {
-            player.SetButton("Action", false);
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player, "Action");
         }
     }
 
@@ -197,8 +196,7 @@ public class MenuTests
         }
         finally
         {
-            player.SetButton("DPadUp", false);
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player, "DPadUp");
         }
     }
 

@@ -10,18 +10,8 @@ public class PadTests
     /// <summary>A two-state lever in the entry place, selectable with the pad within 5 units and 45° of the stick.</summary>
     private static ActionInteractive Lever(Vector3 position)
     {
-        GameObject gameObject = new GameObject("Lever");
-        gameObject.SetActive(false);
-        gameObject.transform.SetParent(World.entry.transform);
-        gameObject.transform.position = position;
-        gameObject.AddComponent<BoxCollider>();
-        ActionInteractive lever = gameObject.AddComponent<ActionInteractive>();
-        lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
-        lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
-        lever.soundEvents = new string[0];
+        ActionInteractive lever = World.Lever(World.entry, position);
         lever.padInfos = new AbstractInteractive.InteractionPadInfo { dists = new[] { new AbstractInteractive.InteractionPadInfo.InteractionPadDistance { dist = 5, angle = 45, angleWithInteractive = 180 } }, coverDists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
-        gameObject.SetActive(true);
-        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(lever).ToArray();
         lever.Init();
         return lever;
     }
@@ -45,17 +35,11 @@ public class PadTests
     /// <summary>A new game in the entry place with the pad plugged, the player's walk set as a scene would.</summary>
     private static GameController PadGame(Player player, Joystick pad)
     {
-        GameController gameController = SoundTests.NewGame();
-        Screen.SetResolution(1920, 1080, true);
-        World.entry.zones.values[0].cameraFov = 40;
+        GameController gameController = World.NewGame();
         World.entry.portals.values[0].padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0], coverDists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
         player.controllers.Joysticks.Add(pad);
-        StandInEngine.Frame();
-        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
-        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
-        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
-        humanoid.runSpeed = 3;
-        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        World.InView(gameController);
+        World.PlayerMoves(gameController);
         return gameController;
     }
 
@@ -136,9 +120,7 @@ public class PadTests
         }
         finally
         {
-            player.SetAxis("AxisX", 0);
-            player.SetAxis("AxisY", 0);
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player);
         }
     }
 
@@ -164,8 +146,7 @@ public class PadTests
         }
         finally
         {
-            player.SetAxis("AxisY", 0);
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player);
         }
     }
 
@@ -204,9 +185,7 @@ public class PadTests
         }
         finally
         {
-            player.SetAxis("AxisX", 0);
-            player.SetAxis("AxisY", 0);
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player);
         }
     }
 
@@ -253,7 +232,7 @@ public class PadTests
         }
         finally
         {
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player);
         }
     }
 
@@ -275,7 +254,7 @@ public class PadTests
         }
         finally
         {
-            player.controllers.Joysticks.Clear();
+            World.Unplug(player);
         }
     }
 }

@@ -9,22 +9,15 @@ public class PnjTests
     /// <summary>A new game whose devot language holds 3 glyphs, the screen framing the entry place and the player's move settings as its prefab holds them.</summary>
     private static Camera NewGame()
     {
-        GameController gameController = SoundTests.NewGame();
+        GameController gameController = World.NewGame();
         World.AssertNoException();
         LanguageController languages = gameController.GetLanguageController();
         languages.devotLanguage = ScriptableObject.CreateInstance<LanguageDefinition>();
         languages.devotLanguage.nbRunes = 3;
         languages.devotLanguage.CheckLanguage();
         languages.Init();
-        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
-        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
-        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
-        humanoid.runSpeed = 3;
-        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
-        Screen.SetResolution(1920, 1080, true);
-        World.entry.zones.values[0].cameraFov = 40;
-        StandInEngine.Frame();
-        return gameController.GetCameraController().GetCamera();
+        World.PlayerMoves(gameController);
+        return World.InView(gameController);
     }
 
     private static Speech Speech(params int[] runes)
@@ -384,13 +377,7 @@ public class PnjTests
         intercom.slot = World.Add<IntercomLockPuzzle>(gameObject);
         intercom.slot.soundEvents = new string[0];
         intercom.slot.key = World.Child(gameObject, "Key");
-        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { intercom } };
-        LookInteractive look = intercom.look = gameObject.AddComponent<LookInteractive>();
-        look.hasPuzzle = true;
-        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
-        look.runes = new LookRune[0];
-        look.soundEvents = intercom.soundEvents;
-        look.Init();
+        LookInteractive look = intercom.look = World.Host(intercom);
         look.Resume();
         HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
         look.StartInteraction(humanoid, null);
@@ -483,14 +470,7 @@ public class PnjTests
         cards.billesSpots = Enumerable.Range(0, 5).Select(i => World.Child(gameObject, "Spot" + i).transform).ToArray();
         cards.billePNJSpots = Enumerable.Range(0, 3).Select(i => World.Child(gameObject, "PnjSpot" + i).transform).ToArray();
         cards.billePlayerSpots = Enumerable.Range(0, 3).Select(i => World.Child(gameObject, "PlayerSpot" + i).transform).ToArray();
-        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { cards } };
-        LookInteractive look = gameObject.AddComponent<LookInteractive>();
-        look.hasPuzzle = true;
-        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
-        look.puzzleResult = pnj;
-        look.runes = new LookRune[0];
-        look.soundEvents = cards.soundEvents;
-        look.Init();
+        LookInteractive look = World.Host(cards, pnj);
         HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
         look.StartInteraction(humanoid, null);
         look.OnZoomCut(humanoid);

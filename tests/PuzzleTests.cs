@@ -5,29 +5,6 @@ using Xunit;
 /// <summary>F0, F1, F10, F26: puzzles hosted by a LookInteractive in the entry place.</summary>
 public class PuzzleTests
 {
-    /// <summary>A look interactive in the entry place holding the puzzle as the place's puzzle 0, as a scene would.</summary>
-    private static LookInteractive Host(AbstractPuzzle puzzle)
-    {
-        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new[] { puzzle } };
-        LookInteractive look = puzzle.gameObject.AddComponent<LookInteractive>();
-        look.hasPuzzle = true;
-        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
-        look.runes = new LookRune[0];
-        look.soundEvents = puzzle.soundEvents;
-        look.Init();
-        return look;
-    }
-
-    private static T Puzzle<T>(params string[] sounds) where T : AbstractPuzzle
-    {
-        GameObject gameObject = new GameObject(typeof(T).Name);
-        gameObject.transform.SetParent(World.entry.transform);
-        T puzzle = gameObject.AddComponent<T>();
-        puzzle.puzzleZoomRoot = gameObject.transform;
-        puzzle.soundEvents = sounds;
-        return puzzle;
-    }
-
     private static T Element<T>(AbstractPuzzle puzzle, int id) where T : AbstractPuzzleElement
     {
         T element = World.Add<T>(puzzle.gameObject);
@@ -43,7 +20,7 @@ public class PuzzleTests
 
     private static DigicodePuzzle Digicode(out LookInteractive look)
     {
-        DigicodePuzzle digicode = Puzzle<DigicodePuzzle>("Play_digicode_ok");
+        DigicodePuzzle digicode = World.Puzzle<DigicodePuzzle>("Play_digicode_ok");
         digicode.buttons = Enumerable.Range(0, 10).Select(i => Element<DigicodeButtonPuzzle>(digicode, i)).ToArray();
         foreach (DigicodeButtonPuzzle button in digicode.buttons)
         {
@@ -53,30 +30,20 @@ public class PuzzleTests
         digicode.lightOn = Light(digicode.gameObject);
         digicode.lightOff = Light(digicode.gameObject);
         digicode.pageSwitch = World.Add<InvisibleSwitch>(digicode.gameObject);
-        look = Host(digicode);
+        look = World.Host(digicode);
         return digicode;
-    }
-
-    /// <summary>A mouse click on the button: pressed, released, and the element's own check on the release frame.</summary>
-    private static void Click(AbstractPuzzleElement element)
-    {
-        Input.SetMouseButton(0, true);
-        StandInEngine.Frame();
-        Input.SetMouseButton(0, false);
-        StandInEngine.Frame();
-        element.CheckClick();
     }
 
     [Fact]
     public void DigicodeOpensOn5039AndTheLookKeepsItsState()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         DigicodePuzzle digicode = Digicode(out LookInteractive look);
         HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
         look.StartInteraction(humanoid, null);
         foreach (int digit in new[] { 5, 0, 3, 9 })
         {
-            Click(digicode.buttons[digit]);
+            World.Click(digicode.buttons[digit]);
         }
         Assert.Equal(1, digicode.GetState());
         Assert.True(look.ForceQuit(humanoid));
@@ -90,17 +57,17 @@ public class PuzzleTests
     [Fact]
     public void DigicodeWrongDigitStartsTheCodeAgain()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         DigicodePuzzle digicode = Digicode(out LookInteractive look);
         foreach (int digit in new[] { 5, 0, 4, 3, 9 })
         {
-            Click(digicode.buttons[digit]);
+            World.Click(digicode.buttons[digit]);
         }
         Assert.Equal(0, digicode.GetState());
         Assert.False(look.ForceQuit(GameController.GetInstance().GetPlayerController().GetHumanoid()));
         foreach (int digit in new[] { 5, 0, 3, 9 })
         {
-            Click(digicode.buttons[digit]);
+            World.Click(digicode.buttons[digit]);
         }
         Assert.Equal(1, digicode.GetState());
     }
@@ -108,10 +75,10 @@ public class PuzzleTests
     [Fact]
     public void LanternLightsOnlyWithTheLighter()
     {
-        SoundTests.NewGame();
-        LanternPuzzle lantern = Puzzle<LanternPuzzle>();
+        World.NewGame();
+        LanternPuzzle lantern = World.Puzzle<LanternPuzzle>();
         lantern.slot = Element<LanternSlotPuzzle>(lantern, 0);
-        LookInteractive look = Host(lantern);
+        LookInteractive look = World.Host(lantern);
         HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
         look.StartInteraction(humanoid, null);
         GameController.GetInstance().GetUIController().closeZoomUI.SetOnZoom(true);
@@ -131,21 +98,21 @@ public class PuzzleTests
     [Fact]
     public void WeaponsToggleBitsAndClearTheirPartner()
     {
-        SoundTests.NewGame();
-        WeaponsPuzzle weapons = Puzzle<WeaponsPuzzle>();
+        World.NewGame();
+        WeaponsPuzzle weapons = World.Puzzle<WeaponsPuzzle>();
         weapons.weapons = Enumerable.Range(0, 9).Select(i => Element<WeaponPuzzle>(weapons, i)).ToArray();
-        LookInteractive look = Host(weapons);
+        LookInteractive look = World.Host(weapons);
         HumanoidMove humanoid = GameController.GetInstance().GetPlayerController().GetHumanoid();
         look.StartInteraction(humanoid, null);
-        Click(weapons.weapons[0]);
+        World.Click(weapons.weapons[0]);
         Assert.Equal(0, weapons.GetState());
         GameController.GetInstance().GetUIController().closeZoomUI.SetOnZoom(true);
-        Click(weapons.weapons[0]);
-        Click(weapons.weapons[1]);
-        Click(weapons.weapons[4]);
-        Click(weapons.weapons[5]);
+        World.Click(weapons.weapons[0]);
+        World.Click(weapons.weapons[1]);
+        World.Click(weapons.weapons[4]);
+        World.Click(weapons.weapons[5]);
         Assert.Equal(2 | 32, weapons.GetState());
-        Click(weapons.weapons[5]);
+        World.Click(weapons.weapons[5]);
         Assert.Equal(2, weapons.GetState());
         look.StopInteraction(humanoid);
         Assert.Equal(2, look.GetState());

@@ -5,26 +5,6 @@ using Xunit;
 /// <summary>F2–F9, F11–F14: puzzles hosted by a LookInteractive in the entry place.</summary>
 public class PuzzleTestsA
 {
-    private static LookInteractive Host(AbstractPuzzle puzzle)
-    {
-        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new[] { puzzle } };
-        LookInteractive look = puzzle.gameObject.AddComponent<LookInteractive>();
-        look.hasPuzzle = true;
-        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
-        look.runes = new LookRune[0];
-        look.soundEvents = puzzle.soundEvents;
-        look.Init();
-        return look;
-    }
-
-    private static T Puzzle<T>(params string[] sounds) where T : AbstractPuzzle
-    {
-        T puzzle = World.Add<T>(World.entry.gameObject);
-        puzzle.puzzleZoomRoot = puzzle.transform;
-        puzzle.soundEvents = sounds;
-        return puzzle;
-    }
-
     private static T Element<T>(AbstractPuzzle puzzle, params string[] sounds) where T : AbstractPuzzleElement
     {
         T element = World.Add<T>(puzzle.gameObject);
@@ -73,16 +53,6 @@ public class PuzzleTestsA
         StandInEngine.Frame();
     }
 
-    /// <summary>Mouse press and release with the element's check on the release frame.</summary>
-    private static void Click(AbstractPuzzleElement element)
-    {
-        Input.SetMouseButton(0, true);
-        StandInEngine.Frame();
-        Input.SetMouseButton(0, false);
-        StandInEngine.Frame();
-        element.CheckClick();
-    }
-
     private static CalculatorVariatorPuzzle[] CalculatorLine(CalculatorPuzzle calculator)
     {
         return Enumerable.Range(0, 4).Select(i =>
@@ -96,8 +66,8 @@ public class PuzzleTestsA
     [Fact]
     public void CalculatorSumsTheRowsAndErrsPastFourDigits()
     {
-        SoundTests.NewGame();
-        CalculatorPuzzle calculator = Puzzle<CalculatorPuzzle>("Play_calculator_error");
+        World.NewGame();
+        CalculatorPuzzle calculator = World.Puzzle<CalculatorPuzzle>("Play_calculator_error");
         calculator.numberLine1 = CalculatorLine(calculator);
         calculator.numberLine2 = CalculatorLine(calculator);
         calculator.numbers = new CalculatorNumberPuzzle[0];
@@ -110,18 +80,18 @@ public class PuzzleTestsA
             inscription.inscription = new SpeechLine { runes = new[] { i }, i18n = World.Entry(i.ToString()), language = LanguageType.DEVOTS };
             return inscription;
         }).ToArray();
-        LookInteractive look = Host(calculator);
+        LookInteractive look = World.Host(calculator);
         HumanoidMove humanoid = Zoom(look);
         Press(calculator.numberLine1[0], 9);
         Press(calculator.numberLine2[0], 2);
         look.LoopInteraction(humanoid);
-        Click(calculator.button);
+        World.Click(calculator.button);
         Assert.True(calculator.voyantAnimator.GetBool("Error"));
         Assert.Equal(0, calculator.GetState());
         Assert.Contains(("Play_calculator_error", calculator.gameObject), AkSoundEngine.postedEvents);
         Press(calculator.numberLine2[0], -2);
         Press(calculator.numberLine2[3], 4);
-        Click(calculator.button);
+        World.Click(calculator.button);
         Assert.Equal(new[] { 9, 0, 0, 4 }, calculator.resultAnimators.Select(a => a.GetInteger("counter")));
         Assert.Equal(1, calculator.GetState());
         World.AssertNoException();
@@ -129,7 +99,7 @@ public class PuzzleTestsA
 
     private static CommandPuzzle Command(out LookInteractive look)
     {
-        CommandPuzzle command = Puzzle<CommandPuzzle>("Play_command_reset", "Play_command_error");
+        CommandPuzzle command = World.Puzzle<CommandPuzzle>("Play_command_reset", "Play_command_error");
         command.variator1 = Rotor<CommandVariatorPuzzle>(command, 2);
         command.variator2 = Rotor<CommandVariatorPuzzle>(command, 2);
         command.switch1 = Rotor<CommandSwitchPuzzle>(command, 2);
@@ -141,24 +111,24 @@ public class PuzzleTestsA
         }).ToArray();
         command.lookRunes = new LookRune[0];
         command.lightAnimator = World.Add<Animator>(command.gameObject);
-        look = Host(command);
+        look = World.Host(command);
         return command;
     }
 
     [Fact]
     public void CommandPanelSolvesInOrder()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         CommandPuzzle command = Command(out LookInteractive look);
         HumanoidMove humanoid = Zoom(look);
         look.OnZoomCut(humanoid);
-        Click(command.buttons[0]);
+        World.Click(command.buttons[0]);
         look.LoopInteraction(humanoid);
         Press(command.switch1, 1);
         look.LoopInteraction(humanoid);
         Press(command.variator1, 1);
         look.LoopInteraction(humanoid);
-        Click(command.buttons[2]);
+        World.Click(command.buttons[2]);
         look.LoopInteraction(humanoid);
         Press(command.variator2, 1);
         look.LoopInteraction(humanoid);
@@ -174,10 +144,10 @@ public class PuzzleTestsA
     [Fact]
     public void CommandPanelErrsOnAWrongButtonOrOrder()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         CommandPuzzle command = Command(out LookInteractive look);
         HumanoidMove humanoid = Zoom(look);
-        Click(command.buttons[1]);
+        World.Click(command.buttons[1]);
         look.LoopInteraction(humanoid);
         Assert.True(command.lightAnimator.GetBool("Error"));
         Assert.True(command.OnAction());
@@ -197,13 +167,13 @@ public class PuzzleTestsA
     [Fact]
     public void CardLockOpensOnlyWithAKeycard()
     {
-        SoundTests.NewGame();
-        CardLockPuzzle cardLock = Puzzle<CardLockPuzzle>();
+        World.NewGame();
+        CardLockPuzzle cardLock = World.Puzzle<CardLockPuzzle>();
         cardLock.slot = Element<CardLockSlotPuzzle>(cardLock, "Play_card_insert");
         cardLock.card = World.Child(cardLock.gameObject, "Card");
         cardLock.lights = World.Add<Operated>(cardLock.gameObject);
         cardLock.keepCardDisplayed = true;
-        LookInteractive look = cardLock.look = Host(cardLock);
+        LookInteractive look = cardLock.look = World.Host(cardLock);
         HumanoidMove humanoid = Zoom(look);
         cardLock.slot.OnItem(Item(ItemType.BRIQUET));
         Assert.Equal(0, cardLock.GetState());
@@ -219,7 +189,7 @@ public class PuzzleTestsA
 
     private static FairyDoorPuzzle FairyDoor(out LookInteractive look)
     {
-        FairyDoorPuzzle door = Puzzle<FairyDoorPuzzle>("Play_fairyDoor_insert");
+        FairyDoorPuzzle door = World.Puzzle<FairyDoorPuzzle>("Play_fairyDoor_insert");
         door.slot = Element<FairyDoorSlotPuzzle>(door);
         door.slot.overMesh = World.Add<MeshRenderer>(door.gameObject);
         door.slot.alliageFlag = World.Add<InvisibleSwitch>(door.gameObject);
@@ -229,14 +199,14 @@ public class PuzzleTestsA
         door.doorAnimator.Init();
         door.goodAlliageFlag = World.Add<ExternalState>(door.gameObject);
         door.goodAlliageFlag.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1 };
-        look = Host(door);
+        look = World.Host(door);
         return door;
     }
 
     [Fact]
     public void FairyDoorOpensWithTheGoodAlloy()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         FairyDoorPuzzle door = FairyDoor(out LookInteractive look);
         door.goodAlliageFlag.ForceState(1);
         HumanoidMove humanoid = Zoom(look);
@@ -254,7 +224,7 @@ public class PuzzleTestsA
     [Fact]
     public void FairyDoorErrsWithABadAlloyOrAnotherItem()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         FairyDoorPuzzle door = FairyDoor(out LookInteractive look);
         HumanoidMove humanoid = Zoom(look);
         door.slot.OnItem(Item(ItemType.BRIQUET));
@@ -271,8 +241,8 @@ public class PuzzleTestsA
     [Fact]
     public void LockersOpenAndGiveTheCard()
     {
-        SoundTests.NewGame();
-        LockersPuzzle lockers = Puzzle<LockersPuzzle>();
+        World.NewGame();
+        LockersPuzzle lockers = World.Puzzle<LockersPuzzle>();
         lockers.lockers = Enumerable.Range(0, 2).Select(i =>
         {
             LockerPuzzle locker = Element<LockerPuzzle>(lockers, "Play_locker_locked", "Play_locker_open");
@@ -285,7 +255,7 @@ public class PuzzleTestsA
         lockers.lockerCard.meshRenderer = World.Add<MeshRenderer>(lockers.lockerCard.gameObject);
         lockers.lockerCard.meshRenderer2 = World.Add<MeshRenderer>(lockers.lockerCard.gameObject);
         lockers.lockerCard.lockerOpenState = lockers.lockers[1].stateSave;
-        LookInteractive look = lockers.look = Host(lockers);
+        LookInteractive look = lockers.look = World.Host(lockers);
         HumanoidMove humanoid = Zoom(look);
         Press(lockers.lockers[0]);
         Assert.True(lockers.lockers[0].animator.GetBool("Locked"));
@@ -306,13 +276,13 @@ public class PuzzleTestsA
     [Fact]
     public void SurvivorDoorUnlocksWithTheSummitKey()
     {
-        SoundTests.NewGame();
-        SurvivorDoorPuzzle door = Puzzle<SurvivorDoorPuzzle>();
+        World.NewGame();
+        SurvivorDoorPuzzle door = World.Puzzle<SurvivorDoorPuzzle>();
         BoxCollider collider = door.gameObject.AddComponent<BoxCollider>();
         door.slot = Element<SurvivorDoorLockPuzzle>(door);
         door.slot.key = World.Child(door.gameObject, "Key");
         door.slot.keyType = ItemType.CELLAR_KEY;
-        LookInteractive look = door.look = Host(door);
+        LookInteractive look = door.look = World.Host(door);
         HumanoidMove humanoid = Zoom(look);
         look.OnZoomCut(humanoid);
         door.slot.OnItem(Item(ItemType.LENS));
@@ -331,10 +301,10 @@ public class PuzzleTestsA
     [Fact]
     public void BellsKeepTheDraggedRollsAndLockThemOnceCalled()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
         camera.fieldOfView = World.entry.zones.values[0].cameraFov = 60;
-        BellsPuzzle bells = Puzzle<BellsPuzzle>();
+        BellsPuzzle bells = World.Puzzle<BellsPuzzle>();
         bells.callSwitch = World.Add<ActionInteractive>(bells.gameObject);
         bells.buttons = Enumerable.Range(0, 5).Select(i =>
         {
@@ -357,7 +327,7 @@ public class PuzzleTestsA
             action.states = new ActionInteractive.ActionInteractiveState[0];
             action.Init();
         }
-        LookInteractive look = Host(bells);
+        LookInteractive look = World.Host(bells);
         HumanoidMove humanoid = Zoom(look);
         look.OnZoomCut(humanoid);
         BellsButtonPuzzle roll = bells.buttons[2];
@@ -408,7 +378,7 @@ public class PuzzleTestsA
         };
         try
         {
-            SoundTests.NewGame();
+            World.NewGame();
             GameController gc = GameController.GetInstance();
             Assert.Equal(1, clock.firstTimeFlag.GetState());
             Assert.Equal(3, clock.ComputeSate(false));
@@ -449,10 +419,10 @@ public class PuzzleTestsA
     [Fact]
     public void RosetteIsSolvedWhenEveryPieceLiesOnIt()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
         camera.fieldOfView = World.entry.zones.values[0].cameraFov = 60;
-        RosettePuzzle rosette = Puzzle<RosettePuzzle>();
+        RosettePuzzle rosette = World.Puzzle<RosettePuzzle>();
         rosette.transform.position = camera.transform.position + camera.transform.forward * 5;
         rosette.gameObject.layer = LayerMask.NameToLayer("Puzzle");
         rosette.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
@@ -465,7 +435,7 @@ public class PuzzleTestsA
             piece.rollMesh = piece.horizontalMesh = World.Add<MeshRenderer>(piece.gameObject);
             return piece;
         }).ToArray();
-        LookInteractive look = Host(rosette);
+        LookInteractive look = World.Host(rosette);
         HumanoidMove humanoid = Zoom(look);
         look.OnZoomCut(humanoid);
         RosetteElementPuzzle first = rosette.elements[0];

@@ -5,29 +5,6 @@ using Xunit;
 /// <summary>F14–F25, F27, F28: puzzles hosted by a LookInteractive in the entry place, driven by mouse, items and animation events.</summary>
 public class PuzzleTestsB
 {
-    private static LookInteractive Host(AbstractPuzzle puzzle, AbstractInteractive result = null)
-    {
-        World.entry.puzzles.values = World.entry.puzzles.values.Append(puzzle).ToArray();
-        LookInteractive look = puzzle.gameObject.AddComponent<LookInteractive>();
-        look.hasPuzzle = true;
-        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = World.entry.puzzles.values.Length - 1 };
-        look.puzzleResult = result;
-        look.runes = new LookRune[0];
-        look.soundEvents = new string[0];
-        look.Init();
-        return look;
-    }
-
-    private static T Puzzle<T>() where T : AbstractPuzzle
-    {
-        GameObject gameObject = new GameObject(typeof(T).Name);
-        gameObject.transform.SetParent(World.entry.transform);
-        T puzzle = gameObject.AddComponent<T>();
-        puzzle.puzzleZoomRoot = gameObject.transform;
-        puzzle.soundEvents = new string[0];
-        return puzzle;
-    }
-
     private static T Element<T>(AbstractPuzzle puzzle, int id = 0, params string[] sounds) where T : AbstractPuzzleElement
     {
         T element = World.Add<T>(puzzle.gameObject);
@@ -106,11 +83,11 @@ public class PuzzleTestsB
     [Fact]
     public void TorchIsPlacedOnlyWithTheTorch()
     {
-        SoundTests.NewGame();
-        TorchPuzzle torch = Puzzle<TorchPuzzle>();
+        World.NewGame();
+        TorchPuzzle torch = World.Puzzle<TorchPuzzle>();
         torch.torch = Element<TorchDropPuzzle>(torch);
         torch.torch.lookTorchInteractive = World.Add<LookInteractive>(torch.gameObject, "TorchLook");
-        LookInteractive look = Host(torch);
+        LookInteractive look = World.Host(torch);
         HumanoidMove humanoid = Zoom(look);
         torch.torch.OnItem(Item(ItemType.BRIQUET));
         Assert.Equal(0, torch.GetState());
@@ -126,15 +103,15 @@ public class PuzzleTestsB
     [Fact]
     public void MonkeyEatsFruitAndTheShowPlaysButAttacksOtherwise()
     {
-        SoundTests.NewGame();
-        TheatrePuzzle theatre = Puzzle<TheatrePuzzle>();
+        World.NewGame();
+        TheatrePuzzle theatre = World.Puzzle<TheatrePuzzle>();
         Animator show = theatre.gameObject.AddComponent<Animator>();
         theatre.monkey = Element<TheatreMonkeyPuzzle>(theatre, 0, "Play_eat", "Play_attack", "Play_turn", "Play_hide");
         theatre.monkey.theatre = theatre;
         theatre.monkey.gameObject.AddComponent<BoxCollider>();
         theatre.monkey.monkeyAnimator = theatre.monkey.gameObject.AddComponent<Animator>();
         theatre.monkey.fruit = World.Child(theatre.gameObject, "Fruit");
-        LookInteractive look = Host(theatre);
+        LookInteractive look = World.Host(theatre);
         theatre.look = look;
         Zoom(look);
         theatre.monkey.OnItem(Item(ItemType.LENS));
@@ -157,7 +134,7 @@ public class PuzzleTestsB
     [Fact]
     public void WagonLeavesAfterTheWaitOnlyWhenSwitchedAndNoLauncherRuns()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         WagonAutoLaunchPuzzle wagon = World.Add<WagonAutoLaunchPuzzle>(World.entry.gameObject);
         wagon.soundEvents = new string[0];
         wagon.waitTime = 0.5f;
@@ -190,8 +167,8 @@ public class PuzzleTestsB
     [Fact]
     public void TankTransmutesEachIngotOnlyInItsOwnSlot()
     {
-        SoundTests.NewGame();
-        TransmutationTankPuzzle tank = Puzzle<TransmutationTankPuzzle>();
+        World.NewGame();
+        TransmutationTankPuzzle tank = World.Puzzle<TransmutationTankPuzzle>();
         tank.lingotAnimator = tank.gameObject.AddComponent<Animator>();
         tank.orState = Action(tank.gameObject, "Or");
         tank.argentState = Action(tank.gameObject, "Argent");
@@ -207,7 +184,7 @@ public class PuzzleTestsB
         tank.lingot = Element<TransmutationTankLingotPuzzle>(tank);
         tank.lingot.orState = tank.orState;
         tank.lingot.argentState = tank.argentState;
-        LookInteractive look = Host(tank);
+        LookInteractive look = World.Host(tank);
         Zoom(look);
         tank.slots[0].OnItem(Item(ItemType.LENS));
         Assert.True(Missing());
@@ -229,8 +206,8 @@ public class PuzzleTestsB
     [Fact]
     public void ChurchDoorOpensOnTargets2031()
     {
-        SoundTests.NewGame();
-        ChurchLockPuzzle churchLock = Puzzle<ChurchLockPuzzle>();
+        World.NewGame();
+        ChurchLockPuzzle churchLock = World.Puzzle<ChurchLockPuzzle>();
         ActionInteractive door = Action(World.entry.gameObject, "Door");
         Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
         foreach (ZoneCamera zone in World.entry.GetComponentsInChildren<ZoneCamera>())
@@ -252,7 +229,7 @@ public class PuzzleTestsB
             button.inscription = ScriptableObject.CreateInstance<Inscription>();
             button.inscription.inscription = new SpeechLine { runes = new[] { button.puzzleElementId }, i18n = World.Entry("rune"), language = LanguageType.DEVOTS };
         }
-        LookInteractive look = Host(churchLock, door);
+        LookInteractive look = World.Host(churchLock, door);
         HumanoidMove humanoid = Zoom(look);
         int[] solution = { 2, 0, 3, 1 };
         Drag(churchLock.buttons[0].CheckClick, camera.WorldToScreenPoint(targets[0].position), camera.WorldToScreenPoint(targets[3].position));
@@ -281,8 +258,8 @@ public class PuzzleTestsB
     [Fact]
     public void FoundryPoursTheIngotOnlyWhenPumped()
     {
-        SoundTests.NewGame();
-        FoundryPuzzle foundry = Puzzle<FoundryPuzzle>();
+        World.NewGame();
+        FoundryPuzzle foundry = World.Puzzle<FoundryPuzzle>();
         foundry.soundEvents = new[] { "Play_error", "Play_pour", "Play_silver" };
         foundry.errorAnimator = foundry.gameObject.AddComponent<Animator>();
         foundry.lookRunes = new LookRune[0];
@@ -303,7 +280,7 @@ public class PuzzleTestsB
         foundry.pump.ampouleOff = World.Child(foundry.pump.gameObject, "Off");
         foundry.pump.downBeginTime = 10f;
         foundry.pump.smoothRate = 60f;
-        LookInteractive look = Host(foundry);
+        LookInteractive look = World.Host(foundry);
         foundry.look = look;
         HumanoidMove humanoid = Zoom(look);
         foundry.silver.OnItem(Item(ItemType.LENS));
@@ -341,8 +318,8 @@ public class PuzzleTestsB
     [Fact]
     public void BalanceDosesPowdersIntoTheMeltingPotThatMakesTheAlloy()
     {
-        SoundTests.NewGame();
-        TransmutationMeltingPuzzle melting = Puzzle<TransmutationMeltingPuzzle>();
+        World.NewGame();
+        TransmutationMeltingPuzzle melting = World.Puzzle<TransmutationMeltingPuzzle>();
         melting.lightAnimator = melting.gameObject.AddComponent<Animator>();
         melting.alliageAnimator = World.Add<Animator>(melting.gameObject, "Alliage");
         melting.startButton = Element<TransmutationMeltingButtonPuzzle>(melting, 0);
@@ -356,7 +333,7 @@ public class PuzzleTestsB
         melting.goodAlliageFlag = World.Add<InvisibleSwitch>(melting.gameObject);
         melting.alliageDoorFlag = World.Add<ExternalState>(melting.gameObject);
         melting.alliageDoorFlag.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1 };
-        TransmutationBalancePuzzle balance = Puzzle<TransmutationBalancePuzzle>();
+        TransmutationBalancePuzzle balance = World.Puzzle<TransmutationBalancePuzzle>();
         balance.melting = melting;
         melting.balancePuzzle = balance;
         balance.pan = World.Add<Transform>(balance.gameObject, "Pan");
@@ -387,9 +364,9 @@ public class PuzzleTestsB
         }
         balance.buttons[3].state = Action(balance.gameObject, "Tank");
         melting.weightsIndicators = balance.buttons.Take(3).Select(b => b.weightIndicator).ToArray();
-        LookInteractive lookMelting = Host(melting);
+        LookInteractive lookMelting = World.Host(melting);
         balance.lookMelting = lookMelting;
-        LookInteractive look = Host(balance);
+        LookInteractive look = World.Host(balance);
         HumanoidMove humanoid = Zoom(look);
         Click(balance.startButton);
         Assert.True(balance.startButton.lightPuzzle.animator.GetBool("Error"));
@@ -453,8 +430,8 @@ public class PuzzleTestsB
     [Fact]
     public void TapTapIsWonByHittingTheIdiotAndLosesPointsOnTheBards()
     {
-        SoundTests.NewGame();
-        TapTapPuzzle tap = Puzzle<TapTapPuzzle>();
+        World.NewGame();
+        TapTapPuzzle tap = World.Puzzle<TapTapPuzzle>();
         tap.rouesAnimator = tap.gameObject.AddComponent<Animator>();
         tap.hand = World.Add<Animator>(tap.gameObject, "Hand").gameObject.AddComponent<TapTapHandPuzzle>();
         tap.cursor = World.Add<TapTapCursorPuzzle>(tap.gameObject, "Cursor");
@@ -475,7 +452,7 @@ public class PuzzleTestsB
             button.hand = tap.hand;
             button.elementId = button.puzzleElementId;
         }
-        LookInteractive look = Host(tap);
+        LookInteractive look = World.Host(tap);
         HumanoidMove humanoid = Zoom(look);
         Play(tap, () => tap.buttons[1].IsDisplayed());
         Click(tap.buttons[1]);
@@ -496,8 +473,8 @@ public class PuzzleTestsB
     [Fact]
     public void FlappiIsWonWhenTheTimerEndsUntouchedAndLostWhenHit()
     {
-        SoundTests.NewGame();
-        FlappiPuzzle flappi = Puzzle<FlappiPuzzle>();
+        World.NewGame();
+        FlappiPuzzle flappi = World.Puzzle<FlappiPuzzle>();
         flappi.soundEvents = new[] { "Play_hit" };
         flappi.rouesAnimator = flappi.gameObject.AddComponent<Animator>();
         flappi.puzzleTimeMax = 1f;
@@ -514,7 +491,7 @@ public class PuzzleTestsB
         flappi.button.bird.upLocalPosition = new Vector3(0f, 1f, 0f);
         flappi.button.bird.upSpeed = 5f;
         flappi.button.bird.downSpeed = 1f;
-        LookInteractive look = Host(flappi);
+        LookInteractive look = World.Host(flappi);
         HumanoidMove humanoid = Zoom(look);
         Input.SetMouseButton(0, true);
         Step();
@@ -584,14 +561,14 @@ public class PuzzleTestsB
     [Fact]
     public void SurvivorPadIsSolvedWhenTheCircleSnapsBackToItsPlace()
     {
-        SoundTests.NewGame();
+        World.NewGame();
         Camera camera = GameController.GetInstance().GetCameraController().GetCamera();
         foreach (ZoneCamera zone in World.entry.GetComponentsInChildren<ZoneCamera>())
         {
             zone.cameraFov = camera.fieldOfView = 60f;
         }
         GameController.GetInstance().GetJournal().survivorPuzzlePadUIs = new[] { StandInEngine.CreateAsset(SurvivorPadTemplate) };
-        SurvivorPadPuzzle pad = Puzzle<SurvivorPadPuzzle>();
+        SurvivorPadPuzzle pad = World.Puzzle<SurvivorPadPuzzle>();
         pad.transform.position = camera.transform.position + camera.transform.forward * 3f;
         pad.transform.rotation = camera.transform.rotation;
         pad.sloganRunes = World.Add<LookRune>(pad.gameObject, "Slogan");
@@ -601,7 +578,7 @@ public class PuzzleTestsB
         pad.otherSurvivorPad1.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1, interactiveId = 1 };
         pad.otherSurvivorPad2 = World.Add<ExternalState>(pad.gameObject);
         pad.otherSurvivorPad2.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1, interactiveId = 2 };
-        LookInteractive look = Host(pad);
+        LookInteractive look = World.Host(pad);
         pad.lookInteractive = look;
         pad.Resume();
         HumanoidMove humanoid = Zoom(look);
@@ -639,9 +616,9 @@ public class PuzzleTestsB
     /// <summary>The chapel: three wheels of two positions (solved at 1), the lens slot (the lens held: its state in abbaye 1 is 1) and the procession PNJ (steps 0-2) it freezes at 1 and sends to 2.</summary>
     private static ChapelPuzzle Chapel(out LookInteractive look)
     {
-        SoundTests.NewGame();
+        World.NewGame();
         PNJ procession = Pnj(3);
-        ChapelPuzzle chapel = Puzzle<ChapelPuzzle>();
+        ChapelPuzzle chapel = World.Puzzle<ChapelPuzzle>();
         chapel.gameObject.AddComponent<BoxCollider>();
         chapel.objectsToDestroy = new GameObject[0];
         chapel.processionWaitState = 1;
@@ -666,7 +643,7 @@ public class PuzzleTestsB
         chapel.lens.lensState = World.Add<ExternalState>(chapel.gameObject);
         chapel.lens.lensState.interactiveLoader = new AbstractInteractiveLoader { level = LevelType.ABBAYE, placeId = 1, interactiveId = 0 };
         chapel.lens.lensState.ForceState(1);
-        look = chapel.lookInteractive = Host(chapel, procession);
+        look = chapel.lookInteractive = World.Host(chapel, procession);
         chapel.Resume();
         Zoom(look);
         return chapel;
@@ -723,8 +700,8 @@ public class PuzzleTestsB
     [Fact]
     public void StagePlayEndsWhenTheIdiotReachesItsLastStateThenTheActorsAndCurtainReset()
     {
-        SoundTests.NewGame();
-        ScenePuzzle scene = Puzzle<ScenePuzzle>();
+        World.NewGame();
+        ScenePuzzle scene = World.Puzzle<ScenePuzzle>();
         PNJ.PNJTransition after = new PNJ.PNJTransition { waitTime = 0.5f, conditions = new AbstractInteractiveState.OperatedOperation[0], targetState = 2 };
         scene.idiot = World.Pnj(World.entry, new Vector3(40, 0, 40), World.PnjStep(null, PNJ.PNJWaitType.NONE, null), World.PnjStep(null, PNJ.PNJWaitType.NONE, null, after), World.PnjStep(null, PNJ.PNJWaitType.NONE, null));
         scene.choeur1 = Pnj(2);
@@ -738,7 +715,7 @@ public class PuzzleTestsB
         scene.curtain.gameObject.AddComponent<Animator>();
         scene.curtain.soundEvents = new string[0];
         scene.curtain.Init();
-        LookInteractive look = Host(scene);
+        LookInteractive look = World.Host(scene);
         scene.Resume();
         HumanoidMove humanoid = Zoom(look);
         Assert.True(scene.pnjs.All(pnj => pnj.GetState() == 1));
@@ -818,7 +795,7 @@ public class PuzzleTestsB
         };
         try
         {
-            SoundTests.NewGame();
+            World.NewGame();
         }
         finally
         {
@@ -829,11 +806,11 @@ public class PuzzleTestsB
         languages.reclusLanguage.nbRunes = 3;
         languages.reclusLanguage.CheckLanguage();
         languages.Init();
-        SurvivorPuzzle survivor = Puzzle<SurvivorPuzzle>();
+        SurvivorPuzzle survivor = World.Puzzle<SurvivorPuzzle>();
         survivor.screenCanvas = survivor.gameObject.AddComponent<Canvas>();
         survivor.screenCanvas.sortingOrder = 1;
         survivor.survivor = Pnj(1);
-        look = survivor.lookInteractive = Host(survivor);
+        look = survivor.lookInteractive = World.Host(survivor);
         survivor.Resume();
         Zoom(look);
         Step();

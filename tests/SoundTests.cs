@@ -7,10 +7,7 @@ public class SoundTests
 {
     private static T Sound<T>() where T : AbstractLoopSound
     {
-        StandInEngine.Reset();
-        AkSoundEngine.postedEvents.Clear();
-        AkSoundEngine.rtpcValues.Clear();
-        AkSoundEngine.registeredObjects.Clear();
+        World.Reset();
         T sound = new GameObject(typeof(T).Name).AddComponent<T>();
         sound.Init();
         return sound;
@@ -70,10 +67,7 @@ public class SoundTests
     [Fact]
     public void BlankNamesAndMissingObjectsNeverReachWwise()
     {
-        StandInEngine.Reset();
-        AkSoundEngine.postedEvents.Clear();
-        AkSoundEngine.rtpcValues.Clear();
-        AkSoundEngine.states.Clear();
+        World.Reset();
         GameObject gameObject = new GameObject("Sound");
         SoundUtils.PostEvent(" ", gameObject);
         SoundUtils.PostEvent("Play_bell", null);
@@ -159,32 +153,10 @@ public class SoundTests
         World.AssertNoException();
     }
 
-    internal static GameController NewGame()
-    {
-        GameController gameController = World.BootToRootMenu();
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.Click(menu.rootMenu.playButton);
-        World.EndSwap();
-        World.Click(menu.selectSaveMenu.save1Button);
-        World.EndSwap();
-        World.Click(menu.playMenu.continueButton);
-        StandInEngine.Frame();
-        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
-        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
-        {
-            StandInEngine.Frame();
-        }
-        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
-        StandInEngine.Frame();
-        AkSoundEngine.postedEvents.Clear();
-        AkSoundEngine.switches.Clear();
-        return gameController;
-    }
-
     [Fact]
     public void FootStepsTakeThePlacesFloorAndGoSilentWhenHidden()
     {
-        GameController gameController = NewGame();
+        GameController gameController = World.NewGame();
         HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
         humanoid.walkSpeed = 1.5f;
         humanoid.runSpeed = 3;
@@ -205,7 +177,7 @@ public class SoundTests
     [Fact]
     public void TheLinkChimeSoundsOnlyForASolvedTerminal()
     {
-        GameController gameController = NewGame();
+        GameController gameController = World.NewGame();
         LinkSound link = new GameObject("Link").AddComponent<LinkSound>();
         link.terminals = new[] { link.gameObject.AddComponent<TerminalSolved>() };
         link.PlayLinkSound(0);

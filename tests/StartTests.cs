@@ -11,8 +11,7 @@ public class StartTests
 {
     private static List<string> Start(int frames)
     {
-        StandInEngine.Reset();
-        AkSoundEngine.postedEvents.Clear();
+        World.Reset();
         List<string> scenes = new List<string>();
         StandInEngine.SceneRequested += scene => scenes.Add(scene);
         Program.Main(new[] { frames.ToString() });

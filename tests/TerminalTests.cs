@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>E1–E5: an Exil terminal and a visiocode in the entry place of a new game.</summary>
@@ -17,28 +16,11 @@ public class TerminalTests
         guerrier.keys = new JournalKeyUI[4];
         for (int i = 0; i < guerrier.keys.Length; i++)
         {
-            guerrier.keys[i] = World.Add<JournalKeyUI>(guerrier.gameObject);
-            guerrier.keys[i].runeId = i;
-            guerrier.keys[i].over = World.Add<Animator>(guerrier.keys[i].gameObject, "Over");
-            guerrier.keys[i].runeImg = World.Add<Image>(guerrier.keys[i].gameObject);
-            guerrier.keys[i].gameObject.AddComponent<Animator>();
+            guerrier.keys[i] = World.Key(guerrier, i);
         }
         languages.Init();
         gameController.uiController.terminalKeyboardsUI.Init(gameController.GetJournal());
-        MainMenu menu = gameController.uiController.mainMenu;
-        World.Click(menu.rootMenu.playButton);
-        World.EndSwap();
-        World.Click(menu.selectSaveMenu.save1Button);
-        World.EndSwap();
-        World.Click(menu.playMenu.continueButton);
-        StandInEngine.Frame();
-        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
-        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
-        {
-            StandInEngine.Frame();
-        }
-        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
-        StandInEngine.Frame();
+        World.PlayNewGame(gameController);
         LanguageData guerriers = languages.GetLanguageData(LanguageType.GUERRIERS);
         guerriers.AddRunes(new[] { 1, 2, 3 });
         foreach (int rune in new[] { 1, 2, 3 })
@@ -155,13 +137,7 @@ public class TerminalTests
         visiocode.back = World.Child(gameObject, "Back");
         visiocode.signal = World.Child(gameObject, "Signal");
         visiocode.needAnger = needAnger;
-        World.entry.puzzles = new UniqueSortList<AbstractPuzzle> { values = new AbstractPuzzle[] { visiocode } };
-        LookInteractive look = visiocode.lookVisiocode = gameObject.AddComponent<LookInteractive>();
-        look.hasPuzzle = true;
-        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = 0 };
-        look.runes = new LookRune[0];
-        look.soundEvents = visiocode.soundEvents;
-        look.Init();
+        LookInteractive look = visiocode.lookVisiocode = World.Host(visiocode);
         look.Resume();
         return look;
     }

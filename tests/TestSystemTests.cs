@@ -45,18 +45,8 @@ public class TestSystemTests
         menu.selectSaveMenu.OnClic(menu.selectSaveMenu.save1Button.buttonId);
         World.EndSwap();
         menu.playMenu.OnClic(menu.playMenu.continueButton.buttonId);
-        StandInEngine.Frame();
-        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
-        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
-        {
-            StandInEngine.Frame();
-        }
-        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
-        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
-        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
-        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
-        humanoid.runSpeed = 3;
-        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        World.EndBlink(gameController);
+        HumanoidMove humanoid = World.PlayerMoves(gameController);
         NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
         start = agent.transform.position;
         for (int i = 0; i < frames; i++)
@@ -94,14 +84,7 @@ public class TestSystemTests
     /// <summary>A lever with two states, interactive 0 of the entry place.</summary>
     private static ActionInteractive Lever(GameObject entry)
     {
-        ActionInteractive lever = World.Add<ActionInteractive>(entry, "Lever");
-        lever.transform.position = new Vector3(3, 0, 6);
-        lever.gameObject.AddComponent<BoxCollider>();
-        lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
-        lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
-        lever.soundEvents = new string[0];
-        entry.GetComponent<Place>().allInteractives.values = new AbstractStatefullInteractive[] { lever };
-        return lever;
+        return World.Lever(entry.GetComponent<Place>(), new Vector3(3, 0, 6));
     }
 
     private static TestDefinition Definition(params TestDefinition.TestDefinitionItem[] items)

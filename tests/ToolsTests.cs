@@ -146,8 +146,7 @@ public class ToolsTests
         try
         {
             GameController gameController = World.StartNewGame();
-            HumanoidAnimator animator = gameController.GetPlayerController().GetHumanoid().GetAnimator();
-            animator.walkRunCurve = animator.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+            World.PlayerMoves(gameController);
             player.controllers.Joysticks.Add(new Joystick("Xbox Controller"));
             DebugCanevas canevas = BuildDebugCanevas();
             StandInEngine.Frame();
@@ -170,9 +169,7 @@ public class ToolsTests
         }
         finally
         {
-            player.controllers.Joysticks.Clear();
-            player.SetButton("DPadLeft", false);
-            player.SetButton("DPadRight", false);
+            World.Unplug(player, "DPadLeft", "DPadRight");
         }
     }
 

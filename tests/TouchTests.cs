@@ -1,4 +1,3 @@
-using System.Linq;
 using Rewired;
 using UnityEngine;
 using UnityEngine.AI;
@@ -15,7 +14,7 @@ public class TouchTests
             Object.DestroyImmediate(root.GetComponentInChildren<PCPlateform>(true).gameObject);
             World.Add<AndroidPlateform>(root);
         };
-        World.onEntry = entry => entry.GetComponentInChildren<Portal>(true).padInfos = NoRadar();
+        World.onEntry = entry => entry.GetComponentInChildren<Portal>(true).padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
         try
         {
             return StartByTaps(World.BootTitle());
@@ -43,29 +42,10 @@ public class TouchTests
         }
         Tap(Vector2.zero);
         menu.playMenu.continueButton.CheckClick();
-        StandInEngine.Frame();
-        gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
-        for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
-        {
-            StandInEngine.Frame();
-        }
-        gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
-        StandInEngine.Frame();
-        Screen.SetResolution(1920, 1080, true);
-        World.entry.zones.values[0].cameraFov = 40;
-        StandInEngine.Frame();
-        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
-        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
-        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
-        humanoid.runSpeed = 3;
-        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        World.EndBlink(gameController);
+        World.InView(gameController);
+        World.PlayerMoves(gameController);
         return gameController;
-    }
-
-    /// <summary>Pad infos as a scene holds them for an interactive kept out of the radar.</summary>
-    private static AbstractInteractive.InteractionPadInfo NoRadar()
-    {
-        return new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
     }
 
     /// <summary>A finger down for one frame at a screen point, then lifted.</summary>
@@ -88,22 +68,10 @@ public class TouchTests
         return camera.position + camera.forward * distance;
     }
 
-    /// <summary>A two-state lever of the entry place with its collider on the clickable layer.</summary>
+    /// <summary>A two-state lever of the entry place, inited.</summary>
     private static ActionInteractive Lever(Vector3 position)
     {
-        GameObject gameObject = new GameObject("Lever");
-        gameObject.SetActive(false);
-        gameObject.transform.SetParent(World.entry.transform);
-        gameObject.transform.position = position;
-        gameObject.layer = LayerMask.NameToLayer("OnlyCliquable");
-        gameObject.AddComponent<BoxCollider>();
-        ActionInteractive lever = gameObject.AddComponent<ActionInteractive>();
-        lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
-        lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
-        lever.soundEvents = new string[0];
-        lever.padInfos = NoRadar();
-        gameObject.SetActive(true);
-        World.entry.allInteractives.values = World.entry.allInteractives.values.Append(lever).ToArray();
+        ActionInteractive lever = World.Lever(World.entry, position);
         lever.Init();
         return lever;
     }

@@ -38,14 +38,7 @@ public static class World
     /// <summary>Builds the world and runs frames until the title's main menu waits for a button; the log is kept in World.log.</summary>
     public static GameController BootTitle()
     {
-        StandInEngine.Reset();
-        PostEffectMaskRenderer.RemoveAll();
-        AkSoundEngine.postedEvents.Clear();
-        AkSoundEngine.postedTriggers.Clear();
-        AkSoundEngine.rtpcValues.Clear();
-        AkSoundEngine.states.Clear();
-        AkSoundEngine.switches.Clear();
-        AkSoundEngine.registeredObjects.Clear();
+        Reset();
         log = new StringWriter();
         Console.SetOut(log);
         string folder = Path.Combine(Path.GetTempPath(), "world", Guid.NewGuid().ToString("N"));
@@ -103,6 +96,31 @@ public static class World
         return GameController.GetInstance();
     }
 
+    /// <summary>A fresh engine: StandInEngine.Reset, the post-effect masks and the Wwise records cleared.</summary>
+    public static void Reset()
+    {
+        StandInEngine.Reset();
+        PostEffectMaskRenderer.RemoveAll();
+        AkSoundEngine.postedEvents.Clear();
+        AkSoundEngine.postedTriggers.Clear();
+        AkSoundEngine.rtpcValues.Clear();
+        AkSoundEngine.states.Clear();
+        AkSoundEngine.switches.Clear();
+        AkSoundEngine.registeredObjects.Clear();
+    }
+
+    /// <summary>The pad's records cleared for the next test: stick centred, the given buttons released, joysticks unplugged.</summary>
+    public static void Unplug(Rewired.Player player, params string[] buttons)
+    {
+        player.SetAxis("AxisX", 0);
+        player.SetAxis("AxisY", 0);
+        foreach (string button in buttons)
+        {
+            player.SetButton(button, false);
+        }
+        player.controllers.Joysticks.Clear();
+    }
+
     /// <summary>Fails with the log from the first exception that the player loop caught, if any.</summary>
     public static void AssertNoException()
     {
@@ -152,13 +170,34 @@ public static class World
     /// <summary>From the root menu: save slot 1, new game, and the blink's animation events until the player stands at the entry portal.</summary>
     public static GameController StartNewGame()
     {
-        GameController gameController = BootToRootMenu();
+        return PlayNewGame(BootToRootMenu());
+    }
+
+    /// <summary>A new game started as StartNewGame does, the Wwise events and switches it posted cleared.</summary>
+    public static GameController NewGame()
+    {
+        GameController gameController = StartNewGame();
+        AkSoundEngine.postedEvents.Clear();
+        AkSoundEngine.switches.Clear();
+        return gameController;
+    }
+
+    /// <summary>The root menu's clicks to slot 1's new game, then the blink to its end.</summary>
+    public static GameController PlayNewGame(GameController gameController)
+    {
         MainMenu menu = gameController.uiController.mainMenu;
         Click(menu.rootMenu.playButton);
         EndSwap();
         Click(menu.selectSaveMenu.save1Button);
         EndSwap();
         Click(menu.playMenu.continueButton);
+        EndBlink(gameController);
+        return gameController;
+    }
+
+    /// <summary>After a new game's continue: the blink's animation events, frames between until the player is spawned.</summary>
+    public static void EndBlink(GameController gameController)
+    {
         StandInEngine.Frame();
         gameController.uiController.cutoffUI.blinkUI.OnScreenBlack();
         for (int i = 0; i < 10 && gameController.GetPlayerController() == null; i++)
@@ -167,7 +206,44 @@ public static class World
         }
         gameController.uiController.cutoffUI.blinkUI.OnAnimationEnd();
         StandInEngine.Frame();
-        return gameController;
+    }
+
+    /// <summary>The player's move settings as its prefab holds them.</summary>
+    public static HumanoidMove PlayerMoves(GameController gameController)
+    {
+        HumanoidMove humanoid = gameController.GetPlayerController().GetHumanoid();
+        humanoid.rotationSpeed = humanoid.iddleRotationSpeed = 720;
+        humanoid.walkSpeed = humanoid.onStartSpeed = humanoid.onStopSpeed = 1.5f;
+        humanoid.runSpeed = 3;
+        humanoid.GetAnimator().walkRunCurve = humanoid.GetAnimator().coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
+        return humanoid;
+    }
+
+    /// <summary>The screen and the entry's camera zone framing as the game sets them, one frame run.</summary>
+    public static Camera InView(GameController gameController)
+    {
+        Screen.SetResolution(1920, 1080, true);
+        entry.zones.values[0].cameraFov = 40;
+        StandInEngine.Frame();
+        return gameController.GetCameraController().GetCamera();
+    }
+
+    /// <summary>A two-state lever as a place's scene holds it, its collider on the clickable layer, out of the pad's radar, added to the place's interactives (not inited).</summary>
+    public static ActionInteractive Lever(Place place, Vector3 position)
+    {
+        GameObject gameObject = Child(place.gameObject, "Lever");
+        gameObject.SetActive(false);
+        gameObject.transform.position = position;
+        gameObject.layer = LayerMask.NameToLayer("OnlyCliquable");
+        gameObject.AddComponent<BoxCollider>();
+        ActionInteractive lever = gameObject.AddComponent<ActionInteractive>();
+        lever.interactionSpot = new InteractionSpot { interactiveCamera = new InteractiveCamera(), distanceTargetMax = 1, distanceToActionMax = 1 };
+        lever.states = new[] { new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] }, new ActionInteractive.ActionInteractiveState { events = new AbstractInteractiveState.OperatedEvent[0] } };
+        lever.soundEvents = new string[0];
+        lever.padInfos = new AbstractInteractive.InteractionPadInfo { dists = new AbstractInteractive.InteractionPadInfo.InteractionPadDistance[0] };
+        gameObject.SetActive(true);
+        place.allInteractives.values = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(place.allInteractives.values, lever));
+        return lever;
     }
 
     /// <summary>A key pressed for one frame.</summary>
@@ -372,10 +448,7 @@ public static class World
         devot.nbRaw = 1;
         for (int i = 0; i < devot.keys.Length; i++)
         {
-            devot.keys[i] = Roll<JournalKeyUI>(devot.gameObject);
-            devot.keys[i].runeId = i;
-            devot.keys[i].runeImg = Add<Image>(devot.keys[i].gameObject);
-            devot.keys[i].gameObject.AddComponent<Animator>();
+            devot.keys[i] = Key(devot, i);
         }
         JournalHalfPageUI half = Add<JournalHalfPageUI>(devot.gameObject);
         half.pageSlots = new[] { Slot(half.gameObject, 0), Slot(half.gameObject, 1) };
@@ -457,6 +530,39 @@ public static class World
     private static JournalLanguageUI.JournalOnglet Onglet(GameObject parent)
     {
         return new JournalLanguageUI.JournalOnglet { onglet3D = Child(parent, "Onglet3D").transform, ongletUI = Child(parent, "OngletUI").transform, ongletAnimator = Add<Animator>(parent), ongletImg = Add<Image>(parent), ongletMaskImg = Add<Image>(parent) };
+    }
+
+    /// <summary>A puzzle of the entry place zooming on its own object, with its sound events.</summary>
+    public static T Puzzle<T>(params string[] sounds) where T : AbstractPuzzle
+    {
+        T puzzle = Add<T>(entry.gameObject);
+        puzzle.puzzleZoomRoot = puzzle.transform;
+        puzzle.soundEvents = sounds;
+        return puzzle;
+    }
+
+    /// <summary>A look interactive on the puzzle's object hosting it as the entry place's next puzzle, as a scene would; inited.</summary>
+    public static LookInteractive Host(AbstractPuzzle puzzle, AbstractInteractive result = null)
+    {
+        entry.puzzles.values = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(entry.puzzles.values, puzzle));
+        LookInteractive look = puzzle.gameObject.AddComponent<LookInteractive>();
+        look.hasPuzzle = true;
+        look.puzzleLoader = new PuzzleLoader { level = LevelType.ABBAYE, placeId = 0, puzzleId = entry.puzzles.values.Length - 1 };
+        look.puzzleResult = result;
+        look.runes = new LookRune[0];
+        look.soundEvents = puzzle.soundEvents;
+        look.Init();
+        return look;
+    }
+
+    /// <summary>A journal key of the language for its rune, as the journal bundle holds it.</summary>
+    public static JournalKeyUI Key(JournalLanguageUI language, int runeId)
+    {
+        JournalKeyUI key = Roll<JournalKeyUI>(language.gameObject);
+        key.runeId = runeId;
+        key.runeImg = Add<Image>(key.gameObject);
+        key.gameObject.AddComponent<Animator>();
+        return key;
     }
 
     /// <summary>A devot page slot waiting for the given glyph.</summary>
