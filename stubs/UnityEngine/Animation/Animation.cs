@@ -28,11 +28,8 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string name;
         public float length;
         public float normalizedTime;
-
-        public bool IsName(string stateName) { return name == stateName; }
     }
 
     public class Animator : Behaviour
@@ -89,7 +86,7 @@ namespace UnityEngine
                 }
             }
             float normalizedTime = length > 0f ? (Time.time - stateStartTime) * speed / length : 1f;
-            return new AnimatorStateInfo { name = stateName, length = length, normalizedTime = normalizedTime };
+            return new AnimatorStateInfo { length = length, normalizedTime = normalizedTime };
         }
     }
 }

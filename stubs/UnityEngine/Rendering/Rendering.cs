@@ -85,9 +85,7 @@ namespace UnityEngine
         public void SetFloat(string property, float value) { floats[property] = value; }
         public float GetFloat(string property) { return floats.TryGetValue(property, out float v) ? v : 0f; }
         public void SetVector(string property, Vector4 value) { vectors[property] = value; }
-        public Vector4 GetVector(string property) { return vectors.TryGetValue(property, out Vector4 v) ? v : new Vector4(0, 0, 0, 0); }
         public void SetTexture(string property, Texture value) { textures[property] = value; }
-        public Texture GetTexture(string property) { return textures.TryGetValue(property, out Texture v) ? v : null; }
     }
 
     /// Keeps the global shader values set by the game.
@@ -102,7 +100,6 @@ namespace UnityEngine
         public static void SetGlobalVector(string property, Vector4 value) { vectors[property] = value; }
         public static Vector4 GetGlobalVector(string property) { return vectors.TryGetValue(property, out Vector4 v) ? v : new Vector4(0, 0, 0, 0); }
         public static void SetGlobalTexture(string property, Texture value) { textures[property] = value; }
-        public static Texture GetGlobalTexture(string property) { return textures.TryGetValue(property, out Texture v) ? v : null; }
     }
 
     public class Texture : Object

@@ -42,31 +42,16 @@ namespace UnityEngine.SceneManagement
         {
             get { return data != null && data.isLoaded; }
         }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return data == null ? new GameObject[0] : data.roots.ToArray();
-        }
     }
 
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            Load(sceneName, mode, false);
-        }
-
         /// <summary>The scene is loaded at the end of a frame once its activation is allowed; until then it waits at 0.9.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            return Load(sceneName, mode, true);
-        }
-
-        private static AsyncOperation Load(string sceneName, LoadSceneMode mode, bool waitsForActivation)
-        {
             string name = StandInEngine.SceneName(Path.GetFileNameWithoutExtension(sceneName));
             AsyncOperation operation = new AsyncOperation(() => StandInEngine.LoadSceneNow(name, mode));
-            operation.waitsForActivation = waitsForActivation;
+            operation.waitsForActivation = true;
             StandInEngine.AddOperation(operation);
             StandInEngine.RequestScene(name);
             return operation;
@@ -92,11 +77,6 @@ namespace UnityEngine.SceneManagement
             }
             StandInEngine.activeScene = scene.data;
             return true;
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(StandInEngine.activeScene);
         }
     }
 }
