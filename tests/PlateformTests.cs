@@ -12,8 +12,7 @@ public class PlateformTests
     /// <summary>A fresh world whose persistent data lives in a folder of its own.</summary>
     public static string NewWorld(string folder = null)
     {
-        StandInEngine.Reset();
-        AkSoundEngine.postedEvents.Clear();
+        World.Reset();
         SteamManager.SignOutForTest();
         SteamUserStats.achievements.Clear();
         folder ??= Path.Combine(Path.GetTempPath(), "cos-tests", Guid.NewGuid().ToString("N"));
