@@ -275,6 +275,45 @@ public class TestSystemTests
         World.AssertNoException();
     }
 
+    /// <summary>Issue 23: after the WAIT, a UI step OPEN_JOURNAL clicks the open button on a closed journal, which opens on the revealed devot page it selected; CLOSE_JOURNAL clicks the cross of the open journal; the journal's animation events played as the animation would.</summary>
+    [Fact]
+    public void UiStepsOpenTheJournalOnARevealedPageThenCloseIt()
+    {
+        TestDefinition.TestDefinitionItem open = Item(TestDefinition.TestDefinitionItemType.UI);
+        open.uiItemType = TestDefinition.TestUiITemType.OPEN_JOURNAL;
+        open.languageType = LanguageType.DEVOTS;
+        TestDefinition.TestDefinitionItem close = Item(TestDefinition.TestDefinitionItemType.UI);
+        close.uiItemType = TestDefinition.TestUiITemType.CLOSE_JOURNAL;
+        Run(Definition(open, close), TestLauncher.RecordMode.NONE, out _, 1);
+        LanguageData devots = GameController.GetInstance().GetLanguageController().GetLanguageData(LanguageType.DEVOTS);
+        devots.AddRunes(new[] { 0, 1 });
+        devots.RevelePage(0, false, false, false);
+        Journal journal = GameController.GetInstance().GetJournal();
+        bool opened = false;
+        for (int i = 0; i < 600 && !(journal.IsClosed() && World.log.ToString().Contains("Test Lever Success in")); i++)
+        {
+            StandInEngine.Frame();
+            if (journal.IsOpened() && !opened)
+            {
+                opened = true;
+                Assert.Equal(LanguageType.DEVOTS, journal.GetLanguage());
+                Assert.Equal(0, journal.devotLanguage.GetCurrentPageId());
+                foreach (JournalKeyUI key in journal.devotLanguage.keys)
+                {
+                    key.EndAddRuneAnimation();
+                }
+            }
+            if (!journal.IsOpened() && !journal.IsClosed())
+            {
+                journal.EndAnimation();
+            }
+        }
+        Assert.True(opened);
+        Assert.True(journal.IsClosed());
+        Assert.Contains("Test Lever Success in", World.log.ToString());
+        World.AssertNoException();
+    }
+
     /// <summary>Issue 19: a RELOAD step opens and closes the journal, quits to the title by the pause menu, continues the save and lands at its portal with its test save loaded; the journal's, menus' and blink's animation events played as the animations would.</summary>
     [Fact]
     public void AReloadStepQuitsFromTheJournalToTheTitleAndContinuesIntoItsTestSave()

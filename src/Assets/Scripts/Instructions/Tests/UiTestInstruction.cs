@@ -29,7 +29,7 @@ public class UiTestInstruction : AbstractTestInstruction {
 	}
 
 	public override bool CanChangeAction(HumanoidMove humanoid) {
-		if (uiItemType == TestDefinition.TestUiITemType.OPEN_JOURNAL || uiItemType == TestDefinition.TestUiITemType.SOLVE_PAGE) {
+		if (uiItemType == TestDefinition.TestUiITemType.CLOSE_JOURNAL || uiItemType == TestDefinition.TestUiITemType.SOLVE_PAGE) {
 			// Journal is open
 			return GameController.GetInstance().GetJournal().IsOpened();
 		} else {
