@@ -270,6 +270,20 @@ public class PlateformTests
         Assert.True(next.NeedReloadAllOnBackTitle());
     }
 
+    /// <summary>Issue 24: the Switch writes its achievements line with its other options, so that a second launch reads them back.</summary>
+    [Fact]
+    public void SwitchKeepsAnUnlockedAchievementAtTheNextLaunch()
+    {
+        string folder = NewWorld();
+        SwitchPlateform nintendo = ScenePlateform<SwitchPlateform>();
+        nintendo.UnlockAchievement(AchievementType.PROGRESS_N3);
+
+        NewWorld(folder);
+        SwitchPlateform next = ScenePlateform<SwitchPlateform>();
+        next.OnGameLaunched();
+        Assert.True(next.IsUnlockAchievement(AchievementType.PROGRESS_N3));
+    }
+
     [Fact]
     public void XboxStoresItsAchievementsInTheSettingsFile()
     {

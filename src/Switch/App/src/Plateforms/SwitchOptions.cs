@@ -106,15 +106,21 @@ public class SwitchOptions : AbstractOptions
         BuildOptionSave(HATCHING_PORTABLE_KEY, hatchingPortable, saveBuilder);
 
         BuildOptionSave(GeEulaKey(""), eulaAccepted ? 1 : 0, saveBuilder);
+        BuildOptionSave(GetAchivementsKey(""), achivementsInfos, saveBuilder);
 
         saveManager.SaveFile(OPTIONS_FILE_NAME, saveBuilder.ToString());
     }
 
     private void BuildOptionSave(string optionName, int optionValue, StringBuilder saveBuilder)
     {
+        BuildOptionSave(optionName, optionValue.ToString(), saveBuilder);
+    }
+
+    private void BuildOptionSave(string optionName, string optionValue, StringBuilder saveBuilder)
+    {
         saveBuilder.Append(optionName);
         saveBuilder.Append("=");
-        saveBuilder.Append(optionValue.ToString());
+        saveBuilder.Append(optionValue);
         saveBuilder.Append("\n");
     }
 
