@@ -299,6 +299,43 @@ public class JournalTests
         World.AssertNoException();
     }
 
+    /// <summary>Issue 25, B13 and C2: a click on the translation button of a PNJ's shown speech opens the journal on its lines, the PNJ's skin copied beside them with its animator stopped.</summary>
+    [Fact]
+    public void ClickingAPnjsBubbleOpensTheJournalOnItsSpeechBesideItsSkin()
+    {
+        GameController gameController = NewGameWithGuerriers();
+        World.PlayerMoves(gameController);
+        Camera camera = World.InView(gameController);
+        Speech speech = ScriptableObject.CreateInstance<Speech>();
+        speech.speechLines = new[] { new SpeechLine { runes = new[] { 0, 1 }, i18n = World.Entry("Hello"), language = LanguageType.DEVOTS }, new SpeechLine { runes = new[] { 1 }, i18n = World.Entry("Bye"), language = LanguageType.DEVOTS } };
+        speech.soundEvents = new string[0];
+        PNJ pnj = World.Pnj(World.entry, camera.transform.position + camera.transform.forward * 6, World.PnjStep(null, PNJ.PNJWaitType.TALK_ALONE, speech));
+        for (int i = 0; i < 60 && !pnj.GetHumanoid().GetAnimator().IsOnTalk(); i++)
+        {
+            StandInEngine.Frame();
+        }
+        pnj.GetHumanoid().GetAnimator().StartSpeech();
+        StandInEngine.Frame();
+        pnj.GetSpeechUI().GetComponentInChildren<BullesUI>().EndAction();
+        StandInEngine.Frame();
+        Assert.True(pnj.GetSpeechUI().IsDiplayed());
+        World.Click(pnj.GetSpeechUI().GetComponentsInChildren<BulleTradUI>(true)[0]);
+        Journal journal = gameController.GetJournal();
+        EndAnimations(journal, true);
+        foreach (JournalKeyUI key in journal.devotLanguage.keys)
+        {
+            key.EndAddRuneAnimation();
+        }
+        StandInEngine.Frame();
+        Assert.True(journal.IsOpened());
+        Assert.Same(speech.speechLines[0], journal.GetBulleTrad().GetSpeechLine());
+        Assert.True(journal.nextRappel.gameObject.activeSelf);
+        PNJSkin skin = journal.pnjRoot.GetComponentInChildren<PNJSkin>();
+        Assert.True(skin.gameObject.activeInHierarchy);
+        Assert.False(skin.GetComponent<Animator>().enabled);
+        World.AssertNoException();
+    }
+
     [Fact]
     public void SeenGlyphsBecomeNewKeysAndUnlockTheTab()
     {

@@ -379,8 +379,8 @@ public static class World
         humanoid.acceleration = humanoid.angularSpeed = 8;
         humanoid.lookAngleMax = 90;
         humanoid.speechAnchorOffset = new Vector3(0, 2, 0);
-        HumanoidAnimator animator = Add<HumanoidAnimator>(skin.gameObject);
-        animator.gameObject.AddComponent<Animator>();
+        HumanoidAnimator animator = skin.gameObject.AddComponent<HumanoidAnimator>();
+        skin.gameObject.AddComponent<Animator>();
         animator.lookPivot = animator.transform;
         animator.walkRunCurve = animator.coverDownMoveCurve = new AnimationCurve(new Keyframe(-1, 1), new Keyframe(1, 1));
         animator.footStepSound = new FootStepSound { footStepSoundEvents = new string[0] };
