@@ -495,7 +495,7 @@ public class LookInteractive : AbstractStatefullInteractive {
 
     public override AbstractPadUI GetUIBrowser()
     {
-        if (this.hasPuzzle == true)
+        if (this.hasPuzzle == true && this.puzzle != null)
             return this.puzzle.GetUIBrowser();
         return null;
     }
