@@ -150,7 +150,7 @@ public class SurvivorCircleBrowser : AbstractUIBrowser
             float y = this.slots[n].GetPosition().y;
             if (y > maxY)
             {
-                this.i = 2;
+                this.i = n;
                 maxY = y;
             }
         }
