@@ -145,9 +145,13 @@ public class Portal : MonoBehaviour, AbstractPadInteractive, OverableInteractive
 
 		public bool CanLaunchActionAuto(bool isOnPortal)
 		{
+			if (isOnPortal && !this.cannotBeInterrupted)
+			{
+				return false;
+			}
 			foreach (AbstractInteractiveState.OperatedOperation actionCondition in actionConditions)
 			{
-				if (!actionCondition.IsValid() || (isOnPortal && !this.cannotBeInterrupted))
+				if (!actionCondition.IsValid())
 				{
 					return false;
 				}
