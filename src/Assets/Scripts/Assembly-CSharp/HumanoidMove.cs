@@ -801,7 +801,14 @@ public class HumanoidMove : MonoBehaviour
 		if (this.actionAnchor != null)
 		{
 			this.actionAnchor.ForceStop();
-			this.QuitAnchor();
+			if (this.agent != null)
+			{
+				this.QuitAnchor();
+			}
+			else
+			{
+				this.humanoidAnimator.StopAction();
+			}
 		}
 		else
 		{
@@ -969,7 +976,7 @@ public class HumanoidMove : MonoBehaviour
 	{
 		if (this.walkBackTimeLeft <= 0f)
 		{
-			return this.agent != null && (this.agent.velocity.x == 0f || this.agent.velocity.y != 0f) && Utils.Angle2D(this.agent.velocity, base.transform.forward) > 90f;
+			return this.agent != null && (this.agent.velocity.x != 0f || this.agent.velocity.z != 0f) && Utils.Angle2D(this.agent.velocity, base.transform.forward) > 90f;
 		}
 		return true;
 	}
