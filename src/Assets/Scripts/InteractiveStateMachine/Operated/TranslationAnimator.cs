@@ -50,7 +50,7 @@ public class TranslationAnimator : AbstractOperated
 	{
 		this.Display (this.GetState () > 0, false);
 		if (this.gameObject.activeSelf) {
-			this.offset = (this.offset + Time.deltaTime * this.translationSpeed) % this.translationSize;
+			this.offset = this.offset + Time.deltaTime * this.translationSpeed;
 			if (this.offset > this.translationSize) {
 				if (this.loop) {
 					this.offset %= this.translationSize;
