@@ -67,6 +67,7 @@ public class Guard : MonoBehaviour
 		{
 			this.humanoid.Stop ();
 			this.humanoid.StartIddle (this.iddleId, true);
+			this.state = GuardState.ON_POSITION;
 		}
 	}
 
