@@ -144,12 +144,12 @@ public class PNJSkin : MonoBehaviour
 
                 foreach (PNJSkinMeshCompilator compilator in skinMeshCompilators)
                 {
-                    compilator.skinMeshRenderer.sharedMesh = compilator.meshes[variationId];
+                    compilator.skinMeshRenderer.sharedMesh = compilator.meshes[Mathf.Clamp(variationId, 0, compilator.meshes.Length - 1)];
                     compilator.skinMeshRenderer.sharedMaterials = new Material[] { commonMat };
                 }
                 foreach (PNJMeshCompilator compilator in meshCompilators)
                 {
-                    compilator.meshFilter.sharedMesh = compilator.meshes[variationId];
+                    compilator.meshFilter.sharedMesh = compilator.meshes[Mathf.Clamp(variationId, 0, compilator.meshes.Length - 1)];
                     compilator.meshRenderer.sharedMaterials = new Material[] { commonMat };
                 }
             }
