@@ -139,6 +139,7 @@ public class PadTests
             Stick(player, 0, -1);
             Stick(player, 0, 0);
             Assert.Same(menu.rootMenu.optionButton, gameController.GetInputsController().GetOverUI());
+            Assert.False(menu.rootMenu.playButton.IsOver());
             Press(player, "Action");
             World.EndSwap();
             World.AssertNoException();

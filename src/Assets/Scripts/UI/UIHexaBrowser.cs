@@ -72,7 +72,7 @@ public class UIHexaBrowser : AbstractUIBrowser
         int previousJ = j;
 
         //check si on a bougé la position ou mis le mode souris entre les deux
-        if (previsouSelectedUI == null || (selectedUI != null && selectedUI.GetInstanceId() == previsouSelectedUI.GetInstanceId()))
+        if (previsouSelectedUI == null || (selectedUI != null && selectedUI.GetInstanceId() != previsouSelectedUI.GetInstanceId()))
         {
             selectedUI = null;
         }

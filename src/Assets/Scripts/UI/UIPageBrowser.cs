@@ -71,7 +71,7 @@ public class UIPageBrowser : AbstractUIBrowser
         }
 
         //check si on a bougé la position ou mis le mode souris entre les deux
-        if (previsouSelectedUI == null || (selectedUI != null && selectedUI.GetInstanceId() == previsouSelectedUI.GetInstanceId()))
+        if (previsouSelectedUI == null || (selectedUI != null && selectedUI.GetInstanceId() != previsouSelectedUI.GetInstanceId()))
         {
             selectedUI = null;
         }
