@@ -146,6 +146,6 @@ public class ChapelWheelPuzzle : AbstractRotateElementPuzzle, AbstractRuneTip, A
     }
 
     public bool IsSnapped() {
-        return snapedPosition > 0;
+        return snapedPosition >= 0;
     }
 }
