@@ -160,6 +160,8 @@ public class PlaceData
     public void ClearData()
     {
         states.Clear();
+        interactiveUsedFlags.Clear();
+        needComputeSerialized = true;
     }
 
 }
