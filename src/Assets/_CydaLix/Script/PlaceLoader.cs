@@ -29,6 +29,7 @@ public class PlaceLoader
         }
         else
         {
+            async = null;
             bundleRequest = assetBundleController.LoadAssetBundleAsync(bundleName);
         }
     }
