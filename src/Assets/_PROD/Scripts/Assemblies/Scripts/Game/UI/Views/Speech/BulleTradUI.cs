@@ -147,7 +147,7 @@ public class BulleTradUI : PointableUI, AbstractRuneTip, OverableUI, OverableInt
                 gameController.GetInputsController().ExitUI(this);
             } else {
                 if (gameController.IsInGame() && inputsController.OnUiClic() && humanoid.GetCurrentSpot().CanBeEscaped()) {
-                    if (inputsController.GetControllerType() == InputsController.ControllerType.MOUSE || !pnj.CanReceiveItem()) {
+                    if (inputsController.GetControllerType() == InputsController.ControllerType.MOUSE || pnj == null || !pnj.CanReceiveItem()) {
                         humanoid.GetCurrentSpot().Quit(humanoid);
                     } else {
                         humanoid.ChangeSpot(pnj.GetNewInteractionSpot(humanoid), false);
