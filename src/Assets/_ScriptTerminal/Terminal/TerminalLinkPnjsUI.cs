@@ -28,8 +28,14 @@ public class TerminalLinkPnjsUI : MonoBehaviour
 
     public void Loop()
     {
-        pnjA.TryForceEndAction();
-        pnjB.TryForceEndAction();
+        if (pnjA != null)
+        {
+            pnjA.TryForceEndAction();
+        }
+        if (pnjB != null)
+        {
+            pnjB.TryForceEndAction();
+        }
     }
 
     public void ShowPNJ(TerminalPnj pnj, TerminalDefinition terminalDef, TerminalDefinition.TerminalSpeech terminalSpeech, bool isEnd, bool onResume)
@@ -85,6 +91,6 @@ public class TerminalLinkPnjsUI : MonoBehaviour
 
     public bool IsOnAnimation()
     {
-        return pnjA.IsOnAnimation() || pnjB.IsOnAnimation();
+        return (pnjA != null && pnjA.IsOnAnimation()) || (pnjB != null && pnjB.IsOnAnimation());
     }
 }
