@@ -159,7 +159,7 @@ public class PNJ : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
         }
         else
         {
-            pnjMove.Init(new WalkSpot(this.transform.position, pnjMove, false, false), false, needAgent, moveSpeedsRate, tasks[0].animatorType, 0, obstacleAvoidanceType);
+            pnjMove.Init(new WalkSpot(this.transform.position, pnjMove, false, false), false, needAgent, moveSpeedsRate, HumanoidAnimatorType.DEFAULT, 0, obstacleAvoidanceType);
 
             goToNextSpot = false;
             isCinematic = false;
