@@ -91,7 +91,13 @@ public class PauseController
 
         if (journal || inventory)
         {
-            animatorToResume.Remove(uiController.toolTipUI.GetAnimator());
+            Animator toolTipAnimator = uiController.toolTipUI.GetAnimator();
+            float toolTipSpeed;
+            if (animatorToResume.TryGetValue(toolTipAnimator, out toolTipSpeed))
+            {
+                toolTipAnimator.speed = toolTipSpeed;
+            }
+            animatorToResume.Remove(toolTipAnimator);
         }
 
         foreach (NavMeshAgent navMeshAgent in GameObject.FindObjectsOfType<NavMeshAgent>())
