@@ -24,7 +24,7 @@ public abstract class AbstractDragElementPuzzle : AbstractPuzzleElement, Dragabl
     public void InitDragElement(AbstractPuzzle newPuzzle) {
         InitPuzzleElement(newPuzzle);
 
-        ForceTarget(0);
+        ForceTarget(initialDragTarget);
     }
 
     public void ForceTarget(int newTarget) {
