@@ -832,7 +832,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public bool IsOnLinkPage()
 	{
-		return availablePages.Length != 0 && currentPageId >= 0 && currentPageId < availablePages.Length && availablePages[currentPageId].IsValid();
+		return availablePages.Length != 0 && currentPageId >= 0 && currentPageId < availablePages.Length && availablePages[currentPageId].IsOnLinkPage();
 	}
 
 	public int GetBrowserBulleId()
