@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>C3: annotate a glyph, its formatting and its journal save.</summary>
+/// <summary>Annotate a glyph, its formatting and its journal save.</summary>
 public class AnnotationTests
 {
     private static LanguageDefinition Definition(int nbRunes)

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>G1-G6: the cinematics a place holds, driven by the animation events that call them and the blink's own events.</summary>
+/// <summary>The cinematics a place holds, driven by the animation events that call them and the blink's own events.</summary>
 public class CinematicJobTests
 {
     /// <summary>A new game whose entry place holds the cinematic T, set up by the scene before the place starts.</summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>G7: the end credits.</summary>
+/// <summary>The end credits.</summary>
 public class CinematicTests
 {
     private static CreditsLineUI Line(GameObject parent, int columns)

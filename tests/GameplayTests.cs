@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>B1–B22: the gameplay core in a new game's entry place.</summary>
+/// <summary>The gameplay core in a new game's entry place.</summary>
 public class GameplayTests
 {
     /// <summary>A box on the clickable Decors layer, in front of the camera.</summary>

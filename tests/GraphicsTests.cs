@@ -5,7 +5,7 @@ using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J6–J8 and issue 8: quality, decor optimisation, the camera's effects and the bloom mask.</summary>
+/// <summary>Quality, decor optimisation, the camera's effects and the bloom mask.</summary>
 public class GraphicsTests
 {
     private static BloomEffect Camera()

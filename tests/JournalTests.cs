@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>C1–C7 and D1–D3: glyphs, journal pages, annotation and inventory in a new game.</summary>
+/// <summary>Glyphs, journal pages, annotation and inventory in a new game.</summary>
 public class JournalTests
 {
     /// <summary>A new game of the test world (its devot language holds 19 glyphs, as the tutorial reads glyphs 9, 10 and 18; its tab 3 keys and one page of two slots, glyphs 0 and 1).</summary>
@@ -37,7 +37,7 @@ public class JournalTests
         StandInEngine.Frame();
     }
 
-    /// <summary>Issue 10 and C4 on a pad: once the devot page of three slots (an L: 0 top left, 1 top right, 2 bottom left) is validated, the last slot is selected, the stick moves the selection to the slot it points to, and right of the rightmost slot it goes back to the keys.</summary>
+    /// <summary>On a pad: once the devot page of three slots (an L: 0 top left, 1 top right, 2 bottom left) is validated, the last slot is selected, the stick moves the selection to the slot it points to, and right of the rightmost slot it goes back to the keys.</summary>
     [Fact]
     public void APadMovesBetweenTheJournalsPageSlots()
     {
@@ -104,7 +104,7 @@ public class JournalTests
         }
     }
 
-    /// <summary>C2 and issue 8: Space opens the journal paused on its tab with the journal's edge material and no terminal mode, the new key pops; once popped, hovering and clicking its close button closes it and puts them back.</summary>
+    /// <summary>Space opens the journal paused on its tab with the journal's edge material and no terminal mode, the new key pops; once popped, hovering and clicking its close button closes it and puts them back.</summary>
     [Fact]
     public void TheJournalKeyOpensItPausedOverItsOwnEffectsAndItsCloseButtonPutsThemBack()
     {
@@ -187,7 +187,7 @@ public class JournalTests
         }
     }
 
-    /// <summary>C2 browsing: in the open journal the page buttons turn the revealed devot pages (none before the first), the guerrier tab shows the known guerriers and the tab of the unknown bardes keeps them.</summary>
+    /// <summary>Browsing: in the open journal the page buttons turn the revealed devot pages (none before the first), the guerrier tab shows the known guerriers and the tab of the unknown bardes keeps them.</summary>
     [Fact]
     public void ThePageButtonsTurnRevealedPagesAndTheTabsShowKnownLanguagesOnly()
     {
@@ -226,7 +226,7 @@ public class JournalTests
         World.AssertNoException();
     }
 
-    /// <summary>C2 recall: the journal opened on a speech said up to its second line shows the first, its next button turns to the second but not past it, its previous button back.</summary>
+    /// <summary>Recall: the journal opened on a speech said up to its second line shows the first, its next button turns to the second but not past it, its previous button back.</summary>
     [Fact]
     public void TheRecallButtonsTurnTheSpeechLinesSaidSoFar()
     {
@@ -254,7 +254,7 @@ public class JournalTests
         World.AssertNoException();
     }
 
-    /// <summary>C6: validating the last guerrier page translates the language: its popup shows (not before), Escape hides it and closes the journal, then the player takes the tatoo spot and the flash event lights the guerrier tatoo only.</summary>
+    /// <summary>Validating the last guerrier page translates the language: its popup shows (not before), Escape hides it and closes the journal, then the player takes the tatoo spot and the flash event lights the guerrier tatoo only.</summary>
     [Fact]
     public void AFullyTranslatedLanguageShowsItsPopupThenTheTatooGlows()
     {
@@ -299,7 +299,7 @@ public class JournalTests
         World.AssertNoException();
     }
 
-    /// <summary>Issue 25, B13 and C2: a click on the translation button of a PNJ's shown speech opens the journal on its lines, the PNJ's skin copied beside them with its animator stopped.</summary>
+    /// <summary>A click on the translation button of a PNJ's shown speech opens the journal on its lines, the PNJ's skin copied beside them with its animator stopped.</summary>
     [Fact]
     public void ClickingAPnjsBubbleOpensTheJournalOnItsSpeechBesideItsSkin()
     {
@@ -454,7 +454,7 @@ public class JournalTests
         Assert.False(gameController.GetPauseController().InPause());
     }
 
-    /// <summary>D1: the owned items of the place show in the HUD (not a simulation one); once the key is taken with the abbaye door closed, the key pulse flickers and lights the pulsing item.</summary>
+    /// <summary>The owned items of the place show in the HUD (not a simulation one); once the key is taken with the abbaye door closed, the key pulse flickers and lights the pulsing item.</summary>
     [Fact]
     public void OwnedItemsShowInTheHudAndTheKeyPulsesWhileTheDoorIsClosed()
     {
@@ -519,7 +519,7 @@ public class JournalTests
         return inventory;
     }
 
-    /// <summary>D2: a click on the HUD lens opens the paused inventory on the zoomed lens and its glyphs become new keys; dragging rotates it until its glyph faces the player; the right arrow turns to the key (wrapping round).</summary>
+    /// <summary>A click on the HUD lens opens the paused inventory on the zoomed lens and its glyphs become new keys; dragging rotates it until its glyph faces the player; the right arrow turns to the key (wrapping round).</summary>
     [Fact]
     public void TheInventoryOpensOnTheClickedItemRotatesItAndTurnsToTheNext()
     {
@@ -582,7 +582,7 @@ public class JournalTests
         }
     }
 
-    /// <summary>D2 with a single item: the arrow keys keep it (no turn, no sound) and Escape closes the inventory out of the pause.</summary>
+    /// <summary>With a single item in the inventory: the arrow keys keep it (no turn, no sound) and Escape closes the inventory out of the pause.</summary>
     [Fact]
     public void WithOneItemTheArrowsKeepItAndEscapeClosesTheInventory()
     {
@@ -602,7 +602,7 @@ public class JournalTests
         World.AssertNoException();
     }
 
-    /// <summary>C4 achievements: with a devot language of 186 glyphs (all the keys, two pages of 93 slots), the auto-validated first page unlocks the first page and half the glyphs but not all; the second unlocks all the glyphs.</summary>
+    /// <summary>Achievements: with a devot language of 186 glyphs (all the keys, two pages of 93 slots), the auto-validated first page unlocks the first page and half the glyphs but not all; the second unlocks all the glyphs.</summary>
     [Fact]
     public void ValidatedGlyphCountsUnlockTheHalfThenTheAllGlyphsAchievements()
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>A4, A8–A12, A17–A19: main menu navigation, the options, the pad and the localisation.</summary>
+/// <summary>Main menu navigation, the options, the pad and the localisation.</summary>
 public class MenuTests
 {
     private static string[] Events()

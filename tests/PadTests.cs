@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>Issue 7 and B4: the gamepad selects interactives with the stick and acts on them, and browses the menus.</summary>
+/// <summary>The gamepad selects interactives with the stick and acts on them, and browses the menus.</summary>
 public class PadTests
 {
     /// <summary>A two-state lever in the entry place, selectable with the pad within 5 units and 45° of the stick.</summary>

@@ -6,7 +6,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 
-/// <summary>H4–H12 and A13: the platforms, their options and achievements.</summary>
+/// <summary>The platforms, their options and achievements.</summary>
 public class PlateformTests
 {
     /// <summary>A fresh world whose persistent data lives in a folder of its own.</summary>
@@ -270,7 +270,7 @@ public class PlateformTests
         Assert.True(next.NeedReloadAllOnBackTitle());
     }
 
-    /// <summary>Issue 24: the Switch writes its achievements line with its other options, so that a second launch reads them back.</summary>
+    /// <summary>The Switch writes its achievements line with its other options, so that a second launch reads them back.</summary>
     [Fact]
     public void SwitchKeepsAnUnlockedAchievementAtTheNextLaunch()
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>B13–B18, F5, F12: PNJs of the entry place in a new game.</summary>
+/// <summary>PNJs of the entry place in a new game.</summary>
 public class PnjTests
 {
     /// <summary>A new game whose devot language holds 3 glyphs, the screen framing the entry place and the player's move settings as its prefab holds them.</summary>

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>F0, F1, F10, F26: puzzles hosted by a LookInteractive in the entry place.</summary>
+/// <summary>Puzzles hosted by a LookInteractive in the entry place.</summary>
 public class PuzzleTests
 {
     private static T Element<T>(AbstractPuzzle puzzle, int id) where T : AbstractPuzzleElement

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>F2–F9, F11–F14: puzzles hosted by a LookInteractive in the entry place.</summary>
+/// <summary>Puzzles hosted by a LookInteractive in the entry place.</summary>
 public class PuzzleTestsA
 {
     private static T Element<T>(AbstractPuzzle puzzle, params string[] sounds) where T : AbstractPuzzleElement

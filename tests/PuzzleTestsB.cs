@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>F14–F25, F27, F28: puzzles hosted by a LookInteractive in the entry place, driven by mouse, items and animation events.</summary>
+/// <summary>Puzzles hosted by a LookInteractive in the entry place, driven by mouse, items and animation events.</summary>
 public class PuzzleTestsB
 {
     private static T Element<T>(AbstractPuzzle puzzle, int id = 0, params string[] sounds) where T : AbstractPuzzleElement

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-/// <summary>A3: quitting to the title at low quality goes through the reload screen, which reloads the main scene once the bundles are in.</summary>
+/// <summary>Quitting to the title at low quality goes through the reload screen, which reloads the main scene once the bundles are in.</summary>
 public class ReloadTests
 {
     /// <summary>Calls an animation event where the animator does, after the frame's Update.</summary>

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>H1–H3 and H12: game saves, their files and backups.</summary>
+/// <summary>Game saves, their files and backups.</summary>
 public class SaveTests
 {
     /// <summary>A fresh world and its Local save folder.</summary>

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1–J5: the sound calls that reach Wwise.</summary>
+/// <summary>The sound calls that reach Wwise.</summary>
 public class SoundTests
 {
     private static T Sound<T>() where T : AbstractLoopSound

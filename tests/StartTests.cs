@@ -6,7 +6,7 @@ using Xunit;
 // The engine's state is one world shared by every test: they run one after the other.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>A1: the start, from the first scene's launcher.</summary>
+/// <summary>The start, from the first scene's launcher.</summary>
 public class StartTests
 {
     private static List<string> Start(int frames)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>E1–E5: an Exil terminal and a visiocode in the entry place of a new game.</summary>
+/// <summary>An Exil terminal and a visiocode in the entry place of a new game.</summary>
 public class TerminalTests
 {
     /// <summary>A new game whose devot and guerrier languages hold 4 glyphs, the guerrier journal tab 4 keys, and guerrier glyphs 1–3 known.</summary>

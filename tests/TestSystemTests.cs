@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>I1: the in-game test system, a TestLauncher in the main scene driving the game through TestController.</summary>
+/// <summary>The in-game test system, a TestLauncher in the main scene driving the game through TestController.</summary>
 public class TestSystemTests
 {
     /// <summary>A definition "Walk": one step forward, then a short wait.</summary>
@@ -275,7 +275,7 @@ public class TestSystemTests
         World.AssertNoException();
     }
 
-    /// <summary>Issue 23: after the WAIT, a UI step OPEN_JOURNAL clicks the open button on a closed journal, which opens on the revealed devot page it selected; CLOSE_JOURNAL clicks the cross of the open journal; the journal's animation events played as the animation would.</summary>
+    /// <summary>After the WAIT, a UI step OPEN_JOURNAL clicks the open button on a closed journal, which opens on the revealed devot page it selected; CLOSE_JOURNAL clicks the cross of the open journal; the journal's animation events played as the animation would.</summary>
     [Fact]
     public void UiStepsOpenTheJournalOnARevealedPageThenCloseIt()
     {
@@ -314,7 +314,7 @@ public class TestSystemTests
         World.AssertNoException();
     }
 
-    /// <summary>Issue 19: a RELOAD step opens and closes the journal, quits to the title by the pause menu, continues the save and lands at its portal with its test save loaded; the journal's, menus' and blink's animation events played as the animations would.</summary>
+    /// <summary>A RELOAD step opens and closes the journal, quits to the title by the pause menu, continues the save and lands at its portal with its test save loaded; the journal's, menus' and blink's animation events played as the animations would.</summary>
     [Fact]
     public void AReloadStepQuitsFromTheJournalToTheTitleAndContinuesIntoItsTestSave()
     {

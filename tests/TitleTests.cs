@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A2, A5–A7, A14–A16: the title, its save slots, a new game, the pause and the way back to the title.</summary>
+/// <summary>The title, its save slots, a new game, the pause and the way back to the title.</summary>
 public class TitleTests
 {
     private static string[] Events()

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>I1–I5: the in-game test system, the keyboard layout capture, the debug overlay, the click-coverage tester and the editor helpers.</summary>
+/// <summary>The in-game test system, the keyboard layout capture, the debug overlay, the click-coverage tester and the editor helpers.</summary>
 public class ToolsTests
 {
     private static StringWriter ResetWithLog()

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-/// <summary>B4 (touch): the Android platform's TouchController taps in a new game's entry place.</summary>
+/// <summary>The Android platform's TouchController taps in a new game's entry place.</summary>
 public class TouchTests
 {
     /// <summary>A world whose main scene holds the Android platform, started into a new game by taps.</summary>
