@@ -7,8 +7,8 @@ public class JournalCloseUI : RollButtonUI
 
 	public void Init()
 	{
-		((Component)this).gameObject.SetActive(true);
-		((Behaviour)closeImg).enabled = GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE;
+		gameObject.SetActive(true);
+		closeImg.enabled = GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE;
 		InitRoll();
 	}
 
@@ -24,7 +24,7 @@ public class JournalCloseUI : RollButtonUI
 
 	public void Resume()
 	{
-		((Component)over).gameObject.SetActive(false);
+		over.gameObject.SetActive(false);
 		isOver = false;
 	}
 

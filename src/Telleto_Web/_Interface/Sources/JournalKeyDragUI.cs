@@ -24,19 +24,19 @@ public class JournalKeyDragUI : MonoBehaviour
 
 	public void Hide()
 	{
-		((Component)this).gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	public void Loop(bool displayed)
 	{
-		((Component)this).transform.position = GameController.GetInstance().GetInputsController().GetCursorPosition() + offset;
-		if (((Component)this).gameObject.activeSelf && !displayed)
+		transform.position = GameController.GetInstance().GetInputsController().GetCursorPosition() + offset;
+		if (gameObject.activeSelf && !displayed)
 		{
-			((Component)this).gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
-		else if (!((Component)this).gameObject.activeSelf & displayed)
+		else if (!gameObject.activeSelf & displayed)
 		{
-			((Component)this).gameObject.SetActive(true);
+			gameObject.SetActive(true);
 		}
 	}
 }

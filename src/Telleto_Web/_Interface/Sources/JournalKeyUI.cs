@@ -15,10 +15,10 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 	public void Init(LanguageData newLanguage)
 	{
 		language = newLanguage;
-		((Component)this).gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		InitRoll();
 		ChangeRuneId();
-		animator = ((Component)this).GetComponent<Animator>();
+		animator = GetComponent<Animator>();
 	}
 
 	public void ChangeRuneId()
@@ -26,14 +26,14 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 		runeData = language.GetRuneData(runeId);
 		if (runeData != null)
 		{
-			((Component)runeImg).gameObject.SetActive(true);
+			runeImg.gameObject.SetActive(true);
 			runeImg.sprite = runeData.GetLargeRune();
 		}
 	}
 
 	public void Resume()
 	{
-		((Component)over).gameObject.SetActive(false);
+		over.gameObject.SetActive(false);
 		isOver = false;
 		if (runeData != null)
 		{
@@ -70,9 +70,9 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 
 	public void AssignKey(JournalSlotUI targetSlot, bool tryToValidate)
 	{
-		if (((Behaviour)animator).isActiveAndEnabled)
+		if (animator.isActiveAndEnabled)
 		{
-			animator.SetInteger("State", 3);
+			animator.SetInteger("State", (int)RuneStateData.ASSIGNATED);
 		}
 		runeData.AssignSlot(targetSlot);
 		if (targetSlot.GetRuneData() != null & tryToValidate)
@@ -84,33 +84,33 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 
 	public void UnassignKey()
 	{
-		if (((Behaviour)animator).isActiveAndEnabled)
+		if (animator.isActiveAndEnabled)
 		{
-			animator.SetInteger("State", 2);
+			animator.SetInteger("State", (int)RuneStateData.ACTIVE);
 		}
 		runeData.UnAssignSlot();
 	}
 
 	public void ValidKey()
 	{
-		if (((Behaviour)animator).isActiveAndEnabled)
+		if (animator.isActiveAndEnabled)
 		{
-			animator.SetInteger("State", 4);
+			animator.SetInteger("State", (int)RuneStateData.VALIDATED);
 		}
 	}
 
 	public void LaunchHalo()
 	{
 		Animator keyValidHalo = GameController.GetInstance().GetJournal().keyValidHalo;
-		((Component)keyValidHalo).transform.position = ((Component)this).transform.position;
-		((Component)keyValidHalo).gameObject.SetActive(true);
+		keyValidHalo.transform.position = transform.position;
+		keyValidHalo.gameObject.SetActive(true);
 	}
 
 	public void OnEndValidAnimation()
 	{
 		Journal journal = GameController.GetInstance().GetJournal();
 		runeData.ValidSlot();
-		((Component)journal.keyValidHalo).gameObject.SetActive(false);
+		journal.keyValidHalo.gameObject.SetActive(false);
 		journal.ValidNextSlot(runeData);
 	}
 
@@ -131,7 +131,7 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 		else if (inputsController.IsShortcutDeleteRune() && runeData.GetState() == RuneStateData.ASSIGNATED)
 		{
 			JournalLanguageUI journalLanguageUI = instance.GetJournal().GetJournalLanguageUI(language.GetLanguageType());
-			for (JournalSlotUI journalSlotUI = journalLanguageUI.SearchSlot(runeId, testAssignedId: true); (Object)journalSlotUI != (Object)null; journalSlotUI = journalLanguageUI.SearchSlot(runeId, testAssignedId: true))
+			for (JournalSlotUI journalSlotUI = journalLanguageUI.SearchSlot(runeId, testAssignedId: true); journalSlotUI != null; journalSlotUI = journalLanguageUI.SearchSlot(runeId, testAssignedId: true))
 			{
 				journalSlotUI.Unselect(unselectKey: false);
 			}
@@ -211,7 +211,7 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 
 	public Vector3 GetPosition()
 	{
-		return ((Component)this).transform.position + Vector3.up * 7f * (float)Screen.height / 1080f;
+		return transform.position + Vector3.up * 7f * Screen.height / 1080f;
 	}
 
 	public override AbstractRuneTip GetRuneTip()
@@ -232,14 +232,14 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 	{
 		GameController instance = GameController.GetInstance();
 		instance.PlayGlobalSound("Play_runes_snap");
-		instance.GetJournal().keyDrag.Show(runeData, ((Component)this).transform.position, displayed: false);
+		instance.GetJournal().keyDrag.Show(runeData, transform.position, displayed: false);
 	}
 
 	public void LoopDrag(OverableUI targetUI, ItemReceiver targetItemReceiver)
 	{
-		bool flag = targetUI != null && targetUI.GetInstanceId() == GetInstanceId();
-		GameController.GetInstance().GetJournal().keyDrag.Loop(!flag);
-		if (isOver && !flag)
+		bool overSelf = targetUI != null && targetUI.GetInstanceId() == GetInstanceId();
+		GameController.GetInstance().GetJournal().keyDrag.Loop(!overSelf);
+		if (isOver && !overSelf)
 		{
 			OnOverOut();
 		}
@@ -252,7 +252,7 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 		{
 			if (targetUI.GetType() == typeof(JournalSlotBoxUI))
 			{
-				JournalSlotBoxUI journalSlotBoxUI = (JournalSlotBoxUI)(object)targetUI;
+				JournalSlotBoxUI journalSlotBoxUI = (JournalSlotBoxUI)targetUI;
 				if (!journalSlotBoxUI.IsValidated())
 				{
 					journalSlotBoxUI.GetSlotUI().Select(runeData, tryToValidate: true);
@@ -291,7 +291,7 @@ public class JournalKeyUI : RollButtonUI, AbstractRuneTip, DragableUI
 
 	public Transform GetTransform()
 	{
-		return ((Component)this).transform;
+		return transform;
 	}
 
 	public RuneData GetRuneData()

@@ -25,18 +25,18 @@ public class JournalLanguageUI : MonoBehaviour
 
 		public void Resume(Sprite newSprite, bool newIsValidated)
 		{
-			((Behaviour)ongletAnimator).enabled = false;
+			ongletAnimator.enabled = false;
 			ongletImg.sprite = newSprite;
-			((Component)ongletMaskImg).gameObject.SetActive(false);
+			ongletMaskImg.gameObject.SetActive(false);
 			isValidated = newIsValidated;
 		}
 
 		public bool LaunchAnimation()
 		{
-			if (((Component)onglet3D).gameObject.activeSelf && !isValidated)
+			if (onglet3D.gameObject.activeSelf && !isValidated)
 			{
 				GameController.GetInstance().PlayGlobalSound("Play_runes_valid");
-				((Behaviour)ongletAnimator).enabled = true;
+				ongletAnimator.enabled = true;
 				return true;
 			}
 			return false;
@@ -44,22 +44,22 @@ public class JournalLanguageUI : MonoBehaviour
 
 		public void Select(bool displayed, bool isNew)
 		{
-			((Component)onglet3D).gameObject.SetActive(displayed);
-			((Component)ongletUI).gameObject.SetActive(displayed);
-			if ((UnityEngine.Object)ongletBox != (UnityEngine.Object)null)
+			onglet3D.gameObject.SetActive(displayed);
+			ongletUI.gameObject.SetActive(displayed);
+			if (ongletBox != null)
 			{
-				((Component)ongletBox).gameObject.SetActive(displayed);
+				ongletBox.gameObject.SetActive(displayed);
 			}
-			if ((UnityEngine.Object)ongletNew != (UnityEngine.Object)null)
+			if (ongletNew != null)
 			{
-				((Component)ongletNew).gameObject.SetActive(false);
+				ongletNew.gameObject.SetActive(false);
 				if (displayed & isNew)
 				{
-					((Component)ongletNew).gameObject.SetActive(true);
+					ongletNew.gameObject.SetActive(true);
 				}
 			}
-			((Behaviour)ongletAnimator).enabled = false;
-			((Component)ongletMaskImg).gameObject.SetActive(false);
+			ongletAnimator.enabled = false;
+			ongletMaskImg.gameObject.SetActive(false);
 		}
 	}
 
@@ -81,50 +81,46 @@ public class JournalLanguageUI : MonoBehaviour
 		public void Init(Journal journal)
 		{
 			LanguageController languageController = GameController.GetInstance().GetLanguageController();
-			List<JournalSlotUI> list = new List<JournalSlotUI>();
-			List<JournalLookRune> list2 = new List<JournalLookRune>();
-			if ((UnityEngine.Object)leftPage != (UnityEngine.Object)null)
+			List<JournalSlotUI> pageSlotList = new List<JournalSlotUI>();
+			List<JournalLookRune> pageRuneList = new List<JournalLookRune>();
+			if (leftPage != null)
 			{
-				list.AddRange(leftPage.pageSlots);
+				pageSlotList.AddRange(leftPage.pageSlots);
 			}
-			if ((UnityEngine.Object)rightPage != (UnityEngine.Object)null)
+			if (rightPage != null)
 			{
-				list.AddRange(rightPage.pageSlots);
+				pageSlotList.AddRange(rightPage.pageSlots);
 			}
-			pageSlots = list.ToArray();
-			JournalSlotUI[] array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI in array)
+			pageSlots = pageSlotList.ToArray();
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
-				if ((UnityEngine.Object)journalSlotUI.lookRunes != (UnityEngine.Object)null)
+				if (journalSlotUI.lookRunes != null)
 				{
-					list2.Add(journalSlotUI.lookRunes);
+					pageRuneList.Add(journalSlotUI.lookRunes);
 				}
 			}
-			if ((UnityEngine.Object)leftPage != (UnityEngine.Object)null)
+			if (leftPage != null)
 			{
-				list2.AddRange(leftPage.additionnalPageRunes);
+				pageRuneList.AddRange(leftPage.additionnalPageRunes);
 			}
-			if ((UnityEngine.Object)rightPage != (UnityEngine.Object)null)
+			if (rightPage != null)
 			{
-				list2.AddRange(rightPage.additionnalPageRunes);
+				pageRuneList.AddRange(rightPage.additionnalPageRunes);
 			}
-			pageRunes = list2.ToArray();
-			array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI2 in array)
+			pageRunes = pageRuneList.ToArray();
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
-				journalSlotUI2.Init(journal);
+				journalSlotUI.Init(journal);
 			}
-			JournalLookRune[] array2 = pageRunes;
-			foreach (JournalLookRune journalLookRune in array2)
+			foreach (JournalLookRune journalLookRune in pageRunes)
 			{
 				journalLookRune.Init();
 			}
 			isDisplayed = false;
 			isLinkedPage = false;
-			array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI3 in array)
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
-				if (languageController.GetLanguageData(journalSlotUI3.language).GetRuneData(journalSlotUI3.runeId).GetDefinition()
+				if (languageController.GetLanguageData(journalSlotUI.language).GetRuneData(journalSlotUI.runeId).GetDefinition()
 					.isLinkedRune)
 				{
 					isLinkedPage = true;
@@ -137,26 +133,24 @@ public class JournalLanguageUI : MonoBehaviour
 		{
 			isDisplayed = newIsDisplayed;
 			ResumeSlotRune(isDisplayed);
-			if ((UnityEngine.Object)leftPage != (UnityEngine.Object)null)
+			if (leftPage != null)
 			{
-				((Component)leftPage).gameObject.SetActive(isDisplayed);
+				leftPage.gameObject.SetActive(isDisplayed);
 			}
-			if ((UnityEngine.Object)rightPage != (UnityEngine.Object)null)
+			if (rightPage != null)
 			{
-				((Component)rightPage).gameObject.SetActive(isDisplayed);
+				rightPage.gameObject.SetActive(isDisplayed);
 			}
 			UpdateSlotBoxes();
 		}
 
 		public void ResumeSlotRune(bool display)
 		{
-			JournalSlotUI[] array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI in array)
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
 				journalSlotUI.Resume(display);
 			}
-			JournalLookRune[] array2 = pageRunes;
-			foreach (JournalLookRune journalLookRune in array2)
+			foreach (JournalLookRune journalLookRune in pageRunes)
 			{
 				journalLookRune.Resume();
 			}
@@ -169,60 +163,51 @@ public class JournalLanguageUI : MonoBehaviour
 
 		public void UpdateSlotBoxes()
 		{
-			GameController gameController;
 			if (isDisplayed)
 			{
-				gameController = GameController.GetInstance();
-				gameController.GetJournal().ShowSlotBoxes(pageSlots);
+				GameController.GetInstance().GetJournal().ShowSlotBoxes(pageSlots);
 			}
 		}
 
 		public void TryValidPage()
 		{
-			bool flag = true;
-			JournalSlotUI[] array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI in array)
+			bool allValid = true;
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
 				if (!journalSlotUI.CanValid())
 				{
-					flag = false;
+					allValid = false;
 					break;
 				}
 			}
-			GameController gameController;
-			if (flag)
+			if (allValid)
 			{
-				gameController = GameController.GetInstance();
-				gameController.GetJournal().ValidPage(pageSlots);
+				GameController.GetInstance().GetJournal().ValidPage(pageSlots);
 				return;
 			}
-			bool flag2 = true;
-			JournalSlotUI[] array2 = pageSlots;
-			foreach (JournalSlotUI journalSlotUI2 in array2)
+			bool allFilled = true;
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
-				if (journalSlotUI2.IsEmpty())
+				if (journalSlotUI.IsEmpty())
 				{
-					flag2 = false;
+					allFilled = false;
 					break;
 				}
 			}
-			if (!flag2)
+			if (!allFilled)
 			{
 				return;
 			}
-			JournalSlotUI[] array3 = pageSlots;
-			foreach (JournalSlotUI journalSlotUI3 in array3)
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
-				journalSlotUI3.StartWrongAnimation();
-				gameController = GameController.GetInstance();
-				gameController.PlayGlobalSound("Play_runes_incorrect");
+				journalSlotUI.StartWrongAnimation();
+				GameController.GetInstance().PlayGlobalSound("Play_runes_incorrect");
 			}
 		}
 
 		public bool IsValid()
 		{
-			JournalSlotUI[] array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI in array)
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
 				if (!journalSlotUI.IsValid())
 				{
@@ -234,10 +219,9 @@ public class JournalLanguageUI : MonoBehaviour
 
 		public bool IsOnLinkPage()
 		{
-			JournalSlotUI[] array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI in array)
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
-				if ((UnityEngine.Object)journalSlotUI.lookRunes != (UnityEngine.Object)null)
+				if (journalSlotUI.lookRunes != null)
 				{
 					return true;
 				}
@@ -247,8 +231,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 		public JournalSlotUI SearchSlot(int runeId, bool testAssignedId)
 		{
-			JournalSlotUI[] array = pageSlots;
-			foreach (JournalSlotUI journalSlotUI in array)
+			foreach (JournalSlotUI journalSlotUI in pageSlots)
 			{
 				if (testAssignedId)
 				{
@@ -315,14 +298,12 @@ public class JournalLanguageUI : MonoBehaviour
 	public void Init(Journal journal)
 	{
 		LanguageData languageData = GameController.GetInstance().GetLanguageController().GetLanguageData(language);
-		JournalKeyUI[] array = keys;
-		foreach (JournalKeyUI journalKeyUI in array)
+		foreach (JournalKeyUI journalKeyUI in keys)
 		{
 			journalKeyUI.Init(languageData);
 		}
 		currentPageId = 0;
-		JournalPage[] array2 = pages;
-		foreach (JournalPage journalPage in array2)
+		foreach (JournalPage journalPage in pages)
 		{
 			journalPage.Init(journal);
 		}
@@ -340,37 +321,36 @@ public class JournalLanguageUI : MonoBehaviour
 			keys[i].ChangeRuneId();
 		}
 		hasSeveralLanguages = newHasSeveralLanguages;
-		JournalPage[] array = pages;
-		foreach (JournalPage journalPage in array)
+		foreach (JournalPage journalPage in pages)
 		{
 			journalPage.Display(newIsDisplayed: false);
 		}
 		if (hasAvailablePage)
 		{
 			HashSet<int> availablePageIds = languageData.GetAvailablePages();
-			int num = 0;
+			int availableId = 0;
 			availablePages = new JournalPage[availablePageIds.Count];
 			foreach (int item in availablePageIds)
 			{
-				if (num >= pages.Length)
+				if (availableId >= pages.Length)
 				{
 					break;
 				}
 				if (item < pages.Length)
 				{
-					availablePages[num] = pages[item];
-					if (targetLanguage == language && currentPageId == num)
+					availablePages[availableId] = pages[item];
+					if (targetLanguage == language && currentPageId == availableId)
 					{
 						availablePages[currentPageId].Display(newIsDisplayed: true);
 					}
 					else
 					{
-						availablePages[num].ResumeSlotRune(display: false);
+						availablePages[availableId].ResumeSlotRune(display: false);
 					}
-					num++;
+					availableId++;
 				}
 			}
-			for (int k = num; k < availablePageIds.Count; k++)
+			for (int k = availableId; k < availablePageIds.Count; k++)
 			{
 				availablePages[k] = null;
 			}
@@ -451,21 +431,19 @@ public class JournalLanguageUI : MonoBehaviour
 	{
 		if (targetLanguage == language && GetState() != LanguageData.LanguageDataState.UNKNOW)
 		{
-			((Component)this).gameObject.SetActive(true);
-			JournalKeyUI[] array = keys;
-			foreach (JournalKeyUI journalKeyUI in array)
+			gameObject.SetActive(true);
+			foreach (JournalKeyUI journalKeyUI in keys)
 			{
 				journalKeyUI.Resume();
 			}
 		}
 		else
 		{
-			JournalKeyUI[] array = keys;
-			foreach (JournalKeyUI journalKeyUI2 in array)
+			foreach (JournalKeyUI journalKeyUI in keys)
 			{
-				journalKeyUI2.ForceExit();
+				journalKeyUI.ForceExit();
 			}
-			((Component)this).gameObject.SetActive(false);
+			gameObject.SetActive(false);
 		}
 	}
 
@@ -476,8 +454,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public void Loop()
 	{
-		JournalKeyUI[] array = keys;
-		foreach (JournalKeyUI journalKeyUI in array)
+		foreach (JournalKeyUI journalKeyUI in keys)
 		{
 			journalKeyUI.Loop();
 		}
@@ -563,7 +540,7 @@ public class JournalLanguageUI : MonoBehaviour
 		{
 			currentPageId = Mathf.Clamp(currentPageId, 0, availablePages.Length - 1);
 			JournalPage journalPage = availablePages[currentPageId];
-			if (journalPage == null || (UnityEngine.Object)journalPage.leftPage == (UnityEngine.Object)null)
+			if (journalPage == null || journalPage.leftPage == null)
 			{
 				journal.leftIllustration.sprite = null;
 			}
@@ -571,7 +548,7 @@ public class JournalLanguageUI : MonoBehaviour
 			{
 				journal.leftIllustration.sprite = journalPage.leftPage.illustration;
 			}
-			if (journalPage == null || (UnityEngine.Object)journalPage.rightPage == (UnityEngine.Object)null)
+			if (journalPage == null || journalPage.rightPage == null)
 			{
 				journal.rightIllustration.sprite = null;
 			}
@@ -618,32 +595,30 @@ public class JournalLanguageUI : MonoBehaviour
 	{
 		if (newPageId == -1)
 		{
-			int num = 0;
+			int pageIndex = 0;
 			currentPageId = 0;
-			HashSet<int> availablePages = GameController.GetInstance().GetLanguageController().GetLanguageData(language)
-				.GetAvailablePages();
-			foreach (int item in availablePages)
+			foreach (int item in GameController.GetInstance().GetLanguageController().GetLanguageData(language)
+				.GetAvailablePages())
 			{
 				if (!pages[Mathf.Clamp(item, 0, pages.Length - 1)].IsValid())
 				{
-					currentPageId = Mathf.Clamp(num, 0, pages.Length);
+					currentPageId = Mathf.Clamp(pageIndex, 0, pages.Length);
 					break;
 				}
-				num++;
+				pageIndex++;
 			}
 			return;
 		}
-		int num2 = 0;
-		HashSet<int> availablePages2 = GameController.GetInstance().GetLanguageController().GetLanguageData(language)
-			.GetAvailablePages();
-		foreach (int item2 in availablePages2)
+		int newPageIndex = 0;
+		foreach (int item in GameController.GetInstance().GetLanguageController().GetLanguageData(language)
+			.GetAvailablePages())
 		{
-			if (item2 == newPageId)
+			if (item == newPageId)
 			{
-				currentPageId = Mathf.Clamp(num2, 0, pages.Length);
+				currentPageId = Mathf.Clamp(newPageIndex, 0, pages.Length);
 				break;
 			}
-			num2++;
+			newPageIndex++;
 		}
 	}
 
@@ -655,7 +630,7 @@ public class JournalLanguageUI : MonoBehaviour
 	public void AssignKey(int runeId, JournalSlotUI targetSlot, bool tryToValidate)
 	{
 		JournalKeyUI journalKeyUI = SearchKey(runeId);
-		if (!((UnityEngine.Object)journalKeyUI == (UnityEngine.Object)null))
+		if (journalKeyUI != null)
 		{
 			journalKeyUI.AssignKey(targetSlot, tryToValidate);
 		}
@@ -664,7 +639,7 @@ public class JournalLanguageUI : MonoBehaviour
 	public void UnassignKey(int runeId)
 	{
 		JournalKeyUI journalKeyUI = SearchKey(runeId);
-		if (!((UnityEngine.Object)journalKeyUI == (UnityEngine.Object)null))
+		if (journalKeyUI != null)
 		{
 			journalKeyUI.UnassignKey();
 		}
@@ -673,7 +648,7 @@ public class JournalLanguageUI : MonoBehaviour
 	public void ValidKey(int runeId)
 	{
 		JournalKeyUI journalKeyUI = SearchKey(runeId);
-		if ((UnityEngine.Object)journalKeyUI != (UnityEngine.Object)null)
+		if (journalKeyUI != null)
 		{
 			journalKeyUI.ValidKey();
 		}
@@ -681,8 +656,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public JournalKeyUI SearchKey(int runeId)
 	{
-		JournalKeyUI[] array = keys;
-		foreach (JournalKeyUI journalKeyUI in array)
+		foreach (JournalKeyUI journalKeyUI in keys)
 		{
 			if (journalKeyUI.runeId == runeId)
 			{
@@ -703,11 +677,10 @@ public class JournalLanguageUI : MonoBehaviour
 	public JournalSlotUI SearchSlot(int runeId, bool testAssignedId)
 	{
 		JournalSlotUI journalSlotUI = null;
-		JournalPage[] array = pages;
-		foreach (JournalPage journalPage in array)
+		foreach (JournalPage journalPage in pages)
 		{
 			journalSlotUI = journalPage.SearchSlot(runeId, testAssignedId);
-			if ((UnityEngine.Object)journalSlotUI != (UnityEngine.Object)null)
+			if (journalSlotUI != null)
 			{
 				break;
 			}
@@ -752,8 +725,7 @@ public class JournalLanguageUI : MonoBehaviour
 
 	public bool HasFoundLinkedPage()
 	{
-		JournalPage[] array = availablePages;
-		foreach (JournalPage journalPage in array)
+		foreach (JournalPage journalPage in availablePages)
 		{
 			if (journalPage.IsLinkedPage())
 			{
@@ -767,33 +739,32 @@ public class JournalLanguageUI : MonoBehaviour
 	{
 		if (padBrowser == null)
 		{
-			OverableUI[][] array = new OverableUI[nbLine + (addOnLine2 ? 1 : 0)][];
-			for (int i = 0; i < array.Length; i++)
+			OverableUI[][] uis = new OverableUI[nbLine + (addOnLine2 ? 1 : 0)][];
+			for (int i = 0; i < uis.Length; i++)
 			{
-				array[i] = new OverableUI[nbRaw];
+				uis[i] = new OverableUI[nbRaw];
 			}
-			int num = 0;
-			int num2 = 0;
-			JournalKeyUI[] array2 = keys;
-			foreach (JournalKeyUI journalKeyUI in array2)
+			int line = 0;
+			int raw = 0;
+			foreach (JournalKeyUI journalKeyUI in keys)
 			{
-				if (addOnLine2 && num2 % 2 == 0 && num == nbLine)
+				if (addOnLine2 && raw % 2 == 0 && line == nbLine)
 				{
-					array[num][num2] = null;
-					num2++;
-					array[0][num2] = journalKeyUI;
-					num = 1;
+					uis[line][raw] = null;
+					raw++;
+					uis[0][raw] = journalKeyUI;
+					line = 1;
 					continue;
 				}
-				array[num][num2] = journalKeyUI;
-				num++;
-				if (num >= array.Length)
+				uis[line][raw] = journalKeyUI;
+				line++;
+				if (line >= uis.Length)
 				{
-					num = 0;
-					num2++;
+					line = 0;
+					raw++;
 				}
 			}
-			padBrowser = new UIHexaBrowser(GetInstanceID(), array, newOffsetRaw: false, firstRawUp, newHavePage: true, newId);
+			padBrowser = new UIHexaBrowser(GetInstanceID(), uis, newOffsetRaw: false, firstRawUp, newHavePage: true, newId);
 			if (GameController.GetInstance().GetInputsController().GetControllerType() == InputsController.ControllerType.MOUSE)
 			{
 				padBrowser.QuitBrowser();

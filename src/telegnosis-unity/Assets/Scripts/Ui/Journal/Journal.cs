@@ -392,7 +392,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
 
                     if (interactive.GetType().Equals(typeof(LookInteractive)))
                     {
-                        ((LookInteractive)interactive).OpenJournal((AbstractRuneTip)null);
+                        ((LookInteractive)interactive).OpenJournal(null);
                     }
                     else if (interactive.GetType().Equals(typeof(ActionInteractive)))
                     {
@@ -708,9 +708,9 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
         ongletPadXbox.gameObject.SetActive(hasSeveralLanguages && controllerType == InputsController.ControllerType.XBOX);
         ongletPadPS.gameObject.SetActive(hasSeveralLanguages && controllerType == InputsController.ControllerType.PS);
         ongletPadSwitch.gameObject.SetActive(hasSeveralLanguages && (controllerType == InputsController.ControllerType.NINTENDO || controllerType == InputsController.ControllerType.SWITCH));
-        ongletPadNext.SetActive(hasSeveralLanguages && controllerType != 0);
+        ongletPadNext.SetActive(hasSeveralLanguages && controllerType != InputsController.ControllerType.MOUSE);
 
-        if (controllerType == 0)
+        if (controllerType == InputsController.ControllerType.MOUSE)
         {
             ongletPadPrev.SetActive(false);
             bulleTips.gameObject.SetActive(false);
@@ -897,13 +897,13 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
     public void UpdateNewKeys()
     {
         waitRuneAnimation = false;
-        var journalSlots = GetJournalLanguageUI(targetLanguage).GetKeys();
+        var keys = GetJournalLanguageUI(targetLanguage).GetKeys();
 
-        foreach (var journalSlot in journalSlots)
+        foreach (var key in keys)
         {
-            if (journalSlot.IsNew())
+            if (key.IsNew())
             {
-                journalSlot.AddRune();
+                key.AddRune();
                 waitRuneAnimation = true;
                 break;
             }
@@ -1074,7 +1074,7 @@ public class Journal : MonoBehaviour, AbstractPadUI, IEnumerable<BulleTradUI>
             if (slot.Valid())
             {
                 // If a gamepad is connected, place the cursor on the validated slot.
-                if (gameController.GetInputsController().GetControllerType() != 0)
+                if (gameController.GetInputsController().GetControllerType() != InputsController.ControllerType.MOUSE)
                 {
                     foreach (var slotBox in pageSlotBoxes)
                     {
