@@ -205,15 +205,14 @@ public class AmbianceSound
 		SoundUtils.RegisterGameObj(this.gameObject);
 		this.dynFilter = 0f;
 		this.zoomMusicDownRate = (1f - zoomMusicRate) * 100f;
-		SoundUtils.SetRTPCValue("MUSIC_dynFilter", this.dynFilter, this.gameObject);
+		SoundUtils.SetRTPCValue(MUSIC_DYN_FILTER, this.dynFilter, this.gameObject);
 		this.musicStarted = new bool[this.MUSICS.Length + 1];
 		this.musicNeedRestart = new bool[this.MUSICS.Length + 1];
 		this.onLongSilence = true;
 		for (int i = 0; i < this.MUSICS.Length; i++)
 		{
 			this.musicStarted[i] = false;
-			MusicLoopType musicLoopType = (MusicLoopType)i;
-			switch (musicLoopType)
+			switch ((MusicLoopType)i)
 			{
 			case MusicLoopType.NONE:
 			case MusicLoopType.TERMINAL:
@@ -243,21 +242,19 @@ public class AmbianceSound
 		SoundUtils.SetState(this.STATE_NAMES[0], this.STATES[0]);
 		SoundUtils.PostEvent(this.LEVEL_EVENT_PLAY[0], this.gameObject);
 		this.currentMusic = MusicLoopType.NONE;
-		SoundUtils.SetSwitch(this.MUSIC_STATE, "Silence", this.gameObject);
-		SoundUtils.PostEvent("Play_Music_System", this.gameObject);
+		SoundUtils.SetSwitch(this.MUSIC_STATE, NO_MUSIC, this.gameObject);
+		SoundUtils.PostEvent(MUSIC_EVENT_PLAY, this.gameObject);
 		this.dynFilter = 0f;
-		SoundUtils.SetRTPCValue("MUSIC_dynFilter", this.dynFilter, this.gameObject);
+		SoundUtils.SetRTPCValue(MUSIC_DYN_FILTER, this.dynFilter, this.gameObject);
 	}
 
 	public void Stop()
 	{
-		string[] lEVEL_EVENT_STOP = this.LEVEL_EVENT_STOP;
-		for (int i = 0; i < lEVEL_EVENT_STOP.Length; i++)
+		foreach (string eventName in this.LEVEL_EVENT_STOP)
 		{
-			string eventName = lEVEL_EVENT_STOP[i];
 			SoundUtils.PostEvent(eventName, this.gameObject);
 		}
-		SoundUtils.PostEvent("Stop_Music_System", this.gameObject);
+		SoundUtils.PostEvent(MUSIC_EVENT_STOP, this.gameObject);
 	}
 
 	public void TryPauseMusic()
@@ -267,7 +264,7 @@ public class AmbianceSound
 			if (this.currentMusic == MusicLoopType.JARDIN_THEATRE)
 			{
 				this.musicOnPause = true;
-				SoundUtils.PostEvent("Pause_Music_System", this.gameObject);
+				SoundUtils.PostEvent(MUSIC_EVENT_PAUSE, this.gameObject);
 			}
 		}
 	}
@@ -276,7 +273,7 @@ public class AmbianceSound
 	{
 		if (this.musicOnPause)
 		{
-			SoundUtils.PostEvent("Resume_Music_System", this.gameObject);
+			SoundUtils.PostEvent(MUSIC_EVENT_RESUME, this.gameObject);
 			this.musicOnPause = false;
 		}
 	}
@@ -285,17 +282,17 @@ public class AmbianceSound
 	{
 		if (this.lastState != newState)
 		{
-			int num = this.STATES_LEVEL[(int)newState];
-			int num2 = this.STATES_LEVEL[(int)this.lastState];
+			int newLevel = this.STATES_LEVEL[(int)newState];
+			int lastLevel = this.STATES_LEVEL[(int)this.lastState];
 			this.lastState = newState;
-			SoundUtils.SetState(this.STATE_NAMES[num], this.STATES[(int)this.lastState]);
-			if (num2 != num)
+			SoundUtils.SetState(this.STATE_NAMES[newLevel], this.STATES[(int)this.lastState]);
+			if (lastLevel != newLevel)
 			{
-				SoundUtils.PostEvent(this.LEVEL_EVENT_STOP[num2], this.gameObject);
-				SoundUtils.PostEvent(this.LEVEL_EVENT_PLAY[num], this.gameObject);
+				SoundUtils.PostEvent(this.LEVEL_EVENT_STOP[lastLevel], this.gameObject);
+				SoundUtils.PostEvent(this.LEVEL_EVENT_PLAY[newLevel], this.gameObject);
 			}
 		}
-		SoundUtils.SetGlobalRTPCValue(this.REVERB_RTPC, (float)reverbLevel);
+		SoundUtils.SetGlobalRTPCValue(this.REVERB_RTPC, reverbLevel);
 	}
 
 	public void LoopMusic(MusicLoopType newMusic)
@@ -305,9 +302,9 @@ public class AmbianceSound
 		{
 			if (newMusic == MusicLoopType.JARDIN_THEATRE)
 			{
-				SoundUtils.PostEvent("Stop_Music_System", this.gameObject);
-				SoundUtils.SetSwitch(this.MUSIC_STATE, "Silence", this.gameObject);
-				SoundUtils.PostEvent("Play_Music_System", this.gameObject);
+				SoundUtils.PostEvent(MUSIC_EVENT_STOP, this.gameObject);
+				SoundUtils.SetSwitch(this.MUSIC_STATE, NO_MUSIC, this.gameObject);
+				SoundUtils.PostEvent(MUSIC_EVENT_PLAY, this.gameObject);
 			}
 			if (!this.onLongSilence && this.musicStarted[(int)newMusic])
 			{
@@ -320,12 +317,12 @@ public class AmbianceSound
 			this.musicStarted[(int)newMusic] = this.musicNeedRestart[(int)newMusic];
 			if (newMusic == MusicLoopType.NONE)
 			{
-				SoundUtils.SetSwitch(this.MUSIC_STATE, "Silence", this.gameObject);
+				SoundUtils.SetSwitch(this.MUSIC_STATE, NO_MUSIC, this.gameObject);
 				this.currentMusic = newMusic;
 			}
 			else if (this.onLongSilence)
 			{
-				SoundUtils.SetSwitch(this.MUSIC_STATE, "Silence_long", this.gameObject);
+				SoundUtils.SetSwitch(this.MUSIC_STATE, NO_MUSIC_LONG, this.gameObject);
 			}
 			else
 			{
@@ -341,7 +338,7 @@ public class AmbianceSound
 		{
 			this.dynFilter = Mathf.Lerp(this.dynFilter, 0f, dynFilterSmooth * Time.deltaTime);
 		}
-		SoundUtils.SetRTPCValue("MUSIC_dynFilter", this.dynFilter, this.gameObject);
+		SoundUtils.SetRTPCValue(MUSIC_DYN_FILTER, this.dynFilter, this.gameObject);
 	}
 
 	public void PlayStringer(string stringerName)

@@ -27,36 +27,34 @@ public class ConditionLoopSound : AbstractLoopSound
 
 	public override void Loop()
 	{
-		bool flag = true;
-		float num;
+		bool shouldPlay = true;
+		float speed;
 		if (this.speedRoot == null)
 		{
-			num = 1f;
+			speed = 1f;
 		}
 		else
 		{
-			num = Mathf.Clamp(Vector3.Distance(this.speedRoot.transform.position, this.initPosition) * 100f * this.speedRate / Time.deltaTime, 0f, 100f);
+			speed = Mathf.Clamp(Vector3.Distance(this.speedRoot.transform.position, this.initPosition) * 100f * this.speedRate / Time.deltaTime, 0f, 100f);
 		}
-		if (num > 0f)
+		if (speed > 0f)
 		{
 			if (this.operations != null)
 			{
-				AbstractInteractiveState.OperatedOperation[] array = this.operations;
-				for (int i = 0; i < array.Length; i++)
+				foreach (AbstractInteractiveState.OperatedOperation operatedOperation in this.operations)
 				{
-					AbstractInteractiveState.OperatedOperation operatedOperation = array[i];
 					if (!operatedOperation.IsValid())
 					{
-						flag = false;
+						shouldPlay = false;
 					}
 				}
 			}
 		}
 		else
 		{
-			flag = false;
+			shouldPlay = false;
 		}
-		if (flag != this.playSound)
+		if (shouldPlay != this.playSound)
 		{
 			if (this.playSound)
 			{
@@ -70,7 +68,7 @@ public class ConditionLoopSound : AbstractLoopSound
 		}
 		if (this.speedRoot != null && this.playSound)
 		{
-			SoundUtils.SetRTPCValue(this.speedRPTC, num, base.gameObject);
+			SoundUtils.SetRTPCValue(this.speedRPTC, speed, base.gameObject);
 			this.initPosition = this.speedRoot.transform.position;
 		}
 	}

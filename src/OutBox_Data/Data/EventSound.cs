@@ -18,20 +18,18 @@ public class EventSound : AbstractLoopSound
 
 	public void PlaySound()
 	{
-		bool flag = true;
+		bool conditionsValid = true;
 		if (this.operations != null)
 		{
-			AbstractInteractiveState.OperatedOperation[] array = this.operations;
-			for (int i = 0; i < array.Length; i++)
+			foreach (AbstractInteractiveState.OperatedOperation operatedOperation in this.operations)
 			{
-				AbstractInteractiveState.OperatedOperation operatedOperation = array[i];
 				if (!operatedOperation.IsValid())
 				{
-					flag = false;
+					conditionsValid = false;
 				}
 			}
 		}
-		if (flag)
+		if (conditionsValid)
 		{
 			this.PlaySound(this.playSoundEvent);
 		}

@@ -46,75 +46,75 @@ public class FootStepSound
 	{
 		this.gameObject = newGameObject;
 		this.lastFootStepTime = Time.time;
-		this.state = "Walk";
-		this.material = "Stone";
-		SoundUtils.SetSwitch("FS_State", this.state, this.gameObject);
-		SoundUtils.SetSwitch("Material", this.material, this.gameObject);
+		this.state = STATE_SWITCH_WALK;
+		this.material = STATE_MATERIAL_STONE;
+		SoundUtils.SetSwitch(STATE_SWITCH, this.state, this.gameObject);
+		SoundUtils.SetSwitch(STATE_MATERIAL, this.material, this.gameObject);
 	}
 
 	public void UpdateSwitches(HumanoidMove humanoid)
 	{
-		string text;
+		string moveSwitch;
 		if (humanoid.IsRunning())
 		{
 			if (humanoid.IsDown())
 			{
-				text = "Crouch_Fast";
+				moveSwitch = STATE_SWITCH_RUN_COVER;
 			}
 			else
 			{
-				text = "Run";
+				moveSwitch = STATE_SWITCH_RUN;
 			}
 		}
 		else if (humanoid.IsDown())
 		{
-			text = "Crouch";
+			moveSwitch = STATE_SWITCH_WALK_COVER;
 		}
 		else
 		{
-			text = "Walk";
+			moveSwitch = STATE_SWITCH_WALK;
 		}
-		if (!text.Equals(this.state))
+		if (!moveSwitch.Equals(this.state))
 		{
-			this.state = text;
-			SoundUtils.SetSwitch("FS_State", this.state, this.gameObject);
+			this.state = moveSwitch;
+			SoundUtils.SetSwitch(STATE_SWITCH, this.state, this.gameObject);
 		}
-		string text2;
+		string materialSwitch;
 		switch (GameController.GetInstance().GetPlaceController().GetCurrentPlace().GetPlaceFloorSound(humanoid))
 		{
 		case FloorSoundType.STONE_MOIST:
-			text2 = "Stone_moist";
+			materialSwitch = STATE_MATERIAL_STONE_MOIST;
 			break;
 		case FloorSoundType.STONE_ROCKY:
-			text2 = "Stone_rocky";
+			materialSwitch = STATE_MATERIAL_STONE_ROCKY;
 			break;
 		case FloorSoundType.GRASS:
-			text2 = "Grass";
+			materialSwitch = STATE_MATERIAL_GRASS;
 			break;
 		case FloorSoundType.CARPET:
-			text2 = "Carpet";
+			materialSwitch = STATE_MATERIAL_CARPET;
 			break;
 		case FloorSoundType.WOOD:
-			text2 = "Wood";
+			materialSwitch = STATE_MATERIAL_WOOD;
 			break;
 		case FloorSoundType.METAL:
-			text2 = "Metal_stairs";
+			materialSwitch = STATE_MATERIAL_METAL;
 			break;
 		default:
 			if (humanoid.GetCurrentUpDownWay() != 0f)
 			{
-				text2 = "Stone_stairs";
+				materialSwitch = STATE_MATERIAL_STONE_STAIRS;
 			}
 			else
 			{
-				text2 = "Stone";
+				materialSwitch = STATE_MATERIAL_STONE;
 			}
 			break;
 		}
-		if (!text2.Equals(this.material))
+		if (!materialSwitch.Equals(this.material))
 		{
-			this.material = text2;
-			SoundUtils.SetSwitch("Material", this.material, this.gameObject);
+			this.material = materialSwitch;
+			SoundUtils.SetSwitch(STATE_MATERIAL, this.material, this.gameObject);
 		}
 	}
 

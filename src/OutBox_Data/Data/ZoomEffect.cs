@@ -17,9 +17,9 @@ public class ZoomEffect : MonoBehaviour
 	{
 		if (this.effectMat == null)
 		{
-			Image component = base.GetComponent<Image>();
-			this.effectMat = new Material(component.material);
-			component.material = this.effectMat;
+			Image image = base.GetComponent<Image>();
+			this.effectMat = new Material(image.material);
+			image.material = this.effectMat;
 			this.UpdateCircle(0f, 0f);
 			this.centerWorldPosition = Vector3.zero;
 			this.needRefreshPosition = false;
@@ -120,8 +120,8 @@ public class ZoomEffect : MonoBehaviour
 
 	private void RefreshZoomPosition(Vector3 centerWorldPosition)
 	{
-		Vector2 vector = GameController.GetInstance().GetCameraController().GetCamera().WorldToScreenPoint(centerWorldPosition);
-		this.effectMat.SetVector("_CirclePosition", new Vector4(vector.x / (float)Screen.width, vector.y / (float)Screen.height, 0f, 0f));
+		Vector2 screenPosition = GameController.GetInstance().GetCameraController().GetCamera().WorldToScreenPoint(centerWorldPosition);
+		this.effectMat.SetVector("_CirclePosition", new Vector4(screenPosition.x / Screen.width, screenPosition.y / Screen.height, 0f, 0f));
 	}
 
 	public bool IsUseForHalo()
