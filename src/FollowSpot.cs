@@ -21,21 +21,21 @@ public class FollowSpot : AbstractSpot
 
 	public void Init(HumanoidMove humanoid)
 	{
-		Vector3 b;
+		Vector3 leaderDirection;
 		if (this.searchPosition)
 		{
-			b = this.leader.GetLeaderHumanoid().transform.forward;
-			this.target = this.leader.GetLeaderHumanoid().transform.position - b * this.leader.GetFollowerDistance();
+			leaderDirection = this.leader.GetLeaderHumanoid().transform.forward;
+			this.target = this.leader.GetLeaderHumanoid().transform.position - leaderDirection * this.leader.GetFollowerDistance();
 		}
 		else
 		{
-			b = this.leader.GetInitialFollowDirection();
+			leaderDirection = this.leader.GetInitialFollowDirection();
 			this.target = this.leader.GetInitialFollowPosition(this.leaderOffsetY);
 		}
 		humanoid.MoveTo(this.target, false, false);
 		if (!this.searchPosition)
 		{
-			humanoid.ChangePosition(this.target, new Vector2(b.x, b.z).normalized, true);
+			humanoid.ChangePosition(this.target, new Vector2(leaderDirection.x, leaderDirection.z).normalized, true);
 		}
 		humanoid.Follow(this.target, this.leader.GetLeaderHumanoid(), !this.searchPosition);
 		this.isFinish = false;
@@ -62,8 +62,8 @@ public class FollowSpot : AbstractSpot
 					return;
 				}
 			}
-			Vector3 vector = this.leader.GetFollowPosition(this.leaderOffsetY);
-			this.target = vector + ((humanoid.transform.position - vector).normalized * 0.8f - this.leader.GetHumanoid().transform.forward * 0.2f) * this.leader.GetFollowerDistance();
+			Vector3 followPosition = this.leader.GetFollowPosition(this.leaderOffsetY);
+			this.target = followPosition + ((humanoid.transform.position - followPosition).normalized * 0.8f - this.leader.GetHumanoid().transform.forward * 0.2f) * this.leader.GetFollowerDistance();
 			if (this.searchPosition)
 			{
 				if (this.leader.HeadIsMoving())
@@ -88,10 +88,10 @@ public class FollowSpot : AbstractSpot
 				}
 				if (this.searchPosition)
 				{
-					Vector3 vector2 = humanoid.Follow(this.target, this.leader.GetLeaderHumanoid(), !this.searchPosition);
-					if (this.searchPosition && Vector3.Distance(this.target, vector2) > 0.1f)
+					Vector3 navMeshPosition = humanoid.Follow(this.target, this.leader.GetLeaderHumanoid(), !this.searchPosition);
+					if (this.searchPosition && Vector3.Distance(this.target, navMeshPosition) > 0.1f)
 					{
-						humanoid.ChangeSpot(new WalkSpot(vector2, humanoid, false, false), false);
+						humanoid.ChangeSpot(new WalkSpot(navMeshPosition, humanoid, false, false), false);
 					}
 				}
 				else

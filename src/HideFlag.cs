@@ -84,10 +84,10 @@ public class HideFlag : AsbtractHideFlag
 	{
 		if (Mathf.Abs(this.hitHideNormal.z) > 0.1f)
 		{
-			Vector3 vector = new Vector3(Mathf.Clamp(playerPosition.x, this.hidePosition.x - offsetMax, this.hidePosition.x + offsetMax), this.hidePosition.y, this.hidePosition.z);
+			Vector3 clampedPosition = new Vector3(Mathf.Clamp(playerPosition.x, this.hidePosition.x - offsetMax, this.hidePosition.x + offsetMax), this.hidePosition.y, this.hidePosition.z);
 			if (Mathf.Abs(playerDirection.x) < 0.1f)
 			{
-				this.hideAnglePosition = vector;
+				this.hideAnglePosition = clampedPosition;
 			}
 			else if (playerDirection.x < 0f)
 			{
@@ -97,14 +97,14 @@ public class HideFlag : AsbtractHideFlag
 			{
 				this.hideAnglePosition = new Vector3(this.hidePosition.x + offsetMax, this.hidePosition.y, this.hidePosition.z);
 			}
-			this.hidePosition = vector;
+			this.hidePosition = clampedPosition;
 		}
 		else
 		{
-			Vector3 vector2 = new Vector3(this.hidePosition.x, this.hidePosition.y, Mathf.Clamp(playerPosition.z, this.hidePosition.z - offsetMax, this.hidePosition.z + offsetMax));
+			Vector3 clampedPosition = new Vector3(this.hidePosition.x, this.hidePosition.y, Mathf.Clamp(playerPosition.z, this.hidePosition.z - offsetMax, this.hidePosition.z + offsetMax));
 			if (Mathf.Abs(playerDirection.z) < 0.1f)
 			{
-				this.hideAnglePosition = vector2;
+				this.hideAnglePosition = clampedPosition;
 			}
 			else if (playerDirection.z < 0f)
 			{
@@ -114,7 +114,7 @@ public class HideFlag : AsbtractHideFlag
 			{
 				this.hideAnglePosition = new Vector3(this.hidePosition.x, this.hidePosition.y, this.hidePosition.z + offsetMax);
 			}
-			this.hidePosition = vector2;
+			this.hidePosition = clampedPosition;
 		}
 	}
 

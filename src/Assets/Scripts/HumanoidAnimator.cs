@@ -457,7 +457,7 @@ public class HumanoidAnimator : MonoBehaviour
             // There a pick item action -> we force it
             if (humanoid.IsPicking())
             {
-                humanoidAnimator.SetFloat("PickType", (float)humanoid.GetPickType());
+                humanoidAnimator.SetFloat("PickType", humanoid.GetPickType());
                 newAnimation = PICK;
                 ChangeAnimation(newAnimation, true, false);
             }

@@ -102,7 +102,7 @@ public class HumanoidMove : MonoBehaviour
 			if (this.walkOnPortal && this.agent != null)
 			{
 				NavMeshHit navMeshHit;
-				if (NavMesh.SamplePosition(this.agent.transform.position, out navMeshHit, float.MaxValue, -1))
+				if (NavMesh.SamplePosition(this.agent.transform.position, out navMeshHit, float.MaxValue, NavMesh.AllAreas))
 				{
 					this.currentAreaMask = navMeshHit.mask;
 					if (this.walkOnPortal)
@@ -197,16 +197,16 @@ public class HumanoidMove : MonoBehaviour
 				if (this.IsMoving())
 				{
 					Vector3 humanoidDirection = this.spot.GetHumanoidDirection(this);
-					Quaternion quaternion;
-					if ((double)humanoidDirection.x != 0.0 || (double)humanoidDirection.z != 0.0)
+					Quaternion targetRotation;
+					if (humanoidDirection.x != 0f || humanoidDirection.z != 0f)
 					{
-						quaternion = Quaternion.LookRotation(new Vector3(humanoidDirection.x, 0f, humanoidDirection.z), Vector3.up);
+						targetRotation = Quaternion.LookRotation(new Vector3(humanoidDirection.x, 0f, humanoidDirection.z), Vector3.up);
 					}
 					else
 					{
-						quaternion = base.transform.rotation;
+						targetRotation = base.transform.rotation;
 					}
-					this.needUpdateRotation = this.LerpRotation(quaternion, this.rotationSpeed);
+					this.needUpdateRotation = this.LerpRotation(targetRotation, this.rotationSpeed);
 				}
 				else if (this.down || this.onAngle)
 				{
@@ -223,7 +223,7 @@ public class HumanoidMove : MonoBehaviour
 				this.needUpdateRotation = false;
 			}
 			this.humanoidAnimator.Loop(this);
-			if (this.agent != null && ((double)this.agent.velocity.x != 0.0 || (double)this.agent.velocity.z != 0.0))
+			if (this.agent != null && (this.agent.velocity.x != 0f || this.agent.velocity.z != 0f))
 			{
 				this.lastMovementDirection = this.agent.velocity.normalized;
 			}
@@ -240,10 +240,10 @@ public class HumanoidMove : MonoBehaviour
 			}
 			if (this.walkOnPortal && this.agent != null)
 			{
-				NavMeshHit navMeshHit2;
-				if (NavMesh.SamplePosition(this.agent.transform.position, out navMeshHit2, float.MaxValue, -1))
+				NavMeshHit navMeshHit;
+				if (NavMesh.SamplePosition(this.agent.transform.position, out navMeshHit, float.MaxValue, NavMesh.AllAreas))
 				{
-					this.currentAreaMask = navMeshHit2.mask;
+					this.currentAreaMask = navMeshHit.mask;
 				}
 				else
 				{
@@ -256,8 +256,8 @@ public class HumanoidMove : MonoBehaviour
 
 	private bool LerpPosition(Vector3 lerpTarget, float lerpSpeed)
 	{
-		float num = Time.deltaTime * lerpSpeed;
-		if (Vector3.Distance(base.transform.position, lerpTarget) <= num)
+		float maxStep = Time.deltaTime * lerpSpeed;
+		if (Vector3.Distance(base.transform.position, lerpTarget) <= maxStep)
 		{
 			base.transform.position = lerpTarget;
 			return false;
@@ -268,14 +268,14 @@ public class HumanoidMove : MonoBehaviour
 
 	private bool LerpRotation(Quaternion lerpTarget, float lerpSpeed)
 	{
-		float num = Utils.Angle2D(base.transform.forward, lerpTarget * Vector3.forward);
-		float num2 = Time.deltaTime * lerpSpeed;
-		if (num <= num2)
+		float angleToTarget = Utils.Angle2D(base.transform.forward, lerpTarget * Vector3.forward);
+		float maxAngleStep = Time.deltaTime * lerpSpeed;
+		if (angleToTarget <= maxAngleStep)
 		{
 			base.transform.rotation = lerpTarget;
 			return false;
 		}
-		float t = num2 / (4f * num);
+		float t = maxAngleStep / (4f * angleToTarget);
 		for (int i = 0; i < 4; i++)
 		{
 			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, lerpTarget, t);
@@ -375,13 +375,13 @@ public class HumanoidMove : MonoBehaviour
 		if (this.agent != null && leader.agent != null)
 		{
 			NavMeshHit navMeshHit;
-			if (NavMesh.SamplePosition(destination, out navMeshHit, float.PositiveInfinity, -1))
+			if (NavMesh.SamplePosition(destination, out navMeshHit, float.PositiveInfinity, NavMesh.AllAreas))
 			{
-				float num = 1f + Utils.Distance2D(navMeshHit.position, base.transform.position) * 0.5f;
-				num = Mathf.Clamp(num, 0f, 2f);
-				this.agent.speed = leader.agent.speed * num;
-				this.agent.angularSpeed = leader.agent.angularSpeed * num;
-				this.agent.acceleration = leader.agent.acceleration * num;
+				float speedRate = 1f + Utils.Distance2D(navMeshHit.position, base.transform.position) * 0.5f;
+				speedRate = Mathf.Clamp(speedRate, 0f, 2f);
+				this.agent.speed = leader.agent.speed * speedRate;
+				this.agent.angularSpeed = leader.agent.angularSpeed * speedRate;
+				this.agent.acceleration = leader.agent.acceleration * speedRate;
 				if (updateArea)
 				{
 					if (this.agent.areaMask != leader.agent.areaMask)
@@ -544,7 +544,7 @@ public class HumanoidMove : MonoBehaviour
 
 	public float GetMoveAngle()
 	{
-		if (this.agent == null || (double)this.agent.velocity.x == 0.0 && (double)this.agent.velocity.z == 0.0)
+		if (this.agent == null || this.agent.velocity.x == 0f && this.agent.velocity.z == 0f)
 		{
 			return 0f;
 		}
@@ -572,7 +572,7 @@ public class HumanoidMove : MonoBehaviour
 
 	public bool IsRunning()
 	{
-		return (double)this.GetCurrentSpeed() > (double)(this.walkSpeed + this.runSpeed) * 0.5;
+		return this.GetCurrentSpeed() > (this.walkSpeed + this.runSpeed) * 0.5f;
 	}
 
 	public AbstractSpot GetCurrentSpot()
@@ -583,7 +583,7 @@ public class HumanoidMove : MonoBehaviour
 	public void MoveTo(Vector3 destination, bool keepOnAngle, bool keepIsDown)
 	{
 		NavMeshHit navMeshHit;
-		if (this.agent != null && NavMesh.SamplePosition(destination, out navMeshHit, float.PositiveInfinity, -1))
+		if (this.agent != null && NavMesh.SamplePosition(destination, out navMeshHit, float.PositiveInfinity, NavMesh.AllAreas))
 		{
 			this.isMoving = true;
 			this.inPause = false;
@@ -610,7 +610,7 @@ public class HumanoidMove : MonoBehaviour
 			this.SetObtacle(false);
 			this.RefreshDoorLayer();
 			NavMeshHit navMeshHit;
-			if (NavMesh.SamplePosition(newPosition, out navMeshHit, float.PositiveInfinity, -1))
+			if (NavMesh.SamplePosition(newPosition, out navMeshHit, float.PositiveInfinity, NavMesh.AllAreas))
 			{
 				this.agent.Warp(navMeshHit.position);
 			}
@@ -819,7 +819,7 @@ public class HumanoidMove : MonoBehaviour
 
 	public void QuitAnchor()
 	{
-		AbstractSpot abstractSpot = this.spot;
+		AbstractSpot previousSpot = this.spot;
 		this.SetObtacle(false);
 		NavMeshHit navMeshHit;
 		if (NavMesh.SamplePosition(base.transform.position, out navMeshHit, float.PositiveInfinity, this.maskArea))
@@ -839,9 +839,9 @@ public class HumanoidMove : MonoBehaviour
 		this.SetObtacle(true);
 		this.humanoidAnimator.StopAction();
 		this.humanoidAnimator.StopActionsAnimation();
-		if (abstractSpot != null)
+		if (previousSpot != null)
 		{
-			abstractSpot.Quit(this);
+			previousSpot.Quit(this);
 		}
 	}
 

@@ -298,16 +298,16 @@ public class Place : MonoBehaviour {
     }
 
     public void AddSpotToUpdate(HumanoidMove newHumanoid, Vector3 newTarget, PNJ newLeader) {
-        bool newUpdater = false;
+        bool updaterFound = false;
         foreach (FollowUpdater followUpdater in followSpotToUpdate) {
             if (followUpdater.humanoid.GetInstanceID() == newHumanoid.GetInstanceID()) {
                 followUpdater.target = newTarget;
                 followUpdater.leader = newLeader;
-                newUpdater = true;
+                updaterFound = true;
                 break;
             }
         }
-        if (!newUpdater) {
+        if (!updaterFound) {
             followSpotToUpdate.Enqueue(new FollowUpdater(newHumanoid, newTarget, newLeader));
         }
     }

@@ -496,7 +496,6 @@ public abstract class AbstractPointerController : InputsController
 
             if ((interactive == null || !interactive.CanBeUsed(humanoid)) || onAttack)
             {
-                AbstractSpot abstractSpot = walkSpot;
                 outCursorType = walkSpot.GetCursorType();
                 if (interactive != null)
                 {
@@ -504,7 +503,7 @@ public abstract class AbstractPointerController : InputsController
                 }
                 itemReceiver = null;
                 TryDisplayRadar(gameController, playerController, walkSpot.GetWalkSpotParameters().targetPortal, onAttack);
-                return abstractSpot;
+                return walkSpot;
             }
             else
             {

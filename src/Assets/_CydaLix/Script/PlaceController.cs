@@ -196,8 +196,8 @@ public class PlaceController : MonoBehaviour
                 foreach (PlaceId alivePlaceId in currentPlace.placeToKeepAlive)
                 {
                     placeToKeepAlive.Add(alivePlaceId);
-                    PlaceDefinition placeDefinition2 = levelDefinition.GetPlaceDefinition(alivePlaceId);
-                    foreach (PlaceId extraAlivePlaceId in placeDefinition2.placeToKeepAlive)
+                    PlaceDefinition alivePlaceDefinition = levelDefinition.GetPlaceDefinition(alivePlaceId);
+                    foreach (PlaceId extraAlivePlaceId in alivePlaceDefinition.placeToKeepAlive)
                     {
                         placeToKeepAlive.Add(extraAlivePlaceId);
                     }

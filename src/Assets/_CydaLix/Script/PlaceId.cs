@@ -9,21 +9,21 @@ public struct PlaceId : IEquatable<PlaceId>
     public PlaceId(string newId)
     {
         string[] data = newId.Split('_');
-        if (data.Length == 0 || !int.TryParse(data[0], out int placeId))
+        if (data.Length == 0 || !int.TryParse(data[0], out int levelIndex))
         {
             this.level = LevelType.ABBAYE;
         }
         else
         {
-            this.level = (LevelType)placeId;
+            this.level = (LevelType)levelIndex;
         }
-        if (data.Length < 2 || !int.TryParse(data[1], out int placeIdExtra))
+        if (data.Length < 2 || !int.TryParse(data[1], out int placeIndex))
         {
             this.id = 0;
         }
         else
         {
-            this.id = placeIdExtra;
+            this.id = placeIndex;
         }
     }
 

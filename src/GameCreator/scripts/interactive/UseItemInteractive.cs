@@ -40,7 +40,7 @@ public class UseItemInteractive : AbstractStatefullInteractive
   {
     if (!used && canBeUsedOnCamera && !GameController.GetInstance().GetPlayerController().GetHumanoid().IsOnAction())
     {
-      RefreshCollidersAndRenderers();
+      RefreshColliders();
     }
   }
 
@@ -88,7 +88,7 @@ public class UseItemInteractive : AbstractStatefullInteractive
     }
   }
 
-  private void RefreshCollidersAndRenderers()
+  private void RefreshColliders()
   {
     EnableColliders(!used && CheckUseCondition());
   }
@@ -97,7 +97,7 @@ public class UseItemInteractive : AbstractStatefullInteractive
   {
     if (needRefresh)
     {
-      RefreshCollidersAndRenderers();
+      RefreshColliders();
       needRefresh = false;
     }
   }
@@ -110,7 +110,7 @@ public class UseItemInteractive : AbstractStatefullInteractive
     }
     if(needRefresh && !humanoid.IsOnAction())
     {
-      RefreshCollidersAndRenderers();
+      RefreshColliders();
       needRefresh = false;
     }
   }
@@ -211,7 +211,7 @@ public class UseItemInteractive : AbstractStatefullInteractive
   public override void ForceState(int newState, bool allowTransition)
   {
     used = newState != 0;
-    RefreshCollidersAndRenderers();
+    RefreshColliders();
   }
 
   public override bool OpenKeys()

@@ -20,14 +20,14 @@ public class DisplayedFX : AbstractOperated
     {
         if ((fxs == null || fxs.Length == 0))
         {
-            Place zcamCast = GetComponentInParent<Place>();
-            if (zcamCast == null)
+            Place parentPlace = GetComponentInParent<Place>();
+            if (parentPlace == null)
             {
                 fxs = new PostEffectMaskMesh[0];
                 return;
             }
 
-            fxs = zcamCast.GetComponentsInChildren<PostEffectMaskMesh>();
+            fxs = parentPlace.GetComponentsInChildren<PostEffectMaskMesh>();
         }
     }
 

@@ -61,9 +61,9 @@ public class OnInteractionCondition : AbstractOperated
                     {
                         if (onInteractionObjs != null)
                         {
-                            foreach (AbstractInteractiveState onActionObj in onInteractionObjs)
+                            foreach (AbstractInteractiveState onInteractionObj in onInteractionObjs)
                             {
-                                if (onActionObj.GetInstanceID() == interactive.GetInstanceID())
+                                if (onInteractionObj.GetInstanceID() == interactive.GetInstanceID())
                                 {
                                     return 1;
                                 }
@@ -75,9 +75,9 @@ public class OnInteractionCondition : AbstractOperated
 
                     if (onInteractionObjs != null)
                     {
-                        foreach (AbstractInteractiveState onActionObj in onInteractionObjs)
+                        foreach (AbstractInteractiveState onInteractionObj in onInteractionObjs)
                         {
-                            if (onActionObj.GetInstanceID() != interactive.GetInstanceID())
+                            if (onInteractionObj.GetInstanceID() != interactive.GetInstanceID())
                             {
                                 return 0;
                             }

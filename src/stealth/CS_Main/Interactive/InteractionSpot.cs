@@ -372,7 +372,7 @@ public class InteractionSpot : AbstractSpot {
 
     public bool IsSameSpot(AbstractSpot newSpot) {
         if (newSpot.GetType().Equals(typeof(InteractionSpot))) {
-            InteractionSpot interSpot = (InteractionSpot)(object)newSpot;
+            InteractionSpot interSpot = (InteractionSpot)newSpot;
             if (interactive.GetInstanceID() == interSpot.interactive.GetInstanceID()) {
                 return true;
             }

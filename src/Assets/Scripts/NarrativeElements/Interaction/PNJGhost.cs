@@ -347,7 +347,7 @@ public class PNJGhost : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
 
         ghostMove.ChangePosition(interactive.transform.position, 
             new Vector2(interactive.transform.forward.x, interactive.transform.forward.z), true);
-        ghostMove.ChangeSpot((AbstractSpot)interactive.GetNewInteractionSpot(ghostMove));
+        ghostMove.ChangeSpot(interactive.GetNewInteractionSpot(ghostMove));
         ghostMove.Stop(ghostMove.IsOnAngle(), ghostMove.IsDown(), false);
         ghostMove.StartIddle(task.iddleAnimation, true);
 
@@ -367,7 +367,7 @@ public class PNJGhost : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
         }
         else
         {
-            ghostMove.ChangeSpot((AbstractSpot)interactive.GetNewInteractionSpot(ghostMove));
+            ghostMove.ChangeSpot(interactive.GetNewInteractionSpot(ghostMove));
         }
         
         if (quitOnEndWalk && currentStep == steps.Length - 1)

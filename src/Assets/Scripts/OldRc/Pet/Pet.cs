@@ -28,8 +28,8 @@ public class Pet : AbstractOperated
 	public override void Resume ()
 	{
 		if (this.petSkin.animator.isActiveAndEnabled) {
-			this.petSkin.animator.SetFloat ("IddleType", (float)this.iddleAnimationId);
-			this.petSkin.animator.SetFloat ("MoveType", (float)this.moveAnimationId);
+			this.petSkin.animator.SetFloat ("IddleType", this.iddleAnimationId);
+			this.petSkin.animator.SetFloat ("MoveType", this.moveAnimationId);
 			this.onAnimation = true;
 		} else {
 			this.onAnimation = false;
@@ -51,8 +51,8 @@ public class Pet : AbstractOperated
 	{
 		if (this.petSkin.animator.isActiveAndEnabled != this.onAnimation) {
 			if (!this.onAnimation) {
-				this.petSkin.animator.SetFloat ("IddleType", (float)this.iddleAnimationId);
-				this.petSkin.animator.SetFloat ("MoveType", (float)this.moveAnimationId);
+				this.petSkin.animator.SetFloat ("IddleType", this.iddleAnimationId);
+				this.petSkin.animator.SetFloat ("MoveType", this.moveAnimationId);
 			}
 			this.onAnimation = !this.onAnimation;
 		}

@@ -821,11 +821,9 @@ public class PNJ : AbstractStatefullInteractive, AbstractPostEffectMaskMesh
 
         if (step >= 0)
         {
-            PNJTransition[] transitions = GetStep().transitions;
-            foreach (PNJTransition transition in transitions)
+            foreach (PNJTransition transition in GetStep().transitions)
             {
-                AbstractInteractiveState.OperatedOperation[] conditions = transition.conditions;
-                foreach (AbstractInteractiveState.OperatedOperation condition in conditions)
+                foreach (AbstractInteractiveState.OperatedOperation condition in transition.conditions)
                 {
                     if (condition.associated.IsOnAction())
                     {
