@@ -25,7 +25,7 @@ public class WagonAutoLaunchPuzzle : AbstractOperated
 
     public override void Loop()
     {
-        if ((this.actionLauncher1.GetState() == 0) && (this.actionLauncher2.GetState() == 0))
+        if ((this.actionLauncher1.GetState() == (int)SwitchStateBase.OFF) && (this.actionLauncher2.GetState() == (int)SwitchStateBase.OFF))
         {
             if (this.switchAction.GetState() == 0)
             {

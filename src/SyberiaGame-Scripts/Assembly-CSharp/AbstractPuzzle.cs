@@ -18,7 +18,7 @@ public abstract class AbstractPuzzle : AbstractInteractiveState
     /// </summary>
     protected LookRune[] runes;
 
-    private int puzzleState = 0;
+    private int puzzleState = (int)PuzzleState.FREE;
 
     private bool isInit;
 

@@ -31,7 +31,7 @@ public class BellsButtonPuzzle : AbstractDragElementPuzzle, AbstractPostEffectMa
         GameController gameController = GameController.GetInstance();
         UIController uiController = gameController.GetUIController();
 
-        if (gameController.IsInGame() && puzzle.GetState() == 0 && uiController.closeZoomUI.IsOnZoom())
+        if (gameController.IsInGame() && puzzle.GetState() == (int)AbstractPuzzle.PuzzleState.FREE && uiController.closeZoomUI.IsOnZoom())
         {
             commandBuffer.DrawRenderer(rollMesh, uiController.outlineBloomMat, 0);
         }
@@ -71,7 +71,7 @@ public class BellsButtonPuzzle : AbstractDragElementPuzzle, AbstractPostEffectMa
         if (IsDisplayed())
         {
             InputsController inputsController = GameController.GetInstance().GetInputsController();
-            if (puzzle.GetState() == 0 && inputsController.OnStartDrag())
+            if (puzzle.GetState() == (int)AbstractPuzzle.PuzzleState.FREE && inputsController.OnStartDrag())
             {
                 inputsController.EnterDragUI(this);
             }
@@ -105,7 +105,7 @@ public class BellsButtonPuzzle : AbstractDragElementPuzzle, AbstractPostEffectMa
 
     public override bool CanBeUsedByPlayer()
     {
-        return puzzle.GetState() == 0;
+        return puzzle.GetState() == (int)AbstractPuzzle.PuzzleState.FREE;
     }
 
     public override bool DisplayCursor()

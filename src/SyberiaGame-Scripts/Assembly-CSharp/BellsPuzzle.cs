@@ -30,7 +30,7 @@ public class BellsPuzzle : AbstractPuzzle
 
     public override void Init(AbstractInteractive result)
     {
-        SetState(0);
+        SetState((int)PuzzleState.FREE);
 
         foreach (BellsButtonPuzzle button in buttons)
         {

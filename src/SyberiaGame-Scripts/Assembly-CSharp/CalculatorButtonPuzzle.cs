@@ -93,7 +93,7 @@ public class CalculatorButtonPuzzle : AbstractPuzzleElement, AbstractPostEffectM
 
     public override int GetState()
     {
-        return 0;
+        return (int)PuzzleElementState.BASE;
     }
 
     public override bool IsOnAction()

@@ -185,7 +185,7 @@ public class CalculatorNumberPuzzle : AbstractPuzzleElement, AbstractRuneTip, Ab
 
     public override int GetState()
     {
-        return 0;
+        return (int)PuzzleElementState.BASE;
     }
 
     public override bool IsOnAction()

@@ -55,10 +55,10 @@ public class TransmutationBalancePuzzle : AbstractPuzzle {
 		if (!onShed && !forcePosition) {
 			float currentRot = -pan.localPosition.y*10f;
 			float maxRot = Time.deltaTime;
-			float enter = weightValue - currentRot;
-			if (enter > maxRot)
+			float delta = weightValue - currentRot;
+			if (delta > maxRot)
 				weightValue = currentRot+maxRot;
-			else if (enter < -maxRot)
+			else if (delta < -maxRot)
 				weightValue = currentRot-maxRot;
 		}
 		pan.localPosition = new Vector3(pan.localPosition.x, -0.1f*weightValue, pan.localPosition.z);

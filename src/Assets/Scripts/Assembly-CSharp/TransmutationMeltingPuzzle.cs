@@ -91,9 +91,9 @@ public class TransmutationMeltingPuzzle : AbstractPuzzle {
 				PlaySound(1);
 				needQuit = true;
 				foreach (InvisibleSwitch weight in weightsIndicators) {
-					if (weight.GetState()==0)
+					if (weight.GetState()==(int)SwitchStateBase.OFF)
 						goodAlliage = false;
-					weight.ForceState(0, false);
+					weight.ForceState((int)SwitchStateBase.OFF, false);
 				}
 				needDropAlliage = alliageFlag.GetState()!=alliageDoorFlag.GetState();
 				if (needDropAlliage) {
@@ -101,10 +101,10 @@ public class TransmutationMeltingPuzzle : AbstractPuzzle {
 					alliageFlag.ForceState(alliageDoorFlag.GetState(), false);
 					c.GetUIController().inventoryUI.RefreshItems(true, true, c.GetPlaceController().GetCurrentPlace());
 				}
-				if (alliageDoorFlag.GetState()==0) alliageFlag.ForceState(1, false);
-				else alliageFlag.ForceState(0, false);
-				if (goodAlliage) goodAlliageFlag.ForceState(1, false);
-				else goodAlliageFlag.ForceState(0, false);
+				if (alliageDoorFlag.GetState()==0) alliageFlag.ForceState((int)SwitchStateBase.ON, false);
+				else alliageFlag.ForceState((int)SwitchStateBase.OFF, false);
+				if (goodAlliage) goodAlliageFlag.ForceState((int)SwitchStateBase.ON, false);
+				else goodAlliageFlag.ForceState((int)SwitchStateBase.OFF, false);
 			}
 			balancePuzzle.UpdateLights(false);
 			break;
@@ -115,7 +115,7 @@ public class TransmutationMeltingPuzzle : AbstractPuzzle {
 			lightAnimator.SetTrigger("Empty");
 			PlaySound(2);
 			foreach (InvisibleSwitch weight in weightsIndicators)
-				weight.ForceState(0, false);
+				weight.ForceState((int)SwitchStateBase.OFF, false);
 			balancePuzzle.UpdateLights(false);
 			break;
 		}

@@ -135,7 +135,7 @@ public class InvisibleSwitch : AbstractStatefullInteractive
 
 	public override int GetState()
 	{
-		return activated ? 1 : 0;
+		return activated ? (int)SwitchStateBase.ON : (int)SwitchStateBase.OFF;
 	}
 
 	public override bool IsOnAction()
@@ -229,7 +229,7 @@ public class InvisibleSwitch : AbstractStatefullInteractive
 	{
 		if (!autoReset)
 		{
-			activated = newState == 1;
+			activated = newState == (int)SwitchStateBase.ON;
 		}
 	}
 

@@ -92,9 +92,7 @@ public class EmptyPuzzle : AbstractPuzzle
 
 	protected override AbstractRuneTip[]		GetRuneTips()
 	{
-		AbstractRuneTip[]	tips = runes;
-
-		return (tips);
+		return (runes);
 	}
 
 	public override AbstractPadUI				GetUIBrowser()

@@ -147,8 +147,7 @@ public class SurvivorDoorPuzzle : AbstractPuzzle
 
     protected override AbstractRuneTip[] GetRuneTips()
     {
-        AbstractRuneTip[] array = this.runes;
-        return array;
+        return this.runes;
     }
 
     public override AbstractPadUI GetUIBrowser()

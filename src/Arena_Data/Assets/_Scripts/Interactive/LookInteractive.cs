@@ -34,7 +34,7 @@ public class LookInteractive : AbstractStatefullInteractive {
         foreach ( LookRune rune in runes)
             rune.Init();
 
-        this.currentState = 0;
+        this.currentState = (int)InteractiveState.NEW;
         this.forceExit = false;
     }
 
@@ -104,7 +104,7 @@ public class LookInteractive : AbstractStatefullInteractive {
         }
 
         if ( this.puzzle == null )
-            this.currentState = 1;
+            this.currentState = (int)InteractiveState.ZOOM;
     }
 
 	public override void StopInteraction (HumanoidMove humanoid)
@@ -503,7 +503,7 @@ public class LookInteractive : AbstractStatefullInteractive {
     public override bool IsRadarNew()
     {
         if ( this.usedForRadar == null || this.usedForRadar.Length == 0 )
-            return this.currentState == 0;
+            return this.currentState == (int)InteractiveState.NEW;
 
         foreach (AbstractInteractiveState.OperatedOperation operation in this.usedForRadar)
         {

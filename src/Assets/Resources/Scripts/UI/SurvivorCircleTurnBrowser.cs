@@ -10,9 +10,9 @@ public class SurvivorCircleTurnBrowser : AbstractDragBrowser
 
     private float speedRate;
     
-    public SurvivorCircleTurnBrowser(SurvivorCircleUI center, SurvivorCircleRuneUI newCircle, float newSpeedRate)
+    public SurvivorCircleTurnBrowser(SurvivorCircleUI center, SurvivorCircleRuneUI newDragableUI, float newSpeedRate)
     {
-        this.dragableUI = newCircle;
+        this.dragableUI = newDragableUI;
         this.speedRate = newSpeedRate;
         this.centerPosition = GameController.GetInstance().GetCameraController().GetCamera().WorldToScreenPoint(center.transform.position);
         this.cursorPosition = this.dragableUI.GetPosition();

@@ -23,7 +23,7 @@ public class LockerPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMesh
 
     public void Resume()
     {
-        boxCollider.enabled = stateSave == null || stateSave.GetState() == 0;
+        boxCollider.enabled = stateSave == null || stateSave.GetState() == (int)SwitchStateBase.OFF;
         waitFrame           = 0;
     }
 
@@ -84,7 +84,7 @@ public class LockerPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMesh
             {
                 // Open Action
                 PlaySound(1);
-                stateSave.ForceState(1, false);
+                stateSave.ForceState((int)SwitchStateBase.ON, false);
                 boxCollider.enabled = false;
             }
 
@@ -99,7 +99,7 @@ public class LockerPuzzle : AbstractPuzzleElement, AbstractPostEffectMaskMesh
 
         return
             // The locker is unlock
-            (stateSave == null || stateSave.GetState() == 0) &&
+            (stateSave == null || stateSave.GetState() == (int)SwitchStateBase.OFF) &&
 
             // Cursor is active
             !gameController.GetInputsController().IsCursorOff() &&

@@ -123,7 +123,7 @@ public class LockersPuzzle : AbstractPuzzle
 
         if (lockers[elementId].stateSave != null)
         {
-            lockers[elementId].stateSave.ForceState(1, false);
+            lockers[elementId].stateSave.ForceState((int)SwitchStateBase.ON, false);
         }
     }
 

@@ -281,9 +281,7 @@ public class CommandPuzzle : AbstractPuzzle
 
 	protected override AbstractRuneTip[]		GetRuneTips()
 	{
-		AbstractRuneTip[]	tips = lookRunes;
-
-		return (tips);
+		return (lookRunes);
 	}
 
 	public override AbstractPadUI				GetUIBrowser()

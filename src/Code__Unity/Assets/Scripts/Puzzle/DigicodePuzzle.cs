@@ -161,9 +161,7 @@ public class DigicodePuzzle : AbstractPuzzle
 
 	protected override AbstractRuneTip[]		GetRuneTips()
 	{
-		AbstractRuneTip[]	tips = buttons;
-
-		return (tips);
+		return (buttons);
 	}
 
 	public override AbstractPadUI				GetUIBrowser()

@@ -124,18 +124,18 @@ public class VisiocodeBulleUI: MonoBehaviour
 				// Si on a une solution alternative, on boucle a travers les solutions alternatives 
 				if(!isInMainSolution && altSolutions != null)
 				{ 
-					foreach(Inscription bananadja in altSolutions)
+					foreach(Inscription altSolution in altSolutions)
 					{ 
 						isInAlt = true;
 
-						for(int i = 0; i < bananadja.inscription.runes.Length; i++)
+						for(int i = 0; i < altSolution.inscription.runes.Length; i++)
 						{ 
 							if(i < displayedRune.Length && !displayedRune[i].IsDisplayed())
 							{ 
 								break;
 							}
 
-							if(i >= displayedRune.Length || !displayedRune[i].IsSelectedRuneData(bananadja.inscription.runes[i]))
+							if(i >= displayedRune.Length || !displayedRune[i].IsSelectedRuneData(altSolution.inscription.runes[i]))
 							{ 
 								isInAlt = false;
 								break;

@@ -28,9 +28,9 @@ public class VisiocodeUI : MonoBehaviour, AbstractPadUI
 		displayVisiocode = false;
 	} 
 
-	public void Resume(bool newDisplayTerminal)
+	public void Resume(bool newDisplayVisiocode)
 	{ 
-		displayVisiocode = newDisplayTerminal;
+		displayVisiocode = newDisplayVisiocode;
 		unlock.gameObject.SetActive(false);
 		visiocodeLockUI.Display(false, null, null, false);
 		gameObject.SetActive(displayVisiocode);

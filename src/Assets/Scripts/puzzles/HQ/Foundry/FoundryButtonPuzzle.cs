@@ -65,7 +65,7 @@ public class FoundryButtonPuzzle : AbstractPuzzleElement, AbstractPostEffectMask
 
 		if (inputsController.OnUiClic())
 		{
-			puzzle.ClicOnElement(1);
+			puzzle.ClicOnElement((int)FoundryPuzzleElements.BUTTON);
 		}
 	}
 

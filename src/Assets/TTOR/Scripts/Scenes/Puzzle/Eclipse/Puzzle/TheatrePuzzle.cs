@@ -160,8 +160,7 @@ public class TheatrePuzzle : AbstractPuzzle
 
     protected override AbstractRuneTip[] GetRuneTips()
     {
-        AbstractRuneTip[] tips = lookRunes;
-        return tips;
+        return lookRunes;
     }
 
     public override AbstractPadUI GetUIBrowser()
