@@ -384,8 +384,7 @@ public class KeyboardConfig : MonoBehaviour
                 }
             }
         }
-        int num = ls.Count;
-        Debug.Log(num.ToString() + " simplified chars loaded");
+        Debug.Log(ls.Count.ToString() + " simplified chars loaded");
 
         return ls;
     }

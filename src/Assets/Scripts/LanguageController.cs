@@ -49,7 +49,7 @@ public class LanguageController : MonoBehaviour {
         journal.GetJournalLanguageUI(LanguageType.ALCHIMISTES).SelectPage(-1);
         journal.GetJournalLanguageUI(LanguageType.RECLUS).SelectPage(-1);
 
-        journal.SelectOnglet((LanguageType) Mathf.Clamp((int) gameController.GetPlaceController().GetGameSave().GetCurrentPlaceId().level, 0, 4));
+        journal.SelectOnglet((LanguageType) Mathf.Clamp((int) gameController.GetPlaceController().GetGameSave().GetCurrentPlaceId().level, 0, (int)LanguageType.RECLUS));
 
         if (gameController.GetPlayerController() != null) {
             gameController.GetPlayerController().tatoo.InitTatoo();

@@ -82,18 +82,18 @@ public class KeyboardConfigDef : ScriptableObject
 			while (i < text.Length)
 			{
 				char c = text[i];
-				bool flag = false;
+				bool found = false;
 				foreach (KeyboardConfigDef.PinyinDef pinyinDef2 in array)
 				{
 					if (pinyinDef2.pinyinChar == c)
 					{
 						pinyinDef = pinyinDef2;
 						array = pinyinDef2.subPinyins;
-						flag = true;
+						found = true;
 						break;
 					}
 				}
-				if (flag)
+				if (found)
 				{
 					i++;
 				}
@@ -117,28 +117,28 @@ public class KeyboardConfigDef : ScriptableObject
 
 	public KeyboardConfigDef.PinyinEndDef GetChineseChar(string pinyin)
 	{
-		int num;
-		if (this.pinyins != null && pinyin.Length > 1 && int.TryParse(pinyin.Substring(pinyin.Length - 1, 1), out num))
+		int endIndex;
+		if (this.pinyins != null && pinyin.Length > 1 && int.TryParse(pinyin.Substring(pinyin.Length - 1, 1), out endIndex))
 		{
 			KeyboardConfigDef.PinyinDef pinyinDef = null;
 			char c = pinyin.ToCharArray()[0];
-			bool flag = false;
+			bool found = false;
 			foreach (KeyboardConfigDef.PinyinDef pinyinDef2 in this.pinyins)
 			{
 				if (pinyinDef2.pinyinChar == c)
 				{
 					pinyinDef = pinyinDef2;
-					flag = true;
+					found = true;
 					break;
 				}
 			}
-			if (flag)
+			if (found)
 			{
 				if (pinyin.Length >= 2)
 				{
-					return pinyinDef.GetPinyin(pinyin.Substring(1, pinyin.Length - 2), num);
+					return pinyinDef.GetPinyin(pinyin.Substring(1, pinyin.Length - 2), endIndex);
 				}
-				return pinyinDef.GetPinyin("", num);
+				return pinyinDef.GetPinyin("", endIndex);
 			}
 		}
 		return null;
@@ -236,10 +236,10 @@ public class KeyboardConfigDef : ScriptableObject
 				this.SetPinyin(0, newChineseChars);
 				return;
 			}
-			int num;
-			if (pinyin.Length == 1 && int.TryParse(pinyin, out num) && num >= 0 && num < this.pinyinEnds.Length)
+			int endIndex;
+			if (pinyin.Length == 1 && int.TryParse(pinyin, out endIndex) && endIndex >= 0 && endIndex < this.pinyinEnds.Length)
 			{
-				this.SetPinyin(num, newChineseChars);
+				this.SetPinyin(endIndex, newChineseChars);
 				return;
 			}
 			KeyboardConfigDef.PinyinDef pinyinDef = null;
@@ -278,20 +278,20 @@ public class KeyboardConfigDef : ScriptableObject
 			pinyinDef.AddPinyin(pinyin.Substring(1, pinyin.Length - 1), newChineseChars);
 		}
 
-		private void SetPinyin(int num, char[] newChineseChars)
+		private void SetPinyin(int endIndex, char[] newChineseChars)
 		{
-			if (this.pinyinEnds[num] == null)
+			if (this.pinyinEnds[endIndex] == null)
 			{
-				this.pinyinEnds[num] = new KeyboardConfigDef.PinyinEndDef(newChineseChars);
+				this.pinyinEnds[endIndex] = new KeyboardConfigDef.PinyinEndDef(newChineseChars);
 				return;
 			}
-			this.pinyinEnds[num].AddChars(newChineseChars);
+			this.pinyinEnds[endIndex].AddChars(newChineseChars);
 		}
 
 		public void ComputePinyinTab()
 		{
-			List<char> list = new List<char>();
-			List<char>[] array = new List<char>[]
+			List<char> allChars = new List<char>();
+			List<char>[] buckets = new List<char>[]
 			{
 				new List<char>(),
 				new List<char>(),
@@ -304,43 +304,43 @@ public class KeyboardConfigDef : ScriptableObject
 				new List<char>(),
 				new List<char>()
 			};
-			int num = 0;
+			int charIndex = 0;
 			foreach (KeyboardConfigDef.PinyinEndDef pinyinEndDef in this.pinyinEnds)
 			{
 				if (pinyinEndDef != null)
 				{
 					foreach (char item in pinyinEndDef.chineseChars)
 					{
-						if (!list.Contains(item))
+						if (!allChars.Contains(item))
 						{
-							list.Add(item);
+							allChars.Add(item);
 						}
 					}
 				}
 			}
-			foreach (char item2 in list)
+			foreach (char item2 in allChars)
 			{
-				array[num % array.Length].Add(item2);
-				num++;
+				buckets[charIndex % buckets.Length].Add(item2);
+				charIndex++;
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < buckets.Length; i++)
 			{
-				int num2;
-				if (i == array.Length - 1)
+				int endIndex;
+				if (i == buckets.Length - 1)
 				{
-					num2 = 0;
+					endIndex = 0;
 				}
 				else
 				{
-					num2 = i + 1;
+					endIndex = i + 1;
 				}
-				if (array[i].Count == 0)
+				if (buckets[i].Count == 0)
 				{
-					this.pinyinEnds[num2] = null;
+					this.pinyinEnds[endIndex] = null;
 				}
 				else
 				{
-					this.pinyinEnds[num2] = new KeyboardConfigDef.PinyinEndDef(array[i].ToArray());
+					this.pinyinEnds[endIndex] = new KeyboardConfigDef.PinyinEndDef(buckets[i].ToArray());
 				}
 			}
 			foreach (KeyboardConfigDef.PinyinDef pinyinDef in this.subPinyins)
@@ -349,13 +349,13 @@ public class KeyboardConfigDef : ScriptableObject
 			}
 		}
 
-		public KeyboardConfigDef.PinyinEndDef GetPinyin(string pinyin, int num)
+		public KeyboardConfigDef.PinyinEndDef GetPinyin(string pinyin, int endIndex)
 		{
 			if (pinyin.Length == 0)
 			{
-				if (this.pinyinEnds != null && this.pinyinEnds.Length > num)
+				if (this.pinyinEnds != null && this.pinyinEnds.Length > endIndex)
 				{
-					return this.pinyinEnds[num];
+					return this.pinyinEnds[endIndex];
 				}
 				return null;
 			}
@@ -380,9 +380,9 @@ public class KeyboardConfigDef : ScriptableObject
 				}
 				if (pinyin.Length == 1)
 				{
-					return pinyinDef.GetPinyin("", num);
+					return pinyinDef.GetPinyin("", endIndex);
 				}
-				return pinyinDef.GetPinyin(pinyin.Substring(1, pinyin.Length - 1), num);
+				return pinyinDef.GetPinyin(pinyin.Substring(1, pinyin.Length - 1), endIndex);
 			}
 			else
 			{

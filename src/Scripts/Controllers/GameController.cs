@@ -258,11 +258,11 @@ public class GameController : MonoBehaviour
         #region Launch shader hatching rate
         switch (plateformController.GetOptions().GetHatching())
         {
-            case 0:
+            case (int)AbstractOptions.HatchingOption.OFF:
                 Shader.SetGlobalFloat("_UiHatchingRate", 0.5f);
                 Shader.SetGlobalFloat("_MainUiHatchingRate", 0);
                 break;
-            case 1:
+            case (int)AbstractOptions.HatchingOption.LOW:
                 Shader.SetGlobalFloat("_UiHatchingRate", 0.6f);
                 Shader.SetGlobalFloat("_MainUiHatchingRate", 0.3f);
                 break;
@@ -340,7 +340,7 @@ public class GameController : MonoBehaviour
         bool ignoreUi = uiController.mainMenu.IsOpen() && uiController.mainMenu.IsOnAnimation();
         inputsController.SearchNewSpot(Vector3.zero, out InteractiveCursorType targetCursorType, out OverableInteractive forcedOverable, out ItemReceiver itemReceiver);
         OverableUI overableUI = inputsController.GetOverUI();
-        if ((int)targetCursorType != 0 && ((int)targetCursorType < 4 || (int)targetCursorType > 6))
+        if (targetCursorType != InteractiveCursorType.MOVE && (targetCursorType < InteractiveCursorType.BUTTON || targetCursorType > InteractiveCursorType.DROP))
         {
             targetCursorType = InteractiveCursorType.MOVE;
         }

@@ -438,7 +438,7 @@ public class GameSave
                         }
                     }
                 }
-                saveRunes.text = saveMainMenu.saveRuneI18n.GetTranslation(i18nType).Replace("$1", totalRunes.ToString()).Replace("$2", 186.ToString()).ToUpper();
+                saveRunes.text = saveMainMenu.saveRuneI18n.GetTranslation(i18nType).Replace("$1", totalRunes.ToString()).Replace("$2", LanguageController.NB_RUNES.ToString()).ToUpper();
             }
         }
     }

@@ -31,8 +31,8 @@ private static int FPS_CAP = 540;
 	}
 	public override QualityController.QualityMode GetQualityMode() {
 		switch (GetOptions().GetQuality()) {
-			case 0: return QualityController.QualityMode.LOW;
-			case 1: return QualityController.QualityMode.MEDIUM;
+			case (int)QualityController.QualityMode.LOW: return QualityController.QualityMode.LOW;
+			case (int)QualityController.QualityMode.MEDIUM: return QualityController.QualityMode.MEDIUM;
 			default: return QualityController.QualityMode.HIGH;
 		}
 
@@ -176,7 +176,7 @@ private static int FPS_CAP = 540;
 			
 			if (controllerName.Contains("SONY")) {				
 				var extension = jostick.GetExtension<DualSenseExtension>();
-				return extension!= null ? 7 : 2;
+				return extension!= null ? (int)InputsController.ImageType.PS5 : (int)InputsController.ImageType.PS4;
 				
 			} else if (controllerName.Contains("NINTENDO")) {
 				return 3;

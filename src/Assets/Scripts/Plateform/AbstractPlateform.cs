@@ -135,7 +135,7 @@ public abstract class AbstractPlateform : MonoBehaviour {
 			DontDestroyOnLoad(gameObject);
 		}
 		if (plateforms.achievementCache == null) {
-			plateforms.achievementCache = new bool[25];
+			plateforms.achievementCache = new bool[ACHIVEMENTS.Length];
 			for (int i = 0; i < plateforms.achievementCache.Length; i++) {
 				plateforms.achievementCache[i] = false;
 			}

@@ -10,11 +10,11 @@ public class AndroidOptions : AbstractOptions {
     protected int hatching;
 
     public AndroidOptions(I18nType defaultLanguage) {
-        this.i18n = (I18nType)LoadOption(LANGUAGE_KEY, (int)defaultLanguage, 13);
+        this.i18n = (I18nType)LoadOption(LANGUAGE_KEY, (int)defaultLanguage, (int)I18nType.COUNT - 1);
         this.vfx = LoadOption(VFX_KEY, 20, 20);
         this.music = LoadOption(MUSIC_KEY, 20, 20);
         this.volume = LoadOption(VOLUME_KEY, 20, 20);
-        this.radar = LoadOption(RADAR_KEY, 0, 2);
+        this.radar = LoadOption(RADAR_KEY, 0, (int)PlaceController.RadarMode.COUNT - 1);
         this.saturation = LoadOption(SATURATION_KEY, 20, 20);
         this.brightness = LoadOption(BRIGHTNESS_KEY, 10, 20);
         this.hatching = LoadOption(HATCHING_KEY, 1, 1);

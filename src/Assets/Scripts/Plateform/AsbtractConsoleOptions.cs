@@ -27,14 +27,14 @@ public abstract class AsbtractConsoleOptions : AbstractOptions
 				values.Add(parsedElement[0], parsedElement[1]);
 			}
 		}
-		this.i18n = (I18nType) this.LoadOption(LANGUAGE_KEY, (int)defaultLanguage, 13, values);
+		this.i18n = (I18nType) this.LoadOption(LANGUAGE_KEY, (int)defaultLanguage, (int)I18nType.COUNT - 1, values);
 		this.vfx = LoadOption(VFX_KEY, 20, 20, values);
 		this.music = LoadOption(MUSIC_KEY, 20, 20, values);
 		this.volume = LoadOption(VOLUME_KEY, 20, 20, values);
-		this.radar = LoadOption(RADAR_KEY, 0, 2, values);
+		this.radar = LoadOption(RADAR_KEY, 0, (int)PlaceController.RadarMode.COUNT - 1, values);
 		this.saturation = LoadOption(SATURATION_KEY, 20, 20, values);
 		this.brightness = LoadOption(BRIGHTNESS_KEY, 10, 20, values);
-		this.hatching = LoadOption(HATCHING_KEY, 2, 2, values);
+		this.hatching = LoadOption(HATCHING_KEY, (int)AbstractOptions.HatchingOption.FULL, (int)AbstractOptions.HatchingOption.COUNT - 1, values);
 
 		this.eulaAccepted = LoadOption(GeEulaKey(""), 0, 1, values) == 1;
 		if (!CanSaveAchivementInfo() || !values.TryGetValue(GetAchivementsKey(""), out achivementsInfos)) {

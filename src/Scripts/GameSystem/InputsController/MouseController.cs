@@ -8,12 +8,12 @@ public class MouseController : AbstractPointerController
     /// <summary>
     /// OnDown flag
     /// </summary>
-    private bool leftClick;
+    private bool buttonDown;
 
     /// <summary>
     /// OnUp flag
     /// </summary>
-    private bool rightClick;
+    private bool buttonUp;
 
     /// <summary>
     /// OnClic flag
@@ -47,8 +47,8 @@ public class MouseController : AbstractPointerController
     /// <param name="newMainCamera">Camera for raycasts</param>
     public MouseController(Cursors newCursors, Camera newMainCamera) : base(newCursors, newMainCamera)
     {
-        leftClick = false;
-        rightClick = false;
+        buttonDown = false;
+        buttonUp = false;
         tripleClic = false;
         onClick = false;
         timeBeforePreviousClick = 0f;
@@ -63,11 +63,11 @@ public class MouseController : AbstractPointerController
     {
         timeBeforePreviousClick += Time.deltaTime;
 
-        leftClick = Input.GetMouseButtonDown(0);
-        rightClick = Input.GetMouseButtonUp(0);
+        buttonDown = Input.GetMouseButtonDown(0);
+        buttonUp = Input.GetMouseButtonUp(0);
         onClick = Input.GetMouseButton(0);
 
-        if (leftClick)
+        if (buttonDown)
         {
             tripleClic = (doubleClic && timeBeforePreviousClick <= doubleClicTime);
             doubleClic = (timeBeforePreviousClick <= doubleClicTime);
@@ -127,7 +127,7 @@ public class MouseController : AbstractPointerController
     /// <returns>true for yes</returns>
     public override bool OnGameClic()
     {
-        return leftClick;
+        return buttonDown;
     }
 
     /// <summary>
@@ -136,7 +136,7 @@ public class MouseController : AbstractPointerController
     /// <returns>true for yes</returns>
     public override bool OnUiClic()
     {
-        return rightClick;
+        return buttonUp;
     }
 
     /// <summary>
@@ -145,7 +145,7 @@ public class MouseController : AbstractPointerController
     /// <returns>true for yes</returns>
     public override bool OnStartDrag()
     {
-        return leftClick;
+        return buttonDown;
     }
 
     /// <summary>
@@ -154,7 +154,7 @@ public class MouseController : AbstractPointerController
     /// <returns>true for yes</returns>
     public override bool OnDoubleClic()
     {
-        return leftClick && doubleClic;
+        return buttonDown && doubleClic;
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ public class MouseController : AbstractPointerController
     /// <returns>true for yes</returns>
     public override bool OnTripleClic()
     {
-        return leftClick && tripleClic;
+        return buttonDown && tripleClic;
     }
 
     /// <summary>
@@ -172,7 +172,7 @@ public class MouseController : AbstractPointerController
     /// <returns>true for yes</returns>
     public override bool OnEndDrag()
     {
-        return rightClick || !onClick;
+        return buttonUp || !onClick;
     }
 
     /// <summary>
@@ -180,8 +180,8 @@ public class MouseController : AbstractPointerController
     /// </summary>
     public override void OnShortcuts()
     {
-        leftClick = false;
-        rightClick = false;
+        buttonDown = false;
+        buttonUp = false;
         onClick = false;
     }
 
@@ -352,12 +352,12 @@ public class MouseController : AbstractPointerController
         {
             switch (gameController.GetPlateformController().GetOptions().GetRadar())
             {
-                case 0:
+                case (int)PlaceController.RadarMode.PRESS:
                     lockDisplay = Input.GetMouseButton(2) || Input.GetKey(KeyCode.LeftShift) ||
                                   Input.GetKey(KeyCode.RightShift);
                     lockRadar = false;
                     break;
-                case 1:
+                case (int)PlaceController.RadarMode.TOGGLE:
                     if (Input.GetMouseButtonDown(2) || Input.GetKeyDown(KeyCode.LeftShift) ||
                         Input.GetKeyDown(KeyCode.RightShift))
                     {

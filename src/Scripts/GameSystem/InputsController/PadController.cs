@@ -337,11 +337,11 @@ public class PadController : InputsController
         {
             switch (gameController.GetPlateformController().GetOptions().GetRadar())
             {
-                case 0:
+                case (int)PlaceController.RadarMode.PRESS:
                     lockDisplay = player.GetButton("Radar");
                     lockRadar = false;
                     break;
-                case 1:
+                case (int)PlaceController.RadarMode.TOGGLE:
                     if (player.GetButtonDown("Radar"))
                     {
                         lockRadar = !lockRadar;

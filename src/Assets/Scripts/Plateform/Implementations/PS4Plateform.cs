@@ -58,7 +58,7 @@ public class PS4Plateform : AbstractPlateform
                 }
                 if (previousColor != expectedColor || isShowing)
                 {
-                    Rewired.ControllerExtensions.IDualShock4Extension dualshockController = ((Controller)joystick).GetExtension<Rewired.ControllerExtensions.IDualShock4Extension>();
+                    Rewired.ControllerExtensions.IDualShock4Extension dualshockController = joystick.GetExtension<Rewired.ControllerExtensions.IDualShock4Extension>();
                     if (dualshockController == null)
                     {
                         this.previousColor = Color.white;

@@ -89,9 +89,9 @@ public class OptionsAudioMenu : AbstractMainMenu
                 options.UpdateVolumes();
                 break;
             case 3:
-                volumeSelector.SetCurrentValue(20, false);
-                vfxSelector.SetCurrentValue(20, false);
-                musicSelector.SetCurrentValue(20, false);
+                volumeSelector.SetCurrentValue(MainMenuSlider.MAX_VALUE, false);
+                vfxSelector.SetCurrentValue(MainMenuSlider.MAX_VALUE, false);
+                musicSelector.SetCurrentValue(MainMenuSlider.MAX_VALUE, false);
                 options.SetVolume(volumeSelector.GetCurrentValue());
                 options.SetVfx(vfxSelector.GetCurrentValue());
                 options.SetMusic(musicSelector.GetCurrentValue());

@@ -118,7 +118,7 @@ public class OptionsImageMenu : AbstractMainMenu
                 break;
             case 3:
                 this.brightnessSelector.SetCurrentValue(10, false);
-                this.saturationSelector.SetCurrentValue(20, false);
+                this.saturationSelector.SetCurrentValue(MainMenuSlider.MAX_VALUE, false);
 
                 if (GameController.GetInstance().GetPlateformController().ReduceHatching())
                 {
@@ -126,7 +126,7 @@ public class OptionsImageMenu : AbstractMainMenu
                 }
                 else
                 {
-                    this.hatchingSelector.SetCurrentValue(2);
+                    this.hatchingSelector.SetCurrentValue((int)AbstractOptions.HatchingOption.FULL);
                 }
 
                 options.SetBrightness(this.brightnessSelector.GetCurrentValue());
