@@ -19,16 +19,16 @@ public class JournalTurnRappelUI : RollButtonUI
 		}
 		GameController instance = GameController.GetInstance();
 		InputsController inputsController = instance.GetInputsController();
-		bool flag;
+		bool turnRequested;
 		if (this.prev)
 		{
-			flag = (inputsController.GetRightAxisY() >= 0.5f);
+			turnRequested = (inputsController.GetRightAxisY() >= 0.5f);
 		}
 		else
 		{
-			flag = (inputsController.GetRightAxisY() <= -0.5f);
+			turnRequested = (inputsController.GetRightAxisY() <= -0.5f);
 		}
-		if (flag)
+		if (turnRequested)
 		{
 			if (this.pressed)
 			{
@@ -39,7 +39,7 @@ public class JournalTurnRappelUI : RollButtonUI
 				}
 				else
 				{
-					flag = false;
+					turnRequested = false;
 				}
 			}
 			else
@@ -59,7 +59,7 @@ public class JournalTurnRappelUI : RollButtonUI
 			if (GameController.GetInstance().GetJournal().CanTurnRappelPrev())
 			{
 				this.pictoImg.color = Color.white;
-				if (flag)
+				if (turnRequested)
 				{
 					instance.GetJournal().TurnRappelPrev();
 					instance.PlayGlobalSound("Play_generic_valid", false);
@@ -75,7 +75,7 @@ public class JournalTurnRappelUI : RollButtonUI
 		if (GameController.GetInstance().GetJournal().CanTurnRappelNext())
 		{
 			this.pictoImg.color = Color.white;
-			if (flag)
+			if (turnRequested)
 			{
 				instance.GetJournal().TurnRappelNext();
 				instance.PlayGlobalSound("Play_generic_valid", false);

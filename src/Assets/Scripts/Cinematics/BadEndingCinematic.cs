@@ -21,9 +21,9 @@ public class BadEndingCinematic : AbstractCinematic, CutoffDefinition {
         if (onSimuFlag.GetState() == (int)SwitchStateBase.OFF) {
 			switch (cinematicId) {
 			case 0:
-                GameController gameController0 = GameController.GetInstance();
-                gameController0.GetInputsController().DisplayCursor(false);
-                gameController0.GetUIController().journalOpenUI.CloseJournalButton(false);
+                GameController gameController = GameController.GetInstance();
+                gameController.GetInputsController().DisplayCursor(false);
+                gameController.GetUIController().journalOpenUI.CloseJournalButton(false);
 				break;
 			
 			case 1:
@@ -62,10 +62,10 @@ public class BadEndingCinematic : AbstractCinematic, CutoffDefinition {
 		else {
 			switch (cinematicId) {
 			case 0:
-                GameController gameController0 = GameController.GetInstance();
-                gameController0.GetInputsController().DisplayCursor(false);
-                gameController0.GetUIController().journalOpenUI.CloseJournalButton(false);
-				gameController0.GetPlaceController().LoadPlace(targetPortalLoader.level, targetPortalLoader.placeId, true, false);
+                GameController gameController = GameController.GetInstance();
+                gameController.GetInputsController().DisplayCursor(false);
+                gameController.GetUIController().journalOpenUI.CloseJournalButton(false);
+				gameController.GetPlaceController().LoadPlace(targetPortalLoader.level, targetPortalLoader.placeId, true, false);
 				break;
 			
 			case 1:

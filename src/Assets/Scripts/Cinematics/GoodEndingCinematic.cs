@@ -23,10 +23,10 @@ public class GoodEndingCinematic : AbstractCinematic, CutoffDefinition {
 	{
 		switch (cinematicId) {
 		case 0:
-			GameController gameController0 = GameController.GetInstance();
-			HumanoidAnimator humanoidAnimator = gameController0.GetPlayerController().GetHumanoid().GetAnimator();
-			gameController0.GetInputsController().DisplayCursor(false);
-			gameController0.GetUIController().journalOpenUI.CloseJournalButton(false);	
+			GameController gameController = GameController.GetInstance();
+			HumanoidAnimator humanoidAnimator = gameController.GetPlayerController().GetHumanoid().GetAnimator();
+			gameController.GetInputsController().DisplayCursor(false);
+			gameController.GetUIController().journalOpenUI.CloseJournalButton(false);	
 			humanoidAnimator.autoChangeIddle = false;
 			humanoidAnimator.nbIddleAnimation = 4;
 			humanoidAnimator.StartIddle(2, false);
@@ -122,7 +122,7 @@ public class GoodEndingCinematic : AbstractCinematic, CutoffDefinition {
 
 		case 23:
 			HumanoidMove humanoidMove = GameController.GetInstance().GetPlayerController().GetHumanoid();
-			humanoidMove.ChangeSpot((AbstractSpot)playerEndSpot.GetNewInteractionSpot(humanoidMove), true);
+			humanoidMove.ChangeSpot(playerEndSpot.GetNewInteractionSpot(humanoidMove), true);
             humanoidMove.GetAnimator().StartIddle(3, false);
 			break;
 

@@ -309,7 +309,7 @@ public class PlayerCamera : AbstractPlayerCamera, AbstractZoneCamera
                 {
                     Vector3 newCamPosition = Vector3.zero;
                     Vector3 newCamRotation = Vector3.zero;
-                    float newCamDof = 0f;
+                    float newCamShadowDistance = 0f;
                     float newCamFov = 0f;
 
                     //Get the weighted sum of the position, rotation... depending on the distance of the player on every camera
@@ -328,7 +328,7 @@ public class PlayerCamera : AbstractPlayerCamera, AbstractZoneCamera
 
                         newCamPosition += camZone.GetCameraPosition() * weight;
                         newCamRotation += camZone.GetEulerCameraRotation() * weight;
-                        newCamDof += camZone.GetShadowDistance() * weight;
+                        newCamShadowDistance += camZone.GetShadowDistance() * weight;
                         newCamFov += camZone.GetCameraFov() * weight;
                     }
 
@@ -354,19 +354,19 @@ public class PlayerCamera : AbstractPlayerCamera, AbstractZoneCamera
                     //Test if the speed will not overflow the distance
                     if (disPosMag > 0f)
                     {
-                        float ratioPosDisPoon = Mathf.Clamp01(cameraSpeed * Time.deltaTime / disPosMag);
-                        if (ratioPosDisPoon < 1f && !forcePosition)
+                        float moveRatio = Mathf.Clamp01(cameraSpeed * Time.deltaTime / disPosMag);
+                        if (moveRatio < 1f && !forcePosition)
                         {
                             //Add the increment
-                            this.currentPosition += disPos * ratioPosDisPoon;
-                            this.currentRotation += (newCamRotation - this.currentRotation) * ratioPosDisPoon;
-                            this.currentShadowDistance += (newCamDof - this.currentShadowDistance) * ratioPosDisPoon;
-                            this.currentCameraFov += (newCamFov - this.currentCameraFov) * ratioPosDisPoon;
+                            this.currentPosition += disPos * moveRatio;
+                            this.currentRotation += (newCamRotation - this.currentRotation) * moveRatio;
+                            this.currentShadowDistance += (newCamShadowDistance - this.currentShadowDistance) * moveRatio;
+                            this.currentCameraFov += (newCamFov - this.currentCameraFov) * moveRatio;
 
                             //A SmoothDamp eq to Lerp(collider.transform.position, playerObjective, man_cam_lerp_speed);
                             if (forcedCamZone == null && !hasAnchor)
                             {
-                                pCollider.position = posColObjective + (pCollider.position - posColObjective) * ratioPosDisPoon;
+                                pCollider.position = posColObjective + (pCollider.position - posColObjective) * moveRatio;
                                 playerPositionVelocity = (pCollider.position - posColObjective) / Time.deltaTime;
                             }
                         }
@@ -375,7 +375,7 @@ public class PlayerCamera : AbstractPlayerCamera, AbstractZoneCamera
                         {
                             this.currentPosition = newCamPosition;
                             this.currentRotation = newCamRotation;
-                            this.currentShadowDistance = newCamDof;
+                            this.currentShadowDistance = newCamShadowDistance;
                             this.currentCameraFov = newCamFov;
 
                             cameraSpeed = Mathf.Min(cameraSpeed, disPosMag / Time.deltaTime);
@@ -388,7 +388,7 @@ public class PlayerCamera : AbstractPlayerCamera, AbstractZoneCamera
 
                         this.currentPosition = newCamPosition;
                         this.currentRotation = newCamRotation;
-                        this.currentShadowDistance = newCamDof;
+                        this.currentShadowDistance = newCamShadowDistance;
                         this.currentCameraFov = newCamFov;
 
                         //Search for different camera

@@ -166,9 +166,9 @@ public class ToolTipUI : MonoBehaviour
                 str.Append(runeId);
                 str.Append(";");
             }
-            string runeId2 = str.ToString();
+            string currentRuneId = str.ToString();
 
-            if (runeId2.Equals(previousRuneId) == false || hasResolutionChanged == true || gameController.GetJournal().IsOpened())
+            if (currentRuneId.Equals(previousRuneId) == false || hasResolutionChanged == true || gameController.GetJournal().IsOpened())
             {
                 bool allTranslate = true;
                 I18nType currentCharPage = gameController.GetPlateformController().GetOptions().i18n;
@@ -317,7 +317,7 @@ public class ToolTipUI : MonoBehaviour
 
             borderRightRoot.position = borderRightAnchor.position;
 
-            previousRuneId = runeId2;
+            previousRuneId = currentRuneId;
         }
         else
         {

@@ -26,8 +26,8 @@ public class UIBrowser : AbstractUIBrowser
     public override void RefreshSelectedUI(OverableUI previsouSelectedUI, PadStick padStick, IEnumerable<BulleTradUI> bulles, bool isCursorOff)
     {
         int minSummedDistance = int.MaxValue;
-        int previousI = i;
-        int previousJ = j;
+        int nextI = i;
+        int nextJ = j;
 
         //check si on a bougé la position ou mis le mode souris entre les deux
         if (previsouSelectedUI == null || (selectedUI != null && selectedUI.GetInstanceId() != previsouSelectedUI.GetInstanceId()))
@@ -50,8 +50,8 @@ public class UIBrowser : AbstractUIBrowser
                             {
                                 if (uis[iProg][jProg] != null && uis[iProg][jProg].IsDisplayed())
                                 {
-                                    previousI = iProg;
-                                    previousJ = jProg;
+                                    nextI = iProg;
+                                    nextJ = jProg;
                                     minSummedDistance = summedDistance;
                                 }
                             }
@@ -70,8 +70,8 @@ public class UIBrowser : AbstractUIBrowser
                             {
                                 if (uis[iProg][jProg] != null && uis[iProg][jProg].IsDisplayed())
                                 {
-                                    previousI = iProg;
-                                    previousJ = jProg;
+                                    nextI = iProg;
+                                    nextJ = jProg;
                                     minSummedDistance = summedDistance;
                                 }
                             }
@@ -90,8 +90,8 @@ public class UIBrowser : AbstractUIBrowser
                             {
                                 if (uis[iProg][jProg] != null && uis[iProg][jProg].IsDisplayed())
                                 {
-                                    previousI = iProg;
-                                    previousJ = jProg;
+                                    nextI = iProg;
+                                    nextJ = jProg;
                                     minSummedDistance = summedDistance;
                                 }
                             }
@@ -110,8 +110,8 @@ public class UIBrowser : AbstractUIBrowser
                             {
                                 if (uis[iProg][jProg] != null && uis[iProg][jProg].IsDisplayed())
                                 {
-                                    previousI = iProg;
-                                    previousJ = jProg;
+                                    nextI = iProg;
+                                    nextJ = jProg;
                                     minSummedDistance = summedDistance;
                                 }
                             }
@@ -121,8 +121,8 @@ public class UIBrowser : AbstractUIBrowser
             }
         }
 
-        i = previousI;
-        j = previousJ;
+        i = nextI;
+        j = nextJ;
 
         SelectUI();
     }

@@ -68,8 +68,8 @@ public class UIHexaBrowser : AbstractUIBrowser
     public override void RefreshSelectedUI(OverableUI previsouSelectedUI, PadStick padStick, IEnumerable<BulleTradUI> bulles, bool isCursorOff)
     {
         GameController gameController = GameController.GetInstance();
-        int previousI = i;
-        int previousJ = j;
+        int nextI = i;
+        int nextJ = j;
 
         //check si on a bougé la position ou mis le mode souris entre les deux
         if (previsouSelectedUI == null || (selectedUI != null && selectedUI.GetInstanceId() != previsouSelectedUI.GetInstanceId()))
@@ -82,37 +82,37 @@ public class UIHexaBrowser : AbstractUIBrowser
             switch (padStick.GetPadAngleDirection(offsetRaw))
             {
                 case PadStick.PadAngleDirection.UP:
-                    previousI--;
+                    nextI--;
                     break;
 
                 case PadStick.PadAngleDirection.DOWN:
-                    previousI++;
+                    nextI++;
                     break;
 
                 case PadStick.PadAngleDirection.LEFT:
-                    previousJ--;
+                    nextJ--;
                     break;
 
                 case PadStick.PadAngleDirection.LEFT_UP:
                     if (offsetRaw)
                     {
-                        previousI--;
-                        if ((previousI % 2) != offsetFlag)
+                        nextI--;
+                        if ((nextI % 2) != offsetFlag)
                         {
                             break;
                         }
 
-                        previousJ--;
+                        nextJ--;
                     }
                     else
                     {
-                        previousJ--;
-                        if ((previousJ % 2) != offsetFlag)
+                        nextJ--;
+                        if ((nextJ % 2) != offsetFlag)
                         {
                             break;
                         }
 
-                        previousI--;
+                        nextI--;
                     }
 
                     break;
@@ -120,51 +120,51 @@ public class UIHexaBrowser : AbstractUIBrowser
                 case PadStick.PadAngleDirection.LEFT_DOWN:
                     if (offsetRaw)
                     {
-                        previousI++;
-                        if ((previousI % 2) != offsetFlag)
+                        nextI++;
+                        if ((nextI % 2) != offsetFlag)
                         {
                             break;
                         }
 
-                        previousJ--;
+                        nextJ--;
                     }
                     else
                     {
-                        previousJ--;
-                        if ((previousJ % 2) != (1 - offsetFlag))
+                        nextJ--;
+                        if ((nextJ % 2) != (1 - offsetFlag))
                         {
                             break;
                         }
 
-                        previousI++;
+                        nextI++;
                     }
 
                     break;
 
                 case PadStick.PadAngleDirection.RIGHT:
-                    previousJ++;
+                    nextJ++;
                     break;
 
                 case PadStick.PadAngleDirection.RIGHT_UP:
                     if (offsetRaw)
                     {
-                        previousI--;
-                        if ((previousI % 2) != (1 - offsetFlag))
+                        nextI--;
+                        if ((nextI % 2) != (1 - offsetFlag))
                         {
                             break;
                         }
 
-                        previousJ++;
+                        nextJ++;
                     }
                     else
                     {
-                        previousJ++;
-                        if ((previousJ % 2) != offsetFlag)
+                        nextJ++;
+                        if ((nextJ % 2) != offsetFlag)
                         {
                             break;
                         }
 
-                        previousI--;
+                        nextI--;
                     }
 
                     break;
@@ -172,18 +172,18 @@ public class UIHexaBrowser : AbstractUIBrowser
                 case PadStick.PadAngleDirection.RIGHT_DOWN:
                     if (offsetRaw)
                     {
-                        previousI++;
-                        if ((previousI % 2) == (1 - offsetFlag))
+                        nextI++;
+                        if ((nextI % 2) == (1 - offsetFlag))
                         {
-                            previousJ++;
+                            nextJ++;
                         }
                     }
                     else
                     {
-                        previousJ++;
-                        if ((previousJ % 2) == (1 - offsetFlag))
+                        nextJ++;
+                        if ((nextJ % 2) == (1 - offsetFlag))
                         {
-                            previousI++;
+                            nextI++;
                         }
                     }
 
@@ -193,28 +193,28 @@ public class UIHexaBrowser : AbstractUIBrowser
 
         if (havePage == false && bulles != null)
         {
-            if (previousJ < 0 && i >= 0)
+            if (nextJ < 0 && i >= 0)
             {
                 previousPos = i;
-                previousI = gameController.GetUIController().GetTerminalUI().terminalLinkUI.GetBulleToSelect();
+                nextI = gameController.GetUIController().GetTerminalUI().terminalLinkUI.GetBulleToSelect();
             }
-            else if (previousI < 0 && i >= 0)
+            else if (nextI < 0 && i >= 0)
             {
-                previousI = 0;
+                nextI = 0;
             }
-            else if (previousI < 0 && previousJ > 0)
+            else if (nextI < 0 && nextJ > 0)
             {
-                previousI = previousPos;
-                previousJ = 0;
+                nextI = previousPos;
+                nextJ = 0;
             }
-            else if (i < 0 && previousI >= 0)
+            else if (i < 0 && nextI >= 0)
             {
-                previousI = -1;
+                nextI = -1;
             }
         }
 
 
-        if (havePage && previousJ < 0 && previousI >= 0)
+        if (havePage && nextJ < 0 && nextI >= 0)
         {
             if (!gameController.GetJournal().TrySwapBrowser())
             {
@@ -224,12 +224,12 @@ public class UIHexaBrowser : AbstractUIBrowser
         }
         else
         {
-            if (previousI < 0 || uis.Length == 0)
+            if (nextI < 0 || uis.Length == 0)
             {
                 Journal journal = gameController.GetJournal();
                 if (journal.IsOpened() && journal.nextRappel.gameObject.activeSelf)
                 {
-                    i = Mathf.Clamp(previousI, -3, -1);
+                    i = Mathf.Clamp(nextI, -3, -1);
 
                     switch (i)
                     {
@@ -260,7 +260,7 @@ public class UIHexaBrowser : AbstractUIBrowser
 
                             if (!hasBulle)
                             {
-                                previousI = 0;
+                                nextI = 0;
                             }
 
                             break;
@@ -277,7 +277,7 @@ public class UIHexaBrowser : AbstractUIBrowser
                         {
                             if (bulle != null)
                             {
-                                if (deltaI <= Mathf.Abs(previousI) || previousI >= 0)
+                                if (deltaI <= Mathf.Abs(nextI) || nextI >= 0)
                                 {
                                     bulleToSelect = bulle;
                                     i = -deltaI;
@@ -290,7 +290,7 @@ public class UIHexaBrowser : AbstractUIBrowser
 
                     if (bulleToSelect == null)
                     {
-                        previousI = 0;
+                        nextI = 0;
                     }
                     else
                     {
@@ -304,15 +304,15 @@ public class UIHexaBrowser : AbstractUIBrowser
                 }
             }
 
-            if (previousI >= 0 && uis.Length != 0)
+            if (nextI >= 0 && uis.Length != 0)
             {
-                previousI = Mathf.Clamp(previousI, 0, uis.Length - 1);
-                previousJ = Mathf.Clamp(previousJ, 0, uis[previousI].Length - 1);
+                nextI = Mathf.Clamp(nextI, 0, uis.Length - 1);
+                nextJ = Mathf.Clamp(nextJ, 0, uis[nextI].Length - 1);
 
-                if (uis[previousI][previousJ] != null)
+                if (uis[nextI][nextJ] != null)
                 {
-                    i = previousI;
-                    j = previousJ;
+                    i = nextI;
+                    j = nextJ;
                 }
 
                 SelectUI();

@@ -73,7 +73,7 @@ public class DetectionUI : MonoBehaviour
 			}
 			else
 			{
-				this.detectionJauge.sprite = this.jaugeImgs[Mathf.Clamp((int)((float)this.jaugeImgs.Length * this.detectionLevel), 0, this.jaugeImgs.Length - 1)];
+				this.detectionJauge.sprite = this.jaugeImgs[Mathf.Clamp((int)(this.jaugeImgs.Length * this.detectionLevel), 0, this.jaugeImgs.Length - 1)];
 			}
 			break;
 		}
@@ -103,18 +103,18 @@ public class DetectionUI : MonoBehaviour
 	{
 		if (this.pnj != null && base.gameObject.activeSelf)
 		{
-			Vector3 vector = GameController.GetInstance().GetCameraController().GetCamera().WorldToScreenPoint(this.pnj.GetHumanoid().GetSpeechAnchor());
-			Vector2 vector2 = new Vector2(50f * (float)Screen.width / 3840f, 150f * (float)Screen.height / 2160f);
-			base.transform.position = new Vector3(Mathf.Clamp(vector.x, vector2.x, (float)Screen.width - vector2.x), Mathf.Clamp(vector.y, 0f, (float)Screen.height - vector2.y), vector.z);
-			Vector2 vector3 = new Vector2(base.transform.position.x - vector.x, base.transform.position.y - vector.y);
+			Vector3 anchorScreenPosition = GameController.GetInstance().GetCameraController().GetCamera().WorldToScreenPoint(this.pnj.GetHumanoid().GetSpeechAnchor());
+			Vector2 screenMargin = new Vector2(50f * Screen.width / 3840f, 150f * Screen.height / 2160f);
+			base.transform.position = new Vector3(Mathf.Clamp(anchorScreenPosition.x, screenMargin.x, Screen.width - screenMargin.x), Mathf.Clamp(anchorScreenPosition.y, 0f, Screen.height - screenMargin.y), anchorScreenPosition.z);
+			Vector2 arrowDirection = new Vector2(base.transform.position.x - anchorScreenPosition.x, base.transform.position.y - anchorScreenPosition.y);
 			float z;
-			if (vector3.magnitude < 0.01f)
+			if (arrowDirection.magnitude < 0.01f)
 			{
 				z = 0f;
 			}
 			else
 			{
-				z = Vector2.SignedAngle(Vector2.up, vector3);
+				z = Vector2.SignedAngle(Vector2.up, arrowDirection);
 			}
 			this.arrow.transform.eulerAngles = new Vector3(0f, 0f, z);
 		}

@@ -85,11 +85,11 @@ public class JournalSlotBrowser : AbstractDragBrowser
             forceQuit = !journal.IsOpened() || journal.GetLanguage() != languageType || gameController.GetUIController().mainMenu.IsOpen();
             if (!forceQuit)
             {
-                JournalSlotBoxUI[] newBrowser = journal.GetTargetJournalSlotBoxUI();
-                forceQuit = newBrowser == null || newBrowser.Length == 0;
+                JournalSlotBoxUI[] newSlots = journal.GetTargetJournalSlotBoxUI();
+                forceQuit = newSlots == null || newSlots.Length == 0;
                 if (!forceQuit)
                 {
-                    InitBrowser(newBrowser);
+                    InitBrowser(newSlots);
                     gameController.GetUIController().toolTipUI.ForceExitRune();
                 }
             }
@@ -131,7 +131,7 @@ public class JournalSlotBrowser : AbstractDragBrowser
             float selectDistance = float.MaxValue;
 
             int lastI = i;
-            bool var = false;
+            bool found = false;
             for (int j = 0; j < slots.Length; j++)
             {
                 if (lastI != j)
@@ -142,7 +142,7 @@ public class JournalSlotBrowser : AbstractDragBrowser
                     if (angles[j] < 45 && distances[j] < selectDistance)
                     {
                         i = j;
-                        var = true;
+                        found = true;
                         selectDistance = distances[j];
                     }
                 }
@@ -153,33 +153,33 @@ public class JournalSlotBrowser : AbstractDragBrowser
                 }
             }
 
-            if (!var)
+            if (!found)
             {
                 for (int j = 0; j < slots.Length; j++)
                 {
                     if (angles[j] >= 0 && angles[j] < 60 && distances[j] < selectDistance)
                     {
                         i = j;
-                        var = true;
+                        found = true;
                         selectDistance = distances[j];
                     }
                 }
             }
 
-            if (!var)
+            if (!found)
             {
                 for (int j = 0; j < slots.Length; j++)
                 {
                     if (angles[j] >= 0 && angles[j] < 90 && distances[j] < selectDistance)
                     {
                         i = j;
-                        var = true;
+                        found = true;
                         selectDistance = distances[j];
                     }
                 }
             }
 
-            if (var)
+            if (found)
             {
                 RefreshUI();
             }

@@ -42,9 +42,9 @@ public class TerminalTravelUI : MonoBehaviour
     {
       travelButton.Display();
     }
-    foreach (TerminalTravelSpecialistDoorUI doorlist in travelSpecialistDoors)
+    foreach (TerminalTravelSpecialistDoorUI specialistDoor in travelSpecialistDoors)
     {
-      doorlist.Display();
+      specialistDoor.Display();
     }
   }
 

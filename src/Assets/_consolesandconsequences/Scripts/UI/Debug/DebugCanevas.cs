@@ -117,19 +117,19 @@ public class DebugCanevas : MonoBehaviour
                             previousFPS = Mathf.Lerp(previousFPS, 1f / Time.deltaTime, Time.deltaTime * 8f);
                         }
 
-                        string direction = ((int)(previousFPS * 100f) / 100f).ToString();
-                        switch (direction.Length)
+                        string fpsText = ((int)(previousFPS * 100f) / 100f).ToString();
+                        switch (fpsText.Length)
                         {
                             case 2:
-                                direction += ".00";
+                                fpsText += ".00";
                                 break;
 
                             case 4:
-                                direction += "0";
+                                fpsText += "0";
                                 break;
                         }
 
-                        frameRate.text = direction + " FPS\n" + (1f / Time.fixedDeltaTime).ToString() + " PHYSIC FPS";
+                        frameRate.text = fpsText + " FPS\n" + (1f / Time.fixedDeltaTime).ToString() + " PHYSIC FPS";
                         optimMode.text = "AA : " + qualityController.GetAAQuality() + " \\ Shadow : " + qualityController.GetShadowResolution().ToString() + padInfos;
                     }
                 }

@@ -25,8 +25,8 @@ public class SpecialistScreen : AbstractOperated
 
     public override void Init()
     {
-        UIController gameController = GameController.GetInstance().GetUIController();
-        status = Instantiate(gameController.GetTerminalUI().terminalStatusUI, prismePivot);
+        UIController uiController = GameController.GetInstance().GetUIController();
+        status = Instantiate(uiController.GetTerminalUI().terminalStatusUI, prismePivot);
         status.transform.localPosition = Vector3.zero;
         status.transform.localRotation = Quaternion.identity;
         status.transform.localScale = Vector3.one;
@@ -34,7 +34,7 @@ public class SpecialistScreen : AbstractOperated
         displayed = false;
 
 
-        screenUI = Instantiate(gameController.specialistScreen, transform);
+        screenUI = Instantiate(uiController.specialistScreen, transform);
         screenUI.Init();
     }
 

@@ -36,9 +36,9 @@ public abstract class AbstractPadInteractiveBrowser : IEnumerable<AbstractPadInt
 		if (mono == null) {
 			return null;
 		}
-		AbstractPadInteractive padTarget = mono.GetComponent<AbstractInteractive>() as AbstractPadInteractive;
+		AbstractPadInteractive padTarget = mono.GetComponent<AbstractInteractive>();
 		if (padTarget == null) {
-			padTarget = mono.GetComponent<LookRune>() as AbstractPadInteractive;
+			padTarget = mono.GetComponent<LookRune>();
 		}
 		return padTarget;
 	}
@@ -50,24 +50,24 @@ public abstract class AbstractPadInteractiveBrowser : IEnumerable<AbstractPadInt
 		List<AbstractPadInteractive> interactives = new List<AbstractPadInteractive>();
 		foreach (AbstractInteractive interactive in place.allInteractives) {
 			if (InteractiveCanBeUsed(interactive, mainCamera)) {
-				interactives.Add((AbstractPadInteractive) interactive);
+				interactives.Add(interactive);
 			}
 		}
 		foreach (StatelessActionInteractive interactive in place.GetStatelessActionInteractives()) {
 			if (interactive.CanBeUsedByPlayer()) {
-				interactives.Add((AbstractPadInteractive) interactive);
+				interactives.Add(interactive);
 			}
 		}
 		foreach (Portal portal in place.portals) {
 			if (portal.IsOpen()) {
-				interactives.Add((AbstractPadInteractive) portal);
+				interactives.Add(portal);
 			} else if (portal.interactionIfClosed != null) {
-				interactives.Add((AbstractPadInteractive) portal.interactionIfClosed);
+				interactives.Add(portal.interactionIfClosed);
 			}
 		}
 		foreach (PadLookRune runeTarget in place.padLookRunes) {
 			if (InteractiveCanBeUsed(runeTarget, mainCamera)) {
-				interactives.Add((AbstractPadInteractive) runeTarget);
+				interactives.Add(runeTarget);
 			}
 		}
 		return interactives;

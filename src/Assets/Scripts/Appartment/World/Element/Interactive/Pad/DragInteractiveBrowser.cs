@@ -14,7 +14,7 @@ public class DragInteractiveBrowser : AbstractPadInteractiveBrowser {
 
 	public override void UpdateSelectedInteractive(ref AbstractPadInteractive selected, PadStick padStick, Camera mainCamera, bool isCursorOff) {
 		if (!isCursorOff && this.dragInteractive.CanBeUsedByPlayer()) {
-			selected = (AbstractPadInteractive) this.dragInteractive;
+			selected = this.dragInteractive;
 			if (this.initialState < 0) {
 				this.initialState = this.dragInteractive.GetNextState();
 				this.currentState = this.initialState;

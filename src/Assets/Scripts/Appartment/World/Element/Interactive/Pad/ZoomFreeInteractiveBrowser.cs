@@ -77,7 +77,7 @@ public class ZoomFreeInteractiveBrowser : AbstractPadInteractiveBrowser {
 				if (skipIndex != j && AbstractPadInteractiveBrowser.InteractiveCanBeUsed(this.interactives[j], mainCamera)) {
 					Vector3 candidateScreenPosition = this.interactives[j].GetCursorScreenPosition(mainCamera);
 					angles[j] = Vector2.Angle(padStick.GetAxis(), candidateScreenPosition - selectedScreenPosition);
-					distances[j] = Vector2.Distance(candidateScreenPosition, (Vector2) selectedScreenPosition);
+					distances[j] = Vector2.Distance(candidateScreenPosition, selectedScreenPosition);
 					if (angles[j] < 45 && distances[j] < minDistance) {
 						this.i = j;
 						changement = true;

@@ -21,10 +21,10 @@ public class JournalTurnPageUI : RollButtonUI
 			return;
 		}
 		InputsController.ControllerType controllerType = instance.GetInputsController().GetControllerType();
-		bool flag = controllerType != InputsController.ControllerType.MOUSE;
+		bool usePad = controllerType != InputsController.ControllerType.MOUSE;
 		this.LoopRoll();
-		this.buttonImg.gameObject.SetActive(!flag);
-		this.indicImg.gameObject.SetActive(flag);
+		this.buttonImg.gameObject.SetActive(!usePad);
+		this.indicImg.gameObject.SetActive(usePad);
 		this.indicImg.sprite = this.indics[(int)controllerType];
 	}
 
