@@ -144,7 +144,7 @@ public class GameplayTests
         lever.padInfos = new AbstractInteractive.InteractionPadInfo { dists = new[] { new AbstractInteractive.InteractionPadInfo.InteractionPadDistance { dist = 10, angle = 180, angleWithInteractive = 180 } } };
         Player(gameController);
         RadarUI radar = gameController.GetUIController().radarUI;
-        gameController.GetPlateformController().GetOptions().SetRadar(0);
+        gameController.GetPlateformController().GetOptions().SetRadar((int)PlaceController.RadarMode.PRESS);
         radar.radarItemTemplate.img = radar.radarItemTemplate.gameObject.AddComponent<UnityEngine.UI.Image>();
         radar.radarItemTemplate.found = World.Add<UnityEngine.UI.Image>(radar.radarItemTemplate.gameObject);
         Input.SetKey(KeyCode.LeftShift, true);
@@ -363,7 +363,7 @@ public class GameplayTests
         World.AssertNoException();
         Assert.True(ui.closeZoomUI.IsOnZoom());
         Assert.Same(zoomZone, gameController.GetCameraController().GetTargetZone());
-        Assert.Equal(1, look.GetState());
+        Assert.Equal((int)LookInteractive.InteractiveState.ZOOM, look.GetState());
         Assert.False(humanoid.GetCurrentSpot().IsFinish());
         World.Click(ui.closeZoomUI);
         StandInEngine.Frame();
@@ -825,7 +825,7 @@ public class GameplayTests
     [Fact]
     public void AnInGameHintWaitsWhileTheCameraPlaysAnAnimation()
     {
-        TutorialElementUI hint = Hint(out ActionInteractive lever);
+        TutorialElementUI hint = Hint(out _);
         GameController.GetInstance().GetCameraController().SetCameraTrigger("Travelling");
         StandInEngine.Frame(2);
         StandInEngine.Frame();
@@ -869,14 +869,14 @@ public class GameplayTests
     }
 
     /// <summary>Grabs the crate, clicks the rail at an x offset from its box and runs frames while the player moves it.</summary>
-    private static HumanoidMove Drag(float offset, out DragInteractive crate, out float midRtpc)
+    private static HumanoidMove Drag(float offset, out DragInteractive crate, out float peakRtpc)
     {
         GameController gameController = World.NewGame();
         Camera camera = World.InView(gameController);
         PickInteractive handle = Crate(camera, out crate);
         HumanoidMove humanoid = PickUp(gameController, camera, handle);
         ClickAt(camera, crate.dragableCollider.transform.position + new Vector3(offset, 0.5f, 0));
-        midRtpc = 0;
+        peakRtpc = 0;
         for (int i = 0; i < 300 && !humanoid.HasAnchor(); i++)
         {
             StandInEngine.Frame();
@@ -885,7 +885,7 @@ public class GameplayTests
         for (int i = 0; i < 300 && humanoid.HasAnchor(); i++)
         {
             StandInEngine.Frame();
-            midRtpc = Mathf.Max(midRtpc, AkSoundEngine.rtpcValues[("Crate_speed", crate.gameObject)]);
+            peakRtpc = Mathf.Max(peakRtpc, AkSoundEngine.rtpcValues[("Crate_speed", crate.gameObject)]);
         }
         World.AssertNoException();
         return humanoid;
@@ -894,10 +894,10 @@ public class GameplayTests
     [Fact]
     public void AGrabbedCrateMovesOneNotchTowardTheClickCarryingThePlayerWithItsSoundsThenReleasesHim()
     {
-        HumanoidMove humanoid = Drag(1.6f, out DragInteractive crate, out float midRtpc);
+        HumanoidMove humanoid = Drag(1.6f, out DragInteractive crate, out float peakRtpc);
         Assert.Equal(0, crate.GetState());
         Assert.Equal(crate.GetComponent<BoxCollider>().transform.position.x + 1, crate.dragableCollider.transform.position.x, 2);
-        Assert.True(midRtpc > 0);
+        Assert.True(peakRtpc > 0);
         Assert.Equal(0, AkSoundEngine.rtpcValues[("Crate_speed", crate.gameObject)]);
         Assert.Contains(("Play_crate_grab", crate.gameObject), AkSoundEngine.postedEvents);
         Assert.Equal("Play_crate_idle", AkSoundEngine.postedEvents.Last(e => e.gameObject == crate.gameObject).name);
@@ -908,7 +908,7 @@ public class GameplayTests
     [Fact]
     public void ACrateDraggedPastTheEndOfItsRailStopsAtTheLastNotch()
     {
-        Drag(-3.6f, out DragInteractive crate, out float midRtpc);
+        Drag(-3.6f, out DragInteractive crate, out _);
         Assert.Equal(2, crate.GetState());
         Assert.Equal(crate.GetComponent<BoxCollider>().transform.position.x - 1, crate.dragableCollider.transform.position.x, 2);
     }
@@ -1040,7 +1040,7 @@ public class GameplayTests
             ClickAt(camera, look.transform.position + camera.transform.right * 0.4f);
             NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
             agent.transform.position = agent.destination;
-            for (int i = 0; i < 300 && look.GetState() == 0; i++)
+            for (int i = 0; i < 300 && look.GetState() == (int)LookInteractive.InteractiveState.NEW; i++)
             {
                 StandInEngine.Frame();
             }

@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>Quality, decor optimisation, the camera's effects and the bloom mask.</summary>
 public class GraphicsTests
 {
-    private static BloomEffect Camera()
+    private static BloomEffect BloomCamera()
     {
         World.Reset();
         GameObject gameObject = new GameObject("Camera");
@@ -41,7 +41,7 @@ public class GraphicsTests
     [Fact]
     public void BloomDrawsTheActiveMaskMeshesAndRemovingOneLeavesTheMaskAsItWas()
     {
-        BloomEffect bloom = Camera();
+        BloomEffect bloom = BloomCamera();
         PostEffectMaskMesh lit = MaskMesh("Lit");
         Renderer[] before = Mask(bloom);
         PostEffectMaskMesh hovered = MaskMesh("Hovered");
@@ -55,7 +55,7 @@ public class GraphicsTests
     [Fact]
     public void AddingABloomTwiceDrawsItOnce()
     {
-        BloomEffect bloom = Camera();
+        BloomEffect bloom = BloomCamera();
         PostEffectMaskMesh mesh = MaskMesh("Mesh");
         PostEffectMaskRenderer.AddBloom(mesh);
         Assert.Single(Mask(bloom));
@@ -64,7 +64,7 @@ public class GraphicsTests
     [Fact]
     public void GhostDecorDrawsTwoPassesPerElementWhileEnabled()
     {
-        BloomEffect bloom = Camera();
+        BloomEffect bloom = BloomCamera();
         GameObject gameObject = new GameObject("Ghost");
         DecorsGhost ghost = gameObject.AddComponent<DecorsGhost>();
         ghost.ghostMaterial = new Material();
@@ -95,7 +95,7 @@ public class GraphicsTests
     [Fact]
     public void DecorsOptimizerHidesRawMeshesShowsCombinedOnesAndUndoesItsParentsScale()
     {
-        BloomEffect bloom = Camera();
+        BloomEffect bloom = BloomCamera();
         GameObject place = new GameObject("Place");
         DecorsOptimizer optimizer = World.Add<DecorsOptimizer>(place);
         place.transform.localScale = new Vector3(2, 4, 0.5f);
@@ -151,7 +151,7 @@ public class GraphicsTests
         StandInEngine.Frame();
         Assert.Equal(SubpixelMorphologicalAntialiasing.Quality.High, layer.subpixelMorphologicalAntialiasing.quality);
         Assert.Equal(ShadowResolution.VeryHigh, QualitySettings.shadowResolution);
-        gameController.GetPlateformController().GetOptions().SetQuality(1);
+        gameController.GetPlateformController().GetOptions().SetQuality((int)QualityController.QualityMode.MEDIUM);
         StandInEngine.Frame();
         Assert.Equal(PostProcessLayer.Antialiasing.SubpixelMorphologicalAntialiasing, layer.antialiasingMode);
         Assert.Equal(SubpixelMorphologicalAntialiasing.Quality.Medium, layer.subpixelMorphologicalAntialiasing.quality);

@@ -77,7 +77,7 @@ public class MenuTests
         StandInEngine.Frame();
         Assert.Equal(11, options.GetBrightness());
         Assert.Equal(19, options.GetSaturation());
-        Assert.Equal(1, options.GetHatching());
+        Assert.Equal((int)AbstractOptions.HatchingOption.LOW, options.GetHatching());
         Assert.Equal(0.6f, Shader.GetGlobalFloat("_UiHatchingRate"));
         Assert.Equal(0.3f, Shader.GetGlobalFloat("_MainUiHatchingRate"));
         Graphics.blits.Clear();
@@ -87,7 +87,7 @@ public class MenuTests
         World.Click(menu.optionImageMenu.resetButton);
         StandInEngine.Frame();
         Assert.Equal(10, options.GetBrightness());
-        Assert.Equal(2, options.GetHatching());
+        Assert.Equal((int)AbstractOptions.HatchingOption.FULL, options.GetHatching());
         Assert.Equal(1f, Shader.GetGlobalFloat("_MainUiHatchingRate"));
         World.AssertNoException();
     }

@@ -106,7 +106,7 @@ public class PadTests
             Assert.Equal(camera.WorldToScreenPoint(left.transform.position), gameController.GetInputsController().GetCursorPosition());
             Press(player, "Action");
             World.AssertNoException();
-            InteractionSpot spot = Assert.IsType<InteractionSpot>(humanoid.GetCurrentSpot());
+            Assert.IsType<InteractionSpot>(humanoid.GetCurrentSpot());
             Stick(player, 0, 0);
             NavMeshAgent agent = humanoid.transform.parent.GetComponent<NavMeshAgent>();
             agent.transform.position = agent.destination;

@@ -115,7 +115,7 @@ public class PlateformTests
         PlayerPrefs.SetInt(AbstractOptions.RESOLUTION_HEIGHT_KEY, 1080);
         AbstractOptions options = ScenePlateform<PCPlateform>().GetOptions();
         Assert.Equal(20, options.GetVfx());
-        Assert.Equal(0, options.GetHatching());
+        Assert.Equal((int)AbstractOptions.HatchingOption.OFF, options.GetHatching());
         Assert.Equal((2581, 1080, FullScreenMode.FullScreenWindow), (Screen.width, Screen.height, Screen.fullScreenMode));
         Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
         Assert.Equal(new[] { 3440 }, options.GetAvailableResolutions().Select(r => r.width).ToArray());
@@ -133,7 +133,7 @@ public class PlateformTests
         string folder = NewWorld();
         ScenePlateform<PCPlateform>().UnlockAchievement(AchievementType.END_GOOD);
         NewWorld(folder);
-        Assert.Equal(new string('l', 9) + "u" + new string('l', 15), PlayerPrefs.GetString("COS_ACHIEVEMENTS_LOCAL"));
+        Assert.Equal(new string('l', (int)AchievementType.END_GOOD) + "u" + new string('l', 15), PlayerPrefs.GetString("COS_ACHIEVEMENTS_LOCAL"));
         PCPlateform pc = ScenePlateform<PCPlateform>();
         pc.OnGameLaunched();
         Assert.True(pc.IsUnlockAchievement(AchievementType.END_GOOD));
@@ -152,7 +152,7 @@ public class PlateformTests
             Assert.True(steam.CanLaunchGame());
             steam.OnGameLaunched();
             Assert.True(steam.IsUnlockAchievement(AchievementType.END_BAD));
-            Assert.Equal(new string('l', 8) + "u", PlayerPrefs.GetString("COS_ACHIEVEMENTS_Steam_42").Substring(0, 9));
+            Assert.Equal(new string('l', (int)AchievementType.END_BAD) + "u", PlayerPrefs.GetString("COS_ACHIEVEMENTS_Steam_42").Substring(0, 9));
             steam.UnlockAchievement(AchievementType.PROGRESS_FIRST_PAGE);
             Assert.Contains("PROGRESS_FIRST_PAGE", SteamUserStats.achievements);
             steam.GetSaveManager().SaveFile("places_0.cos", "save");
@@ -208,11 +208,11 @@ public class PlateformTests
     public void AndroidRunsTheMobileConfigurationWithClampedHatching()
     {
         NewWorld();
-        PlayerPrefs.SetInt(AndroidOptions.HATCHING_KEY, 2);
+        PlayerPrefs.SetInt(AndroidOptions.HATCHING_KEY, (int)AbstractOptions.HatchingOption.FULL);
         AndroidPlateform android = ScenePlateform<AndroidPlateform>();
         android.OnGameLaunched();
         Assert.IsType<AndroidOptions>(android.GetOptions());
-        Assert.Equal(1, android.GetOptions().GetHatching());
+        Assert.Equal((int)AbstractOptions.HatchingOption.LOW, android.GetOptions().GetHatching());
         Assert.Equal(1, QualitySettings.GetQualityLevel());
         Assert.Equal(QualityController.QualityMode.LOW, android.GetQualityMode());
         Assert.Equal(QualityController.GenerationLevel.GEN8_LOW, android.GetGenerationLevel());
@@ -238,7 +238,7 @@ public class PlateformTests
         Assert.IsType<PS4SaveManager>(ps4.GetSaveManager());
         Assert.False(ps4.GetSaveManager().HasOperationInProgress());
         Assert.Equal(5, ps4.GetOptions().GetVfx());
-        Assert.Equal(2, ps4.GetOptions().GetRadar());
+        Assert.Equal((int)PlaceController.RadarMode.OFF, ps4.GetOptions().GetRadar());
         Assert.Equal(20, ps4.GetOptions().GetMusic());
         Assert.Equal(QualityController.QualityMode.HIGH, ps4.GetQualityMode());
         Assert.Equal(QualityController.GenerationLevel.GEN8, ps4.GetGenerationLevel());
@@ -291,7 +291,7 @@ public class PlateformTests
         XboxOnePlateform xbox = ScenePlateform<XboxOnePlateform>();
         Assert.True(xbox.CanLaunchGame());
         xbox.UnlockAchievement(AchievementType.META_ALL_TERMINAL);
-        Assert.Contains("COS_ACHIEVEMENTS_LOCAL=" + new string('l', 13) + "u", Settings(folder));
+        Assert.Contains("COS_ACHIEVEMENTS_LOCAL=" + new string('l', (int)AchievementType.META_ALL_TERMINAL) + "u", Settings(folder));
 
         NewWorld(folder);
         XboxOnePlateform next = ScenePlateform<XboxOnePlateform>();

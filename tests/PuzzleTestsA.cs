@@ -256,7 +256,7 @@ public class PuzzleTestsA
         lockers.lockerCard.meshRenderer2 = World.Add<MeshRenderer>(lockers.lockerCard.gameObject);
         lockers.lockerCard.lockerOpenState = lockers.lockers[1].stateSave;
         LookInteractive look = lockers.look = World.Host(lockers);
-        HumanoidMove humanoid = Zoom(look);
+        Zoom(look);
         Press(lockers.lockers[0]);
         Assert.True(lockers.lockers[0].animator.GetBool("Locked"));
         Assert.True(lockers.OnAction());
@@ -379,17 +379,17 @@ public class PuzzleTestsA
         try
         {
             World.NewGame();
-            GameController gc = GameController.GetInstance();
+            GameController gameController = GameController.GetInstance();
             Assert.Equal(1, clock.firstTimeFlag.GetState());
             Assert.Equal(3, clock.ComputeSate(false));
             clock.autoCloseDoor.ForceState(1);
             ring.firstTimeFlag.ForceState(1);
-            gc.SetClockTime(15);
+            gameController.SetClockTime(15);
             StandInEngine.Frame();
             Assert.Equal(1, clock.GetState());
             Assert.Equal(0, ring.GetState());
             Assert.Equal(180, clock.needle.localEulerAngles.z, 0);
-            gc.SetClockTime(21);
+            gameController.SetClockTime(21);
             StandInEngine.Frame();
             Assert.Equal(3, clock.ComputeSate(false));
             Assert.Equal(1, ring.GetState());

@@ -22,7 +22,7 @@ public class ReloadTests
     public void QuittingAtLowQualityShowsTheReloadScreenThenReloadsTheMainScene()
     {
         GameController gameController = World.StartNewGame();
-        gameController.GetPlateformController().GetOptions().SetQuality(0);
+        gameController.GetPlateformController().GetOptions().SetQuality((int)QualityController.QualityMode.LOW);
         ReloadScreen screen = null;
         StandInEngine.AddSceneBuilder(LevelDefinition.RELOAD_SCENE_NAME, () =>
         {

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The in-game test system, the keyboard layout capture, the debug overlay, the click-coverage tester and the editor helpers.</summary>
+/// <summary>The keyboard layout capture, the debug overlay, the click-coverage tester and the editor helpers.</summary>
 public class ToolsTests
 {
     private static StringWriter ResetWithLog()
@@ -180,13 +180,13 @@ public class ToolsTests
         new GameObject("Camera").AddComponent<Camera>();
         Place place = new GameObject("Place").AddComponent<Place>();
         place.portals = new UniqueSortList<Portal> { values = new Portal[0] };
-        GameObject canvas = new GameObject("Tester", typeof(RectTransform));
-        ClicColliderTester tester = canvas.AddComponent<ClicColliderTester>();
-        ((RectTransform)canvas.transform).sizeDelta = new Vector2(200, 100);
+        GameObject testerObject = new GameObject("Tester", typeof(RectTransform));
+        ClicColliderTester tester = testerObject.AddComponent<ClicColliderTester>();
+        ((RectTransform)testerObject.transform).sizeDelta = new Vector2(200, 100);
         tester.nbTestX = 2;
         tester.alpha = 0.5f;
         GameObject template = new GameObject("Template", typeof(RectTransform));
-        template.transform.SetParent(canvas.transform);
+        template.transform.SetParent(testerObject.transform);
         tester.testTemplate = template.AddComponent<Image>();
         template.transform.position = new Vector3(0, 100, 0);
         return tester;

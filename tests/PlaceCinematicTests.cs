@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The cinematics a place holds, driven by the animation events that call them and the blink's own events.</summary>
-public class CinematicJobTests
+public class PlaceCinematicTests
 {
     /// <summary>A new game whose entry place holds the cinematic T, set up by the scene before the place starts.</summary>
     private static T NewGame<T>(Action<T> setup) where T : AbstractCinematic
