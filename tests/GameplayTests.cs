@@ -456,6 +456,8 @@ public class GameplayTests
         World.AssertNoException();
         Assert.Equal(1, door.GetState());
         Assert.NotEmpty(SavedPlaces());
+        Assert.True(inventory.IsClosed());
+        Assert.Same(World.entry.edgeDetectMaterial, gameController.GetCameraController().GetEdgeDetectEffect().edgeDetectMaterial);
     }
     /// <summary>A camera zone of the entry scene: a box of 10 m around a point, with its framing.</summary>
     private static ZoneCamera Zone(GameObject place, Vector3 center, float fov, float shadowDistance)

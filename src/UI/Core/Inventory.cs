@@ -242,7 +242,7 @@ public class Inventory : MonoBehaviour, AbstractPadUI
                 this.colorEffect.skyboxScale = currentPlace.skyboxScale;
                 this.colorEffect.skyboxTexture = currentPlace.GetSkybox();
                 controller.GetCameraController().GetJournalScreenShooter().StopScreenShot();
-                controller.GetCameraController().GetEdgeDetectEffect().SetEdgeDetectMaterial(this.edgeInventory);
+                controller.GetCameraController().GetEdgeDetectEffect().SetEdgeDetectMaterial(currentPlace.edgeDetectMaterial);
                 this.colorEffect.SetTerminal(this.wasOnTerminal);
                 this.waitAnimation = false;
             }
